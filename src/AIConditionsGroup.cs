@@ -1,0 +1,89 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class AIConditionsGroup : AICondition
+{
+    [SerializeField]
+    private AICondition[] conditions;
+    
+    [SerializeField]
+    private bool mustFulfillAllConditions = true;
+    
+    /// <summary>
+    /// A group counts as non-runtime, so AIConditionalAction never rechecks it per evaluation.
+    /// </summary>
+    public override bool IsRuntimeCondition => false;
+
+    public override AIAction RootAiAction
+    {
+        set
+        {
+            aiAction = value;
+
+            if (conditions == null)
+            {
+                return;
+            }
+            
+            for (int i = 0; i < conditions.Length; i++)
+            {
+                conditions[i].RootAiAction = aiAction;
+            }
+        }
+    }
+
+    public override bool IsConditionFulfilled()
+    {
+        if (conditions == null || conditions.Length == 0)
+        {
+            return true;
+        }
+
+        for (int i = 0; i < conditions.Length; i++)
+        {
+            // Without mustFulfillAllConditions this loop never fails, so the group returns true
+            // even when every condition fails.
+            if (conditions[i].IsRuntimeCondition && !conditions[i].IsConditionFulfilled() && mustFulfillAllConditions)
+            {
+                return false;
+            }
+        }
+
+        return true;
+    }
+
+    public override bool IsInitConditionFulfilled()
+    {
+        if (conditions == null || conditions.Length == 0)
+        {
+            return true;
+        }
+
+        for (int i = 0; i < conditions.Length; i++)
+        {
+            // Every member must pass its init check, whatever mustFulfillAllConditions is set to.
+            if (!conditions[i].IsInitConditionFulfilled())
+            {
+                return false;
+            }
+        }
+        
+        return true;
+    }
+
+    public override void InitCondition()
+    {
+        base.InitCondition();
+
+        if (conditions == null)
+        {
+            return;
+        }
+            
+        for (int i = 0; i < conditions.Length; i++)
+        {
+            conditions[i].InitCondition();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+using peltavik;
+using UnityEngine;
+
+/// <summary>
+/// Holds no fields or methods yet; adding it to an object changes nothing.
+/// </summary>
+public class QSObjectsCollector : MonoBehaviour
+{
+
+}
