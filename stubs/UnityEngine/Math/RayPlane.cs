@@ -1,0 +1,50 @@
+// Stand-in for UnityEngine.Ray and Plane: a half-line and an infinite plane with real geometry.
+using System;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Ray
+    {
+        public Vector3 origin;
+        Vector3 dir;
+
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
+
+        public Vector3 direction { get => dir; set => dir = value.normalized; }
+
+        public Vector3 GetPoint(float distance) => origin + dir * distance;
+
+        public override string ToString() => "Origin: " + origin + ", Dir: " + dir;
+    }
+
+    [Serializable]
+    public struct Plane
+    {
+        public Vector3 normal;
+        public float distance;
+
+        public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
+        public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
+
+        public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(normal, point) + distance;
+
+        public bool GetSide(Vector3 point) => GetDistanceToPoint(point) > 0f;
+
+        public bool Raycast(Ray ray, out float enter)
+        {
+            float along = Vector3.Dot(ray.direction, normal);
+            float toPlane = -Vector3.Dot(ray.origin, normal) - distance;
+            if (Math.Abs(along) < Mathf.Epsilon)
+            {
+                enter = 0f;
+                return false;
+            }
+            enter = toPlane / along;
+            return enter > 0f;
+        }
+
+        public override string ToString() => "(normal:" + normal + ", distance:" + distance + ")";
+    }
+}
