@@ -4,11 +4,12 @@ using System;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 
     public abstract class PropertyAttribute : Attribute { }
 
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : PropertyAttribute
     {
         public readonly string header;
@@ -46,6 +47,7 @@ namespace UnityEngine
         public ColorUsageAttribute(bool showAlpha, bool hdr) { }
     }
 
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class ContextMenuItemAttribute : PropertyAttribute
     {
         public ContextMenuItemAttribute(string name, string function) { }

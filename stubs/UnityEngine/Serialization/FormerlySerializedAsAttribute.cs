@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.Serialization.FormerlySerializedAsAttribute: records a field's old serialized name.
+using System;
+
+namespace UnityEngine.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
+    public class FormerlySerializedAsAttribute : Attribute
+    {
+        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
+
+        public string oldName { get; }
+    }
+}
