@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using CodeStage.AdvancedFPSCounter.Labels;
 
 using CodeStage.AdvancedFPSCounter;
 using UnityEngine.UI;

@@ -139,7 +139,7 @@ public class AlertAIAction : AIAction
 
     private void AlertOthers()
     {
-        aiStatus.RemoveStatus(AIStatus.ALERT);
+        aiStatus.RemoveStatus(AIStatus.ALERT, true);
         // A dead enemy clears its status but sends no alarm.
         if (_healthHandler.isDead())
         {

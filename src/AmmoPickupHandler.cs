@@ -18,6 +18,6 @@ public class AmmoPickupHandler : MonoBehaviour
         player.GetComponent<AmmoHandler>().GiveAmmo(AmmoCount);
 
         // The label floats 2.5 units above the player and shows the amount granted, e.g. "+1".
-        ListConfig<PoolSpecs, PoolIds>.getFromPool(PoolIds.POOLED_FLOATING_TEXT_DISPLAYER).GetComponent<FloatingTextDisplayer>().ShowText(player.transform.position + Vector3.up * 2.5f, "+" + AmmoCount, ammoColor, true, size: 0.75f);
+        ListConfig<PoolSpecs, PoolIds>.getFromPool(PoolIds.POOLED_FLOATING_TEXT_DISPLAYER).GetComponent<FloatingTextDisplayer>().ShowText(player.transform.position + Vector3.up * 2.5f, "+" + AmmoCount, ammoColor, true, punchScale: 0.75f);
     }
 }

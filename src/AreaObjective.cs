@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using GameEventSystem.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -15,7 +14,7 @@ public abstract class AreaObjectiveState
 public abstract class AreaObjective : Objective
 {
     [Space(20)]
-    [SerializeField] protected AreaSpecificData areaSpecificData = null;
+    [SerializeField] protected AreaSpecificData areaSpecificData;
     [SerializeField] LineRenderer lineRenderer = null;
 
     [Header("UI")]
@@ -113,9 +112,9 @@ public abstract class AreaObjective : Objective
         {
             switch (areaSpecificData.ActivationMode)
             {
-                case DeactivationMode.NeverDeactivates:
+                case ActivationMode.Single:
                     break;
-                case DeactivationMode.DeactivatesIfNoNeeded:
+                case ActivationMode.Multiple:
                     deactivateCircle();
                     break;
             }

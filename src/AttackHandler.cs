@@ -394,9 +394,9 @@ public abstract class AttackHandler : MonoBehaviour, IResetable
 		if (LevelInfo.Instance != null && _collider != null)
 		{
 			// Hostile units come first; neutral ones are only picked when no hostile is in range.
-			var result = LevelInfo.Instance.findClosestPriorityAdjusted(_collider.bounds.center, findClosest: true, HealthType.TYPE_HOSTILE, getRange());
+			var result = LevelInfo.Instance.findClosestPriorityAdjusted(_collider.bounds.center, true, HealthType.TYPE_HOSTILE, getRange());
 			if(result == null)
-				result = LevelInfo.Instance.findClosestPriorityAdjusted(_collider.bounds.center, findClosest: true, HealthType.TYPE_NEUTRAL, getRange());
+				result = LevelInfo.Instance.findClosestPriorityAdjusted(_collider.bounds.center, true, HealthType.TYPE_NEUTRAL, getRange());
 			return result;
 		}
 		return null;

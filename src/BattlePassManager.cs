@@ -5,7 +5,6 @@ using Sirenix.Serialization;
 using DG.Tweening;
 using System.Linq;
 using System;
-using Stores;
 
 /// <summary>
 /// Singleton that keeps one season-pass state across scene loads. Challenge progress is tracked per

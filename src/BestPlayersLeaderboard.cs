@@ -1,4 +1,4 @@
-using ZalviToServer;
+using static ZalviToServer;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ZalviToServer;
+using static ZalviToServer;
 using UnityEngine;
 using UnityEngine.UI;
 

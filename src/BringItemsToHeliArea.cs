@@ -97,7 +97,7 @@ public class BringItemsToHeliArea : AreaObjective
 
         // Clears item icons on every living enemy in the area, including ones marked earlier that
         // were never killed.
-        var aliveObjectsInArea = LevelInfo.Instance.getAliveObjectsInArea(this.transform.position);
+        var aliveObjectsInArea = LevelInfo.Instance.getAliveObjectsInArea(this.transform.position, float.MaxValue);
 
         for (int index = 0; index < aliveObjectsInArea.Count; index++)
         {

@@ -58,7 +58,7 @@ public class BulletHandler : MonoBehaviour, IResetable
     public bool ColorHitFxDependingOnPlanet = false;
     public float OverrideEffectOnSetYPositionValue=0f;
     public PoolIds effectAfterBulletOnGround;
-    public BulletLookConfig BulletLookConfig;
+    public LookConfig BulletLookConfig;
     private float maxRange = -1;
     public float IndirectRangeDamageRadius = 5;
     public float IndirectRangeDamagePercent = 20;
@@ -574,7 +574,7 @@ public class BulletHandler : MonoBehaviour, IResetable
                 float dmgModifier = getDmgModifier(obj);
                 // A modifier above 1.1 turns a normal hit into a critical one. _damageType stays
                 // critical for the rest of this bullet's life, since only init sets it back.
-                if (dmgModifier>1.1f && _damageType == DamageType.TYPE_NORMAL)
+                if (dmgModifier>1.1f && _damageType == DamageType.TYPE_DEFAULT)
                 {
                     _damageType = DamageType.TYPE_CRITICAL;
                 }
@@ -617,7 +617,7 @@ public class BulletHandler : MonoBehaviour, IResetable
                                         // IndirectRangeDamagePercent. Example: 40 damage, modifier
                                         // 1 and 20 percent gives 40*1*0.2 = 8 to each target of a
                                         // listed type, except the one hit directly.
-                                        objectsInArea[i].healthHandler.getHit(DirectionVector * 500, damage * dmgModifier*(IndirectRangeDamagePercent/100.0f), DamageType.TYPE_CRITICAL);
+                                        objectsInArea[i].healthHandler.getHit(DirectionVector * 500, damage * dmgModifier*(IndirectRangeDamagePercent/100.0f), DamageType.TYPE_CRITICAL, _owner==null?null:_owner.gameObject);
                                     }
                                 }
                             }

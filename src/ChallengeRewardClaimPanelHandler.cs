@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using DG.Tweening;
-using Localisation;
-using SRF;
 using System.Collections;
 using System.Collections.Generic;
 

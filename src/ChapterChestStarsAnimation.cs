@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CoroutineUtils;
+using static CoroutineUtils;
 using DG.Tweening;
 using UnityEngine;
 

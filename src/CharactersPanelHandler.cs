@@ -1,11 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Helpers;
 using UnityEngine;
 using UnityEngine.UI;
-using UnitySubscriptions.Scripts;
-using SwrveUnity;
 using UnityEngine.Serialization;
 
 /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using SwrveUnity;
 
 /// <summary>
 /// Single-instance popup for a chest's drop rates, bonus coins, location and purchase or free-claim

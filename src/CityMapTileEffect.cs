@@ -1,5 +1,4 @@
-using Core.ClientEntity;
-using Map3DEffects;
+using static Map3DEffects;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

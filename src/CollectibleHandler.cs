@@ -224,7 +224,7 @@ public class CollectibleHandler : MonoBehaviour, IResetable
         if (currencyType == GameCurrency.COINS)
         {
             var floatingTextDisplayerInstance =  
-                PoolsManager.getFromPool(PoolIds.POOLED_FLOATING_TEXT_DISPLAYER).GetComponent<FloatingTextDisplayer>();
+                PoolConfig.getFromPool(PoolIds.POOLED_FLOATING_TEXT_DISPLAYER).GetComponent<FloatingTextDisplayer>();
 
             if (floatingTextDisplayerInstance)
             {

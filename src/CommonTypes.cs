@@ -276,6 +276,12 @@ public enum GameMode
     QuickMode,
     EndlessMode,
     PracticeMode,
+    // Modes older code compares against; nothing sets them.
+    Normal,
+    STANDARD,
+    Challenge,
+    CAMPAIGN,
+    Horde,
 }
 
 public enum Channel

@@ -487,7 +487,7 @@ public class ConsoleManager : MonoBehaviour
 		if (player == null)
 			return;
 		PlayerHealthHandler health = player.GetComponent<PlayerHealthHandler>();
-		health.getHit(Vector3.forward, health.fatalDamage);
+		health.getHit(Vector3.forward, health.fatalDamage, DamageType.TYPE_DEFAULT, null);
 	}
 
 	void turnOffCameraCmd(string args)
@@ -564,12 +564,12 @@ public class ConsoleManager : MonoBehaviour
 
 	void setLowQualityCmd(string args)
 	{
-		QualityManager.SetQualitySettings(QualityManager.QualityLevel.LOW);
+		QualityManager.SetQualitySettings(QualityManager.LOW_QUALITY);
 	}
 
 	void setHighQualityCmd(string args)
 	{
-		QualityManager.SetQualitySettings(QualityManager.QualityLevel.HIGH);
+		QualityManager.SetQualitySettings(QualityManager.HIGH_QUALITY);
 	}
 
 	Camera cameraToTurnedOn;

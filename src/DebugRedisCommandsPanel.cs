@@ -1,4 +1,3 @@
-using TDCommon;
 using UnityEngine;
 using System.Collections;
 using System.Linq;

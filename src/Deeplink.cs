@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
-using EssentialsCore.Utility.Helpers;
 using UnityEngine.Purchasing;
 
 public class Deeplink : MonoBehaviour

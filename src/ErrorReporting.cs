@@ -35,7 +35,7 @@ public class ErrorReporting : MonoBehaviour
 		if (PopupHandlerRef.AdditionalButton != null && HasBeenReported)
 		{
 			PopupHandlerRef.AdditionalButton.interactable = true;
-			PopupHandlerRef.AdditionalButtonText.GetComponent<DisableableButton>().SetState(newState: true);
+			PopupHandlerRef.AdditionalButtonText.GetComponent<DisableableButton>().SetState(true);
 		}
 		HasBeenReported = false;
 	}

@@ -86,7 +86,7 @@ public class FacebookLoginService : MonoBehaviour
 
 	private void ConflictOccured()
 	{
-		PopupScreen.ShowPopup(Localizer.text("FACEBOOK"), Localizer.text("FACEBOOK_CONTINUE_PROGRESS"), "FACEBOOK_PROGRESS_POPUP", Localizer.text("YES"), Localizer.text("LOG_OUT"), null, null, shouldStop: false, shouldPause: false, noStayInMenu: false, delegate
+		PopupScreen.ShowPopup(Localizer.text("FACEBOOK"), Localizer.text("FACEBOOK_CONTINUE_PROGRESS"), "FACEBOOK_PROGRESS_POPUP", Localizer.text("YES"), Localizer.text("LOG_OUT"), null, null, false, false, false, delegate
 		{
 		}, delegate
 		{

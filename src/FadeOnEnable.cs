@@ -1,5 +1,5 @@
 using System.Collections;
-using CoroutineUtils;
+using static CoroutineUtils;
 using UnityEngine;
 
 public class FadeOnEnable : MonoBehaviour

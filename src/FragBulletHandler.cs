@@ -36,7 +36,7 @@ public class FragBulletHandler : MonoBehaviour
                 ListConfig<PoolSpecs, PoolIds>.AddNewElementsToPool(explosionSpecs);
             }
 
-            var groundExplosion = PoolsManager.getFromPool(PoolIds.POOLED_GROUND_EXPLOSION);
+            var groundExplosion = PoolConfig.getFromPool(PoolIds.POOLED_GROUND_EXPLOSION);
             groundExplosion.transform.localPosition = Vector3.zero;
             groundExplosion.transform.position = transform.position;
         }
@@ -48,8 +48,8 @@ public class FragBulletHandler : MonoBehaviour
         
         for (int i = 0; i < NumberOfFrags; i++)
         {
-            var frag = PoolsManager.getFromPool(FragId);
-            frag.GetComponent<BulletHandler>().init(FragsSpeed, 0, scaledFragDamage, DamageType.TYPE_DEFAULT);
+            var frag = PoolConfig.getFromPool(FragId);
+            frag.GetComponent<BulletHandler>().init(FragsSpeed, 0, scaledFragDamage, DamageType.TYPE_DEFAULT, gameObject);
 
             // Frags are evenly spaced around the bullet's heading, e.g. 4 frags at 0, 90, 180, 270
             // degrees.

@@ -123,7 +123,7 @@ public class FreeChest : MonoBehaviour
 		}
 		// The server reply holds the remaining seconds as text; a non-numeric value makes
 		// long.Parse throw inside the callback.
-		ZalviToServer.inst.RefreshShopTime(DailyRewardType.Chest, 1, isOpen: false, delegate(ZalviToServer.RefreshShopTimeRet ret)
+		ZalviToServer.inst.RefreshShopTime(DailyRewardType.Chest, 1, false, delegate(ZalviToServer.RefreshShopTimeRet ret)
 		{
 			_restTime = long.Parse(ret.data);
 			updateApperance(_restTime);
@@ -286,7 +286,7 @@ public class FreeChest : MonoBehaviour
 			openChestByGems();
 			return;
 		}
-		ZalviToServer.inst.RefreshShopTime(DailyRewardType.Chest, 1, isOpen: false, delegate(ZalviToServer.RefreshShopTimeRet ret)
+		ZalviToServer.inst.RefreshShopTime(DailyRewardType.Chest, 1, false, delegate(ZalviToServer.RefreshShopTimeRet ret)
 		{
 			if (ret.ret == 0)
 			{
@@ -352,7 +352,7 @@ public class FreeChest : MonoBehaviour
 		FreeChestsHandler.Refresh();
 		// isOpen: true tells the server the chest was claimed; its reply starts the next
 		// countdown.
-		ZalviToServer.inst.RefreshShopTime(DailyRewardType.Chest, 1, isOpen: true, delegate(ZalviToServer.RefreshShopTimeRet ret)
+		ZalviToServer.inst.RefreshShopTime(DailyRewardType.Chest, 1, true, delegate(ZalviToServer.RefreshShopTimeRet ret)
 		{
 			_restTime = long.Parse(ret.data);
 			updateApperance(_restTime);
@@ -372,7 +372,7 @@ public class FreeChest : MonoBehaviour
 			FacebookChestConfig
 		};
 		ChestOpeningPanel.gameObject.SetActive(value: true);
-		GameData.Instance.setFacebookChestClaimed(value: true);
+		GameData.Instance.setFacebookChestClaimed(true);
 		GameData.Instance.savePlayerData();
 		updateApperance();
 	}
@@ -381,7 +381,7 @@ public class FreeChest : MonoBehaviour
 	{
 		if (GameData.Instance.getGems() >= gemsAmount)
 		{
-			ChestContentPopupHandler.Instance.Show(ChestConfig, isPurchase: true, isWatchAd: true, isFreeChest: false, isPremiumChest: false, isGemsChest: false);
+			ChestContentPopupHandler.Instance.Show(ChestConfig, true, true, false, false, false);
 		}
 		else
 		{
@@ -403,7 +403,7 @@ public class FreeChest : MonoBehaviour
 		TokenCurrencyChest chest = ChestConfig;
 		if (GemsInsteadOfRewardedVideoResource())
 		{
-			ChestContentPopup.Show(chest, isPurchase: true, isWatchAd: true, isFreeChest: false, isPremiumChest: false, isGemsChest: false);
+			ChestContentPopup.Show(chest, true, true, false, false, false);
 		}
 		else
 		{

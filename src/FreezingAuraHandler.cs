@@ -46,7 +46,7 @@ public class FreezingAuraHandler : MonoBehaviour
                     // A successful freeze cancels the melee hit completely.
                     damage = 0;
 
-                    var effectObject = PoolsManager.getFromPool(PoolIds.POOLED_FREEZING_AURA_HIT_EFFECT);
+                    var effectObject = PoolConfig.getFromPool(PoolIds.POOLED_FREEZING_AURA_HIT_EFFECT);
                     effectObject.transform.position = attacker.transform.position + attacker.transform.forward * 0.75f + Vector3.up ;
                     StartCoroutine(applyFreezingAuraEffect(statusEffectHandler));
                 }

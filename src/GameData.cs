@@ -7,14 +7,8 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using CodeStage.AntiCheat.ObscuredTypes;
-using com.ootii.Messages;
 using DG.Tweening;
-using GoogleMobileAds.Api;
-using JetpackDeveloper.Streaks.Localizations.Runtime;
-using JetpackDeveloper.Streaks.Runtime.Tasks;
 using peltavik;
-using SimpleJSON;
-using Stores;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.Audio;
@@ -3311,7 +3305,7 @@ public class GameData : MonoBehaviour
         switch (currency)
         {
             case GameCurrency.COINS:
-                if (coinSource == CoinsSources.OBJECTIVE)
+                if (coinSource == CoinsSources.SOURCE_MANDATORY_OBJECTIVE)
                 {
                     _sessionData.mandatoryObjectivesCoinsAmount += amount;
                 }
@@ -4990,7 +4984,7 @@ public class GameData : MonoBehaviour
         for (int i = 0; i < allRewards.Count; ++i)
         {
             CustomReward reward = allRewards[i];
-            if (reward.rewardType == RewardType.REWARD_SKILL && reward.rewardType != RewardType.COINS)
+            if (reward.rewardType == RewardType.REWARD_SKILL && reward.rewardType != RewardType.REWARD_COINS)
             {
                 string skillType = reward.rewardName.Replace("SKILL_", string.Empty);
                 if (!instance.getSkills().SkillsDictionary.ContainsKey(skillType))

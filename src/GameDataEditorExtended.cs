@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
-using RGSK;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;

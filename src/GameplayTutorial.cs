@@ -2,7 +2,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ObvaTix;
 
 /// <summary>
 /// Base class for scripted tutorial steps, built on GameplayTutorialManager on the same GameObject.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityStandardAssets.Characters.ThirdPerson;
 using UnityEngine.UI;
-using ObvaTix;
 
 /// <summary>
 /// Drives tutorial presentation: slow motion, control locks, the pointing hand, overhead and
@@ -54,7 +53,7 @@ public class GameplayTutorialManager : MonoBehaviour
     void Start()
     {
         // No tutorial once it is completed, unless playing the campaign.
-        if (GameData.Instance.isTutorialCompleted() && ObvaTixGameConfigs.mode != ObvaTixGameConfigs.GameMode.CAMPAIGN)
+        if (GameData.Instance.isTutorialCompleted() && ObvaTixGameConfigs.mode != GameMode.CAMPAIGN)
         {
             gameObject.SetActive(false);
             return;

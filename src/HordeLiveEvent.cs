@@ -83,7 +83,7 @@ public class HordeLiveEvent : LiveEventMode
             NavMeshAgent navMeshAgent = enemy.GetComponent<NavMeshAgent>();
 
             // In horde movement mode the nav agent is turned off on every spawned enemy.
-            if (ObvaTixGameConfigs.mode == ObvaTixGameConfigs.EnemyMovementMode.Horde && navMeshAgent != null) {
+            if (ObvaTixGameConfigs.mode == GameMode.Horde && navMeshAgent != null) {
                 navMeshAgent.enabled = false;
             }
 

@@ -61,7 +61,7 @@ public class HunterPointsPopup : MonoBehaviour
 		}
 		if (currentState != VisualState.NoMoreRewards)
 		{
-			for (int i = 0; i < currentGoal.rewards.Length; i++)
+			for (int i = 0; i < currentGoal.rewards.Count; i++)
 			{
 				HunterPointsReward data = currentGoal.rewards[i];
 				HunterPointRewardIcon rewardIcon = Object.Instantiate(hunterPointRewardIconPrefab, rewardContainer);

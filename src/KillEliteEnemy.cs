@@ -92,7 +92,7 @@ public class KillEliteEnemy : Objective, IEntity
 	{
 		ShouldShowIndicator = true;
 		elite = SpawnerUtils.SpawnEnemy(transform.position,
-			killEliteEnemySpecificData.EliteId, EnemyMode.Elite, true);
+			killEliteEnemySpecificData.EliteId, EnemyMode.Elite, true, false);
 		if(elite)
 		{
 			elite.GetComponent<HealthHandler>().addOnDeathCallback(

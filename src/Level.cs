@@ -403,7 +403,7 @@ public class Level : MonoBehaviour
 	{
 		for (int i = 0; i < _enemiesToSpawn.Count; i++)
 		{
-			EnemyMode enemyMode = _enemiesToSpawn[i].isElite ? EnemyMode.ELITE : EnemyMode.NORMAL;
+			EnemyMode enemyMode = _enemiesToSpawn[i].isElite ? EnemyMode.Elite : EnemyMode.Normal;
 			SpawnerUtils.SpawnEnemy(_enemiesToSpawn[i].spawnPosition, _enemiesToSpawn[i].enemyId, enemyMode);
 		}
 	}

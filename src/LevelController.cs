@@ -574,7 +574,7 @@ public class LevelController : MonoBehaviour {
     /// makes repeated calls start only one results coroutine.
     /// </summary>
     public virtual void endGame(float delay) {
-        if (GameData.Instance.GetCurrentMission().MissionType != MissionType.StarterMission) {
+        if (GameData.Instance.GetCurrentMission().MissionType != MissionType.Campaign) {
             return;
         }
 

@@ -1,7 +1,5 @@
 using System;
-using Analytics;
 using DG.Tweening;
-using Lean.Touch;
 using Sirenix.OdinInspector;
 using Sirenix.Utilities;
 using TMPro;

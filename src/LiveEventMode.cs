@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ZalviToServer;
+using static ZalviToServer;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
@@ -127,7 +127,7 @@ public abstract class LiveEventMode : Objective {
 
         // Each tutorial pays 20 gems the first time, recording that in SaveManager, and 50 to 100
         // coins (upper bound exclusive) on every replay. This overwrites the mode amounts above.
-        if (ObvaTixGameConfigs.mode == GameMode.TutorialMode) {
+        if (ObvaTixGameConfigs.mode == GameMode.Tutorial) {
             Debug.LogWarning(ObvaTixGameConfigs.tutorial + " reward");
             Debug.LogWarning(SaveManager.MagneticBtn + " " + SaveManager.LiftableBtn + " " + SaveManager.ScreenPression + " " + SaveManager.VoiceControl + " " + SaveManager.MotionControl);
 

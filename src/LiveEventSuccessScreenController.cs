@@ -1,12 +1,11 @@
 using System;
 using DG.Tweening;
-using EasyMobile;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
+using static Utils;
 using PurchasingPlugin = UnityEngine.Purchasing;
 
 [Serializable]
@@ -70,7 +69,7 @@ public class LiveEventSuccessScreenController
                     break;
                 case RewardType.REWARD_SKILL:
 
-                    Skills skills = GameData.Instance.getSkills();
+                    PioneerSkills skills = GameData.Instance.getSkills();
 
                     // Skill rewards carry a "SKILL_" prefix on their name, and the dictionary is
                     // keyed without it. An unknown key throws KeyNotFoundException.
@@ -579,7 +578,7 @@ public class LiveEventSuccessScreenController
         {
             // The new high score is stored only outside Production builds, although it is
             // displayed as a high score in every build.
-            if (ObvaTixGameConfigs.mode != ObvaTixModes.Production)
+            if (ObvaTixGameConfigs.mode != GameMode.Tutorial)
             {
                 GameData.Instance.setTournamentHighScore(tournamentId, currentScore);
             }

@@ -155,7 +155,7 @@ public class LiveEventsPanel : MonoBehaviour
 		}
 		else
 		{
-			MenuStateManager.Instance.showPopupsIfPossible(showRatingPopupIfNeeded: true);
+			MenuStateManager.Instance.showPopupsIfPossible();
 		}
 	}
 

@@ -79,12 +79,12 @@ public class LoadSceneChange : MonoBehaviour
         // negative button quit the app.
         popupHandler.ShowPopup(Localizer.text("SYS_NO_CONNECTION_TITLE"), Localizer.text("SYS_NO_CONNECTION_MESSAGE"), "SWIM_MAITANANCE",
                                Localizer.text("SYS_NO_CONNECTION_RETRY"), Localizer.text("EXIT"), Localizer.text("REPORT_ISSUE"), 
-                               onPositiveButtonClicked: () =>
+                               _ok: () =>
                                                         {
                                                             holdOnLoading = false;
                                                             onRetry();
                                                             popupHandler.ClosePopup();
-                                                        }, onNegativeButtonClicked: Utils.ForceQuit);
+                                                        }, _back: Utils.ForceQuit);
         // Applied again after ShowPopup so this popup keeps these settings whatever ShowPopup set.
         popupHandler.AutoCloseOnButtonClick = false;
         popupHandler.BackButton.gameObject.SetActive(false);
@@ -96,10 +96,10 @@ public class LoadSceneChange : MonoBehaviour
         // Both buttons quit; this popup offers no retry.
         popupHandler.ShowPopup(Localizer.text("SYS_NO_CONNECTION_TITLE"), msg, "SWIM_MAITANANCE",
                                 Localizer.text("SYS_NO_CONNECTION_RETRY"), Localizer.text("EXIT"), Localizer.text("REPORT_ISSUE"),
-                                onPositiveButtonClicked: () =>
+                                _ok: () =>
                                 {
                                     Utils.ForceQuit();
-                                }, onNegativeButtonClicked: Utils.ForceQuit);
+                                }, _back: Utils.ForceQuit);
         popupHandler.AutoCloseOnButtonClick = false;
         popupHandler.BackButton.gameObject.SetActive(false);
     }

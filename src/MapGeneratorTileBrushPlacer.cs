@@ -105,7 +105,7 @@ public class MapGeneratorTileBrushPlacer
 			{
 				// None cells are ignored; an out-of-bounds cell fails only a Match rule, so
 				// DontMatch patterns still fit along the map edge.
-				if (pattern[i, j] == TileRule.None)
+				if (pattern[i, j] == TileRule.DontCare)
 				{
 					continue;
 				}

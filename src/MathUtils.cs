@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class MathUtils
+public static class MathUtils
 {
 	/// <summary>
 	/// Rotates a 2D integer vector by the given angle.
@@ -8,7 +8,7 @@ public class MathUtils
 	/// <param name="vector">The vector to rotate.</param>
 	/// <param name="angle">The angle to rotate. 0, 90, 180 and 270 are exact; other angles are rounded to the nearest integer vector.</param>
 	/// <returns>The rotated vector.</returns>
-	public static Vector2Int RotateVector2Int(Vector2Int vector, int angle)
+	public static Vector2Int RotateVector2Int(this Vector2Int vector, int angle)
 	{
 		// Counter-clockwise turn, so (1, 0) at 90 becomes (0, 1).
 		switch (angle)
@@ -55,7 +55,7 @@ public class MathUtils
 		return 0;
 	}
 
-	public static bool IsOutOfBounds(Vector2Int point, int[,] array)
+	public static bool IsOutOfBounds(this Vector2Int point, int[,] array)
 	{
 		if (point.x < 0 || point.y < 0 || point.x > array.GetLength(0) - 1)
 		{
@@ -67,7 +67,7 @@ public class MathUtils
 	/// <summary>
 	/// x wins over y, so (2, 3) gives (1, 0); zero gives zero.
 	/// </summary>
-	public static Vector2Int NormalizeDirection(Vector2Int vector)
+	public static Vector2Int NormalizeDirection(this Vector2Int vector)
 	{
 		if (vector.x > 0)
 		{

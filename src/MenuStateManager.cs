@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Refactoring.Tutorial.Campaign;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Purchasing;
@@ -526,8 +525,8 @@ public class MenuStateManager : MonoBehaviour
     private ShopOffer getShopOfferToDisplay(bool showLiveEventPopup = false)
     {
         ShopOffersManager.Instance.DiscardOldShopOffers();
-        ShopOffer welcomeRickOffer = ShopOffersManager.Instance.GenerateSpecialOffer(TransactionIDSuffix.welcome_offer_rick_special);
-        ShopOffer welcomeBigOffer = ShopOffersManager.Instance.GenerateCustomOffer(TransactionIDSuffix.welcome_offer_big_special);
+        ShopOffer welcomeRickOffer = ShopOffersManager.Instance.GenerateSpecialOffer(TransactionIDSuffix.welcome_offer_rick_special.ToString());
+        ShopOffer welcomeBigOffer = ShopOffersManager.Instance.GenerateCustomOffer(TransactionIDSuffix.welcome_offer_big_special.ToString());
         ShopOffer liveEventOffer = ShopOffersManager.Instance.GenerateLiveEventOffer(TransactionIDSuffix.live_event_1_d1);
 
         var currentActiveTournament = GameData.Instance.getSessionTournament();

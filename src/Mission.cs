@@ -409,12 +409,12 @@ public class MissionController : MonoBehaviour
             
             if(spawnCoins)
             {
-                MissionController.spawnCoins(objective.gameObject, isOptionalObjective? CoinsSources.OPTIONAL_OBJECTIVES : CoinsSources.MAIN_OBJECTIVES);
+                MissionController.spawnCoins(objective.gameObject, isOptionalObjective? CoinsSources.SOURCE_BONUS_OBJECTIVE : CoinsSources.SOURCE_MANDATORY_OBJECTIVE);
             }
         }
         else
         {
-            giveCoins(objective.gameObject, isOptionalObjective ? CoinsSources.OPTIONAL_OBJECTIVES: CoinsSources.MAIN_OBJECTIVES);
+            giveCoins(objective.gameObject, isOptionalObjective ? CoinsSources.SOURCE_BONUS_OBJECTIVE: CoinsSources.SOURCE_MANDATORY_OBJECTIVE);
         }
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using LanlaBex;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
@@ -212,7 +211,7 @@ public abstract class Objective : SerializedMonoBehaviour
         // Failure is reported to the mission controller only in regular missions.
         ObjectiveFailedEvent += () =>
         {
-            if (GameData.Instance.GetCurrentMission().MissionType == MissionType.Mission)
+            if (GameData.Instance.GetCurrentMission().MissionType == MissionType.Campaign)
             {
                 MissionController.Instance.ObjectiveFailed();
             }
@@ -324,7 +323,7 @@ public abstract class Objective : SerializedMonoBehaviour
     {
         callObjectiveCompletedEvent();
         IsObjectiveActive = false;
-        if (GameData.Instance.GetCurrentMission().MissionType == MissionType.Mission)
+        if (GameData.Instance.GetCurrentMission().MissionType == MissionType.Campaign)
         {
             MissionController.Instance.ObjectiveCompleted(this, !objectiveGeneralData.SuppressCoinsSpawnOnCompletion, !objectiveGeneralData.SuppressObjectivePopupComplete);
         }

@@ -104,7 +104,7 @@ public class ObvaTixTutorialManager : MonoBehaviour, OnListener
 
         try
         {
-            if (ObvaTixGameConfigs.mode == GameMode.TUTORIAL)
+            if (ObvaTixGameConfigs.mode == GameMode.Tutorial)
             {
                 KeyMapUtilsWrapper.Instance.setKeyMapGuideListener(this);
                 StartGuide();
@@ -286,7 +286,7 @@ public class ObvaTixTutorialManager : MonoBehaviour, OnListener
     /// </summary>
     private void OnApplicationPause(bool pauseStatus)
     {
-        if (ObvaTixGameConfigs.mode == GameMode.TUTORIAL)
+        if (ObvaTixGameConfigs.mode == GameMode.Tutorial)
         {
             if (pauseStatus)
             {

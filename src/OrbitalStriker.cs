@@ -122,7 +122,7 @@ public class OrbitalStriker : MonoBehaviour, IResetable
 
                 if (IncomingStrikeSound != SoundIds.SOUND_NONE && !IncomingStrikeSoundTriggered) {
                     IncomingStrikeSoundTriggered = true;
-                    AudioManager.Instance.playSoundAtPosition(IncomingStrikeSound, gameObject.transform.position, minDistance: 7.5f, maxDistance: 40);
+                    AudioManager.Instance.playSoundAtPosition(IncomingStrikeSound, gameObject.transform.position, 7.5f, 40);
                 }
             }
             if (_target != null)

@@ -103,7 +103,7 @@ public class PELTAVIKManager : MonoBehaviour
         ScreenInfo.AddScreen(GameData.Instance.getCurrentScreenName().Split(' ')[0], true);
         List<GameObject> buttonsObj = new List<GameObject>();
         // FindObjectsOfTypeAll also returns inactive and asset objects, hence the IsActive filter.
-        var allButtons = Resources.FindObjectsOfTypeAll<Button>();
+        var allButtons = Resources.FindObjectsOfTypeAll<UnityEngine.UI.Button>();
         for (int i = 0; i < allButtons.Length; ++i)
         {
             // DelayedButton objects are skipped here and added by the second pass, so none is

@@ -36,7 +36,7 @@ public class ParachuteLandingAnimationHandler : MonoBehaviour
 			// player.
 			actionShotCamera.transform.position = new Vector3(base.transform.position.x - 15f, actionShotCamera.transform.position.y, base.transform.position.z - 15f);
 			StartCoroutine(cleanupAfterAnimation());
-			LevelController.Instance.GetTargetAimJoystickHandler().SetInteractable(isInteractable: false);
+			LevelController.Instance.GetTargetAimJoystickHandler().SetInteractable(false);
 			for (int i = 0; i < 3; i++)
 			{
 				LevelController.Instance.getSlot(i).setButtonInteractable(interactable: false);
@@ -52,7 +52,7 @@ public class ParachuteLandingAnimationHandler : MonoBehaviour
 		{
 			healthHandler.healthBarRoot.transform.DOScale(0.1f, 1f).SetEase(Ease.OutExpo);
 		}
-		LevelController.Instance.GetTargetAimJoystickHandler().SetInteractable(isInteractable: false);
+		LevelController.Instance.GetTargetAimJoystickHandler().SetInteractable(false);
 		for (int j = 0; j < 3; j++)
 		{
 			LevelController.Instance.getSlot(j).setButtonInteractable(interactable: false);
@@ -76,7 +76,7 @@ public class ParachuteLandingAnimationHandler : MonoBehaviour
 		// Destroying this component here does not stop the coroutine, which runs on until the
 		// controls are released.
 		Object.Destroy(this);
-		LevelController.Instance.GetTargetAimJoystickHandler().SetInteractable(isInteractable: true);
+		LevelController.Instance.GetTargetAimJoystickHandler().SetInteractable(true);
 		for (int i = 0; i < 3; i++)
 		{
 			LevelController.Instance.getSlot(i).setButtonInteractable(interactable: true);
@@ -88,7 +88,7 @@ public class ParachuteLandingAnimationHandler : MonoBehaviour
 	{
 		// Without the parachute, controls unlock after 1 second.
 		yield return new WaitForSeconds(1f);
-		LevelController.Instance.GetTargetAimJoystickHandler().SetInteractable(isInteractable: true);
+		LevelController.Instance.GetTargetAimJoystickHandler().SetInteractable(true);
 		for (int i = 0; i < 3; i++)
 		{
 			LevelController.Instance.getSlot(i).setButtonInteractable(interactable: true);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using NullSave.TOCK;
 using UnityEngine;
 using UnityEngine.AI;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using DG.Tweening;
-using LanlaBex;
 using UnityEngine;
 
 public class PickupObjectiveEffect : MonoBehaviour

@@ -21,7 +21,7 @@ public class PlanetDetailsPopup : MonoBehaviour {
     public Text HintDescriptionText;
 
     public GameObject PlayButtonSprite;
-    public Button startMissionButton;
+    public UnityEngine.UI.Button startMissionButton;
 
     public GameObject trialPopup;
     public ShopOfferPopupHandler trial;
@@ -132,16 +132,16 @@ public class PlanetDetailsPopup : MonoBehaviour {
             List<TransactionIDSuffix> characterToProps = new List<TransactionIDSuffix>();
 
             List<string> boughtSkillsIds = GameData.Instance.GetBoughtSkillsIds();
-            if (!boughtSkillsIds.Contains(CharacterSpecs.getSpecs(CharacterIds.CHARACTER_SHOTGUN_SHERIFF).CharacterSkill.Id)) {
+            if (!boughtSkillsIds.Contains(CharacterConfig.getSpecs(CharacterIds.CHARACTER_SHOTGUN_SHERIFF).CharacterSkill.Id)) {
                 characterToProps.Add(TransactionIDSuffix.character_rick);
             }
-            if (!boughtSkillsIds.Contains(CharacterSpecs.getSpecs(CharacterIds.CHARACTER_GRENADE_LAUNCHER).CharacterSkill.Id)) {
+            if (!boughtSkillsIds.Contains(CharacterConfig.getSpecs(CharacterIds.CHARACTER_GRENADE_LAUNCHER).CharacterSkill.Id)) {
                 characterToProps.Add(TransactionIDSuffix.character_vanessa);
             }
-            if (!boughtSkillsIds.Contains(CharacterSpecs.getSpecs(CharacterIds.CHARACTER_SANTA).CharacterSkill.Id)) {
+            if (!boughtSkillsIds.Contains(CharacterConfig.getSpecs(CharacterIds.CHARACTER_SANTA).CharacterSkill.Id)) {
                 characterToProps.Add(TransactionIDSuffix.character_santa);
             }
-            if (!boughtSkillsIds.Contains(CharacterSpecs.getSpecs(CharacterIds.CHARACTER_BLACK_MALE).CharacterSkill.Id)) {
+            if (!boughtSkillsIds.Contains(CharacterConfig.getSpecs(CharacterIds.CHARACTER_BLACK_MALE).CharacterSkill.Id)) {
                 characterToProps.Add(TransactionIDSuffix.character_black_male);
             }
 

@@ -190,7 +190,7 @@ public class PlayerController : MonoBehaviour
     /// Index 0 is the main weapon indicator and 1 is the melee one, matching the order they are
     /// created in Start.
     /// </summary>
-    public void SetAiming(bool state, float angle, float distance, bool canShoot)
+    public void SetAiming(bool state, float angle, float distance, bool canShoot = false)
     {
         var weaponTypeIndex = 0;
         if(WeaponSwitchHandler.IsMeleeWeaponEquiped()) weaponTypeIndex = 1;
@@ -258,7 +258,7 @@ public class PlayerController : MonoBehaviour
 		{
 			GameObject effect = (GameObject) Instantiate(respawnEffect);
 			effect.transform.position = spawnPosition;
-			LevelController.Instance.activateObject(gameObject, 1f);
+			LevelController.Instance.activateObject(gameObject, 1f, null);
 			this.gameObject.SetActive(false);
 		}
 	}
@@ -367,7 +367,7 @@ public class PlayerController : MonoBehaviour
 
         // Elimination missions end the level; every other mission type reports the death to the
         // live event mode.
-        if (currentMission.MissionType == Mission.Type.ELIMINATION_NORMAL)
+        if (currentMission.MissionType == MissionType.Campaign)
             levelController.endGame(0f);
         else
             LiveEventModeController.Instance.PlayerDied();

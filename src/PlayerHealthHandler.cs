@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using UnityStandardAssets.Characters;
+using ThirdPerson = UnityStandardAssets.Characters.ThirdPerson;
 
 /// <summary>
 /// Player health on top of HealthHandler: timed regeneration, life leech on kills, blood effects, a

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-using UnityStandardAssets.Characters;
+using ThirdPerson = UnityStandardAssets.Characters.ThirdPerson;
 using Random = UnityEngine.Random;
 
 /// <summary>

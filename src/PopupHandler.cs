@@ -116,7 +116,7 @@ public class PopupHandler : MonoBehaviour
         }
     }
 
-    public void ShowPopup(string _headerText, string _popupText, string _popupTitle, string _okButton, string _backButton, string _additionalButton, string inputPlaceholder, bool _onlyOkButton = true, bool _addAdditionalButton = false, bool _addInputField = false, Action _ok = null, Action _back = null, Action _additional = null)
+    public void ShowPopup(string _headerText, string _popupText, string _popupTitle, string _okButton, string _backButton, string _additionalButton, string inputPlaceholder = "", bool _onlyOkButton = true, bool _addAdditionalButton = false, bool _addInputField = false, Action _ok = null, Action _back = null, Action _additional = null)
     {
         this.gameObject.SetActive(true);
         this.gameObject.name = _popupTitle;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ShootOff.UI.RankUpPanel;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,8 +1,5 @@
-using Doozy.Runtime.UIManager.Components;
 using System.Collections.Generic;
-using Tacticsoft;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;
 using DG.Tweening;
@@ -283,7 +280,7 @@ public class ResultsScreenHandler : MonoBehaviour
         // multiply path increments it, so after two multiplies neither button shows.
         _wasCoinsMultipliedCount++;
         GameData.Instance.addCoins((int)(_totalDisplayedCoins * modifier), "GameplayAds", true, null, true);
-        GameData.Instance.savePlayerData(forceUpdateOnInternetError: true);
+        GameData.Instance.savePlayerData(true);
 
         // Advances any running multiply tween on this object to its first frame before the new one
         // starts. Without this, two tweens would both write the coin label.
@@ -589,7 +586,7 @@ public class ResultsScreenHandler : MonoBehaviour
         {
             // If the stored state already includes the session changes, earlier and new boxes look
             // the same here.
-            var boxAvailable = GameData.Instance.isBoxObtained(currentLevel, i, returnValueBeforeSessionChanges: false);
+            var boxAvailable = GameData.Instance.isBoxObtained(currentLevel, i, false);
             previousBoxesAvailability.Add(boxAvailable);
         }        
 
@@ -815,7 +812,7 @@ public class ResultsScreenHandler : MonoBehaviour
         BattlePassManager.Instance.MissionResultsScreenDataProcessing(true, true);
 
         // Forces a save so that granted rewards persist even when there is an internet error.
-        GameData.Instance.savePlayerData(forceUpdateOnInternetError: true);
+        GameData.Instance.savePlayerData(true);
     }
 
     private IEnumerator startCountingSound(float delay)

@@ -121,7 +121,7 @@ public class RewardProgressBar : MonoBehaviour
         
         // Index 0 and 1 both get REWARD_INFLATED, because the second line overrides the first.
         // Index 2 and above get FINISH_REWARD_INFLATED.
-        SoundIds sound = rewardIndex == 0 ? SoundIds.SOUND_COINS : SoundIds.FINISH_REWARD_INFLATED;
+        SoundIds sound = rewardIndex == 0 ? SoundIds.SOUND_COLLECT_COIN : SoundIds.FINISH_REWARD_INFLATED;
         sound = rewardIndex < 2 ? SoundIds.REWARD_INFLATED : sound;
         
         AudioManager.Instance.playSound(sound);

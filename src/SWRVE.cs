@@ -158,14 +158,14 @@ public class SWRVE : MonoBehaviour {
         return GetResourceAttribute(resourceUID, attributeName, defaultValue);
     }
     
-    public static T GetResourceAttribute<T>(string resourceUID, string attributeName, T defaultValue)
+    public static T GetResourceAttribute<T>(string resourceUID, string attributeName, T defaultValue = default)
     {
         T result = defaultValue;
 
         return result;
     }
 
-    public static T[] GetResourceAttributeArray<T>(string resourceUID, string attributeName, T[] defaultValue)
+    public static T[] GetResourceAttributeArray<T>(string resourceUID, string attributeName, T[] defaultValue = default)
     {
         var result = defaultValue;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Sirenix.Serialization;
 using UnityEngine.Serialization;
-using Sirenix.Serialization.Utilities;
 using UnityEngine;
 
 /// <summary>

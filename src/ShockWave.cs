@@ -64,7 +64,7 @@ public class ShockWave : MonoBehaviour
 			var dmgMod = getDmgModifier(obj);
 			// A modifier above 1.1 turns normal damage into critical, and that holds for every
 			// later hit of this wave.
-			if (dmgMod > 1.1f && _damageType == DamageType.TYPE_NORMAL)
+			if (dmgMod > 1.1f && _damageType == DamageType.TYPE_DEFAULT)
 			{
 				_damageType = DamageType.TYPE_CRITICAL;
 			}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Unity.Analytics.DataPrivacy;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;

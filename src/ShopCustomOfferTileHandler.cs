@@ -19,7 +19,7 @@ public class ShopCustomOfferTileHandler : ShopTileOffer
     public NotificationCounter NotificationCounter;
 
     private List<SkillCardHandler> skillCards;
-    private ZalviToServer.ShopGift gift = null;
+    private ZalviToServer.ShopGift gift;
 
     protected override void SetDuration()
     {
@@ -316,7 +316,7 @@ public class ShopCustomOfferTileHandler : ShopTileOffer
         //Custom behaviour OnEnableAction - no need waiting for enable to initialize the data
         if (gameObject.activeInHierarchy)
         {
-            if(gift == null || string.IsNullOrEmpty(gift.price))
+            if(string.IsNullOrEmpty(gift.price))
             {
                 StartCoroutine(UpdateOfferCost());
             }
@@ -370,7 +370,7 @@ public class ShopCustomOfferTileHandler : ShopTileOffer
         }
         else 
         {
-            if (gift == null || string.IsNullOrEmpty(gift.price))
+            if (string.IsNullOrEmpty(gift.price))
             {
                 StartCoroutine(UpdateOfferCost());
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
-using SharedPackage;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -140,12 +139,12 @@ public class ShopItem : ScriptableObject
 	{
 		if (GemsAmountEncrypted != 0)
 		{
-			GameData.Instance.addGems(GemsAmountEncrypted, PurchaseSource, sendCurrencyAmountEvent: SendCurrencyGivenEvent, null, cloudAlsoOnLowEnergy: true);
+			GameData.Instance.addGems(GemsAmountEncrypted, PurchaseSource, SendCurrencyGivenEvent, null, true);
 		}
         
 		if (CoinsAmountEncrypted != 0)
 		{
-			GameData.Instance.addCoins(CoinsAmountEncrypted, PurchaseSource, sendCurrencyAmountEvent: SendCurrencyGivenEvent, null, cloudAlsoOnLowEnergy: true);
+			GameData.Instance.addCoins(CoinsAmountEncrypted, PurchaseSource, SendCurrencyGivenEvent, null, true);
 		}
         
 		if (ReviveAmount > 0)
@@ -155,7 +154,7 @@ public class ShopItem : ScriptableObject
         
 		if (SpecialEventTicketsAmount > 0)
 		{
-			GameData.Instance.addSpecialEventTickets(SpecialEventTicketsAmount, PurchaseSource, cloudAlsoOnLowEnergy: true, null);
+			GameData.Instance.addSpecialEventTickets(SpecialEventTicketsAmount, PurchaseSource, true, null);
 		}
 
         

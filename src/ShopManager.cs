@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HttpWrapper;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -151,13 +150,12 @@ public class ShopManager : MonoBehaviour, IStoreListener
             builder.AddProduct(item.id, item.type);
         }
 
-        // UpdateSubscriptionInformation is empty, so this call currently has no effect.
-        UpdateSubscriptionInformation();
+        // The store answers through OnInitialized, which also reads the subscription state.
+        UnityPurchasing.Initialize(this, builder);
 
-        // isInitialized is set here, before the store reports OnInitialized, and no
-        // UnityPurchasing.Initialize call appears with the builder. Until OnInitialized runs,
-        // storeController stays null, GetProduct returns null, and prices fall back to 0 or the
-        // "BUY_BUTTON" text.
+        // isInitialized is set here whether or not the store has reported OnInitialized yet. Until
+        // it does, storeController stays null, GetProduct returns null, and prices fall back to 0
+        // or the "BUY_BUTTON" text.
         isInitialized = true;
         if (InitializationCompleted != null)
         {
@@ -808,6 +806,27 @@ public class ShopManager : MonoBehaviour, IStoreListener
 
     public void UpdateSubscriptionInformation(bool debugToConsole = false)
     {
+        // A subscription product whose receipt the subscription manager can read gives the info;
+        // without one, a subscription product of the store reads as not subscribed.
+        info = null;
+        if (storeController == null)
+        {
+            return;
+        }
+
+        foreach (Product product in storeController.products.all)
+        {
+            bool readable = product.definition.type == ProductType.Subscription && product.hasReceipt && checkIfProductIsAvailableForSubscriptionManager(product.receipt);
+            if (product.definition.type == ProductType.Subscription && (info == null || readable))
+            {
+                info = new SubscriptionManager(readable ? product.receipt : null, product.definition.storeSpecificId, null).getSubscriptionInfo();
+            }
+        }
+
+        if (debugToConsole && info != null)
+        {
+            Debug.Log("SHOP: subscription isSubscribed=" + info.isSubscribed() + " isExpired=" + info.isExpired() + " remaining=" + info.getRemainingTime());
+        }
     }
     public UnityEngine.Purchasing.SubscriptionInfo GetSubscriptionInfo()
     {

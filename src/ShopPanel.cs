@@ -1,25 +1,17 @@
 using UnityEngine;
 
 using UnityEngine.UI;
-using UnityEditor;
-using UnityEditor.SceneManagement;
 using UnityEngine.SceneManagement;
-using WWSpace;
-using static NetWorkSettings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static NetWorkSettings;
 
 using UnityEngine.AI;
 
-using static CSharpTool;
 
 
-using static GlobalEventManager;
 
 using DG.Tweening;
-using BestHTTP.JSON;
 
 public class ShopPanel : MonoBehaviour {
 	
@@ -258,8 +250,8 @@ public class ShopPanel : MonoBehaviour {
 			AnalyzeManager.inst.OnPurchaseSuccess(card.title.text, card.reward.count, card.reward.cost);
 
 			int random = UnityEngine.Random.Range(0, dailyItems.Length);
-			int random2 = UnityEngine.Random.Range(0, counts.Length);
-			dailyItems[random].count = counts[random2];
+			int random2 = UnityEngine.Random.Range(0, this.counts.Length);
+			dailyItems[random].count = this.counts[random2];
 			dailyItems[random].cost = itemCosts[random2];
 			card.Init(dailyItems[random]);
 

@@ -225,7 +225,7 @@ public class ShopRewardedVideoTileHandler : MonoBehaviour
                             // the reset request fails.
                             GameData.Instance.savePlayerData();
                             ClearTime();
-                        }, fallback: delegate
+                        }, onNoAds: delegate
                         {
                             updateState();
                         });

@@ -135,7 +135,7 @@ public class ShopTicketsForAdTileHandler : MonoBehaviour
                 GameData.Instance.savePlayerData();
                 _adClicked = false;
                 AdButtonRefresh();
-            },fallback:delegate ()
+            },onNoAds:delegate ()
             {
                 _adClicked = false;
                 AdButtonRefresh();

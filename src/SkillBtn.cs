@@ -1,16 +1,10 @@
 using UnityEngine;
 
 using UnityEngine.UI;
-using UnityEditor;
-using UnityEditor.SceneManagement;
 using UnityEngine.SceneManagement;
-using WWSpace;
-using static NetWorkSettings;
-using static NetWorkSettings;
 
 using UnityEngine.AI;
 
-using static CSharpTool;
 
 public class SkillBtn : MonoBehaviour {
 	public SkillType type;

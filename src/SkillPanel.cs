@@ -1,18 +1,12 @@
 using UnityEngine;
 
 using UnityEngine.UI;
-using UnityEditor;
-using UnityEditor.SceneManagement;
 using UnityEngine.SceneManagement;
-using WWSpace;
-using static NetWorkSettings;
 using System;
 using System.Collections.Generic;
-using static NetWorkSettings;
 
 using UnityEngine.AI;
 
-using static CSharpTool;
 
 using DG.Tweening;
 public class SkillPanel : MonoBehaviour {
@@ -125,7 +119,7 @@ public class SkillPanel : MonoBehaviour {
         card.Init(selectedSkill);
         title.text = selectedSkill.GetName();
         
-        RaritySpecs specs = RaritySpecs.getSpecs(selectedSkill.UpgradePrices);
+        RaritySpecs specs = RarityConfig.getSpecs(selectedSkill.UpgradePrices);
         int level = GameData.Instance.getSkillLevel(selectedSkill.Id);
         
         int price = specs.getPriceAtLevel(level);
@@ -163,7 +157,7 @@ public class SkillPanel : MonoBehaviour {
     /// before coins.
     /// </summary>
     public void OnUpgradeBtn() {
-        RaritySpecs specs = RaritySpecs.getSpecs(selectedSkill.UpgradePrices);
+        RaritySpecs specs = RarityConfig.getSpecs(selectedSkill.UpgradePrices);
         int level = GameData.Instance.getSkillLevel(selectedSkill.Id);
         
         int tokens = GameData.Instance.getTokenCount(selectedSkill.Id);

@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
-using NullSave.TOCK;
 
 /// <summary>
 /// One active use of a skill; timestamp marks when it was used and drives both its expiry and the

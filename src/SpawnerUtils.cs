@@ -206,7 +206,7 @@ public static class SpawnerUtils
     /// The path test runs only while playing and needs player to be set; it uses the shared
     /// navMeshPath, so it is not reentrant.
     /// </summary>
-    public static bool CanSpawnAtGivenPosition(Vector3 position, float radius, bool checkPathToPlayer)
+    public static bool CanSpawnAtGivenPosition(Vector3 position, float radius, bool checkPathToPlayer = false)
     {
         if (checkPathToPlayer || checkNavMesh)
         {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityStandardAssets.Characters.ThirdPerson;
 using System;
-using zFrame.UI;
 
 /// <summary>
 /// A/C:
@@ -33,7 +32,7 @@ public class TapToMove : MovementHandler
 	public bool controlDisabled;
 	public GameObject joystick;
 
-	public Joystick rotJoy;
+	public VirtualStick rotJoy;
 
 	
 	[Tooltip("How the shooting will affect the speed of player movement")]

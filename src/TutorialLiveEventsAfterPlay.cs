@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
-using Tutorials;
 using UnityEngine;
 using UnityEngine.UI;
 

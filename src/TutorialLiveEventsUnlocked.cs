@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Sirenix.OdinInspector;
 using TMPro;
-using Tutorials;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -16,6 +16,8 @@ namespace UnityEngine.EventSystems
             }
         }
 
+        public int pixelDragThreshold { get; set; } = 10;
+
         public bool IsPointerOverGameObject()
         {
             return false;

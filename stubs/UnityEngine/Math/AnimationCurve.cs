@@ -10,21 +10,24 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-        [JsonProperty("inSlope")] public float inTangent;
-        [JsonProperty("outSlope")] public float outTangent;
+        [SerializeField, JsonProperty] float inSlope;
+        [SerializeField, JsonProperty] float outSlope;
         [JsonIgnore] internal bool smooth;
 
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; smooth = false; }
+        public Keyframe(float time, float value) { this.time = time; this.value = value; inSlope = 0f; outSlope = 0f; smooth = false; }
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; smooth = false;
+            this.time = time; this.value = value; inSlope = inTangent; outSlope = outTangent; smooth = false;
         }
+
+        [JsonIgnore] public float inTangent { get => inSlope; set => inSlope = value; }
+        [JsonIgnore] public float outTangent { get => outSlope; set => outSlope = value; }
     }
 
     [Serializable]
     public class AnimationCurve
     {
-        [JsonProperty("m_Curve")] List<Keyframe> m_Curve = new List<Keyframe>();
+        [SerializeField, JsonProperty] List<Keyframe> m_Curve = new List<Keyframe>();
 
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }

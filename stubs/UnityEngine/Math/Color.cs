@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Color and Color32: RGBA colours with Unity's named colours and arithmetic.
+// Stand-in for UnityEngine.Color, Color32 and ColorUtility: RGBA colours with Unity's named colours, arithmetic and hex text.
 using System;
 using System.Globalization;
 using Newtonsoft.Json;

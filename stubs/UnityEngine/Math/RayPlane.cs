@@ -7,16 +7,17 @@ namespace UnityEngine
     [Serializable]
     public struct Ray
     {
-        public Vector3 origin;
-        Vector3 dir;
+        [SerializeField, JsonProperty] Vector3 m_Origin;
+        [SerializeField, JsonProperty] Vector3 m_Direction;
 
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
+        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 
-        public Vector3 direction { get => dir; set => dir = value.normalized; }
+        [JsonIgnore] public Vector3 origin { get => m_Origin; set => m_Origin = value; }
+        [JsonIgnore] public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
 
-        public Vector3 GetPoint(float distance) => origin + dir * distance;
+        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
 
-        public override string ToString() => "Origin: " + origin + ", Dir: " + dir;
+        public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
     }
 
     [Serializable]
