@@ -11,7 +11,7 @@ public class ZalviToServer : MonoBehaviour
     private string addressOversea = "global-server.example/";
 
     private string game = "zombieblastcrew_android";
-    private string ServerAdd => ModeSetting.inst.version == GameVersion.Dev ? head + addressDev : !ModeSetting.inst.isOversea ? head + addressChina : head + addressOversea;
+    private string ServerAdd => Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? (ModeSetting.inst.version == GameVersion.Dev ? head + addressDev : !ModeSetting.inst.isOversea ? head + addressChina : head + addressOversea);
     private string appsecret = "YOUR_APP_SECRET";
 
     public static ZalviToServer inst;

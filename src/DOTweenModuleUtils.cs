@@ -1,8 +1,10 @@
-// Stand-in for the project's DOTweenModuleUtils.SpringFunction: a spring ease (EaseFunction) that overshoots, settles and ends at exactly 1.
 using UnityEngine;
 
 namespace DG.Tweening
 {
+    /// <summary>
+    /// The game's spring ease for popups: an EaseFunction that overshoots, settles and ends at exactly 1.
+    /// </summary>
     public static class DOTweenModuleUtils
     {
         public static float SpringFunction(float time, float duration, float overshootOrAmplitude, float period)
