@@ -2,24 +2,35 @@
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 public static class Program
 {
     public static int Main(string[] args)
     {
         int frames = 600;
-        string target = GameScenes.Splash;
+        string target = "MainMenu";
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--scene" && i + 1 < args.Length) target = args[++i];
+            else if (args[i] == "--trace") Debug.WriteStackTraces = true;
             else if (int.TryParse(args[i], out int n)) frames = n;
         }
+        // The game server stand-in runs beside the game unless a server is named already; the game's dev address setting points at it.
+        if (Environment.GetEnvironmentVariable(GameServer.UrlVariable) == null)
+            Environment.SetEnvironmentVariable(GameServer.UrlVariable, GameServer.Start());
         GameScenes.Install();
         EngineLoop.LoadFirstScene();
+        // The splash asks for a tap once it is ready; the player taps.
+        var splash = Object.FindObjectOfType<Spalsh>();
+        var splashImage = splash.GetComponentInChildren<Image>();
+        GameScenes.RunUntil(() => splashImage.raycastTarget, frames);
+        GameScenes.Tap(splashImage.GetComponent<Button>());
         // Runs the frames asked for, or stops a second after the asked scene is running.
         for (int i = 0; i < frames; i++)
         {
-            EngineLoop.RunFrame();
+            GameScenes.Frame();
             if (i >= 60 && SceneManager.GetActiveScene().name == target) break;
         }
         string reached = SceneManager.GetActiveScene().name;

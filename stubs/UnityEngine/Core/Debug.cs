@@ -25,6 +25,7 @@ namespace UnityEngine
         // Every message logged, with its type, for the host and tests to read; writing to the console can be turned off.
         public static readonly List<(LogType type, string message)> Messages = new List<(LogType, string)>();
         public static bool WriteToConsole = true;
+        public static bool WriteStackTraces;
         public static event Action<string, string, LogType> MessageLogged;
 
         static void Write(LogType type, object message, string stackTrace = "")
@@ -32,7 +33,7 @@ namespace UnityEngine
             if (!unityLogger.logEnabled) return;
             string text = message?.ToString() ?? "Null";
             lock (Messages) Messages.Add((type, text));
-            if (WriteToConsole) Console.WriteLine("[" + type + "] " + text);
+            if (WriteToConsole) Console.WriteLine("[" + type + "] " + text + (WriteStackTraces && stackTrace != "" ? "\n" + stackTrace : ""));
             MessageLogged?.Invoke(text, stackTrace, type);
         }
 

@@ -129,6 +129,17 @@ namespace UnityEngine
             return true;
         }
 
+        // Calls each handler of an engine event; one that throws is logged and the others still run.
+        internal static void Raise(Delegate handlers, params object[] args)
+        {
+            if (handlers == null) return;
+            foreach (Delegate d in handlers.GetInvocationList())
+            {
+                try { d.DynamicInvoke(args); }
+                catch (TargetInvocationException e) { Report(e.InnerException); }
+            }
+        }
+
         static void Report(Exception e)
         {
             Exceptions.Add(e);

@@ -20,7 +20,7 @@ namespace UnityEngine
         {
             if (fieldCache.TryGetValue(type, out List<FieldInfo> cached)) return cached;
             var list = new List<FieldInfo>();
-            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(ScriptableObject) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (Cloner.IsSerialized(f)) list.Add(f);
             return fieldCache[type] = list;
@@ -37,6 +37,14 @@ namespace UnityEngine
                         f.SetValue(c, MakeDefault(f.FieldType, f.Name, c.gameObject, 0));
             }
             finally { depth--; }
+        }
+
+        // A new ScriptableObject's serialized fields get Unity's defaults too (empty strings, arrays, lists), but no placeholder assets.
+        internal static void FillData(ScriptableObject so)
+        {
+            foreach (FieldInfo f in SerializedFields(so.GetType()))
+                if (f.GetValue(so) == null && !typeof(Object).IsAssignableFrom(f.FieldType))
+                    f.SetValue(so, MakeDefault(f.FieldType, f.Name, null, 0));
         }
 
         static object MakeDefault(Type type, string name, GameObject owner, int nesting)
@@ -58,7 +66,7 @@ namespace UnityEngine
             return null;
         }
 
-        // A blank object of the type: a child GameObject (with the component), a blank asset, or a blank ScriptableObject.
+        // A blank object of the type: a child GameObject (with the component) or a blank engine asset; the game's own data assets stay unset.
         // Placeholders of the game's own components start inactive, as a scene's unshown panels and prefabs do.
         static Object Blank(Type type, string name, GameObject owner)
         {
@@ -75,12 +83,7 @@ namespace UnityEngine
                 if (type.Assembly != engineAssembly) go.SetActive(false);
                 return type == typeof(Transform) || type == typeof(RectTransform) ? go.transform : go.AddComponent(type);
             }
-            if (typeof(ScriptableObject).IsAssignableFrom(type))
-            {
-                ScriptableObject so = ScriptableObject.CreateInstance(type);
-                so.name = name;
-                return so;
-            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) return null;
             if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
             var asset = (Object)Activator.CreateInstance(type, true);
             asset.name = name;

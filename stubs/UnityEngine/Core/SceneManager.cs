@@ -63,7 +63,7 @@ namespace UnityEngine.SceneManagement
             if (!scene.isLoaded) return false;
             Scene old = active;
             active = scene;
-            activeSceneChanged?.Invoke(old, active);
+            EngineLoop.Raise(activeSceneChanged, old, active);
             return true;
         }
 
@@ -114,7 +114,7 @@ namespace UnityEngine.SceneManagement
                 {
                     foreach (GameObject root in old.GetRootGameObjects()) EngineLoop.DestroyNow(root);
                     loaded.Remove(old);
-                    sceneUnloaded?.Invoke(old);
+                    EngineLoop.Raise(sceneUnloaded, old);
                 }
             }
             var scene = new Scene { handle = nextHandle++, sceneName = sceneName, index = EngineLoop.Scenes.IndexOf(sceneName) };
@@ -123,8 +123,8 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single) active = scene;
             Time.levelLoadTime = Time.time;
             EngineLoop.BuildScene(scene);
-            sceneLoaded?.Invoke(scene, mode);
-            if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(previous, active);
+            EngineLoop.Raise(sceneLoaded, scene, mode);
+            if (mode == LoadSceneMode.Single) EngineLoop.Raise(activeSceneChanged, previous, active);
         }
 
         internal static void Reset()

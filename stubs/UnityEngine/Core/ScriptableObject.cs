@@ -21,6 +21,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = "";
+            Placeholders.FillData(so);
             EngineLoop.RegisterScriptableObject(so);
             EngineLoop.CallMessage(so, "Awake", null);
             EngineLoop.CallMessage(so, "OnEnable", null);
