@@ -1,11 +1,13 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts a fresh player: no objects, time at zero, its own persistent data folder.
+// Each test starts a fresh player: no objects, time at zero, its own persistent data folder, the server stand-in with a clean state.
 public abstract class GameTest : IDisposable
 {
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -17,7 +19,25 @@ public abstract class GameTest : IDisposable
         Debug.WriteToConsole = false;
         EngineLoop.Reset();
         Debug.Messages.Clear();
+        if (!GameServer.IsRunning) Environment.SetEnvironmentVariable(GameServer.UrlVariable, GameServer.Start());
+        GameServer.Reset();
         GameScenes.Install();
+    }
+
+    // Frames (with the server's answers) until the condition holds; fails the test when it never does.
+    protected static void RunUntil(Func<bool> condition, int maxFrames = 1200, string what = "condition")
+    {
+        Assert.True(GameScenes.RunUntil(condition, maxFrames), what + " not reached in " + maxFrames + " frames");
+    }
+
+    // The start as a player makes it: the splash, a tap when it asks for one, loading, the main menu.
+    protected static void StartToMainMenu()
+    {
+        EngineLoop.LoadFirstScene();
+        Image splashImage = UnityEngine.Object.FindObjectOfType<Spalsh>().GetComponentInChildren<Image>();
+        RunUntil(() => splashImage.raycastTarget, what: "the splash asking for a tap");
+        GameScenes.Tap(splashImage.GetComponent<Button>());
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the main menu");
     }
 
     public virtual void Dispose()

@@ -5,12 +5,11 @@ using Xunit;
 public class StartTests : GameTest
 {
     [Fact]
-    public void TheStartLoadsTheSplashSceneAndRunsFrames()
+    public void TheStartReachesTheMainMenuWithANewProfileSaved()
     {
-        EngineLoop.LoadFirstScene();
-        EngineLoop.RunFrames(10);
+        StartToMainMenu();
 
-        Assert.Equal(GameScenes.Splash, SceneManager.GetActiveScene().name);
-        Assert.Equal(10, Time.frameCount);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.False(string.IsNullOrEmpty(PlayerPrefs.GetString("profile")));
     }
 }
