@@ -1,6 +1,7 @@
 // The Unity player's part: the scenes in build order and the start components each scene holds.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -29,23 +30,270 @@ public static class GameScenes
             case Splash:
                 AddConfigs(Add("Configs"));
                 foreach (string manager in new[] { "ModeSetting", "GameData", "ZalviToServer", "AnalyzeManager", "AdsManager", "AudioManager",
-                    "InternetConnectionManager", "MainThreadExecManager", "ShopManager", "ShopOffersManager", "SWRVE" })
+                    "InternetConnectionManager", "MainThreadExecManager", "ShopVerificationOnSWIM", "ShopOffersManager", "BattlePassManager",
+                    "AndroidBackButtonManager", "FadeManager", "SWRVE" })
                     Add(manager, manager);
+                // The server client is part of the kept GameData object (its server field), so it outlives the splash scene.
+                var server = UnityEngine.Object.FindObjectOfType<ZalviToServer>();
+                server.transform.SetParent(UnityEngine.Object.FindObjectOfType<GameData>().transform, false);
+                server.GetComponentInParent<GameData>().server = server;
+                foreach (string service in new[] { "ConsoleManager", "SocialManager", "PushNotificationsManager" })
+                    Add(service, service);
+                // The anti-cheat detectors (kept alive across scenes), each calling HackAlert when it detects a cheat.
+                var antiCheat = Add("AntiCheat", "HackAlert", "CodeStage.AntiCheat.Detectors.SpeedHackDetector, Stubs",
+                    "CodeStage.AntiCheat.Detectors.TimeCheatingDetector, Stubs", "CodeStage.AntiCheat.Detectors.ObscuredCheatingDetector, Stubs");
+                UnityEngine.Object.DontDestroyOnLoad(antiCheat);
+                var hackAlert = antiCheat.GetComponent<HackAlert>();
+                antiCheat.GetComponent<CodeStage.AntiCheat.Detectors.SpeedHackDetector>().StartDetection(hackAlert.SpeedHackDetected);
+                antiCheat.GetComponent<CodeStage.AntiCheat.Detectors.TimeCheatingDetector>().StartDetection(hackAlert.TimeHackDetected);
+                antiCheat.GetComponent<CodeStage.AntiCheat.Detectors.ObscuredCheatingDetector>().StartDetection(hackAlert.ObscuredHackDetected);
                 Add("LoadingPanel", "LoadingPanel");
                 var splash = (Spalsh)Add("Splash", "Spalsh").GetComponent("Spalsh");
                 Wire(splash, "btn", splash.OnClick);
                 Add("EventSystem", "UnityEngine.EventSystems.EventSystem, Stubs");
                 break;
             case "LoadingScene":
-                Add("LoadingScreen", "LoadSceneChange");
+            {
+                // The loading screen's popup: its retry (ok) and exit (back) buttons.
+                var loadingPopup = Add("LoadingScreen", "LoadSceneChange").GetComponentInChildren<PopupHandler>(true);
+                Wire(loadingPopup, "OkButton", loadingPopup.OnOkClick);
+                Wire(loadingPopup, "BackButton", loadingPopup.OnBackClick);
                 Add("EventSystem", "UnityEngine.EventSystems.EventSystem, Stubs");
                 break;
+            }
             case "MainMenu":
-                Add("Menu", "MenuStateManager", "MenuPanelsManager");
-                Add("TopNaviBar", "TopNaviBar");
-                Add("BottomNaviBar", "BottomNaviBar");
+            {
+                var menu = Add("Menu", "MenuStateManager", "MenuPanelsManager").GetComponent<MenuStateManager>();
+                Add("TutorialManager", "TutorialManager");
+                Add("AbsenceNotifications", "AbsenceNotificationsScheduler");
+                // The rate-us popup, hidden until the menu shows it; it closes itself.
+                menu.RateUsPopup.AddComponent<RateUsPopupHandler>().PopupContainer = menu.RateUsPopup;
+                menu.RateUsPopup.SetActive(false);
+                Fill(menu.TutorialAbilityUpgrade);
+                // The two free chest slots under their handler.
+                menu.FreeChestsHandler.FreeChests = new[] { 0, 1 }.Select(i =>
+                {
+                    var chest = Add("FreeChest" + i, "FreeChest").GetComponent<FreeChest>();
+                    chest.transform.SetParent(menu.FreeChestsHandler.transform, false);
+                    chest.FreeChestsHandler = menu.FreeChestsHandler;
+                    chest.SlotIndex = i;
+                    return chest;
+                }).ToArray();
+                // The settings: the top bar's settings button opens the menu's settings panel (music, sound, frame rate, volume sliders).
+                var topBar = Add("TopNaviBar", "TopNaviBar").GetComponent<TopNaviBar>();
+                Add("SettingButton", "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs").GetComponent<Button>().onClick.AddListener(topBar.OnSettingBtn);
+                Add("Bgm", "Bgm");
+                SettingPanel settings = topBar.setting;
+                settings.isPausePanel = false;
+                settings.frameMarks = new[] { 60, 90, 120, 144 }.Select(f => Add("Fps" + f + "Mark", "UnityEngine.UI.Image, Stubs").GetComponent<Image>()).ToList();
+                settings.frameBtns = settings.frameMarks.Select(m =>
+                {
+                    var button = Add(m.name.Replace("Mark", "Button"), "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs").GetComponent<Button>();
+                    button.transform.SetParent(settings.transform, false);
+                    m.transform.SetParent(button.transform, false);
+                    button.onClick.AddListener(() => settings.OnSetFrameBtn(button));
+                    return button;
+                }).ToList();
+                Wire(settings, "musicMark", settings.OnSwitchBgmBtn);
+                Wire(settings, "soundMark", settings.OnSwitchSfxBtn);
+                Wire(settings, "bg", settings.OnBackBtn);
+                var sliders = (OptionsPanelAudioSlidersHandler)settings.gameObject.AddComponent(typeof(OptionsPanelAudioSlidersHandler));
+                Fill(sliders);
+                sliders.MsxSlider.onValueChanged.AddListener(sliders.MsxSliderValueChanged);
+                sliders.SfxSlider.onValueChanged.AddListener(sliders.SfxSliderValueChanged);
+                Wire(settings, "bg", sliders.SaveMsxAndSfxSliders);
+                // The player options in the settings panel: change name (the menu's name popup), languages, terms (the GDPR popup).
+                var options = Add("PlayerOptions", "PlayerPanelHandler").GetComponent<PlayerPanelHandler>();
+                options.transform.SetParent(settings.transform, false);
+                options.changeNameButton.onClick.AddListener(menu.ShowPopupChooseName);
+                Wire(menu.PopupScreen, "OkButton", menu.PopupScreen.OnOkClick);
+                Wire(menu.PopupScreen, "BackButton", menu.PopupScreen.OnBackClick);
+                foreach (var (name, handler) in new (string, UnityAction)[] { ("LanguagesButton", options.ShowLanguagesPopup), ("TermsButton", options.termsOfServicePressed) })
+                {
+                    var button = Add(name, "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs").GetComponent<Button>();
+                    button.transform.SetParent(options.transform, false);
+                    button.onClick.AddListener(handler);
+                }
+                var prefabs = new GameObject("Prefabs");
+                prefabs.SetActive(false);
+                var languageEntry = Add("LanguageEntry", "UnityEngine.UI.Image, Stubs", "UnityEngine.CanvasGroup, Stubs", "DelayedButton", "DisableableButton");
+                languageEntry.transform.SetParent(prefabs.transform, false);
+                Add("Label", "UnityEngine.UI.Text, Stubs").transform.SetParent(languageEntry.transform, false);
+                options.LanguageSelectPopupHandlerRef.LanguageButtonPrefab = languageEntry;
+                options.LanguageSelectPopupHandlerRef.gameObject.SetActive(true);
+                // The consent popup is its own popup window.
+                PopupHandlerGDPR gdpr = options.GDPRPopup;
+                UnityEngine.Object.Destroy(gdpr.PopupHandler.gameObject);
+                gdpr.PopupHandler = gdpr.gameObject.AddComponent<PopupHandler>();
+                Wire(gdpr.PopupHandler, "OkButton", gdpr.PopupHandler.OnOkClick);
+                Wire(gdpr.PopupHandler, "BackButton", gdpr.PopupHandler.OnBackClick);
+                Wire(gdpr.PopupHandler, "AdditionalButton", gdpr.PopupHandler.OnAdditionalClick);
+                // The tabs: play (the mode lobby, shown first), weapons, skills, shop; each tab's button opens its panel.
+                var tabs = Add("BottomNaviBar", "BottomNaviBar").GetComponent<BottomNaviBar>();
+                string[] panels = { "ModePanel", "WeaponPanel", "SkillPanel", "ShopPanel" };
+                tabs.panels = panels.Select((p, i) => { var go = Add(p, p); go.SetActive(i == 0); return go; }).ToArray();
+                ShopScene.Build(tabs.panels[3].transform);
+                // The lobby's mode blocks: the tutorial first, then time, quick, endless and practice, each entered with its go button.
+                var lobby = tabs.panels[0].GetComponent<ModePanel>();
+                UnityAction[] enters = { lobby.OnEnterTutorialMode, lobby.OnEnterTimeMode, lobby.OnEnterQuickMode, lobby.OnEnterEndlessMode, lobby.OnEnterPracticeMode };
+                lobby.blocks = enters.Select((enter, i) =>
+                {
+                    var block = Add("ModeBlock" + i, "ModeBlock").GetComponent<ModeBlock>();
+                    block.transform.SetParent(lobby.transform, false);
+                    block.isTutorialBlock = i == 0;
+                    Wire(block, "selectBtn", () => lobby.OnSelectMode(i));
+                    Wire(block, "goBtn", enter);
+                    return block;
+                }).ToArray();
+                lobby.enterBtns = lobby.blocks.Select(b => b.goBtn).ToArray();
+                Add("LiveEventsController", "LiveEventsController");
+                // The galaxy map's mission popup, shown when a mission is picked; its play button starts the mission.
+                MissionScene.AddMissionPopup();
+                tabs.btns = panels.Select(p => Add(p + "Button", "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs").GetComponent<Button>()).ToArray();
+                tabs.icons = tabs.btns.Select(b => Add("Icon", "UnityEngine.UI.Image, Stubs").GetComponent<Image>()).ToArray();
+                tabs.activeIcons = panels.Select(p => Sprite.Create(null, default, default)).ToArray();
+                tabs.disableIcons = panels.Select(p => Sprite.Create(null, default, default)).ToArray();
+                UnityAction[] opens = { tabs.OnPlayBtn, tabs.OnWeaponBtn, tabs.OnSkillBtn, tabs.OnShopBtn };
+                for (int i = 0; i < opens.Length; i++) tabs.btns[i].onClick.AddListener(opens[i]);
+                // The weapons tab: a button a weapon (rifle, grenade launcher, shotgun) selecting it, with its preview model; the upgrade button.
+                var weaponPanel = tabs.panels[1].GetComponent<WeaponPanel>();
+                foreach (CharacterType type in new[] { CharacterType.CHARACTER_ASSAULT_RIFLE, CharacterType.CHARACTER_GRENADE_LAUNCHER, CharacterType.CHARACTER_SHOTGUN })
+                {
+                    var weaponBtn = Add("WeaponBtn " + type, "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs", "WeaponBtn").GetComponent<WeaponBtn>();
+                    weaponBtn.type = type;
+                    weaponBtn.transform.SetParent(weaponPanel.btnsLayout.transform, false);
+                    weaponBtn.GetComponent<Button>().onClick.AddListener(() => weaponPanel.OnWeaponBtn(weaponBtn));
+                    weaponPanel.weaponBtns.Add(weaponBtn.GetComponent<Button>());
+                    weaponPanel.models.Add(Resources.Load<GameObject>("Models/Weapons/" + type).transform);
+                }
+                weaponPanel.upgradeBtn.gameObject.AddComponent<Image>();
+                Wire(weaponPanel, "upgradeBtn", weaponPanel.OnUpgradeBtn);
+                // The skills tab: a button a skill (grenade, health pack) selecting it, with its preview model; the upgrade button.
+                var skillPanel = tabs.panels[2].GetComponent<SkillPanel>();
+                foreach (SkillType type in new[] { SkillType.GRENADE, SkillType.HEALTH_PACK })
+                {
+                    var skillBtn = Add("SkillBtn " + type, "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs", "SkillBtn").GetComponent<SkillBtn>();
+                    skillBtn.type = type;
+                    skillBtn.transform.SetParent(skillPanel.btnsLayout.transform, false);
+                    skillBtn.GetComponent<Button>().onClick.AddListener(() => skillPanel.OnSkillBtn(skillBtn));
+                    skillPanel.skillBtns.Add(skillBtn.GetComponent<Button>());
+                    skillPanel.models.Add(Resources.Load<GameObject>("Models/Skills/" + type).transform);
+                }
+                skillPanel.upgradeBtn.gameObject.AddComponent<Image>();
+                Wire(skillPanel, "upgradeBtn", skillPanel.OnUpgradeBtn);
+                // The upgrade fireworks prefab both tabs instantiate: a particle system.
+                var fireworks = Resources.Load<GameObject>("Effects/Particles/VFX_UI_Fireworks");
+                if (!fireworks.GetComponent<ParticleSystem>()) fireworks.AddComponent<ParticleSystem>();
+                // The ranks panel: its scroll of rank rows (a row template with its progress handler) and the menu's rank-up panel,
+                // which shows the reward of each rank reached and grants it on continue (its 3D skill preview, coin and gem piles).
+                var ranks = Add("RanksPanel", "MenuPanel", "RanksProgressionPanelHandler").GetComponent<RanksProgressionPanelHandler>();
+                ranks.gameObject.SetActive(false);
+                ranks.RankUpPanelHandler = menu.RankUpPanelHandlerRef;
+                ranks.ProgressionScrollHandler.RanksProgressionPanelHandlerRef = ranks;
+                ranks.ProgressionScrollHandler.gameObject.SetActive(true);
+                ranks.ProgressionScrollHandler.RankProgressTemplate.gameObject.AddComponent<LevelProgressHandler>().RanksProgressionPanelHandlerRef = ranks;
+                var rankUp = menu.RankUpPanelHandlerRef;
+                rankUp.Skills3DPrefab.AddComponent<Skills3DPreview>();
+                rankUp.SoftCurrency3dObjects = new[] { Add("Coins3D") };
+                rankUp.HardCurrency3dObjects = new[] { Add("Gems3D") };
+                rankUp.ContinueButton.AddComponent<Button>().onClick.AddListener(rankUp.ContinueButtonClicked);
+                // The gear and characters panels (hidden until opened) on the menu's canvas: each lists its skills in a scroll view
+                // (buttons cloned from the template), with the selected skill's details (its card, upgrade button), its 3D preview
+                // and the equip button; the gear panel's popup has a button a gear slot.
+                var canvas = Add("Canvas", "UnityEngine.UI.GraphicRaycaster, Stubs");
+                foreach (string handler in new[] { "EquipmentPanelHandler", "CharactersPanelHandler" })
+                {
+                    var skillsPanel = Add(handler == "EquipmentPanelHandler" ? "GearPanel" : "CharactersPanel", "MenuPanel", handler).GetComponent<SkillsPanelHandler>();
+                    skillsPanel.transform.SetParent(canvas.transform, false);
+                    skillsPanel.gameObject.SetActive(false);
+                    var scrollView = Add("ScrollView", "UnityEngine.UI.ScrollRect, Stubs", "ScrollToObjectHandler");
+                    scrollView.transform.SetParent(skillsPanel.transform, false);
+                    skillsPanel.ScrollToObject = scrollView.GetComponent<ScrollToObjectHandler>();
+                    var content = Add("Content");
+                    content.transform.SetParent(scrollView.transform, false);
+                    skillsPanel.ButtonTemplate.transform.SetParent(content.transform, false);
+                    skillsPanel.ButtonTemplate.gameObject.SetActive(true);
+                    skillsPanel.ButtonTemplate.EquippedCircle.gameObject.AddComponent<Image>();
+                    skillsPanel.SkillDetailsHandler.gameObject.SetActive(true);
+                    skillsPanel.SkillDetailsHandler.SkillsPanelHandler = skillsPanel;
+                    skillsPanel.SkillDetailsHandler.SkillCardPrefab.AddComponent<SkillCardHandler>();
+                    Wire(skillsPanel.SkillDetailsHandler, "UpgradeButton", skillsPanel.SkillDetailsHandler.UpgradeButtonClicked);
+                    skillsPanel.Skills3dManager.gameObject.SetActive(true);
+                    skillsPanel.Skills3dManager.Skills3DPrefab.AddComponent<Skills3DPreview>();
+                    skillsPanel.PanelsManager = menu.GetComponent<MenuPanelsManager>();
+                    skillsPanel.RanksPanel = ranks.GetComponent<MenuPanel>();
+                    if (skillsPanel is EquipmentPanelHandler gear)
+                    {
+                        Wire(gear, "EquipButton", gear.EquipButtonClicked);
+                        foreach (var button in new[] { gear.EquipButton, gear.EqippedIndicator }) button.gameObject.AddComponent<CanvasGroup>();
+                        for (int slot = 0; slot < 2; slot++)
+                        {
+                            var slotButton = Add("EquipSlot" + slot, "EquipSlotButton", "UnityEngine.UI.Button, Stubs").GetComponent<EquipSlotButton>();
+                            slotButton.transform.SetParent(gear.PopupSelectEquipSlot.transform, false);
+                            gear.PopupSelectEquipSlot.EquipSlotButtons.Add(slotButton);
+                        }
+                    }
+                    else
+                    {
+                        var characters = (CharactersPanelHandler)skillsPanel;
+                        Wire(characters, "EquipButton", characters.EquipButtonClicked);
+                        foreach (var button in new[] { characters.EquipButton, characters.EqippedIndicator }) button.gameObject.AddComponent<CanvasGroup>();
+                        menu.CharactersPanelHandler = characters;
+                    }
+                }
+                // The campaign map panel (hidden until opened): the current chapter's city tiles, each tile's tap showing its mission's details popup.
+                var cityMap = Add("CityMapPanel", "MenuPanel", "CityMapPanel");
+                cityMap.SetActive(false);
+                menu.galaxyMapPanel = cityMap.GetComponent<MenuPanel>();
+                // The first-run tutorial points at the skills tab, the skill panel's upgrade button and the play tab.
+                menu.TutorialAbilityUpgrade.SkillsSectionButton = tabs.btns[2].gameObject;
+                menu.TutorialAbilityUpgrade.AbilityUpgradeButton = tabs.panels[2].GetComponent<SkillPanel>().upgradeBtn.gameObject;
+                menu.TutorialAbilityUpgrade.PlaySectionButton = tabs.btns[0].gameObject;
+                // The lobby's server bar: its daily button opens the sign-in panel, its gift button the server gift.
+                var giftBar = Add("GiftNaviBar", "GiftNaviBar").GetComponent<GiftNaviBar>();
+                var daily = Add("DailySignPanel", "DailySignPanel").GetComponent<DailySignPanel>();
+                daily.gameObject.SetActive(false);
+                daily.rows = new[] { Add("DailySignRow").transform };
+                giftBar.dailyPanel = daily.gameObject;
+                Wire(giftBar, "dailyBtn", giftBar.OnDailyBtn);
+                Wire(giftBar, "giftBtn", giftBar.OnGiftBtn);
+                Wire(daily, "signBtn", daily.OnGetBtn);
+                Wire(daily, "getChestBtn", daily.OnGetChestBtn);
+                Wire(giftBar.giftPanel, "getBtn", giftBar.giftPanel.OnGetBtn);
+                // The cross-promotion banner of the lobby; a tap opens the ad's link.
+                var linkAds = Add("LinkAds", "LinkAds").GetComponent<LinkAds>();
+                AdsManager.inst.linkAds = linkAds;
+                linkAds.linkObj.gameObject.AddComponent<Button>().onClick.AddListener(linkAds.OnLinkClicked);
+                // The live events menu panel, opened by its navigation button; its best players button shows the league board.
+                var liveEvents = Add("LiveEventsPanel", "MenuPanel", "LiveEventsPanel");
+                liveEvents.SetActive(false);
+                menu.liveEventsPanel = liveEvents.GetComponent<MenuPanel>();
+                var liveEventsPanel = liveEvents.GetComponent<LiveEventsPanel>();
+                liveEventsPanel.bestPlayersLeaderboard = Add("BestPlayersLeaderboard", "BestPlayersLeaderboard").GetComponent<BestPlayersLeaderboard>();
+                liveEventsPanel.bestPlayersLeaderboard.boardHandler.gameObject.SetActive(true);
+                liveEventsPanel.bestPlayersLeaderboard.gameObject.SetActive(false);
+                // Its three prize slots (chest image, glow, description), first place first.
+                liveEventsPanel.bestPlayersLeaderboard.chestTextures = new[] { 1, 2, 3 }.Select(i => Add("PrizeChest" + i, "UnityEngine.UI.RawImage, Stubs").GetComponent<RawImage>()).ToArray();
+                liveEventsPanel.bestPlayersLeaderboard.glows = new[] { 1, 2, 3 }.Select(i => Add("PrizeGlow" + i)).ToArray();
+                liveEventsPanel.bestPlayersLeaderboard.descs = new[] { 1, 2, 3 }.Select(i => Add("PrizeText" + i, "UnityEngine.UI.Text, Stubs").GetComponent<Text>()).ToArray();
+                liveEventsPanel.bestPlayersButton.AddComponent<Button>().onClick.AddListener(liveEventsPanel.ShowBestPlayersLeaderboard);
+                menu.liveEventsButton = Add("LiveEventsButton", "NavigationButton", "UnityEngine.UI.Button, Stubs").GetComponent<NavigationButton>();
+                menu.liveEventsButton.GetComponent<Button>().onClick.AddListener(() => MenuPanelsManager.inst.ChangeActivePanel(menu.liveEventsPanel));
                 Add("EventSystem", "UnityEngine.EventSystems.EventSystem, Stubs");
                 break;
+            }
+            case "Game":
+            {
+                // The port modes' info bar and controller (it turns itself off for a campaign mission); the live event objective is made under it.
+                Add("ModeInfo", "ModeInfo");
+                var liveEventMode = Add("LiveEventModeController", "LiveEventModeController").GetComponent<LiveEventModeController>();
+                LiveEventScene.Build(liveEventMode);
+                MapScene.BuildPrefabs();
+                MissionScene.Build();
+                liveEventMode.MapGenerator = UnityEngine.Object.FindObjectOfType<MapGenerator>();
+                Add("EventSystem", "UnityEngine.EventSystems.EventSystem, Stubs");
+                break;
+            }
         }
     }
 

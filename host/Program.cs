@@ -1,4 +1,4 @@
-// The start: builds the splash scene, runs frames, prints the game's log; exit 0 when the asked scene is running.
+// The start: builds the splash scene, runs frames, prints the game's log; exit 0 when the asked scene is running and no exception was logged.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -34,7 +34,7 @@ public static class Program
             if (i >= 60 && SceneManager.GetActiveScene().name == target) break;
         }
         string reached = SceneManager.GetActiveScene().name;
-        Console.WriteLine("host: ran " + Time.frameCount + " frames; active scene " + reached);
-        return reached == target ? 0 : 1;
+        Console.WriteLine("host: ran " + Time.frameCount + " frames; active scene " + reached + "; " + EngineLoop.Exceptions.Count + " exceptions logged");
+        return reached == target && EngineLoop.Exceptions.Count == 0 ? 0 : 1;
     }
 }

@@ -1406,7 +1406,7 @@ public class GameData : MonoBehaviour
     /// </summary>
     public void setSessionDataForLevel(Mission mission, Tournament tournament = null)
     {
-        Random.InitState(mission.id.GetHashCode());
+        Random.InitState(Animator.StringToHash(mission.id));
         // Clearing must come first: it resets session counters, pools and multipliers, and the new
         // values are written after it.
         clearSessionData();
@@ -2859,7 +2859,7 @@ public class GameData : MonoBehaviour
             }
             else
             {
-                return GetCurrentMission().id.GetHashCode();
+                return Animator.StringToHash(GetCurrentMission().id);
             }
         }
     }

@@ -29,6 +29,11 @@ public class LinkAds : MonoBehaviour {
     private int currentAdIndex = 0;
     Coroutine displaing;
 
+    void Start ()
+    {
+        Init ();
+    }
+
     /// <summary>
     /// Until the server reply arrives isOpenLink is false, so ToggleLinkObj keeps the banner
     /// hidden.

@@ -131,7 +131,7 @@ public class ShopPurchaser : MonoBehaviour
             dictOfProducts.Add(ProductList.LARGE_HC, prefix + "large_hc");
             dictOfProducts.Add(ProductList.HUGE_HC, prefix + "huge_hc");
             dictOfProducts.Add(ProductList.COLLOSAL_HC, prefix + "collosal_hc");
-            dictOfProducts.Add(ProductList.WELCOME_OFFERS_D1, prefix + "welcome_offer_d1");
+            dictOfProducts.Add(ProductList.WELCOME_OFFERS_D1, prefix + "welcome_offers_d1");
             dictOfProducts.Add(ProductList.WELCOME_OFFER_1_D1, prefix + "welcome_offer_1_d1");
             dictOfProducts.Add(ProductList.WELCOME_OFFER_2_D1, prefix + "welcome_offer_2_d1");
             dictOfProducts.Add(ProductList.SPE_OFF_S_D1, prefix + "spe_off_s_d1");

@@ -237,7 +237,7 @@ namespace UnityEngine
                 case CustomYieldInstruction custom: return !custom.keepWaiting;
                 case Coroutine other: return other.Done;
                 case AsyncOperation op: return op.isDone;
-                default: return c.Waiting == NextFrame;
+                default: return c.Waiting == NextFrame || c.Waiting is WaitForEndOfFrame || c.Waiting is WaitForFixedUpdate;
             }
         }
 
@@ -334,6 +334,11 @@ namespace UnityEngine
             Time.deltaTime = dt;
             Time.time += dt;
 
+            // Start comes before a behaviour's first FixedUpdate, as in Unity.
+            ForEachActive(b =>
+            {
+                if (started.Add(b)) CallMessage(b, "Start", null);
+            });
             fixedAccumulator += dt;
             while (fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
             {
@@ -342,7 +347,7 @@ namespace UnityEngine
                 Time.inFixedTimeStep = true;
                 float saved = Time.deltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                ForEachActive(b => CallMessage(b, "FixedUpdate", null));
+                ForEachActive(b => { if (started.Contains(b)) CallMessage(b, "FixedUpdate", null); });
                 Time.deltaTime = saved;
                 Time.inFixedTimeStep = false;
                 ResumeCoroutines(c => c.Waiting is WaitForFixedUpdate);

@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Events (UnityEvent, UnityAction): runtime listeners are called for real; there are no persistent (inspector) listeners.
+// Stand-in for UnityEngine.Events (UnityEvent, UnityAction): runtime listeners are called for real; persistent (inspector) listeners call a parameterless method by name on their target, and Instantiate copies them onto the copy's objects.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -35,14 +36,40 @@ namespace UnityEngine.Events
             }
         }
 
+        // The inspector's listeners: a target object and the name of its parameterless method.
+        [Serializable]
+        public class PersistentCall
+        {
+            public Object m_Target;
+            public string m_MethodName;
+        }
+
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        // The editor's part (UnityEventTools.AddPersistentListener): for a scene or prefab the host builds.
+        public void AddPersistentListener(Object target, string methodName)
+        {
+            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
+        }
+
         public int GetPersistentEventCount()
         {
-            return 0;
+            return m_PersistentCalls.Count;
         }
 
         public string GetPersistentMethodName(int index)
         {
-            throw new ArgumentOutOfRangeException(nameof(index), "No persistent listener at index " + index);
+            if (index < 0 || index >= m_PersistentCalls.Count)
+                throw new ArgumentOutOfRangeException(nameof(index), "No persistent listener at index " + index);
+            return m_PersistentCalls[index].m_MethodName;
+        }
+
+        // Persistent listeners run first, as in Unity; a destroyed target is skipped.
+        protected void InvokePersistent()
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+                if (call.m_Target != null)
+                    call.m_Target.GetType().GetMethod(call.m_MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null)?.Invoke(call.m_Target, null);
         }
 
         public void SetPersistentListenerState(int index, UnityEventCallState state)
@@ -80,6 +107,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (var call in GetDelegates())
                 ((UnityAction)call)();
         }
@@ -94,6 +122,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent();
             foreach (var call in GetDelegates())
                 ((UnityAction<T0>)call)(arg0);
         }
@@ -108,6 +137,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1)
         {
+            InvokePersistent();
             foreach (var call in GetDelegates())
                 ((UnityAction<T0, T1>)call)(arg0, arg1);
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources, ResourceRequest, TextAsset: assets from the Resources folder beside the program. A .txt/.json/.bytes/.csv/.xml file loads as a TextAsset; a ScriptableObject is filled from <path>.json by JsonUtility.FromAssetJsonOverwrite (untyped loads read its class from "m_Script"); a missing prefab is a blank active GameObject named after the file, kept across scene loads; missing art (Sprite, Texture, AudioClip, Material ...) is a blank instance; an untyped load with no file gives the blank prefab, or a blank Material when a <path>.mat file marks one; anything else missing is null. Async loads complete at once.
+// Stand-in for UnityEngine.Resources, ResourceRequest, TextAsset: assets from the Resources folder beside the program. A .txt/.json/.bytes/.csv/.xml file loads as a TextAsset; a ScriptableObject is filled from <path>.json by JsonUtility.FromAssetJsonOverwrite (untyped loads read its class from "m_Script"); a missing prefab is a blank GameObject named after the file, kept across scene loads under an inactive holder (as an asset, in no scene); missing art (Sprite, Texture, AudioClip, Material ...) is a blank instance; an untyped load with no file gives the blank prefab, or a blank Material when a <path>.mat file marks one; anything else missing is null. Async loads complete at once.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -138,8 +138,25 @@ namespace UnityEngine
         static GameObject BlankPrefab(string name)
         {
             var go = new GameObject(name);
-            Object.DontDestroyOnLoad(go);
+            go.transform.SetParent(PrefabRoot, false);
             return go;
+        }
+
+        // Prefab assets are in no scene: they sit under an inactive holder kept across loads, so their components wake only in copies made by Instantiate.
+        static GameObject prefabRoot;
+
+        static Transform PrefabRoot
+        {
+            get
+            {
+                if (prefabRoot == null)
+                {
+                    prefabRoot = new GameObject("Prefabs");
+                    prefabRoot.SetActive(false);
+                    Object.DontDestroyOnLoad(prefabRoot);
+                }
+                return prefabRoot.transform;
+            }
         }
 
         // A blank engine object: its parameterless constructor, else the shortest one given default arguments.

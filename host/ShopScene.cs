@@ -1,0 +1,43 @@
+// The main menu's shop as the editor laid it out: the gems-for-keys tile, the coin doubler tile and the premium battle pass popup, each with its buy button.
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class ShopScene
+{
+    public static void Build(Transform shopPanel)
+    {
+        // The gem shop the menu turns to when gems run short: a menu panel, hidden until then.
+        ShopPanelHandler gemShop = Object.FindObjectOfType<MenuStateManager>().ShopPanelHandler;
+        gemShop.gameObject.AddComponent<MenuPanel>();
+        gemShop.gameObject.SetActive(false);
+        // Its tiles scroll in a scroll view.
+        var scroll = gemShop.scrollHandler.gameObject.AddComponent<ScrollRect>();
+        scroll.content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
+        scroll.content.SetParent(scroll.transform, false);
+        gemShop.scrollHandler.gameObject.SetActive(true);
+
+        var keysTile = GameScenes.Add("KeysForGemsTile", "ShopKeysForGemsTileHandler").GetComponent<ShopKeysForGemsTileHandler>();
+        keysTile.transform.SetParent(shopPanel, false);
+        keysTile.gameObject.AddComponent<Button>().onClick.AddListener(keysTile.ExchangeCurrency);
+
+        // The doubler tile shows only while the feature is on; its time text sits in the doubling time bar.
+        var doublerTile = GameScenes.Add("CoinDoublerTile", "ShopCoinDoublerTimeExtensionTileHandler", "ShopCoinsDoublerTilesHandler")
+            .GetComponent<ShopCoinDoublerTimeExtensionTileHandler>();
+        doublerTile.transform.SetParent(shopPanel, false);
+        var timeBar = new GameObject("DoublingTimeBar");
+        timeBar.transform.SetParent(doublerTile.transform, false);
+        doublerTile.DoublingTimeBarTextRef.transform.SetParent(timeBar.transform, false);
+        doublerTile.Button.gameObject.SetActive(true);
+        doublerTile.Button.onClick.AddListener(doublerTile.BuyTimeExtension);
+
+        // The premium pass popup, hidden until opened; its buy button starts the purchase through the popup's purchaser.
+        var passPopup = GameScenes.Add("BuyBattlePassPopup", "BuyBattlePassPopupHandler").GetComponent<BuyBattlePassPopupHandler>();
+        passPopup.gameObject.SetActive(false);
+        passPopup.transform.SetParent(shopPanel.parent, false);
+        JsonUtility.FromAssetJsonOverwrite("{ \"packageKey\": \"BATTLE_PASS\" }", passPopup.ActivePurchaser);
+        passPopup.ActivePurchaser.gameObject.SetActive(true);
+        Button buy = passPopup.ActivePurchaser.gameObject.AddComponent<Button>();
+        buy.onClick.AddListener(passPopup.ButtonBuyClicked);
+        buy.onClick.AddListener(passPopup.ActivePurchaser.BuyProduct);
+    }
+}

@@ -1,0 +1,233 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs 16-20 and 26: chests, the shop with coins and gems, real money, subscription, battle pass, coin doubler.
+public class EconomyTests : GameTest
+{
+    const string Prefix = "com.zalvito.modernpioneer.";
+
+    // The main menu with the kept shop manager: the game makes one only once the first tutorial mission is done.
+    static ShopManager StartWithShop()
+    {
+        StartToMainMenu();
+        GameData.Instance.tutorialFirstGameplayCompleted = true;
+        new GameObject("MainCanvas", typeof(Canvas));
+        if (ShopManager.Instance == null) GameScenes.Add("ShopManager", "ShopVerificationOnSWIM");
+        RunUntil(() => InternetConnectionManager.Instance.isConnected(), 300, "the connection check");
+        return ShopManager.Instance;
+    }
+
+    static (int, int, int) Wallet() => (GameData.Instance.getGems(), GameData.Instance.getCoins(), GameData.Instance.GetVerifiedPurchasesIds().Count);
+
+    // The shop tab, opened with its button in the bottom bar.
+    static void OpenShop()
+    {
+        GameScenes.Tap(GameObject.Find("ShopPanelButton").GetComponent<Button>());
+        GameScenes.Frame();
+    }
+
+    // The player's gems set to the given amount.
+    static void HoldGems(int gems)
+    {
+        GameData.Instance.addGems(gems, "test");
+        GameData.Instance.spendGems(GameData.Instance.getGems() - gems);
+    }
+
+    static int[] Keys() => new[] { GameCurrency.KEYS_A, GameCurrency.KEYS_B, GameCurrency.KEYS_C }.Select(GameData.Instance.getKeys).ToArray();
+
+    [Fact]
+    public void RealMoneyPurchaseEndsUnpaidAndGrantsNothing()
+    {
+        ShopManager shop = StartWithShop();
+        var wallet = Wallet();
+        Product product = shop.GetProduct(Prefix + "medium_hc");
+        PurchaseFailureReason? failure = null;
+        shop.PurchaseFaild += (p, reason) => failure = reason;
+
+        shop.InitiatePurchaseOnShopManager(product);
+
+        Assert.Equal(PurchaseFailureReason.PaymentDeclined, failure);
+        Assert.False(product.hasReceipt);
+        Assert.Equal(wallet, Wallet());
+    }
+
+    [Fact]
+    public void TheBuyButtonEndsUnpaidThroughThePaymentPlugin()
+    {
+        ShopManager shop = StartWithShop();
+        var wallet = Wallet();
+        ShopPurchaser purchaser = shop.GetComponent<ShopPurchaser>();
+        purchaser.ChangeProductID(Prefix + "medium_hc");
+        (Product, PurchaseFailureReason)? failure = null;
+        purchaser.OnPurchaseFailed.AddListener((p, reason) => failure = (p, reason));
+
+        purchaser.BuyProduct();
+        RunUntil(() => failure != null, 300, "the purchase's end");
+
+        Assert.Equal((null, PurchaseFailureReason.PurchasingUnavailable), failure.Value);
+        Assert.True(purchaser.IsPurchaserReady);
+        Assert.False(shop.IsPurchase);
+        Assert.Equal(wallet, Wallet());
+    }
+
+    [Fact]
+    public void SubscriptionEndsUnpaidAndTheStoreReadsNotSubscribed()
+    {
+        ShopManager shop = StartWithShop();
+        Product product = shop.GetProduct(Prefix + "subscription_vip_m");
+        PurchaseFailureReason? failure = null;
+        shop.PurchaseFaild += (p, reason) => failure = reason;
+
+        shop.InitiatePurchaseOnShopManager(product);
+        shop.UpdateSubscriptionInformation();
+
+        Assert.Equal(PurchaseFailureReason.PaymentDeclined, failure);
+        Assert.Equal(Result.False, shop.GetSubscriptionInfo().isSubscribed());
+        Assert.Equal(Result.True, shop.GetSubscriptionInfo().isExpired());
+    }
+
+    // A store answer of paid still grants nothing while the receipt's signature can't be checked.
+    [Fact]
+    public void APaidAnswerWithAReceiptThatCannotBeValidatedGrantsNothing()
+    {
+        ShopManager shop = StartWithShop();
+        var wallet = Wallet();
+        UnityPurchasing.testAnswersPaid = true;
+        try
+        {
+            shop.InitiatePurchaseOnShopManager(shop.GetProduct(Prefix + "medium_hc"));
+            for (int i = 0; i < 5; i++) GameScenes.Frame();
+        }
+        finally
+        {
+            UnityPurchasing.testAnswersPaid = false;
+        }
+
+        Assert.Equal(wallet, Wallet());
+    }
+
+    [Fact]
+    public void AReceiptForAnotherProductIsRefused()
+    {
+        StartWithShop();
+        string purchase = new JObject { ["productId"] = Prefix + "huge_hc", ["orderId"] = "t", ["purchaseState"] = 0 }.ToString();
+        string payload = new JObject { ["json"] = purchase, ["signature"] = "" }.ToString();
+        string receiptNamingHugeHc = new JObject { ["Store"] = "GooglePlay", ["TransactionID"] = "t", ["Payload"] = payload }.ToString();
+        var args = new PurchaseEventArgs(new Product(new ProductDefinition(Prefix + "medium_hc", ProductType.Consumable), new ProductMetadata(), receiptNamingHugeHc, "t"));
+
+        Assert.False(ShopLocalVerification.VerifyPurchase(args, new List<ShopItem>()));
+    }
+
+    // The welcome offer's store id is the transaction suffix the offers use: a purchaser set to it sells it.
+    [Theory]
+    [InlineData("welcome_offers_d1")]
+    [InlineData("battle_pass")]
+    [InlineData("subscription_vip_m")]
+    public void APurchaserSetToAnOfferIdSellsThatProduct(string suffix)
+    {
+        ShopPurchaser purchaser = StartWithShop().GetComponent<ShopPurchaser>();
+
+        purchaser.ChangeProductID(Prefix + suffix);
+
+        Assert.Equal(Prefix + suffix, purchaser.ProductID);
+        Assert.True(System.Enum.IsDefined(typeof(TransactionIDSuffix), suffix));
+    }
+    [Fact]
+    public void KeysBoughtWithGemsSpendTheGemsAndGrantEveryKind()
+    {
+        StartWithShop();
+        OpenShop();
+        var tile = Object.FindObjectOfType<ShopKeysForGemsTileHandler>();
+        HoldGems(60);
+        int[] keys = Keys();
+
+        GameScenes.Tap(tile.GetComponent<Button>());
+
+        Assert.Equal(("x5", "50"), (tile.KeysText.text, tile.GemsText.text));
+        Assert.Equal(10, GameData.Instance.getGems());
+        Assert.Equal(keys.Select(k => k + 5), Keys());
+    }
+
+    [Fact]
+    public void KeysCostingMoreGemsThanHeldAreRefusedWithTheShortfall()
+    {
+        StartWithShop();
+        OpenShop();
+        HoldGems(20);
+        int[] keys = Keys();
+        int? lacking = null;
+        GameData.Instance.NotEnoughGems += lack => lacking = lack;
+
+        GameScenes.Tap(Object.FindObjectOfType<ShopKeysForGemsTileHandler>().GetComponent<Button>());
+
+        Assert.Equal(30, lacking);
+        Assert.True(MenuStateManager.Instance.ShopPanelHandler.gameObject.activeInHierarchy, "the gem shop shown");
+        Assert.Equal(20, GameData.Instance.getGems());
+        Assert.Equal(keys, Keys());
+    }
+
+    [Fact]
+    public void TheCoinDoublerBoughtWithGemsRunsForItsTimeAndAnotherBuyExtendsIt()
+    {
+        StartWithShop();
+        OpenShop();
+        var tile = Object.FindObjectOfType<ShopCoinDoublerTimeExtensionTileHandler>();
+        HoldGems(25);
+
+        tile.Button.onClick.Invoke();
+
+        Assert.Equal(15, GameData.Instance.getGems());
+        Assert.True(CoinsDoublerController.Instance.IsDoubling());
+        Assert.InRange(CoinsDoublerController.Instance.SecondsLeft(), 1798, 1800);
+        Assert.True(tile.DoublingTimeBarTextRef.transform.parent.gameObject.activeSelf);
+
+        tile.Button.onClick.Invoke();
+
+        Assert.Equal(5, GameData.Instance.getGems());
+        Assert.InRange(CoinsDoublerController.Instance.SecondsLeft(), 3598, 3600);
+    }
+
+    // Time left counts from the doubling's start; a doubling that has run out starts again from now.
+    [Theory]
+    [InlineData(600, 1200)]
+    [InlineData(4000, 0)]
+    public void DoublingTimeLeftCountsDownFromItsStart(int startedSecondsAgo, int left)
+    {
+        StartWithShop();
+        GameData.Instance.SetCoinsDoublerLastSectorStartTimestamp(Utils.getSystemTimestamp() - startedSecondsAgo);
+        GameData.Instance.SetCoinsDoublerDoublingExtraTime(1800);
+        Assert.InRange(CoinsDoublerController.Instance.SecondsLeft(), left - 2, left);
+
+        OpenShop();
+        HoldGems(10);
+        Object.FindObjectOfType<ShopCoinDoublerTimeExtensionTileHandler>().Button.onClick.Invoke();
+
+        Assert.InRange(CoinsDoublerController.Instance.SecondsLeft(), left + 1798, left + 1800);
+    }
+
+    [Fact]
+    public void BuyingThePremiumBattlePassEndsUnpaidAndThePassStaysFree()
+    {
+        StartWithShop();
+        var popup = Object.FindObjectOfType<BuyBattlePassPopupHandler>(true);
+        popup.gameObject.SetActive(true);
+        GameScenes.Frame();
+        var wallet = Wallet();
+        PurchaseFailureReason? failure = null;
+        popup.ActivePurchaser.OnPurchaseFailed.AddListener((p, reason) => failure = reason);
+
+        GameScenes.Tap(popup.ActivePurchaser.GetComponent<Button>());
+        RunUntil(() => failure != null, 300, "the purchase's end");
+
+        Assert.Equal(PurchaseFailureReason.PurchasingUnavailable, failure);
+        Assert.False(GameData.Instance.GetBattlePassVip());
+        Assert.Equal(wallet, Wallet());
+        // The pass's challenges stay off without the remote feature flag.
+        Assert.False(BattlePassManager.Instance.IsEnabled());
+    }
+}

@@ -1,0 +1,322 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class MapTests : GameTest
+{
+    // The Game scene's parts the map generator works with: the level controller's player, the mission
+    // controller the objectives go under, and the objective prefab the mission names.
+    static void BuildMissionParts()
+    {
+        MapScene.BuildPrefabs();
+        GameObject objective = Resources.Load<GameObject>("Prefabs/Objectives/KillXEnemies");
+        if (!objective.GetComponent<Objective>())
+            JsonUtility.FromJsonOverwrite("{\"objectiveGeneralData\":{\"ObjectiveName\":\"OBJECTIVE_KILL_X_ENEMIES\",\"ObjectiveCompletedText\":\"OBJECTIVE_COMPLETED\"},\"enemiesToKill\":3}",
+                objective.AddComponent<KillXEnemies>());
+        new GameObject("TargetAimJoystickActiveElement");
+        GameScenes.Add("LevelController", "LevelController");
+        GameScenes.Add("Mission", "MissionController");
+    }
+
+    // The map object with its spawn points and generator; it wakes (and generates) once the callback has a listener.
+    static MapGenerator GenerateMap(SimpleCallback onGenerated)
+    {
+        var map = new GameObject("Map");
+        map.SetActive(false);
+        var born = new GameObject("BornPoint").transform;
+        born.position = new Vector3(100, 0, 100);
+        map.AddComponent<MapPosManager>().bornPoses = Enumerable.Repeat(born, 8).ToArray();
+        var generator = map.AddComponent<MapGenerator>();
+        GameScenes.Fill(generator);
+        generator.MapGeneratedCallback += onGenerated;
+        map.SetActive(true);
+        return generator;
+    }
+
+    static int[,] Grid(MapGenerator map) =>
+        (int[,])typeof(MapGenerator).GetField("mapData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
+
+    // The map's placed objects by prefab name, each with its world x/z.
+    static ILookup<string, Vector2> Placed(Component map) =>
+        map.GetComponentsInChildren<Transform>(true).Where(t => t.name.EndsWith("(Clone)"))
+            .ToLookup(t => t.name.Replace("(Clone)", ""), t => new Vector2(t.position.x, t.position.z));
+
+    [Fact]
+    public void TheCityMapIsGeneratedFromTheSessionSeedWithItsPlacersAndCallback()
+    {
+        StartToMainMenu();
+        Mission mission = Resources.Load<Mission>("Config/Missions/Mission1");
+        GameData.Instance.setSessionDataForLevel(7, mission);
+        BuildMissionParts();
+        bool generated = false;
+        MapGenerator map = GenerateMap(() => generated = true);
+
+        Assert.Empty(EngineLoop.Exceptions);
+        Assert.True(generated);
+        int[,] grid = Grid(map);
+        int width = grid.GetLength(0), height = grid.GetLength(1), wall = 4;
+        ILookup<string, Vector2> placed = Placed(map);
+        foreach (string prefab in new[] { "Road", "Sidewalk", "WaterEdge", "WaterSurface", "BridgeStart", "BridgeEdge", "Building", "Car", "NavMeshModifierCollider" })
+            Assert.True(placed[prefab].Any(), prefab + " placed");
+
+        // Water or bridge road all around; the walls stand on the ring just inside it; the map rect is what the walls enclose.
+        for (int i = 0; i < width; i++)
+            for (int j = 0; j < height; j++)
+                if (i < wall || j < wall || i >= width - wall || j >= height - wall)
+                    Assert.True(grid[i, j] == MapGenerator.WALLS_MARKER || grid[i, j] == 4, "water at " + i + "," + j);
+        var ring = new HashSet<Vector2>();
+        for (int i = wall; i < width - wall; i++)
+            for (int j = wall; j < height - wall; j++)
+                if (i == wall || j == wall || i == width - wall - 1 || j == height - wall - 1)
+                    ring.Add(new Vector2(i, j) * MapGenerator.GridCellSize);
+        Assert.True(ring.SetEquals(placed["Wall"]));
+        Rect rect = map.GetMapRect();
+        Assert.Equal(new Rect(22.5f, 22.5f, (width - 10) * 5f, (height - 10) * 5f), rect);
+
+        // Each bridge carries a two-lane road that runs on into the map.
+        foreach (Vector2 start in placed["BridgeStart"])
+        {
+            Vector2 at = start / MapGenerator.GridCellSize;
+            Vector2Int lane = new Vector2Int(Mathf.FloorToInt(at.x), Mathf.FloorToInt(at.y));
+            Vector2Int other = new Vector2Int(Mathf.CeilToInt(at.x), Mathf.CeilToInt(at.y));
+            Assert.Equal(4, grid[lane.x, lane.y]);
+            Assert.Equal(4, grid[other.x, other.y]);
+            Assert.True(RoadReaches(grid, lane, t => rect.Contains((Vector2)t * MapGenerator.GridCellSize)));
+        }
+
+        // The objectives wait at the player's spawn point inside the map.
+        Assert.NotEmpty(mission.ObjectivesData);
+        foreach (ObjectiveData objective in mission.ObjectivesData)
+        {
+            Vector3 position = objective.ObjectiveGameObject.transform.position;
+            Assert.True(rect.Contains(new Vector2(position.x, position.z)));
+        }
+
+        // The same seed gives the same map, another seed another one.
+        MapGenerator again = GenerateMap(() => { });
+        Assert.Equal(grid, Grid(again));
+        Assert.Equal(placed["Building"], Placed(again)["Building"]);
+        GameData.Instance.setSessionDataForLevel(8, mission);
+        Assert.NotEqual(grid, Grid(GenerateMap(() => { })));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void ACityMapSessionSeedsItsLayoutTheSameInEveryRun()
+    {
+        StartToMainMenu();
+        GameData.Instance.setSessionDataForLevel(Resources.Load<Mission>("Config/Missions/Mission1"));
+
+        // The seed of mission "MISSION_1": a fixed hash of its id, not one the runtime varies per process.
+        Assert.Equal(358828153, GameData.Instance.getSessionLevelSeed());
+    }
+
+    [Theory]
+    [InlineData(2, 2, -1, -1, 1, true)]   // sidewalk all around
+    [InlineData(0, 0, -1, -1, 1, true)]   // the map's edge counts as nothing in the way
+    [InlineData(2, 2, 2, 2, 1, false)]    // the tile itself taken by something else
+    [InlineData(2, 2, 3, 3, 4, false)]    // a road on a corner
+    [InlineData(2, 2, 2, 1, 2, false)]    // water beside it
+    [InlineData(2, 2, 2, 2, 4, false)]    // the tile is road
+    public void APlazaTileIsFreeSidewalkWithSidewalkAllAround(int x, int y, int otherX, int otherY, int otherValue, bool plaza)
+    {
+        int[,] grid = new int[5, 5];
+        for (int i = 0; i < 5; i++)
+            for (int j = 0; j < 5; j++)
+                grid[i, j] = 1;
+        bool[,] blocked = new bool[5, 5];
+        if (otherX >= 0 && otherValue == 1) blocked[otherX, otherY] = true;
+        else if (otherX >= 0) grid[otherX, otherY] = otherValue;
+
+        Assert.Equal(plaza, MapGenerator.IsPlazaTile(grid, blocked, x, y));
+    }
+
+    [Fact]
+    public void RoadPiecesCoverTheRoadsButNotTheBridgesAndCrossingsSpanTheTwoLanes()
+    {
+        // A 14x14 grid: a vertical road on columns 6-7 crossing a horizontal one on rows 6-7; the first
+        // two tiles of the vertical road lie over water (a bridge).
+        int[,] grid = new int[14, 14];
+        int[,] directions = new int[14, 14];
+        bool[,] replaced = new bool[14, 14];
+        for (int i = 0; i < 14; i++)
+            for (int j = 0; j < 14; j++)
+            {
+                grid[i, j] = i == 6 || i == 7 || j == 6 || j == 7 ? 4 : 1;
+                directions[i, j] = -1;
+            }
+        replaced[6, 0] = replaced[7, 0] = true;
+        var markers = new[] { "intersections", "exitRoads", "parkings", "narrowRoadsEnds", "narrowRoadsStarts", "distortions", "bridges" }
+            .ToDictionary(k => k, k => new List<Vector2Int>());
+        markers["intersections"].Add(new Vector2Int(6, 6));
+        var cells = new Transform[3, 3];
+        var map = new GameObject("Map");
+        for (int i = 0; i < 3; i++)
+            for (int j = 0; j < 3; j++)
+                (cells[i, j] = new GameObject("Cell").transform).SetParent(map.transform);
+
+        new MapGeneratorRoadDetailsPlacer().PlaceTiles(Resources.Load<MapGeneratorSettings>("Map/MapGeneratorSettings"),
+            Resources.Load<MapGeneratorPrefabs>("Map/MapGeneratorPrefabs"), grid, directions, new bool[14, 14], replaced, markers, 1, cells);
+
+        ILookup<string, Vector2> placed = Placed(map.transform);
+        Assert.Equal(4 * 14 - 4 - 2, placed["Road"].Count());
+        Assert.DoesNotContain(new Vector2(30, 0), placed["Road"]);
+        // Each of the four roads meeting at the crossing gets a two-piece pedestrian crossing and its traffic lights.
+        Assert.Equal(8, placed["PedestrianCrossing"].Count());
+        Assert.Equal(4, placed["TrafficLights"].Count());
+        Assert.Contains(new Vector2(30, 25), placed["PedestrianCrossing"]);
+        Assert.Contains(new Vector2(35, 25), placed["PedestrianCrossing"]);
+    }
+
+    [Fact]
+    public void ABridgeRunsFromTheMapEdgeToTheCoastWithEdgesOnBothSidesOfTheRoad()
+    {
+        var map = new GameObject("Map");
+        new MapGeneratorBridgesPlacer().PlaceTiles(Resources.Load<MapGeneratorPrefabs>("Map/MapGeneratorPrefabs"),
+            new List<Vector2Int> { new Vector2Int(5, 0), new Vector2Int(5, 3) }, map.transform);
+
+        ILookup<string, Vector2> placed = Placed(map.transform);
+        // The road's two lanes are columns 6 and 7: the bridge's edges stand on columns 5 and 8, rows 0 to 3.
+        Assert.Equal(new[] { 25f, 40f }, placed["BridgeEdge"].Select(p => p.x).Distinct().OrderBy(x => x));
+        Assert.Equal(8, placed["BridgeEdge"].Count());
+        Assert.Equal(new Vector2(32.5f, 15), Assert.Single(placed["BridgeStart"]));
+        Assert.Equal(2, placed["BridgeSupport"].Count());
+    }
+
+    [Fact]
+    public void ALevelFileWrittenWithTheByteBufferLoadsBackIntoTheScene()
+    {
+        // The level editor's write: the magic word and version, the map header, tiles, objects, entities and lighting.
+        GameObject floorPrefab = Resources.Load<GameObject>("Level/FloorCollider");
+        floorPrefab.AddComponent<BoxCollider>();
+        floorPrefab.AddComponent<FloorColliderEntity>();
+        var source = new GameObject("Source");
+        source.AddComponent<BoxCollider>().size = new Vector3(8, 1, 12);
+        var b = new ByteBuffer();
+        foreach (char c in "Lvl") b.WriteChar(c);
+        b.WriteInt8(Level.FILE_VERSION);
+        b.WriteInt8(3);
+        b.WriteInt16(2); b.WriteInt16(1);
+        b.WriteInt16(-1); b.WriteInt16(2);
+        b.WriteInt16(1); b.WriteString("Map/Road");
+        b.WriteInt16(1); b.WriteByte(Level.AngleToInt8(90));
+        b.WriteInt16(0); b.WriteByte(0);
+        b.WriteInt16(1); b.WriteString("Map/Trash");
+        b.WriteInt16(1);
+        b.WriteInt16(0); b.WriteFloat16(12.5f); b.WriteFloat16(0); b.WriteFloat16(-7.5f);
+        b.WriteByte(0); b.WriteByte(Level.AngleToInt8(180)); b.WriteByte(0);
+        b.WriteFloat8(1.5f); b.WriteFloat8(2); b.WriteFloat8(1.5f);
+        b.WriteInt16(1); b.WriteString("Level/FloorCollider");
+        b.WriteInt16(1);
+        b.WriteInt16(0); b.WriteFloat16(3); b.WriteFloat16(-4); b.WriteByte(Level.AngleToInt8(270));
+        b.WriteBytes(source.AddComponent<FloorColliderEntity>().SerializeEntityObject());
+        b.WriteColor(Color.red); b.WriteColor(Color.green); b.WriteColor(Color.blue);
+        b.WriteByte((byte)RainType.Heavy); b.WriteByte((byte)LightType.SpotLight); b.WriteColor(Color.white);
+        b.WriteFloat16(1.25f); b.WriteFloat16(50); b.WriteFloat16(-30); b.WriteFloat16(0); b.WriteFloat16(20); b.WriteFloat16(45);
+        b.WriteByte(1);
+        string file = System.IO.Path.Combine(DataPath, "level.bytes");
+        b.SaveBuffer(file);
+
+        var level = new GameObject("LevelContainer").transform;
+        Transform Container(string name) { var t = new GameObject(name).transform; t.SetParent(level); return t; }
+        Transform tiles = Container("Tiles"), objects = Container("Objects"), buildings = Container("Buildings"), entities = Container("Entities");
+        LevelData data = Level.LoadLevelData(file, tiles, objects, buildings, entities, level);
+
+        Assert.Empty(EngineLoop.Exceptions);
+        Assert.Equal((2, 1, -1, 2), (data.mapWidth, data.mapHeight, data.mapOriginX, data.mapOriginZ));
+        Transform[] placed = level.GetComponentsInChildren<Transform>(true);
+        Transform tile = Assert.Single(placed, t => t.name == "Road(Clone)");
+        Assert.Equal(new Vector3(-5, 0, 10), tile.position);
+        Assert.Equal(90f, tile.rotation.eulerAngles.y, 3);
+        Transform trash = Assert.Single(placed, t => t.name == "Trash");
+        Assert.Equal(new Vector3(12.5f, 0, -7.5f), trash.position);
+        Assert.Equal(new Vector3(1.5f, 2, 1.5f), trash.localScale);
+        Assert.Equal(180f, trash.rotation.eulerAngles.y, 3);
+        Transform floor = Assert.Single(placed, t => t.name == "FloorCollider");
+        Assert.Same(entities, floor.parent);
+        Assert.True(floor.gameObject.activeSelf);
+        Assert.Equal(new Vector3(3, 0, -4), floor.localPosition);
+        Assert.Equal(new Vector3(8, 1, 12), floor.GetComponent<BoxCollider>().size);
+        DayTimeConfig light = data.dayTimeConfig;
+        Assert.Equal((Color.red, Color.green, Color.blue, Color.white), (light.SkyColor, light.EquatorColor, light.GroundColor, light.Color));
+        Assert.Equal((RainType.Heavy, LightType.SpotLight, true), (light.RainType, light.LightType, light.IsNight));
+        Assert.Equal(new Vector3(50, -30, 0), light.Rotation);
+        Assert.Equal((1.25f, 20f, 45f), (light.Intensity, light.Range, light.SpotAngle));
+    }
+
+    [Fact]
+    public void TheByteBufferWritesLittleEndianSignedWordsNullEndedStringsAndCountedBytes()
+    {
+        var b = new ByteBuffer();
+        b.WriteInt16(0x1234);
+        b.WriteInt16(-2);
+        b.WriteString("Lvl");
+        b.WriteBytes(new byte[] { 7, 8, 9 });
+        b.WriteColor(new Color(1, 0.5f, 0, 0.25f));
+
+        Assert.Equal(new byte[] { 0x34, 0x12, 0xFE, 0xFF, (byte)'L', (byte)'v', (byte)'l', 0, 3, 0, 7, 8, 9, 255, 127, 0 }, b.buffer.Take(b.size));
+        Assert.Equal(0x1234, b.ReadInt16());
+        Assert.Equal(-2, b.ReadInt16());
+        Assert.Equal("Lvl", b.ReadString());
+        Assert.Equal(new byte[] { 7, 8, 9 }, b.ReadBytes());
+        // Alpha is not stored: the colour reads back opaque.
+        Assert.Equal(new Color(1, 127 / 255f, 0, 1), b.ReadColor());
+    }
+
+    [Fact]
+    public void TheByteBufferGrowsPastItsBlockSavesOnlyWhatWasWrittenStopsAtTheLoadedEndAndAppendsAfterIt()
+    {
+        var b = new ByteBuffer();
+        for (int i = 0; i < 5000; i++) b.WriteByte((byte)i);
+        string file = System.IO.Path.Combine(DataPath, "buffer.bytes");
+        b.SaveBuffer(file);
+
+        var loaded = new ByteBuffer();
+        loaded.LoadBuffer(file);
+        byte last = 0;
+        for (int i = 0; i < 5000; i++) last = loaded.ReadByte();
+        Assert.Throws<System.IndexOutOfRangeException>(() => loaded.ReadByte());
+        loaded.WriteByte(42);
+
+        Assert.Equal(5000, new System.IO.FileInfo(file).Length);
+        Assert.Equal(5001, loaded.size);
+        Assert.Equal((byte)(4999 % 256), last);
+        Assert.Equal(42, loaded.buffer[5000]);
+    }
+
+    [Fact]
+    public void ACityTileReleasesItsAssetsAndReloadsThemFromTheirResourcePaths()
+    {
+        var hq = Resources.Load<CityTileTypeDefinition>("Config/City/CityTileHQ");
+        var decoration = Resources.Load<RoadDecorationDefinition>("Config/City/RoadDecoration");
+        var tile = new CityTile(new Vector2Int(1, 2)) { tileType = hq, decorations = new[] { decoration, null } };
+        var bare = new CityTile(Vector2Int.zero);
+
+        tile.ReleaseMemory();
+        bare.ReleaseMemory();
+        Assert.Null(tile.tileType);
+        tile.ReloadAssets();
+        bare.ReloadAssets();
+
+        Assert.Same(hq, tile.tileType);
+        Assert.Equal(new[] { decoration, null }, tile.decorations);
+        Assert.Null(bare.tileType);
+        Assert.Equal(7, bare.decorations.Length);
+    }
+
+    static bool RoadReaches(int[,] grid, Vector2Int from, System.Func<Vector2Int, bool> goal)
+    {
+        var seen = new HashSet<Vector2Int> { from };
+        var open = new Queue<Vector2Int>(seen);
+        while (open.Count > 0)
+        {
+            Vector2Int tile = open.Dequeue();
+            if (goal(tile)) return true;
+            foreach (Vector2Int next in new[] { tile + Vector2Int.up, tile + Vector2Int.down, tile + Vector2Int.left, tile + Vector2Int.right })
+                if (!next.IsOutOfBounds(grid) && grid[next.x, next.y] == 4 && seen.Add(next)) open.Enqueue(next);
+        }
+        return false;
+    }
+}

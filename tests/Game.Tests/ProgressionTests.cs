@@ -1,0 +1,213 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+// Progression and economy: the campaign map, upgrades with coins and cards, gear and characters, xp and ranks.
+public class ProgressionTests : GameTest
+{
+    readonly ITestOutputHelper output;
+    public ProgressionTests(ITestOutputHelper output)
+    {
+        this.output = output;
+        // A new player process: SocialManager's once-per-process flag starts unset, so this run's SocialManager stays (a level-up calls it).
+        typeof(SocialManager).GetField("created", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+    }
+
+    static GameData Data => GameData.Instance;
+
+    // The main menu reached and started, with the tab bar's panel opened by its button's handler (a tap would also step the first-run tutorial).
+    static T OpenTab<T>(int tab) where T : Component
+    {
+        StartToMainMenu();
+        GameScenes.Frame();
+        var tabs = UnityEngine.Object.FindObjectOfType<BottomNaviBar>();
+        new Action[] { tabs.OnPlayBtn, tabs.OnWeaponBtn, tabs.OnSkillBtn, tabs.OnShopBtn }[tab]();
+        GameScenes.Frame();
+        return tabs.panels[tab].GetComponent<T>();
+    }
+
+    static void SetCoins(int coins) => Data.addCoins(coins - Data.getCoins(), "TEST");
+
+    static void SetTokens(string skillId, int cards) => Data.addTokens(skillId, cards - Data.getTokenCount(skillId));
+
+    // A player past the first-run tutorial.
+    static void TutorialDone()
+    {
+        Data.tutorialFirstGameplayCompleted = Data.tutorialMedkitGameplayCompleted = Data.tutorialAbilityUpgradeCompleted = true;
+        Data.tutorialGearUpgradeCompleted = Data.tutorialDailyRewardsCompleted = true;
+    }
+
+    // The scene's object of the host's name (also inactive).
+    static T Find<T>(string name) where T : Component => Resources.FindObjectsOfTypeAll<T>().Single(c => c.name == name);
+
+    void Dump()
+    {
+        foreach (var e in EngineLoop.Exceptions) output.WriteLine(e.ToString());
+        foreach (var m in Debug.Messages.Where(m => m.type != LogType.Log)) output.WriteLine(m.type + " " + m.message);
+    }
+
+    // Job 13: the weapons tab's upgrade button spends the rarity table's coins and cards and raises the level.
+    [Fact]
+    public void UpgradingAWeaponSpendsCoinsAndCardsAndRaisesItsLevel()
+    {
+        var panel = OpenTab<WeaponPanel>(1);
+        Dump();
+        string rifle = panel.weapons[0].Id;
+        SetTokens(rifle, 5);
+        SetCoins(1000);
+        panel.Init();
+
+        GameScenes.Tap(panel.upgradeBtn);
+
+        Assert.Equal(1, Data.getSkillLevel(rifle));
+        Assert.Equal(900, Data.getCoins());
+        Assert.Equal(3, Data.getTokenCount(rifle));
+        Assert.Equal("Lv.2", panel.weaponBtns[0].GetComponent<WeaponBtn>().lv.text);
+        Assert.Equal("200", panel.upgradePrice.text);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 13: the skills tab refuses an upgrade short of cards or coins: nothing is spent, the level stays, the tip says why.
+    [Theory]
+    [InlineData(1, 1000, "碎片不足")]
+    [InlineData(2, 99, "金币不足")]
+    public void AnUpgradeShortOfCardsOrCoinsIsRefused(int cards, int coins, string tip)
+    {
+        var panel = OpenTab<SkillPanel>(2);
+        string grenade = panel.skills[0].Id;
+        SetTokens(grenade, cards);
+        SetCoins(coins);
+
+        GameScenes.Tap(panel.upgradeBtn);
+
+        Assert.Equal(0, Data.getSkillLevel(grenade));
+        Assert.Equal(cards, Data.getTokenCount(grenade));
+        Assert.Equal(coins, Data.getCoins());
+        Assert.Equal(tip, panel.notEnoughTip.text);
+        Assert.True(panel.notEnoughTip.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // The rarity table's price and cards for a level: its own entry, clamped to the table's ends, 0 for an empty table.
+    [Theory]
+    [InlineData(0, 100, 2)]
+    [InlineData(4, 2000, 32)]
+    [InlineData(9, 2000, 32)]
+    [InlineData(-1, 100, 2)]
+    public void RarityTablesGiveTheLevelsPriceAndCardsClampedToTheTable(int level, int price, int cards)
+    {
+        StartToMainMenu();
+        RaritySpecs common = RarityConfig.getSpecs(RarityIds.COMMON);
+
+        Assert.Equal(price, common.getPriceAtLevel(level));
+        Assert.Equal(cards, common.getRequiredTokensAtLevel(level));
+        Assert.Equal(0, new RaritySpecs().getPriceAtLevel(level));
+    }
+
+    // Job 15: xp past a rank; the ranks panel opens the rank-up panel with the rank's reward, and continue grants and claims it.
+    [Fact]
+    public void XpPastARankShowsTheRankUpRewardAndContinueGrantsIt()
+    {
+        StartToMainMenu();
+        GameScenes.Frame();
+        TutorialDone();
+        int coins = Data.getCoins();
+        Data.addXp(Data.GetExperienceToLevel(2) + 100);
+        var ranks = Find<RanksProgressionPanelHandler>("RanksPanel");
+        RankUpPanelHandler rankUp = ranks.RankUpPanelHandler;
+
+        MenuPanelsManager.inst.ChangeActivePanel(ranks.GetComponent<MenuPanel>());
+        RunUntil(() => rankUp.ContinueButton.activeSelf, 120, "the rank-up reward");
+        Dump();
+
+        Assert.Equal("2", rankUp.ProfileLevelNumberTextRef.text);
+        Assert.Equal("500", rankUp.CurrencyAmountRef.text);
+        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
+        Assert.Equal(coins + 500, Data.getCoins());
+        Assert.Equal(2, Data.getPlayerProgressionClaimedLevelNumber());
+        Assert.False(rankUp.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // The menu panel of the host's name, opened as its navigation button does.
+    static T OpenPanel<T>(string name) where T : Component
+    {
+        StartToMainMenu();
+        GameScenes.Frame();
+        var panel = Find<T>(name);
+        MenuPanelsManager.inst.ChangeActivePanel(panel.GetComponent<MenuPanel>());
+        GameScenes.Frame();
+        return panel;
+    }
+
+    static void SelectSkill(SkillsPanelHandler panel, Skill skill) => panel.GetSkillButton(skill).GetComponent<SkillButtonHandler>().Select();
+
+    // Job 14: the gear panel's equip button opens the slot popup for the selected gear; a slot's button equips it there.
+    [Fact]
+    public void EquippingGearPutsItIntoTheChosenSlot()
+    {
+        var panel = OpenPanel<EquipmentPanelHandler>("GearPanel");
+        Skill decoy = panel.DisplayedSkills.Single(s => s.Id == "DECOY");
+        SelectSkill(panel, decoy);
+
+        GameScenes.Tap(panel.EquipButton.GetComponent<Button>());
+        PopupSelectEquipSlot popup = panel.PopupSelectEquipSlot;
+        Assert.True(popup.gameObject.activeSelf);
+        Assert.Equal(decoy.GetName(), popup.GearTitle.text);
+        GameScenes.Tap(popup.EquipSlotButtons[1].GetComponent<Button>());
+
+        Assert.Equal(1, Data.isSkillActive(EquipmentIds.DECOY));
+        Assert.False(popup.gameObject.activeSelf);
+        Dump();
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 14: choosing another character on the characters panel selects and saves it, and shows it as equipped.
+    [Fact]
+    public void ChoosingACharacterSelectsAndSavesIt()
+    {
+        var panel = OpenPanel<CharactersPanelHandler>("CharactersPanel");
+        Skill launcher = panel.DisplayedSkills.Single(s => s.Id == "CHARACTER_GRENADE_LAUNCHER");
+        SelectSkill(panel, launcher);
+        Assert.True(panel.EquipButton.gameObject.activeSelf);
+        string saved = PlayerPrefs.GetString("profile");
+
+        GameScenes.Tap(panel.EquipButton.GetComponent<Button>());
+        GameScenes.Frame();
+
+        Assert.Equal(CharacterIds.CHARACTER_GRENADE_LAUNCHER, Data.getSelectedCharacterId());
+        Assert.True(panel.EqippedIndicator.gameObject.activeSelf);
+        Assert.False(panel.EquipButton.gameObject.activeSelf);
+        Assert.NotEqual(saved, PlayerPrefs.GetString("profile"));
+        Dump();
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 12: the campaign map shows the current chapter's tiles; tapping a mission's tile opens its details popup,
+    // playable next to the start tile until the mission is completed.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TappingAMissionTileShowsItsDetailsAndWhetherItCanBePlayed(bool completed)
+    {
+        StartToMainMenu();
+        GameScenes.Frame();
+        Mission mission = Data.getCampaign().Chapters[0].tileArray[1, 0].mission;
+        if (completed) Data.SetLevelAsCompleted(mission);
+        var map = Find<CityMapPanel>("CityMapPanel");
+
+        MenuPanelsManager.inst.ChangeActivePanel(map.GetComponent<MenuPanel>());
+        GameScenes.Frame();
+        Resources.FindObjectsOfTypeAll<CityTileView>().Single(t => t.name == "Tile_1_0").OnSelected();
+
+        var popup = Resources.FindObjectsOfTypeAll<MissionDetailsPopup>().Single();
+        Dump();
+        Assert.True(popup.gameObject.activeSelf);
+        Assert.Equal(!completed, popup.playButton.interactable);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}

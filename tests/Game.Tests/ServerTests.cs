@@ -1,0 +1,285 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The jobs that rest on the game server: cloud profile, modes, daily sign-in, gifts, leagues, banners.
+public class ServerTests : GameTest
+{
+    static string PlayerId => BelveDex.Utils.GetUniqueDeviceId();
+
+    // Uploads the running profile through the game's own sync and waits for the server's answer.
+    static void Upload()
+    {
+        bool done = false;
+        GameData.Instance.SyncDataToServer(() => done = true, reason => throw new Exception("upload failed: " + reason));
+        GameScenes.RunUntil(() => done, 60);
+        Assert.True(done, "upload answered");
+    }
+
+    // The menu has asked the server for its time (milliseconds since 1970) and has not counted it on by much.
+    static bool ServerTimeKnown() => Math.Abs(GameServer.NowMilliseconds - ZalviToServer.inst.serverTime) < 60000;
+
+    // A new start of the player on the same device: a fresh engine; PlayerPrefs stay in the data folder.
+    static void Restart()
+    {
+        EngineLoop.Reset();
+        GameScenes.Install();
+    }
+
+    [Fact]
+    public void CloudProfileIsLoadedAtTheStart()
+    {
+        StartToMainMenu();
+        GameData.Instance.addGems(55 - GameData.Instance.getGems(), "test");
+        Upload();
+        Assert.Contains("\"gems\":55", GameServer.GetProfile(PlayerId));
+
+        PlayerPrefs.DeleteAll();
+        Restart();
+        StartToMainMenu();
+
+        Assert.Equal(55, GameData.Instance.getGems());
+    }
+
+    [Fact]
+    public void LoadingAsksToRetryWhileTheServerIsDownAndGoesOnWhenItIsBack()
+    {
+        int port = new Uri(GameServer.BaseUrl).Port;
+        GameServer.Stop();
+        try
+        {
+            EngineLoop.LoadFirstScene();
+            Image splashImage = UnityEngine.Object.FindObjectOfType<Spalsh>().GetComponentInChildren<Image>();
+            RunUntil(() => splashImage.raycastTarget, what: "the splash asking for a tap");
+            GameScenes.Tap(splashImage.GetComponent<Button>());
+            RunUntil(() => LoadSceneChange.inst != null && LoadSceneChange.inst.GetComponentInChildren<PopupHandler>() != null, what: "the retry popup");
+            PopupHandler popup = LoadSceneChange.inst.GetComponentInChildren<PopupHandler>();
+            GameScenes.Frame();
+            Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
+
+            GameServer.Start(port);
+            GameScenes.Tap(popup.OkButton);
+
+            RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the main menu");
+        }
+        finally
+        {
+            GameServer.Start(port);
+        }
+    }
+
+    [Fact]
+    public void DailySignInGivesTodaysRewardOncePerServerDay()
+    {
+        StartToMainMenu();
+        GiftNaviBar bar = GiftNaviBar.inst;
+        RunUntil(ServerTimeKnown, what: "the server time");
+        GameScenes.Tap(bar.dailyBtn);
+        DailySignPanel panel = UnityEngine.Object.FindObjectOfType<DailySignPanel>();
+        int coins = GameData.Instance.getCoins();
+
+        GameScenes.Tap(panel.signBtn);
+
+        Assert.Equal(coins + 100, GameData.Instance.getCoins());
+        Assert.Equal(1, GameData.Instance.Player.signDay);
+        Assert.False(panel.signBtn.gameObject.activeSelf);
+        Assert.True(panel.gotTip.gameObject.activeSelf);
+
+        GameServer.AdvanceClock(TimeSpan.FromDays(1));
+        SceneManager.LoadScene("MainMenu");
+        RunUntil(() => GiftNaviBar.inst != bar && ServerTimeKnown(), what: "the server time again");
+        GameScenes.Tap(GiftNaviBar.inst.dailyBtn);
+        panel = UnityEngine.Object.FindObjectOfType<DailySignPanel>();
+        Assert.True(panel.signBtn.gameObject.activeSelf);
+        int gems = GameData.Instance.getGems();
+        GameScenes.Tap(panel.signBtn);
+        Assert.Equal(gems + 5, GameData.Instance.getGems());
+        Assert.Equal(2, GameData.Instance.Player.signDay);
+    }
+
+    [Fact]
+    public void ServerGiftIsShownAndClaimedOnce()
+    {
+        GameServer.AddImage("gift", 64, 64);
+        GameServer.AddActivity("Gift", TimeSpan.FromDays(1), "gift", new GameServer.Reward((int)DailyRewardType.Coin, 0, 100));
+        StartToMainMenu();
+        GiftNaviBar bar = GiftNaviBar.inst;
+        RunUntil(() => bar.giftIcon.texture != null, what: "the gift icon");
+        Assert.True(bar.giftBtn.gameObject.activeSelf);
+        Assert.Equal("Gift", bar.giftLabel.text);
+        Assert.Equal(64, bar.giftIcon.texture.width);
+        GameScenes.Tap(bar.giftBtn);
+        int coins = GameData.Instance.getCoins();
+
+        GameScenes.Tap(bar.giftPanel.getBtn);
+        RunUntil(() => !bar.giftPanel.gameObject.activeSelf, what: "the claimed gift");
+
+        Assert.Equal(coins + 100, GameData.Instance.getCoins());
+        Assert.False(bar.giftBtn.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void CrossPromotionBannerShowsTheServersImageAndOpensItsLink()
+    {
+        GameServer.AddImage("ad1", 300, 100);
+        GameServer.AddLinkAd(1, false, "https://promo.example/self", "ad1");
+        StartToMainMenu();
+        LinkAds banner = UnityEngine.Object.FindObjectOfType<LinkAds>();
+        RunUntil(() => banner.linkObj.texture != null, what: "the banner image");
+        Assert.Equal(300, banner.linkObj.texture.width);
+
+        AdsManager.inst.ToggleLinkAd(true);
+        GameScenes.Frame();
+        Assert.True(banner.linkObj.gameObject.activeSelf);
+        GameScenes.Tap(banner.linkObj.GetComponent<Button>());
+
+        Assert.Contains("openadurl", Application.lastOpenedURL);
+        Assert.Contains("selfad", Uri.UnescapeDataString(Application.lastOpenedURL));
+    }
+
+    // Another player's league record, sent to the server as the game sends one.
+    static void PostRecord(string player, string league, int value)
+    {
+        bool done = false;
+        Http.inst.Load(GameServer.BaseUrl + "zombieblastcrew_android/index.php/Leaderboard/updateleaguerecord", r => done = true, () => done = true,
+            "{\"playerid\":\"" + player + "\",\"usetime\":" + value + ",\"leaguetype\":\"" + league + "\"}");
+        GameScenes.RunUntil(() => done, 60);
+    }
+
+    [Fact]
+    public void LiveEventsPanelShowsTheLeagueBoardSortedByTrophies()
+    {
+        PostRecord("rival-a", "GetCarter", 10);
+        PostRecord("rival-a", "Quickattack", 10);
+        StartToMainMenu();
+        Tournament feast = LiveEventsController.Instance.GetTournaments(false)[1];
+        GameData.Instance.setSessionLiveEvent(feast);
+        GameData.Instance.setTournamentHighScore(feast.tournamentId, 50);
+        LiveEventsController.Instance.SendTrophyScore();
+        RunUntil(() => GameData.Instance.getTournamentLeaderboardPosition(feast.tournamentId) == 1, what: "the league place");
+        PostRecord("rival-b", "GetCarter", 60);
+        PostRecord("rival-b", "GetCarter", 70);
+        PostRecord("rival-b", "Groupattack", 500);
+
+        MenuStateManager menu = MenuStateManager.Instance;
+        GameScenes.Tap(menu.liveEventsButton.GetComponent<Button>());
+        LiveEventsPanel panel = menu.liveEventsPanel.GetComponent<LiveEventsPanel>();
+        RunUntil(() => panel.bestPlayersButton.activeSelf, what: "the best players button");
+        GameScenes.Tap(panel.bestPlayersButton.GetComponent<Button>());
+
+        var rows = panel.bestPlayersLeaderboard.GetComponentsInChildren<BoardPlayerScoreItem>()
+            .Select(r => r.playerPosition.text + " " + r.playerName.text + " " + r.playerScore.text).ToArray();
+        Assert.Equal(new[] { "1 rival-b 3", "2 rival-a 2", "3 " + PlayerId + " 1" }, rows);
+    }
+
+    [Theory]
+    [InlineData(1, GameMode.LimitedMode, TournamentGameMode.HORDE)]
+    [InlineData(2, GameMode.QuickMode, TournamentGameMode.CHALLENGE_RUSH)]
+    public void LobbyModeStartsItsTournamentMissionInTheGameScene(int block, GameMode mode, TournamentGameMode tournament)
+    {
+        StartToMainMenu();
+        ModePanel lobby = UnityEngine.Object.FindObjectOfType<ModePanel>();
+
+        GameScenes.Tap(lobby.blocks[block].goBtn);
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game", what: "the game scene");
+
+        Assert.Equal(mode, ObvaTixGameConfigs.mode);
+        Assert.True(GameData.Instance.isLiveEventSession());
+        Assert.Equal(tournament, GameData.Instance.getSessionTournament().gameMode);
+        Assert.Equal(MissionType.LiveEvent, GameData.Instance.GetCurrentMission().MissionType);
+    }
+
+    [Fact]
+    public void ClaimedGiftIsNotOfferedAgain()
+    {
+        GameServer.AddImage("gift", 64, 64);
+        GameServer.AddActivity("Gift", TimeSpan.FromDays(1), "gift", new GameServer.Reward((int)DailyRewardType.Gem, 0, 5));
+        StartToMainMenu();
+        RunUntil(() => GiftNaviBar.inst.giftIcon.texture != null, what: "the gift icon");
+        GameScenes.Tap(GiftNaviBar.inst.giftBtn);
+        GameScenes.Tap(GiftNaviBar.inst.giftPanel.getBtn);
+        RunUntil(() => !GiftNaviBar.inst.giftPanel.gameObject.activeSelf, what: "the claimed gift");
+        int gems = GameData.Instance.getGems();
+
+        SceneManager.LoadScene("MainMenu");
+        GameScenes.Frame();
+        GiftNaviBar bar = GiftNaviBar.inst;
+        RunUntil(() => !bar.giftBtn.gameObject.activeSelf, what: "the gift button hidden");
+        for (int i = 0; i < 10; i++) GameScenes.Frame();
+
+        Assert.False(bar.giftBtn.gameObject.activeSelf);
+        Assert.Null(bar.giftIcon.texture);
+        Assert.Equal(gems, GameData.Instance.getGems());
+    }
+
+    [Fact]
+    public void WithoutNetworkTheMenuHidesDailyAndGiftButtons()
+    {
+        StartToMainMenu();
+        try
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            SceneManager.LoadScene("MainMenu");
+            GameScenes.Frame();
+            GameScenes.Frame();
+
+            Assert.False(GiftNaviBar.inst.dailyBtn.gameObject.activeSelf);
+            Assert.False(GiftNaviBar.inst.giftBtn.gameObject.activeSelf);
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+    }
+
+    [Fact]
+    public void BannerStaysHiddenWhenTheServerHasNoAds()
+    {
+        StartToMainMenu();
+        LinkAds banner = UnityEngine.Object.FindObjectOfType<LinkAds>();
+        GameScenes.Frame();
+
+        AdsManager.inst.ToggleLinkAd(true);
+
+        Assert.False(banner.linkObj.gameObject.activeSelf);
+    }
+
+    [Theory]
+    [InlineData(1, "500 COINS,20 GEMS", 1)]
+    [InlineData(3, "200 COINS", 2)]
+    [InlineData(4, "", 0)]
+    public void LeaguePlacesPayTheirRewardTier(int position, string reward, int places)
+    {
+        StartToMainMenu();
+
+        Assert.Equal(reward, LiveEventsController.Instance.GetTournamentReward(1, 0, position, out int numberOfPositions));
+        Assert.Equal(places, numberOfPositions);
+    }
+
+    [Theory]
+    [InlineData(TournamentGameMode.HORDE, 9000, 12000, true)]
+    [InlineData(TournamentGameMode.HORDE, 12000, 9000, false)]
+    [InlineData(TournamentGameMode.HORDE, 12000, 0, true)]
+    [InlineData(TournamentGameMode.KILLING_FEAST, 40, 30, true)]
+    [InlineData(TournamentGameMode.CHALLENGE_RUSH, 30, 30, false)]
+    public void ScoreBeatsTheBestByTheModesRule(TournamentGameMode mode, int score, int best, bool better)
+    {
+        Assert.Equal(better, LiveEventModeController.IsScoreBetter(mode, score, best));
+    }
+
+    [Fact]
+    public void Debug_TimeMode()
+    {
+        StartToMainMenu();
+        ModePanel lobby = UnityEngine.Object.FindObjectOfType<ModePanel>();
+        GameScenes.Tap(lobby.blocks[1].goBtn);
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game", what: "the game scene");
+        for (int i = 0; i < 600; i++) GameScenes.Frame();
+        var obj = GameData.Instance.GetCurrentMission().ObjectivesData[0].Objective;
+        Debug.LogError("OBJ " + obj + " active " + (obj != null && obj.IsObjectiveActive) + " score " + (obj as LiveEventMode)?.GetScore());
+        System.IO.File.WriteAllLines("/tmp/srvhelper-dbg.txt", Debug.Messages.Where(m => m.type != LogType.Log).Select(m => m.type + " " + m.message).Concat(EngineLoop.Exceptions.Select(e => e.ToString())));
+    }
+}

@@ -1,0 +1,161 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// Settings (music, sound, volume, frame rate, language, player name, consent) and the localised texts.
+public class SettingsTests : GameTest
+{
+    static Button SceneButton(string name) =>
+        Object.FindObjectsOfType<Button>(true).First(b => b.name == name);
+
+    // The main menu with its settings panel opened by the top bar's settings button.
+    static SettingPanel OpenSettings()
+    {
+        StartToMainMenu();
+        GameScenes.Tap(SceneButton("SettingButton"));
+        SettingPanel settings = TopNaviBar.inst.setting;
+        Assert.True(settings.gameObject.activeInHierarchy);
+        GameScenes.Frame();
+        return settings;
+    }
+
+    static float MixerValue(OptionsPanelAudioSlidersHandler sliders, string parameter)
+    {
+        Assert.True(sliders.AudioMixer.GetFloat(parameter, out float value), parameter + " set");
+        return value;
+    }
+
+    [Fact]
+    public void SettingsPanelSetsMusicFrameRateAndVolume()
+    {
+        SettingPanel settings = OpenSettings();
+        var sliders = settings.GetComponent<OptionsPanelAudioSlidersHandler>();
+
+        GameScenes.Tap(settings.musicMark.GetComponent<Button>());
+        GameScenes.Tap(SceneButton("Fps90Button"));
+        sliders.SfxSlider.value = 0.5f;
+        GameScenes.Frame();
+
+        Assert.False(GameData.Instance.isMusicEnabled());
+        Assert.Same(settings.bgmMute, settings.musicMark.sprite);
+        Assert.Equal(90, SaveManager.FrameRate);
+        Assert.Equal(90, Application.targetFrameRate);
+        Assert.Equal(new[] { false, true, false, false }, settings.frameMarks.Select(m => m.gameObject.activeSelf));
+        Assert.Equal(0.5f, GameData.Instance.GetSfxVolume());
+        Assert.Equal(AudioManager.Instance.FloatToDb(0.5f, 20), MixerValue(sliders, "SfxVolume"));
+        Assert.Same(GameData.Instance.AudioMixerRef, sliders.AudioMixer);
+        Assert.Equal(AudioManager.Instance.FloatToDb(0, 30), MixerValue(sliders, "MuteMsx"));
+
+        GameScenes.Tap(settings.bg.GetComponent<Button>());
+        GameScenes.Frame();
+        Assert.False(settings.gameObject.activeSelf);
+        StartTests.Restart();
+
+        Assert.False(GameData.Instance.isMusicEnabled());
+        Assert.Equal(0.5f, GameData.Instance.GetSfxVolume());
+        Assert.Equal(90, Application.targetFrameRate);
+    }
+
+    [Theory]
+    [InlineData("stupidhunter", false)]
+    [InlineData("Stupid", true)]
+    [InlineData("Hunter", true)]
+    public void ThePlayerNameIsCheckedByTheWordFilter(string name, bool accepted)
+    {
+        OpenSettings();
+        string before = GameData.Instance.getPlayerName();
+        GameScenes.Tap(Object.FindObjectOfType<PlayerPanelHandler>().changeNameButton);
+        PopupHandler popup = MenuStateManager.Instance.PopupScreen;
+        Assert.True(popup.IsOpened());
+
+        popup.mainInputField.text = name;
+        GameScenes.Tap(popup.OkButton);
+
+        Assert.Equal(accepted ? name : before, GameData.Instance.getPlayerName());
+        Assert.Equal(!accepted, popup.IsOpened());
+        if (!accepted) Assert.Equal("This name is not allowed.", popup.PopupText.text);
+    }
+
+    [Fact]
+    public void ConsentPopupAcceptedFromTheTermsButton()
+    {
+        OpenSettings();
+        GameScenes.Tap(SceneButton("TermsButton"));
+        PopupHandler popup = Object.FindObjectOfType<PlayerPanelHandler>().GDPRPopup.PopupHandler;
+        Assert.True(popup.IsOpened());
+        Assert.StartsWith("Personalized ads and analytics", popup.PopupText.text);
+
+        GameScenes.Tap(popup.OkButton);
+        GameScenes.Frame();
+
+        Assert.False(popup.IsOpened());
+        Assert.True(GameData.Instance.GetGDPRPopupWasShown());
+        Assert.True(GameData.Instance.GetGDPRPersonalizedAds());
+    }
+
+    [Fact]
+    public void ChoosingALanguageShowsItsTextsAfterTheMenuReloads()
+    {
+        OpenSettings();
+        try
+        {
+            GameScenes.Tap(SceneButton("LanguagesButton"));
+            var popup = Object.FindObjectOfType<PlayerPanelHandler>().LanguageSelectPopupHandlerRef;
+            Button german = popup.Content.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == "DEUTSCH");
+            MenuStateManager oldMenu = MenuStateManager.Instance;
+            GameScenes.Tap(german);
+            RunUntil(() => oldMenu == null && Object.FindObjectOfType<MenuStateManager>() != null, 300, "the menu reloaded");
+
+            Assert.Equal("EINSTELLUNGEN", Localizer.text("SETTINGS"));
+            Assert.Equal("de", GameData.Instance.GetPlayerLanguage());
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        }
+        finally
+        {
+            Localizer.Instance.loadStrings("en");
+        }
+    }
+
+    [Theory]
+    [InlineData("de", "POPUP_NAME_ACCEPT", "AKZEPTIEREN")]
+    [InlineData("de", "BACK", "BACK")]
+    [InlineData("fr", "POPUP_NAME_ACCEPT", "ACCEPT")]
+    [InlineData("string", "POPUP_NAME_ACCEPT", "POPUP_NAME_ACCEPT")]
+    [InlineData("x", "POPUP_NAME_ACCEPT", "XXXX")]
+    [InlineData("en", "NO_SUCH_TEXT", "")]
+    public void ALanguageFallsBackToEnglishWhereItHasNoText(string language, string key, string shown)
+    {
+        StartToMainMenu();
+        try
+        {
+            Localizer.Instance.loadStrings(language);
+
+            Assert.Equal(shown, Localizer.text(key));
+            Assert.Equal(language, GameData.Instance.GetPlayerLanguage());
+        }
+        finally
+        {
+            Localizer.Instance.loadStrings("en");
+        }
+    }
+
+    [Fact]
+    public void SceneTextsAreShownInEnglish()
+    {
+        StartToMainMenu();
+        var single = new GameObject("Title").AddComponent<Text>();
+        single.text = "POPUP_NAME_ACCEPT";
+        var multiple = new GameObject("Line").AddComponent<Text>();
+        multiple.text = "{INFO}: {BACK}";
+
+        single.gameObject.AddComponent<LocalizeThis>();
+        multiple.gameObject.AddComponent<LocalizeMultiple>();
+
+        Assert.Equal("ACCEPT", single.text);
+        Assert.Equal("POPUP_NAME_ACCEPT", single.GetComponent<LocalizeThis>().StringId);
+        Assert.Equal("INFO: BACK", multiple.text);
+    }
+}
