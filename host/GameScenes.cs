@@ -101,11 +101,13 @@ public static class GameScenes
                 Fill(sliders);
                 sliders.MsxSlider.onValueChanged.AddListener(sliders.MsxSliderValueChanged);
                 sliders.SfxSlider.onValueChanged.AddListener(sliders.SfxSliderValueChanged);
+                // Closing the panel stores the slider values.
                 Wire(settings, "bg", sliders.SaveMsxAndSfxSliders);
                 // The player options in the settings panel: change name (the menu's name popup), languages, terms (the GDPR popup).
                 var options = Add("PlayerOptions", "PlayerPanelHandler").GetComponent<PlayerPanelHandler>();
                 options.transform.SetParent(settings.transform, false);
                 options.changeNameButton.onClick.AddListener(menu.ShowPopupChooseName);
+                // The menu's popup (the name popup): accept and randomize.
                 Wire(menu.PopupScreen, "OkButton", menu.PopupScreen.OnOkClick);
                 Wire(menu.PopupScreen, "BackButton", menu.PopupScreen.OnBackClick);
                 foreach (var (name, handler) in new (string, UnityAction)[] { ("LanguagesButton", options.ShowLanguagesPopup), ("TermsButton", options.termsOfServicePressed) })
@@ -114,6 +116,7 @@ public static class GameScenes
                     button.transform.SetParent(options.transform, false);
                     button.onClick.AddListener(handler);
                 }
+                // The language list's entry prefab, held under an inactive object as a prefab is out of the scene; the list itself is open in the options.
                 var prefabs = new GameObject("Prefabs");
                 prefabs.SetActive(false);
                 var languageEntry = Add("LanguageEntry", "UnityEngine.UI.Image, Stubs", "UnityEngine.CanvasGroup, Stubs", "DelayedButton", "DisableableButton");
@@ -201,6 +204,10 @@ public static class GameScenes
                 // (buttons cloned from the template), with the selected skill's details (its card, upgrade button), its 3D preview
                 // and the equip button; the gear panel's popup has a button a gear slot.
                 var canvas = Add("Canvas", "UnityEngine.UI.GraphicRaycaster, Stubs");
+                // The top bar with the player's level and xp, where an upgrade's xp flies to.
+                var xpTopBar = Add("TopBar", "TopBarHandler", "XpToTopbarTransportHandler").GetComponent<TopBarHandler>();
+                xpTopBar.GetComponent<XpToTopbarTransportHandler>().FlyingXpsPrefab.AddComponent<ResourceFlyToTargetInMenuHandler>();
+                Add("HintText", "UnityEngine.UI.Text, Stubs").transform.SetParent(xpTopBar.loginToFacebookHint.transform, false);
                 foreach (string handler in new[] { "EquipmentPanelHandler", "CharactersPanelHandler" })
                 {
                     var skillsPanel = Add(handler == "EquipmentPanelHandler" ? "GearPanel" : "CharactersPanel", "MenuPanel", handler).GetComponent<SkillsPanelHandler>();
@@ -221,6 +228,7 @@ public static class GameScenes
                     skillsPanel.Skills3dManager.gameObject.SetActive(true);
                     skillsPanel.Skills3dManager.Skills3DPrefab.AddComponent<Skills3DPreview>();
                     skillsPanel.PanelsManager = menu.GetComponent<MenuPanelsManager>();
+                    skillsPanel.TopBarHandler = xpTopBar;
                     skillsPanel.RanksPanel = ranks.GetComponent<MenuPanel>();
                     if (skillsPanel is EquipmentPanelHandler gear)
                     {
@@ -245,6 +253,28 @@ public static class GameScenes
                 var cityMap = Add("CityMapPanel", "MenuPanel", "CityMapPanel");
                 cityMap.SetActive(false);
                 menu.galaxyMapPanel = cityMap.GetComponent<MenuPanel>();
+                // The galaxy map panel (hidden until opened): its chapters' scroll view with a chapter map (from the template, with its
+                // planet and link templates) in each of the three containers; a chosen planet shows the mission popup.
+                var galaxyMap = Add("GalaxyMapPanel", "MenuPanel", "GalaxyMapPanel").GetComponent<GalaxyMapPanel>();
+                galaxyMap.gameObject.SetActive(false);
+                MissionScene.Set(galaxyMap, "PlanetDetailsPopup", Resources.FindObjectsOfTypeAll<PlanetDetailsPopup>().First(p => p != galaxyMap.PlanetDetailsPopup));
+                var chaptersView = galaxyMap.ChaptersScrollView;
+                chaptersView.gameObject.SetActive(true);
+                foreach (var container in new[] { chaptersView.ChapterContainerLeft, chaptersView.ChapterContainerCenter, chaptersView.ChapterContainerRight })
+                    container.SetParent(chaptersView.ScrollContent, false);
+                galaxyMap.ChaptersLinks.gameObject.SetActive(true);
+                galaxyMap.ChaptersLinks.ChaptersLinkTemplate.gameObject.AddComponent<PlanetLinkUIHandler>();
+                galaxyMap.NavigationDots.gameObject.SetActive(true);
+                galaxyMap.NavigationDots.DotTemplate.gameObject.AddComponent<NavigationDot>();
+                chaptersView.ChapterMapContainers.AddRange(new[] { chaptersView.ChapterContainerLeft, chaptersView.ChapterContainerCenter, chaptersView.ChapterContainerRight });
+                var chapterMap = chaptersView.ChapterUIControlTemplate.AddComponent<ChapterMapUIHandler>();
+                chapterMap.transform.SetParent(chaptersView.ChapterContainerCenter, false);
+                var planet = chapterMap.PlanetTemplate.AddComponent<PlanetUIHandler>();
+                chapterMap.PlanetLinkTemplate.AddComponent<PlanetLinkUIHandler>();
+                // The hunter points popup: the current goal's rewards, claimed with its button once the points reach the goal.
+                Fill(menu.HunterPointsPopup);
+                var claimButton = (GameObject)typeof(HunterPointsPopup).GetField("rewardClaimButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu.HunterPointsPopup);
+                claimButton.AddComponent<Button>().onClick.AddListener(menu.HunterPointsPopup.OnClaimRewards);
                 // The first-run tutorial points at the skills tab, the skill panel's upgrade button and the play tab.
                 menu.TutorialAbilityUpgrade.SkillsSectionButton = tabs.btns[2].gameObject;
                 menu.TutorialAbilityUpgrade.AbilityUpgradeButton = tabs.panels[2].GetComponent<SkillPanel>().upgradeBtn.gameObject;

@@ -1,20 +1,53 @@
-// The Game scene's port-mode parts as the editor laid them out: the live event objectives' prefabs and the controller's screens.
+// The Game scene's port-mode parts as the editor laid them out: the live event objective's prefab and the controller's screens.
+using System;
 using System.Reflection;
 using UnityEngine;
 
 public static class LiveEventScene
 {
+    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
     public static void Build(LiveEventModeController controller)
     {
         BuildPrefabs();
-        // The centre banner's handler, a copy of which the controller places on its canvas.
-        var centerInfo = typeof(LiveEventModeController).GetField("centerInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
-        var handler = GameScenes.Add("CenterInfoHandler", "CenterInfoHandler");
-        handler.SetActive(false);
-        centerInfo.GetType().GetField("centerInfoHandlerPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(centerInfo, handler.GetComponent<CenterInfoHandler>());
+        // The controller's screens (plain serialized classes) hold their scene objects: blank ones, under the controller.
+        foreach (string screen in new[] { "centerInfo", "liveEventSuccessScreenController", "liveEventFailScreenController" })
+            Blanks(typeof(LiveEventModeController).GetField(screen, Fields).GetValue(controller), controller.gameObject, 0);
+        // The result panel's buttons: back to the lobby, or the same mode again.
+        GameScenes.Wire(controller.result, "lobbyBtn", controller.result.OnLobbyBtn);
+        GameScenes.Wire(controller.result, "replayBtn", controller.result.OnReplayBtn);
         // The fail screen turns off the campaign's results screen it is built on.
         var failScreen = controller.GetFailureScreenHandler();
-        ((GameObject)typeof(LiveEventFailScreenController).GetField("resultsBase", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(failScreen)).AddComponent<ResultsScreenHandler>();
+        var resultsBase = (GameObject)typeof(LiveEventFailScreenController).GetField("resultsBase", Fields).GetValue(failScreen);
+        resultsBase.SetActive(false);
+        resultsBase.AddComponent<ResultsScreenHandler>();
+    }
+
+    // Null scene references of a serialized class get blank objects (a game component's object starts inactive, as a panel does).
+    static void Blanks(object panel, GameObject owner, int depth)
+    {
+        foreach (FieldInfo f in panel.GetType().GetFields(Fields))
+        {
+            if (f.IsNotSerialized || f.GetValue(panel) != null) continue;
+            if (f.FieldType == typeof(GameObject)) f.SetValue(panel, Child(owner, f.Name, true));
+            else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+            {
+                bool engine = f.FieldType.Assembly == typeof(GameObject).Assembly;
+                f.SetValue(panel, Child(owner, f.Name, engine).AddComponent(f.FieldType));
+            }
+        }
+        foreach (FieldInfo f in panel.GetType().GetFields(Fields))
+            if (depth < 2 && f.FieldType.IsClass && f.FieldType.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)
+                && f.FieldType != typeof(string) && !f.FieldType.IsArray && !f.FieldType.IsGenericType && f.GetValue(panel) != null)
+                Blanks(f.GetValue(panel), owner, depth + 1);
+    }
+
+    static GameObject Child(GameObject owner, string name, bool active)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(owner.transform, false);
+        go.SetActive(active);
+        return go;
     }
 
     // The time and endless modes' horde objective: the horde waves' spawner on the objective, its waves from the scene data.
@@ -24,7 +57,7 @@ public static class LiveEventScene
         if (horde.GetComponent<Objective>() == null)
         {
             var objective = horde.AddComponent<HordeLiveEvent>();
-            typeof(Objective).GetField("objectiveGeneralData", BindingFlags.Instance | BindingFlags.NonPublic)
+            typeof(Objective).GetField("objectiveGeneralData", Fields)
                 .SetValue(objective, new ObjectiveGeneralData { ObjectiveName = "HORDE_START_DESCRIPTION", ObjectiveCompletedText = "MESSAGE_HORDE_END" });
             var spawner = horde.AddComponent<HordeEnemySpawner>();
             GameScenes.Fill(spawner);

@@ -1,4 +1,4 @@
-// The main menu's shop as the editor laid it out: the gems-for-keys tile, the coin doubler tile and the premium battle pass popup, each with its buy button.
+// The main menu's shop as the editor laid it out: the gem shop with its free chests, the gems-for-keys tile, the coin doubler tile and the premium battle pass popup, each with its buy button.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,6 +15,20 @@ public static class ShopScene
         scroll.content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
         scroll.content.SetParent(scroll.transform, false);
         gemShop.scrollHandler.gameObject.SetActive(true);
+
+        // The free chests sit in the gem shop; each is a button with its notification badge and opens into the shop's chest panel,
+        // whose card slots are made from the skill card prefab.
+        MenuStateManager menu = Object.FindObjectOfType<MenuStateManager>();
+        ChestOpeningPanelHandler chestPanel = gemShop.chestOpeningPanel;
+        chestPanel.SkillCardPrefab.AddComponent<SkillCardHandler>();
+        menu.FreeChestsHandler.transform.SetParent(gemShop.transform, false);
+        menu.FreeChestsHandler.gameObject.SetActive(true);
+        foreach (FreeChest chest in menu.FreeChestsHandler.FreeChests)
+        {
+            chest.ChestOpeningPanel = chestPanel;
+            chest.gameObject.AddComponent<Button>().onClick.AddListener(chest.OnClick);
+            GameScenes.Add("Notification", "FreeChestNotificationHandler").transform.SetParent(chest.transform, false);
+        }
 
         var keysTile = GameScenes.Add("KeysForGemsTile", "ShopKeysForGemsTileHandler").GetComponent<ShopKeysForGemsTileHandler>();
         keysTile.transform.SetParent(shopPanel, false);

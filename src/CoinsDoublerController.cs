@@ -20,6 +20,9 @@ public class CoinsDoublerController
         }
     }
 
+    // No caller names the remote keys for the feature switch and the multiplier (the tile only says
+    // the switch is on SWRVE), so these key names are assumed. SWRVE answers the defaults: the
+    // feature on, as the shop ships its doubler tiles, and x2, as the name "doubler" says.
     public bool IsFeatureEnabled()
     {
         return SWRVE.GetResourceAttribute("Features", "CoinsDoubler", true);

@@ -40,6 +40,30 @@ public class EconomyTests : GameTest
 
     static int[] Keys() => new[] { GameCurrency.KEYS_A, GameCurrency.KEYS_B, GameCurrency.KEYS_C }.Select(GameData.Instance.getKeys).ToArray();
 
+    // An ad network with every placement loaded, as the device's ad SDK reports them; an ad plays to its end at once.
+    class ReadyAdsPlayer : AdsPlayer
+    {
+        System.Action<AdsPos> onAdEnd;
+
+        protected override void InitAdsPlugin(System.Action<AdsPos> onAdsPlayEnd, System.Action<AdsPos> onAdsClicked = null)
+        {
+            onAdEnd = onAdsPlayEnd;
+            OnAllAdsLoaded();
+        }
+
+        public override void PlayAds(AdsPos pos) => onAdEnd(pos);
+    }
+
+    static void MakeAdsReady()
+    {
+        var ads = new GameObject("Ads");
+        ads.SetActive(false);
+        ads.AddComponent<AdsManager>().player = ads.AddComponent<ReadyAdsPlayer>();
+        ads.SetActive(true);
+    }
+
+    static int TotalTokens() => GameData.Instance.getSkills().SkillsDictionary.Keys.Sum(GameData.Instance.getTokenCount);
+
     [Fact]
     public void RealMoneyPurchaseEndsUnpaidAndGrantsNothing()
     {
@@ -229,5 +253,81 @@ public class EconomyTests : GameTest
         Assert.Equal(wallet, Wallet());
         // The pass's challenges stay off without the remote feature flag.
         Assert.False(BattlePassManager.Instance.IsEnabled());
+    }
+    [Fact]
+    public void AFreeChestOpensForAWatchedAdWithItsRewardsAndStartsItsSlotAnew()
+    {
+        StartWithShop();
+        MakeAdsReady();
+        MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
+        GameScenes.Frame();
+        FreeChest chest = MenuStateManager.Instance.FreeChestsHandler.FreeChests[0];
+        FreeChestData slot = GameData.Instance.GetFreeChests()[0];
+        int coins = GameData.Instance.getCoins(), tokens = TotalTokens();
+
+        GameScenes.Tap(chest.GetComponent<Button>());
+        RunUntil(() => chest.ChestOpeningPanel.gameObject.activeSelf, 60, "the chest opening");
+
+        Assert.Equal(coins + 15, GameData.Instance.getCoins());
+        Assert.Equal(tokens + 5, TotalTokens());
+        Assert.NotSame(slot, GameData.Instance.GetFreeChests()[0]);
+        Assert.True(GameData.Instance.GetFreeChests()[0].GetRemainingTime() > 0);
+    }
+    // Without an ad ready the free chest stays shut: nothing granted, its slot kept.
+    [Fact]
+    public void AFreeChestStaysShutWhenNoAdIsReady()
+    {
+        StartWithShop();
+        MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
+        GameScenes.Frame();
+        FreeChest chest = MenuStateManager.Instance.FreeChestsHandler.FreeChests[0];
+        FreeChestData slot = GameData.Instance.GetFreeChests()[0];
+        int coins = GameData.Instance.getCoins(), tokens = TotalTokens();
+
+        GameScenes.Tap(chest.GetComponent<Button>());
+        for (int i = 0; i < 10; i++) GameScenes.Frame();
+
+        Assert.False(chest.ChestOpeningPanel.gameObject.activeSelf);
+        Assert.Equal((coins, tokens), (GameData.Instance.getCoins(), TotalTokens()));
+        Assert.Same(slot, GameData.Instance.GetFreeChests()[0]);
+    }
+
+    // A chest's rewards are those of the last step whose player level is reached.
+    [Theory]
+    [InlineData(4, 15, 5)]
+    [InlineData(5, 30, 10)]
+    [InlineData(12, 60, 20)]
+    public void AChestsRewardsFollowThePlayersLevel(int level, int coins, int tokens)
+    {
+        StartToMainMenu();
+        GameData.Instance.setPlayerLevelDebug(level);
+        var chest = Resources.Load<TokenCurrencyChest>("Config/Chests/FreeChest");
+
+        Assert.Equal((coins, tokens), (chest.CoinsAmount, chest.TotalTokenAmount));
+    }
+    // A mission won while doubling pays its coins twice over.
+    [Fact]
+    public void AMissionWonWhileDoublingPaysItsCoinsTwice()
+    {
+        StartToMainMenu();
+        CoinsDoublerController.Instance.AddDoublingExtraTime(1800);
+        int coins = GameData.Instance.getCoins();
+        Assert.True(MissionScene.PlayFirstMission());
+        RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game" && Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true,
+            what: "the mission's objective");
+        RunUntil(() => Object.FindObjectsOfType<AIController>().Length == 3, what: "the objective's enemies");
+        foreach (AIController enemy in Object.FindObjectsOfType<AIController>())
+            enemy.GetComponent<HealthHandler>().getHit(Vector3.forward, 1000f, DamageType.TYPE_DEFAULT, LevelController.Instance.player);
+        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
+        RunUntil(() => results.gameObject.activeInHierarchy, what: "the results");
+        GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
+        RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
+
+        GameData data = GameData.Instance;
+        RunUntil(() => results.CoinsDoublerBoostBadgeRef.activeSelf && data.getCoins() != coins, 600, "the doubled coins");
+        int missionCoins = data.getSessionMandatoryObjectivesCoins() + data.getSessionOptionalObjectivesCoins() + data.getSessionEnemyCoins()
+            + data.getSessionPlayTutorialCoins() + data.getSessionBoxCoins();
+        Assert.True(missionCoins > 0);
+        Assert.Equal(coins + 2 * missionCoins, data.getCoins());
     }
 }

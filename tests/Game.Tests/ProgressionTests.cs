@@ -46,7 +46,7 @@ public class ProgressionTests : GameTest
 
     void Dump()
     {
-        foreach (var e in EngineLoop.Exceptions) output.WriteLine(e.ToString());
+        foreach (var e in EngineLoop.Exceptions) output.WriteLine(string.Join("\n", e.ToString().Split("\n").Take(4)));
         foreach (var m in Debug.Messages.Where(m => m.type != LogType.Log)) output.WriteLine(m.type + " " + m.message);
     }
 
@@ -134,10 +134,11 @@ public class ProgressionTests : GameTest
     }
 
     // The menu panel of the host's name, opened as its navigation button does.
-    static T OpenPanel<T>(string name) where T : Component
+    static T OpenPanel<T>(string name, Action before = null) where T : Component
     {
         StartToMainMenu();
         GameScenes.Frame();
+        before?.Invoke();
         var panel = Find<T>(name);
         MenuPanelsManager.inst.ChangeActivePanel(panel.GetComponent<MenuPanel>());
         GameScenes.Frame();
@@ -208,6 +209,120 @@ public class ProgressionTests : GameTest
         Dump();
         Assert.True(popup.gameObject.activeSelf);
         Assert.Equal(!completed, popup.playButton.interactable);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Xp from level 1: each level's cost from the xp table (3500, then 4000) is taken in turn, the rest carried; the preview agrees.
+    [Theory]
+    [InlineData(3499, 0, 1, 3499)]
+    [InlineData(3500, 0, 2, 0)]
+    [InlineData(3000, 1000, 2, 500)]
+    [InlineData(7499, 0, 2, 3999)]
+    [InlineData(7500, 0, 3, 0)]
+    public void XpRaisesTheLevelAtEachThresholdAndCarriesTheRest(int first, int second, int level, int rest)
+    {
+        StartToMainMenu();
+        Assert.Equal(level, Data.getPlayerLevelAfterAdd(first + second, 1, 0));
+        Assert.Equal(rest, Data.getPlayerRestXPAfterAdd(first + second, 1, 0));
+
+        Data.addXp(first);
+        Data.addXp(second);
+
+        Assert.Equal(level, Data.getPlayerLevel());
+        Assert.Equal(rest, Data.getPlayerXp());
+    }
+
+    // Two ranks reached at once: continue claims the first (coins) and shows the next (gems), the second continue claims it and closes.
+    [Fact]
+    public void TwoRanksReachedAreShownAndClaimedOneAfterTheOther()
+    {
+        StartToMainMenu();
+        GameScenes.Frame();
+        TutorialDone();
+        int gems = Data.getGems();
+        Data.addXp(Data.GetExperienceOnLevel(3));
+        var ranks = Find<RanksProgressionPanelHandler>("RanksPanel");
+        RankUpPanelHandler rankUp = ranks.RankUpPanelHandler;
+        MenuPanelsManager.inst.ChangeActivePanel(ranks.GetComponent<MenuPanel>());
+        RunUntil(() => rankUp.ContinueButton.activeSelf, 120, "the first rank-up");
+
+        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
+        Assert.True(rankUp.gameObject.activeSelf);
+        RunUntil(() => rankUp.ContinueButton.activeSelf, 120, "the second rank-up");
+        Assert.Equal("3", rankUp.ProfileLevelNumberTextRef.text);
+        Assert.Equal("20", rankUp.CurrencyAmountRef.text);
+        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
+
+        Assert.Equal(gems + 20, Data.getGems());
+        Assert.Equal(3, Data.getPlayerProgressionClaimedLevelNumber());
+        Assert.False(rankUp.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 13: the gear panel's upgrade button (the details of the selected gear) spends coins and cards, raises the level and gives the rarity's xp.
+    [Fact]
+    public void UpgradingGearOnItsDetailsSpendsCoinsAndCardsAndGivesXp()
+    {
+        var panel = OpenPanel<EquipmentPanelHandler>("GearPanel", () => { SetTokens("GRENADE", 3); SetCoins(150); });
+        Skill grenade = panel.DisplayedSkills.Single(s => s.Id == "GRENADE");
+        SelectSkill(panel, grenade);
+        SkillDetailsHandler details = panel.SkillDetailsHandler;
+        Assert.True(details.UpgradeButton.gameObject.activeSelf);
+        Assert.Equal("100", details.UpgradeCostText.text);
+
+        GameScenes.Tap(details.UpgradeButton.GetComponent<Button>());
+        for (int i = 0; i < 120; i++) GameScenes.Frame();
+
+        Assert.Equal(1, Data.getSkillLevel(grenade.Id));
+        Assert.Equal(50, Data.getCoins());
+        Assert.Equal(1, Data.getTokenCount(grenade.Id));
+        Assert.Equal(10, Data.getPlayerXp());
+        Assert.False(details.UpgradeButton.gameObject.activeSelf);
+        Dump();
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 15: the hunter points popup offers the current goal's reward once the points reach it; claiming grants it and moves to the next goal.
+    [Fact]
+    public void HunterPointsPastAGoalAreClaimedForItsRewardThenTheNextGoalShowsProgress()
+    {
+        StartToMainMenu();
+        GameScenes.Frame();
+        int coins = Data.getCoins();
+        Data.AddHunterPoints(150, "TEST");
+        var menu = MenuStateManager.Instance;
+
+        menu.ShowHunterPopup();
+        HunterPointsPopup popup = menu.HunterPointsPopup;
+        Assert.True(popup.gameObject.activeSelf);
+        var claimButton = (GameObject)typeof(HunterPointsPopup).GetField("rewardClaimButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+        Assert.True(claimButton.activeSelf);
+        GameScenes.Tap(claimButton.GetComponent<Button>());
+
+        Assert.Equal(coins + 300, Data.getCoins());
+        Assert.Equal(1, Data.GetCurrentHunterGoalIndex());
+        Assert.False(claimButton.activeSelf);
+        var progressText = (Text)typeof(HunterPointsPopup).GetField("rewardProgressText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+        Assert.Equal("150/300", progressText.text);
+        Dump();
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 12: the galaxy map shows the player's chapter with its planets; the current mission's planet opens the mission popup.
+    [Fact]
+    public void ChoosingThePlayersPlanetOnTheGalaxyMapShowsItsMission()
+    {
+        var map = OpenPanel<GalaxyMapPanel>("GalaxyMapPanel");
+        Dump();
+        var chapterMap = map.ChaptersScrollView.ChapterMapContainers[1].GetChild(0).GetComponent<ChapterMapUIHandler>();
+        PlanetUIHandler planet = chapterMap.GetPlanetHandler(1);
+        Assert.True(planet.gameObject.activeSelf);
+        Assert.Equal("1", planet.MissionNumberText.text);
+
+        planet.PlanetButtonPressed();
+
+        Assert.True(map.PlanetDetailsPopup.gameObject.activeSelf);
+        Assert.EndsWith(" 1", map.PlanetDetailsPopup.HeaderText.text);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -144,7 +144,7 @@ namespace UnityEngine
 
             protected override JsonContract CreateContract(Type objectType)
             {
-                if (IsLeaf(objectType) || IsCollection(objectType) || IsFramework(objectType))
+                if (IsLeaf(objectType) || IsCollection(objectType) || objectType.IsArray || IsFramework(objectType))
                     return base.CreateContract(objectType);
                 return CreateObjectContract(objectType);
             }

@@ -83,7 +83,9 @@ namespace UnityEngine
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
                 if (jsonFile == null) return null;
-                Type concrete = type.IsAbstract || type == typeof(ScriptableObject) ? ScriptType(jsonFile) : type;
+                // The asset's own class ("m_Script") when it is the requested one or a subclass of it, as a field of a base class type may hold.
+                Type script = ScriptType(jsonFile);
+                Type concrete = script != null && type.IsAssignableFrom(script) ? script : type.IsAbstract || type == typeof(ScriptableObject) ? script : type;
                 return concrete == null || !type.IsAssignableFrom(concrete) ? null
                     : new Asset(concrete, () => LoadScriptableObject(concrete, File.ReadAllText(jsonFile), name));
             }

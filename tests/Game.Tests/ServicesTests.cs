@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.SimpleAndroidNotifications;
+using CodeStage.AdvancedFPSCounter;
+using CodeStage.AntiCheat.Detectors;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Services around the game: anti-cheat reactions, local notifications, ads, social links, tutorials, debug tools, challenges.
+public class ServicesTests : GameTest
+{
+    public ServicesTests()
+    {
+        NotificationManager.Scheduled.Clear();
+    }
+
+    // Job 34: a detector in the first scene reports a cheat; HackAlert marks the player as a cheater.
+    [Fact]
+    public void ASpeedHackDetectionMarksThePlayerAsCheating()
+    {
+        StartToMainMenu();
+        Assert.False(GameData.Instance.GetInfoAboutIsCheatingPlayer());
+
+        Object.FindObjectOfType<SpeedHackDetector>().detectionEvent.Invoke();
+
+        Assert.True(GameData.Instance.GetInfoAboutIsCheatingPlayer());
+    }
+
+    // Job 30: entering the main menu schedules the absence reminders for the next days at 18:00, with their texts.
+    [Fact]
+    public void TheMainMenuSchedulesTheAbsenceNotifications()
+    {
+        StartToMainMenu();
+        RunUntil(() => NotificationManager.Scheduled.Count > 0, 10, "notifications scheduled");
+
+        NotificationParams oneDay = NotificationManager.Scheduled.Single(n => n.Id == (int)LocalPushNotificationIds.NOTIFY_ONEDAY_ABSENCE);
+        Assert.Equal(Tomorrow(18, 0), DateTime.Now + oneDay.Delay, TimeSpan.FromMinutes(1));
+        Assert.Equal(Localizer.text("NOTIFICATION_DAY_1"), oneDay.Message);
+        Assert.NotEqual("", oneDay.Message);
+        Assert.Equal("Zombie Blast Crew", oneDay.Title);
+    }
+
+    // Job 30 rules: a notification that would arrive between 23:00 and 07:59 is dropped; one id holds one notification, the latest.
+    [Theory]
+    [InlineData(7, 59, true)]
+    [InlineData(8, 0, false)]
+    [InlineData(22, 59, false)]
+    [InlineData(23, 0, true)]
+    public void ANotificationArrivingAtNightIsNotScheduled(int hour, int minute, bool night)
+    {
+        StartToMainMenu();
+
+        PushNotificationsManager.Instance.ScheduleLocalNotification(LocalPushNotificationIds.NOTIFY_TEST, Tomorrow(hour, minute) - DateTime.Now, "Zombie Blast Crew", "test");
+
+        Assert.Equal(!night, NotificationManager.Scheduled.Any(n => n.Id == (int)LocalPushNotificationIds.NOTIFY_TEST));
+    }
+
+    [Fact]
+    public void SchedulingAnIdAgainReplacesItsNotification()
+    {
+        StartToMainMenu();
+
+        PushNotificationsManager.Instance.ScheduleLocalNotification(LocalPushNotificationIds.NOTIFY_TEST, Tomorrow(12, 0) - DateTime.Now, "Zombie Blast Crew", "first");
+        PushNotificationsManager.Instance.ScheduleLocalNotification(LocalPushNotificationIds.NOTIFY_TEST, Tomorrow(14, 0) - DateTime.Now, "Zombie Blast Crew", "second");
+
+        NotificationParams test = NotificationManager.Scheduled.Single(n => n.Id == (int)LocalPushNotificationIds.NOTIFY_TEST);
+        Assert.Equal("second", test.Message);
+        Assert.Equal(Tomorrow(14, 0), DateTime.Now + test.Delay, TimeSpan.FromSeconds(2));
+    }
+
+    static DateTime Tomorrow(int hour, int minute) => DateTime.Today.AddDays(1).AddHours(hour).AddMinutes(minute);
+
+    // An ad network with every placement loaded, as the device's ad SDK reports them; an ad plays to its end at once.
+    class ReadyAdsPlayer : AdsPlayer
+    {
+        Action<AdsPos> onAdEnd;
+
+        protected override void InitAdsPlugin(Action<AdsPos> onAdsPlayEnd, Action<AdsPos> onAdsClicked = null)
+        {
+            onAdEnd = onAdsPlayEnd;
+            OnAllAdsLoaded();
+        }
+
+        public override void PlayAds(AdsPos pos) => onAdEnd(pos);
+    }
+
+    // Job 25: the tickets-for-an-ad tile of a live event: no ad ready gives nothing; a watched ad gives the stage's tickets.
+    [Fact]
+    public void TheTicketsForAnAdTileRewardsOnlyAWatchedAd()
+    {
+        StartToMainMenu();
+        GameData.Instance.SetSpecialEventCurrentStage(1);
+        int tickets = GameData.Instance.getSpecialEventTickets();
+        var tile = new GameObject("TicketsForAd").AddComponent<ShopTicketsForAdTileHandler>();
+        GameScenes.Frame();
+
+        tile.AdButtonClicked();
+        Assert.Equal(tickets, GameData.Instance.getSpecialEventTickets());
+        Assert.False(tile.DelayedButtonRef.interactable);
+
+        // The test's own ad network, every ad loaded, in place of the scene's.
+        var ads = new GameObject("Ads");
+        ads.SetActive(false);
+        ads.AddComponent<AdsManager>().player = ads.AddComponent<ReadyAdsPlayer>();
+        ads.SetActive(true);
+        RunUntil(() => tile.DelayedButtonRef.interactable, 120, "the ad button offered");
+        tile.AdButtonClicked();
+
+        Assert.Equal(tickets + 1, GameData.Instance.getSpecialEventTickets());
+        Assert.False(tile.DelayedButtonRef.interactable);
+    }
+
+    // Job 31: the menu's rate-us popup (which the menu's own check never asks for in this build) sends the player to the store page, and is not shown again.
+    [Fact]
+    public void RatingTheGameOpensTheStorePageAndClosesThePopupForGood()
+    {
+        StartToMainMenu();
+        GameObject popup = MenuStateManager.Instance.RateUsPopup;
+        popup.SetActive(true);
+
+        popup.GetComponent<RateUsPopupHandler>().RateUsButtonClicked();
+
+        Assert.Equal(GameData.GetStoreGameURL(), Application.lastOpenedURL);
+        Assert.False(popup.activeSelf);
+        Assert.True(GameData.Instance.SawRateUsPopup);
+    }
+
+    // Job 31 rule: the support site gets the device and game in its query, the device model escaped.
+    [Fact]
+    public void TheSupportSiteIsOpenedWithTheDeviceInItsQuery()
+    {
+        var support = new GameObject("Support").AddComponent<DrasaTix.VGCustomerSupport.VGCustomerSupport>();
+        support.Initialize("https://support.example/help");
+
+        support.OpenSupportSite();
+
+        Assert.Equal("https://support.example/help?appid=&aid=&did=&sid=&dm=" + WWW.EscapeURL(SystemInfo.deviceModel.Trim()) + "&osn=android&osv="
+            + SystemInfo.operatingSystem + "&storeid=1&gv=" + Application.version, Application.lastOpenedURL);
+    }
+
+    // Job 27: the lobby's tutorial mode lists the device's key-mapping guides; this device offers none, so no guide can start.
+    [Fact]
+    public void TheKeyMappingTutorialOffersNoGuideWhenTheDeviceHasNone()
+    {
+        StartToMainMenu();
+        var lobby = Object.FindObjectOfType<ModePanel>();
+        lobby.tutorial.tutorialBtns = new[] { 1, 2, 3 }.Select(i => new GameObject("Guide" + i).AddComponent<Button>()).ToArray();
+
+        GameScenes.Tap(lobby.blocks[0].selectBtn);
+
+        Assert.True(lobby.tutorial.gameObject.activeSelf);
+        Assert.Empty(ObvaTixGameConfigs.tutorials);
+        Assert.All(lobby.tutorial.tutorialBtns, b => Assert.False(b.gameObject.activeSelf));
+        Assert.Equal(ObvaTixTutorialType.Close, ObvaTixGameConfigs.tutorial);
+    }
+
+    // Job 27: the chest screen's tutorial dims the menu and raises the continue button; tapping continue ends it and lifts the dimming.
+    [Fact]
+    public void TheChestTutorialEndsWhenContinueIsTapped()
+    {
+        StartToMainMenu();
+        var tutorial = new GameObject("ChestScreenTutorial").AddComponent<TutorialChestOpening>();
+        tutorial.ContinueButton = new GameObject("Continue").AddComponent<Button>().gameObject;
+        GameScenes.Frame();
+        GameObject fade = TutorialManager.Instance.BackgroundFade.gameObject;
+        Assert.True(fade.activeSelf);
+        Assert.NotNull(tutorial.ContinueButton.GetComponent<Canvas>());
+
+        GameScenes.Tap(tutorial.ContinueButton.GetComponent<Button>());
+
+        Assert.False(fade.activeSelf);
+    }
+
+    // Job 33: the debug tools: the debug canvas's coin button, and the FPS counter measuring unseen until it is shown.
+    [Fact]
+    public void TheDebugCanvasGivesCoinsAndTheFpsCounterShowsOnRequest()
+    {
+        StartToMainMenu();
+        int coins = GameData.Instance.getCoins();
+        new GameObject("DebugCanvas").AddComponent<DebugCanvasHandler>().addCoins(500);
+        Assert.Equal(coins + 500, GameData.Instance.getCoins());
+
+        var fps = new GameObject("FPS").AddComponent<AFPSCounterContainer>();
+        GameScenes.Frame();
+        GameScenes.Frame();
+        Assert.Equal(OperationMode.Background, AFPSCounter.Instance.OperationMode);
+        fps.toggleAFPSCounterVisibility();
+        Assert.Equal(OperationMode.Normal, AFPSCounter.Instance.OperationMode);
+        Assert.True(AFPSCounter.Instance.fpsCounter.Render);
+    }
+
+    // Job 33 rule: a console switch's argument: none flips it, a number above zero sets it, anything else clears it.
+    [Theory]
+    [InlineData("", false, true)]
+    [InlineData("", true, false)]
+    [InlineData("1", false, true)]
+    [InlineData("0", true, false)]
+    [InlineData("on", true, false)]
+    public void AConsoleSwitchReadsItsArgument(string args, bool before, bool after)
+    {
+        bool flag = before;
+        ConsoleManager.getBoolFromArgs(args, ref flag);
+        Assert.Equal(after, flag);
+    }
+
+    // The battle pass season of the scene data, started afresh (its remote switch is off in this build, so nothing starts it).
+    static BattlePassManager FreshSeason()
+    {
+        BattlePassManager pass = BattlePassManager.Instance;
+        pass.SetInitialValues(true);
+        return pass;
+    }
+
+    static List<BattlePassChallengeParameters> LevelType(string type) =>
+        new List<BattlePassChallengeParameters> { new BattlePassChallengeParameters { ParamName = "LEVEL_TYPE", ParamValue = type } };
+
+    // Job 21: kills complete the first challenge; its row offers the reward, and claiming it pays the coins and marks it claimed.
+    [Fact]
+    public void AChallengeCompletedByKillsIsClaimedFromTheChallengesPanel()
+    {
+        StartToMainMenu();
+        BattlePassManager pass = FreshSeason();
+        pass.AddLevelValue(EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES, 12);
+        int coins = GameData.Instance.getCoins();
+
+        // The panel as the menu holds it (the menu shows no challenges while the switch is off).
+        var panel = new GameObject("ChallengesPanel").AddComponent<ChallengesPanelHandler>();
+        ChallengeContainerHandler first = panel.ContentRef.GetComponentsInChildren<ChallengeContainerHandler>(true)[0];
+        Assert.Equal("10/10", first.ChallengeProgressTextRef.text);
+        Assert.True(first.RewardStandardButton.activeSelf);
+        Assert.Equal("FINISH 3 MISSION WITHOUT GETTING ANY DAMAGE", panel.CurrentChallengeTextRef.text);
+
+        ChallengeRewardClaimPanelHandler claim = panel.ChallengeRewardClaimPanelHandlerRef;
+        claim.Skills3DPrefab.AddComponent<Skills3DPreview>();
+        claim.SoftCurrency3dObjects = new[] { new GameObject("Coins3D") };
+        claim.SoftCurrencyLevels = new[] { 0 };
+        first.ClaimStandardReward();
+        RunUntil(() => claim.ContinueButton.activeSelf, 120, "the reward shown");
+        claim.GiveRewardToPlayer();
+
+        Assert.Equal(coins + 100, GameData.Instance.getCoins());
+        Assert.True(pass.GetChallengeData(0).IsClaimed);
+        Assert.False(claim.gameObject.activeSelf);
+    }
+
+    // Job 21 rules: progress counts only on the current challenge, of its type and with its parameters; a reward is claimed only once completed.
+    [Fact]
+    public void ChallengeProgressCountsOnlyOnTheCurrentMatchingChallenge()
+    {
+        StartToMainMenu();
+        BattlePassManager pass = FreshSeason();
+
+        Assert.False(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_FINISH_MISSION_WITHOUT_GETTING_HIT, 1, LevelType("MISSION")));
+        Assert.True(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES, 4));
+        pass.ClaimReward(0, false);
+        Assert.False(pass.GetChallengeData(0).IsClaimed);
+        Assert.Equal(0, pass.GetCurrentSlotIndex());
+
+        pass.AddLevelValue(EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES, 6);
+        Assert.True(pass.GetChallengeData(0).IsCompleted);
+        Assert.Equal(1, pass.GetCurrentSlotIndex());
+        Assert.False(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES, 5));
+        Assert.False(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_FINISH_MISSION_WITHOUT_GETTING_HIT, 1, LevelType("EVENT")));
+        Assert.True(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_FINISH_MISSION_WITHOUT_GETTING_HIT, 1, LevelType("MISSION")));
+        Assert.Equal(1, pass.GetChallengeData(1).CurrentValue);
+    }
+}
