@@ -47,7 +47,8 @@ public static class GameScenes
                 antiCheat.GetComponent<CodeStage.AntiCheat.Detectors.SpeedHackDetector>().StartDetection(hackAlert.SpeedHackDetected);
                 antiCheat.GetComponent<CodeStage.AntiCheat.Detectors.TimeCheatingDetector>().StartDetection(hackAlert.TimeHackDetected);
                 antiCheat.GetComponent<CodeStage.AntiCheat.Detectors.ObscuredCheatingDetector>().StartDetection(hackAlert.ObscuredHackDetected);
-                Add("LoadingPanel", "LoadingPanel");
+                // The loading overlay stays across scene loads: it hides itself once the scene it loads is up.
+                UnityEngine.Object.DontDestroyOnLoad(Add("LoadingPanel", "LoadingPanel"));
                 var splash = (Spalsh)Add("Splash", "Spalsh").GetComponent("Spalsh");
                 Wire(splash, "btn", splash.OnClick);
                 Add("EventSystem", "UnityEngine.EventSystems.EventSystem, Stubs");
@@ -320,6 +321,8 @@ public static class GameScenes
                 LiveEventScene.Build(liveEventMode);
                 MapScene.BuildPrefabs();
                 MissionScene.Build();
+                // The ghost players' controller: ghosts land where a level's ghost beacon drops.
+                Add("GhostController", "GhostController");
                 liveEventMode.MapGenerator = UnityEngine.Object.FindObjectOfType<MapGenerator>();
                 Add("EventSystem", "UnityEngine.EventSystems.EventSystem, Stubs");
                 break;

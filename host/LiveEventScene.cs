@@ -64,5 +64,10 @@ public static class LiveEventScene
             MissionScene.Set(spawner, "objective", objective);
             MissionScene.Set(objective, "hordeEnemySpawner", spawner);
         }
+        // The quick mode's challenge rush objective.
+        GameObject rush = Resources.Load<GameObject>("Prefabs/Objectives/ChallengeRushLiveEvent");
+        if (rush.GetComponent<Objective>() == null)
+            typeof(Objective).GetField("objectiveGeneralData", Fields).SetValue(rush.AddComponent<ChallengeRushLiveEvent>(),
+                new ObjectiveGeneralData { ObjectiveName = "CHALLENGE_RUSH_START_DESCRIPTION", ObjectiveCompletedText = "OBJECTIVE_COMPLETED" });
     }
 }

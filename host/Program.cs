@@ -14,6 +14,7 @@ public static class Program
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--scene" && i + 1 < args.Length) target = args[++i];
+            else if (args[i] == "--mission") target = "Game";
             else if (args[i] == "--trace") Debug.WriteStackTraces = true;
             else if (int.TryParse(args[i], out int n)) frames = n;
         }
@@ -27,6 +28,9 @@ public static class Program
         var splashImage = splash.GetComponentInChildren<Image>();
         GameScenes.RunUntil(() => splashImage.raycastTarget, frames);
         GameScenes.Tap(splashImage.GetComponent<Button>());
+        // --mission: from the main menu, the mission popup's play button starts the campaign's first mission.
+        if (target == "Game" && GameScenes.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", frames))
+            MissionScene.PlayFirstMission();
         // Runs the frames asked for, or stops a second after the asked scene is running.
         for (int i = 0; i < frames; i++)
         {

@@ -27,7 +27,11 @@ public static class ShopScene
         {
             chest.ChestOpeningPanel = chestPanel;
             chest.gameObject.AddComponent<Button>().onClick.AddListener(chest.OnClick);
-            GameScenes.Add("Notification", "FreeChestNotificationHandler").transform.SetParent(chest.transform, false);
+            var badge = new GameObject("Notification");
+            badge.SetActive(false);
+            badge.AddComponent<FreeChestNotificationHandler>();
+            badge.transform.SetParent(chest.transform, false);
+            badge.SetActive(true);
         }
 
         var keysTile = GameScenes.Add("KeysForGemsTile", "ShopKeysForGemsTileHandler").GetComponent<ShopKeysForGemsTileHandler>();

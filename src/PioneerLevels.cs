@@ -9,8 +9,8 @@ public class PioneerLevels : ScriptableObject
     private Dictionary<Skill, int> skillsRequiredRanks;
 
     /// <summary>
-    /// Every skill given as a rank reward maps to -1, so the non-overridden lookup returns -1 for
-    /// rewarded skills and 0 for any other skill.
+    /// Every skill given as a rank reward maps to that rank's number, so the non-overridden lookup
+    /// returns the rank rewarding a skill and 0 for any other skill.
     /// </summary>
     public void OnEnable()
     {
@@ -22,7 +22,7 @@ public class PioneerLevels : ScriptableObject
             {
                 var skillReward = Levels[i].Reward as PlayerRewardSkill;
                 // Add throws if two ranks reward the same skill.
-                skillsRequiredRanks.Add(skillReward.Skill, -1);
+                skillsRequiredRanks.Add(skillReward.Skill, i + 1);
             }
         }
     }

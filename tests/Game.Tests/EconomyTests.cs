@@ -305,29 +305,4 @@ public class EconomyTests : GameTest
 
         Assert.Equal((coins, tokens), (chest.CoinsAmount, chest.TotalTokenAmount));
     }
-    // A mission won while doubling pays its coins twice over.
-    [Fact]
-    public void AMissionWonWhileDoublingPaysItsCoinsTwice()
-    {
-        StartToMainMenu();
-        CoinsDoublerController.Instance.AddDoublingExtraTime(1800);
-        int coins = GameData.Instance.getCoins();
-        Assert.True(MissionScene.PlayFirstMission());
-        RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game" && Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true,
-            what: "the mission's objective");
-        RunUntil(() => Object.FindObjectsOfType<AIController>().Length == 3, what: "the objective's enemies");
-        foreach (AIController enemy in Object.FindObjectsOfType<AIController>())
-            enemy.GetComponent<HealthHandler>().getHit(Vector3.forward, 1000f, DamageType.TYPE_DEFAULT, LevelController.Instance.player);
-        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
-        RunUntil(() => results.gameObject.activeInHierarchy, what: "the results");
-        GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
-        RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
-
-        GameData data = GameData.Instance;
-        RunUntil(() => results.CoinsDoublerBoostBadgeRef.activeSelf && data.getCoins() != coins, 600, "the doubled coins");
-        int missionCoins = data.getSessionMandatoryObjectivesCoins() + data.getSessionOptionalObjectivesCoins() + data.getSessionEnemyCoins()
-            + data.getSessionPlayTutorialCoins() + data.getSessionBoxCoins();
-        Assert.True(missionCoins > 0);
-        Assert.Equal(coins + 2 * missionCoins, data.getCoins());
-    }
 }

@@ -4,62 +4,120 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
-// Progression and economy: the campaign map, upgrades with coins and cards, gear and characters, xp and ranks.
+// Progression: the campaign map and mission details, upgrades with coins and cards, gear and characters, xp, ranks and their rewards.
 public class ProgressionTests : GameTest
 {
-    readonly ITestOutputHelper output;
-    public ProgressionTests(ITestOutputHelper output)
+    public ProgressionTests()
     {
-        this.output = output;
         // A new player process: SocialManager's once-per-process flag starts unset, so this run's SocialManager stays (a level-up calls it).
         typeof(SocialManager).GetField("created", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
     }
 
     static GameData Data => GameData.Instance;
 
-    // The main menu reached and started, with the tab bar's panel opened by its button's handler (a tap would also step the first-run tutorial).
-    static T OpenTab<T>(int tab) where T : Component
+    // The main menu reached and started; `before` arranges the profile, then the menu panel of the host's name opens as its navigation button does.
+    static T OpenPanel<T>(string name, Action before = null) where T : Component
     {
         StartToMainMenu();
         GameScenes.Frame();
+        before?.Invoke();
+        var panel = Find<T>(name);
+        MenuPanelsManager.inst.ChangeActivePanel(panel.GetComponent<MenuPanel>());
+        GameScenes.Frame();
+        return panel;
+    }
+
+    // The same for a tab of the bottom bar, opened by its button's handler (a tap would also step the first-run tutorial).
+    static T OpenTab<T>(int tab, Action before = null) where T : Component
+    {
+        StartToMainMenu();
+        GameScenes.Frame();
+        before?.Invoke();
         var tabs = UnityEngine.Object.FindObjectOfType<BottomNaviBar>();
         new Action[] { tabs.OnPlayBtn, tabs.OnWeaponBtn, tabs.OnSkillBtn, tabs.OnShopBtn }[tab]();
         GameScenes.Frame();
         return tabs.panels[tab].GetComponent<T>();
     }
 
+    // The scene's object of the host's name (also inactive).
+    static T Find<T>(string name) where T : Component => Resources.FindObjectsOfTypeAll<T>().Single(c => c.name == name);
+
+    static object Field(object owner, string name) => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+
     static void SetCoins(int coins) => Data.addCoins(coins - Data.getCoins(), "TEST");
 
     static void SetTokens(string skillId, int cards) => Data.addTokens(skillId, cards - Data.getTokenCount(skillId));
 
-    // A player past the first-run tutorial.
+    // A player past the first-run tutorial (rank-ups show only then).
     static void TutorialDone()
     {
         Data.tutorialFirstGameplayCompleted = Data.tutorialMedkitGameplayCompleted = Data.tutorialAbilityUpgradeCompleted = true;
         Data.tutorialGearUpgradeCompleted = Data.tutorialDailyRewardsCompleted = true;
     }
 
-    // The scene's object of the host's name (also inactive).
-    static T Find<T>(string name) where T : Component => Resources.FindObjectsOfTypeAll<T>().Single(c => c.name == name);
+    static void SelectSkill(SkillsPanelHandler panel, string skillId) =>
+        panel.GetSkillButton(panel.DisplayedSkills.Single(s => s.Id == skillId)).GetComponent<SkillButtonHandler>().Select();
 
-    void Dump()
+    // The ranks panel opened after xp reached a rank; its rank-up panel once it offers the next rank's reward.
+    static RankUpPanelHandler OpenRankUp(Func<GameData, int> xp, int claimedRank = 1)
     {
-        foreach (var e in EngineLoop.Exceptions) output.WriteLine(string.Join("\n", e.ToString().Split("\n").Take(4)));
-        foreach (var m in Debug.Messages.Where(m => m.type != LogType.Log)) output.WriteLine(m.type + " " + m.message);
+        var ranks = OpenPanel<RanksProgressionPanelHandler>("RanksPanel", () =>
+        {
+            TutorialDone();
+            Data.setPlayerProgressionClaimedLevelNumber(claimedRank);
+            Data.addXp(xp(Data));
+        });
+        RankUpPanelHandler rankUp = ranks.RankUpPanelHandler;
+        RunUntil(() => rankUp.ContinueButton.activeSelf, 120, "the rank-up reward");
+        return rankUp;
+    }
+
+    // Job 12: the galaxy map shows the player's chapter with its planets; the current mission's planet opens the mission popup.
+    [Fact]
+    public void ChoosingThePlayersPlanetOnTheGalaxyMapShowsItsMission()
+    {
+        var map = OpenPanel<GalaxyMapPanel>("GalaxyMapPanel");
+        var chapterMap = map.ChaptersScrollView.ChapterMapContainers[1].GetChild(0).GetComponent<ChapterMapUIHandler>();
+        PlanetUIHandler planet = chapterMap.GetPlanetHandler(1);
+        Assert.True(planet.gameObject.activeSelf);
+        Assert.Equal("1", planet.MissionNumberText.text);
+
+        planet.PlanetButtonPressed();
+
+        Assert.True(map.PlanetDetailsPopup.gameObject.activeSelf);
+        Assert.EndsWith(" 1", map.PlanetDetailsPopup.HeaderText.text);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 12: the city map shows the current chapter's tiles; a mission tile's tap opens its details popup,
+    // playable next to the start tile until the mission is completed.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TappingAMissionTileShowsItsDetailsAndWhetherItCanBePlayed(bool completed)
+    {
+        OpenPanel<CityMapPanel>("CityMapPanel", () =>
+        {
+            if (completed) Data.SetLevelAsCompleted(Data.getCampaign().Chapters[0].tileArray[1, 0].mission);
+        });
+
+        Resources.FindObjectsOfTypeAll<CityTileView>().Single(t => t.name == "Tile_1_0").OnSelected();
+
+        var popup = Resources.FindObjectsOfTypeAll<MissionDetailsPopup>().Single();
+        Assert.True(popup.gameObject.activeSelf);
+        Assert.Equal(!completed, popup.playButton.interactable);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     // Job 13: the weapons tab's upgrade button spends the rarity table's coins and cards and raises the level.
     [Fact]
     public void UpgradingAWeaponSpendsCoinsAndCardsAndRaisesItsLevel()
     {
-        var panel = OpenTab<WeaponPanel>(1);
-        Dump();
-        string rifle = panel.weapons[0].Id;
-        SetTokens(rifle, 5);
-        SetCoins(1000);
-        panel.Init();
+        const string rifle = "CHARACTER_ASSAULT_RIFLE";
+        var panel = OpenTab<WeaponPanel>(1, () => { SetTokens(rifle, 5); SetCoins(1000); });
+        Assert.Equal(rifle, panel.weapons[0].Id);
+        Assert.Equal("100", panel.upgradePrice.text);
 
         GameScenes.Tap(panel.upgradeBtn);
 
@@ -77,10 +135,8 @@ public class ProgressionTests : GameTest
     [InlineData(2, 99, "金币不足")]
     public void AnUpgradeShortOfCardsOrCoinsIsRefused(int cards, int coins, string tip)
     {
-        var panel = OpenTab<SkillPanel>(2);
-        string grenade = panel.skills[0].Id;
-        SetTokens(grenade, cards);
-        SetCoins(coins);
+        const string grenade = "GRENADE";
+        var panel = OpenTab<SkillPanel>(2, () => { SetTokens(grenade, cards); SetCoins(coins); });
 
         GameScenes.Tap(panel.upgradeBtn);
 
@@ -89,6 +145,27 @@ public class ProgressionTests : GameTest
         Assert.Equal(coins, Data.getCoins());
         Assert.Equal(tip, panel.notEnoughTip.text);
         Assert.True(panel.notEnoughTip.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 13: the gear panel's upgrade button (the selected gear's details) spends coins and cards, raises the level and gives the rarity's xp.
+    [Fact]
+    public void UpgradingGearOnItsDetailsSpendsCoinsAndCardsAndGivesXp()
+    {
+        var panel = OpenPanel<EquipmentPanelHandler>("GearPanel", () => { SetTokens("GRENADE", 3); SetCoins(150); });
+        SelectSkill(panel, "GRENADE");
+        SkillDetailsHandler details = panel.SkillDetailsHandler;
+        Assert.True(details.UpgradeButton.gameObject.activeSelf);
+        Assert.Equal("100", details.UpgradeCostText.text);
+
+        GameScenes.Tap(details.UpgradeButton.GetComponent<Button>());
+        for (int i = 0; i < 120; i++) GameScenes.Frame();
+
+        Assert.Equal(1, Data.getSkillLevel("GRENADE"));
+        Assert.Equal(50, Data.getCoins());
+        Assert.Equal(1, Data.getTokenCount("GRENADE"));
+        Assert.Equal(10, Data.getPlayerXp());
+        Assert.False(details.UpgradeButton.gameObject.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -108,62 +185,21 @@ public class ProgressionTests : GameTest
         Assert.Equal(0, new RaritySpecs().getPriceAtLevel(level));
     }
 
-    // Job 15: xp past a rank; the ranks panel opens the rank-up panel with the rank's reward, and continue grants and claims it.
-    [Fact]
-    public void XpPastARankShowsTheRankUpRewardAndContinueGrantsIt()
-    {
-        StartToMainMenu();
-        GameScenes.Frame();
-        TutorialDone();
-        int coins = Data.getCoins();
-        Data.addXp(Data.GetExperienceToLevel(2) + 100);
-        var ranks = Find<RanksProgressionPanelHandler>("RanksPanel");
-        RankUpPanelHandler rankUp = ranks.RankUpPanelHandler;
-
-        MenuPanelsManager.inst.ChangeActivePanel(ranks.GetComponent<MenuPanel>());
-        RunUntil(() => rankUp.ContinueButton.activeSelf, 120, "the rank-up reward");
-        Dump();
-
-        Assert.Equal("2", rankUp.ProfileLevelNumberTextRef.text);
-        Assert.Equal("500", rankUp.CurrencyAmountRef.text);
-        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
-        Assert.Equal(coins + 500, Data.getCoins());
-        Assert.Equal(2, Data.getPlayerProgressionClaimedLevelNumber());
-        Assert.False(rankUp.gameObject.activeSelf);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    // The menu panel of the host's name, opened as its navigation button does.
-    static T OpenPanel<T>(string name, Action before = null) where T : Component
-    {
-        StartToMainMenu();
-        GameScenes.Frame();
-        before?.Invoke();
-        var panel = Find<T>(name);
-        MenuPanelsManager.inst.ChangeActivePanel(panel.GetComponent<MenuPanel>());
-        GameScenes.Frame();
-        return panel;
-    }
-
-    static void SelectSkill(SkillsPanelHandler panel, Skill skill) => panel.GetSkillButton(skill).GetComponent<SkillButtonHandler>().Select();
-
     // Job 14: the gear panel's equip button opens the slot popup for the selected gear; a slot's button equips it there.
     [Fact]
     public void EquippingGearPutsItIntoTheChosenSlot()
     {
         var panel = OpenPanel<EquipmentPanelHandler>("GearPanel");
-        Skill decoy = panel.DisplayedSkills.Single(s => s.Id == "DECOY");
-        SelectSkill(panel, decoy);
+        SelectSkill(panel, "DECOY");
 
         GameScenes.Tap(panel.EquipButton.GetComponent<Button>());
         PopupSelectEquipSlot popup = panel.PopupSelectEquipSlot;
         Assert.True(popup.gameObject.activeSelf);
-        Assert.Equal(decoy.GetName(), popup.GearTitle.text);
+        Assert.Equal(Data.getSkills().Decoy.GetName(), popup.GearTitle.text);
         GameScenes.Tap(popup.EquipSlotButtons[1].GetComponent<Button>());
 
         Assert.Equal(1, Data.isSkillActive(EquipmentIds.DECOY));
         Assert.False(popup.gameObject.activeSelf);
-        Dump();
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -172,8 +208,7 @@ public class ProgressionTests : GameTest
     public void ChoosingACharacterSelectsAndSavesIt()
     {
         var panel = OpenPanel<CharactersPanelHandler>("CharactersPanel");
-        Skill launcher = panel.DisplayedSkills.Single(s => s.Id == "CHARACTER_GRENADE_LAUNCHER");
-        SelectSkill(panel, launcher);
+        SelectSkill(panel, "CHARACTER_GRENADE_LAUNCHER");
         Assert.True(panel.EquipButton.gameObject.activeSelf);
         string saved = PlayerPrefs.GetString("profile");
 
@@ -184,31 +219,61 @@ public class ProgressionTests : GameTest
         Assert.True(panel.EqippedIndicator.gameObject.activeSelf);
         Assert.False(panel.EquipButton.gameObject.activeSelf);
         Assert.NotEqual(saved, PlayerPrefs.GetString("profile"));
-        Dump();
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 12: the campaign map shows the current chapter's tiles; tapping a mission's tile opens its details popup,
-    // playable next to the start tile until the mission is completed.
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void TappingAMissionTileShowsItsDetailsAndWhetherItCanBePlayed(bool completed)
+    // Job 15: xp past a rank; the ranks panel opens the rank-up panel with the rank's reward, and continue grants and claims it.
+    [Fact]
+    public void XpPastARankShowsTheRankUpRewardAndContinueGrantsIt()
     {
-        StartToMainMenu();
-        GameScenes.Frame();
-        Mission mission = Data.getCampaign().Chapters[0].tileArray[1, 0].mission;
-        if (completed) Data.SetLevelAsCompleted(mission);
-        var map = Find<CityMapPanel>("CityMapPanel");
+        RankUpPanelHandler rankUp = OpenRankUp(gd => gd.GetExperienceToLevel(2) + 100);
+        int coins = Data.getCoins();
 
-        MenuPanelsManager.inst.ChangeActivePanel(map.GetComponent<MenuPanel>());
-        GameScenes.Frame();
-        Resources.FindObjectsOfTypeAll<CityTileView>().Single(t => t.name == "Tile_1_0").OnSelected();
+        Assert.Equal("2", rankUp.ProfileLevelNumberTextRef.text);
+        Assert.Equal("500", rankUp.CurrencyAmountRef.text);
+        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
 
-        var popup = Resources.FindObjectsOfTypeAll<MissionDetailsPopup>().Single();
-        Dump();
-        Assert.True(popup.gameObject.activeSelf);
-        Assert.Equal(!completed, popup.playButton.interactable);
+        Assert.Equal(coins + 500, Data.getCoins());
+        Assert.Equal(2, Data.getPlayerProgressionClaimedLevelNumber());
+        Assert.False(rankUp.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Two ranks reached at once: continue claims the first (coins) and shows the next (gems), the second continue claims it and closes.
+    [Fact]
+    public void TwoRanksReachedAreShownAndClaimedOneAfterTheOther()
+    {
+        RankUpPanelHandler rankUp = OpenRankUp(gd => gd.GetExperienceOnLevel(3));
+        int gems = Data.getGems();
+
+        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
+        Assert.True(rankUp.gameObject.activeSelf);
+        RunUntil(() => rankUp.ContinueButton.activeSelf, 120, "the second rank-up");
+        Assert.Equal("3", rankUp.ProfileLevelNumberTextRef.text);
+        Assert.Equal("20", rankUp.CurrencyAmountRef.text);
+        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
+
+        Assert.Equal(gems + 20, Data.getGems());
+        Assert.Equal(3, Data.getPlayerProgressionClaimedLevelNumber());
+        Assert.False(rankUp.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 15: a skill a rank rewards (the shotgun character, rank 4) stays locked below that rank; its rank-up shows it and continue unlocks it.
+    [Fact]
+    public void ASkillARankRewardsIsLockedUntilThatRankIsClaimed()
+    {
+        RankUpPanelHandler rankUp = OpenRankUp(gd => gd.GetExperienceOnLevel(4), claimedRank: 3);
+        Skill shotgun = Data.getSkills().CharacterShotgun;
+        Assert.Equal(4, shotgun.GetRequiredRankNumber());
+        Assert.True(shotgun.IsLocked());
+
+        Assert.Equal("4", rankUp.ProfileLevelNumberTextRef.text);
+        Assert.Equal(shotgun.GetName(), rankUp.RewardHeaderTextRef.text);
+        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
+
+        Assert.False(shotgun.IsLocked());
+        Assert.Contains(shotgun.Id, Data.GetBoughtSkillsIds());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -232,56 +297,6 @@ public class ProgressionTests : GameTest
         Assert.Equal(rest, Data.getPlayerXp());
     }
 
-    // Two ranks reached at once: continue claims the first (coins) and shows the next (gems), the second continue claims it and closes.
-    [Fact]
-    public void TwoRanksReachedAreShownAndClaimedOneAfterTheOther()
-    {
-        StartToMainMenu();
-        GameScenes.Frame();
-        TutorialDone();
-        int gems = Data.getGems();
-        Data.addXp(Data.GetExperienceOnLevel(3));
-        var ranks = Find<RanksProgressionPanelHandler>("RanksPanel");
-        RankUpPanelHandler rankUp = ranks.RankUpPanelHandler;
-        MenuPanelsManager.inst.ChangeActivePanel(ranks.GetComponent<MenuPanel>());
-        RunUntil(() => rankUp.ContinueButton.activeSelf, 120, "the first rank-up");
-
-        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
-        Assert.True(rankUp.gameObject.activeSelf);
-        RunUntil(() => rankUp.ContinueButton.activeSelf, 120, "the second rank-up");
-        Assert.Equal("3", rankUp.ProfileLevelNumberTextRef.text);
-        Assert.Equal("20", rankUp.CurrencyAmountRef.text);
-        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
-
-        Assert.Equal(gems + 20, Data.getGems());
-        Assert.Equal(3, Data.getPlayerProgressionClaimedLevelNumber());
-        Assert.False(rankUp.gameObject.activeSelf);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    // Job 13: the gear panel's upgrade button (the details of the selected gear) spends coins and cards, raises the level and gives the rarity's xp.
-    [Fact]
-    public void UpgradingGearOnItsDetailsSpendsCoinsAndCardsAndGivesXp()
-    {
-        var panel = OpenPanel<EquipmentPanelHandler>("GearPanel", () => { SetTokens("GRENADE", 3); SetCoins(150); });
-        Skill grenade = panel.DisplayedSkills.Single(s => s.Id == "GRENADE");
-        SelectSkill(panel, grenade);
-        SkillDetailsHandler details = panel.SkillDetailsHandler;
-        Assert.True(details.UpgradeButton.gameObject.activeSelf);
-        Assert.Equal("100", details.UpgradeCostText.text);
-
-        GameScenes.Tap(details.UpgradeButton.GetComponent<Button>());
-        for (int i = 0; i < 120; i++) GameScenes.Frame();
-
-        Assert.Equal(1, Data.getSkillLevel(grenade.Id));
-        Assert.Equal(50, Data.getCoins());
-        Assert.Equal(1, Data.getTokenCount(grenade.Id));
-        Assert.Equal(10, Data.getPlayerXp());
-        Assert.False(details.UpgradeButton.gameObject.activeSelf);
-        Dump();
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
     // Job 15: the hunter points popup offers the current goal's reward once the points reach it; claiming grants it and moves to the next goal.
     [Fact]
     public void HunterPointsPastAGoalAreClaimedForItsRewardThenTheNextGoalShowsProgress()
@@ -290,39 +305,17 @@ public class ProgressionTests : GameTest
         GameScenes.Frame();
         int coins = Data.getCoins();
         Data.AddHunterPoints(150, "TEST");
-        var menu = MenuStateManager.Instance;
+        MenuStateManager menu = MenuStateManager.Instance;
 
         menu.ShowHunterPopup();
-        HunterPointsPopup popup = menu.HunterPointsPopup;
-        Assert.True(popup.gameObject.activeSelf);
-        var claimButton = (GameObject)typeof(HunterPointsPopup).GetField("rewardClaimButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+        var claimButton = (GameObject)Field(menu.HunterPointsPopup, "rewardClaimButton");
         Assert.True(claimButton.activeSelf);
         GameScenes.Tap(claimButton.GetComponent<Button>());
 
         Assert.Equal(coins + 300, Data.getCoins());
         Assert.Equal(1, Data.GetCurrentHunterGoalIndex());
         Assert.False(claimButton.activeSelf);
-        var progressText = (Text)typeof(HunterPointsPopup).GetField("rewardProgressText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
-        Assert.Equal("150/300", progressText.text);
-        Dump();
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    // Job 12: the galaxy map shows the player's chapter with its planets; the current mission's planet opens the mission popup.
-    [Fact]
-    public void ChoosingThePlayersPlanetOnTheGalaxyMapShowsItsMission()
-    {
-        var map = OpenPanel<GalaxyMapPanel>("GalaxyMapPanel");
-        Dump();
-        var chapterMap = map.ChaptersScrollView.ChapterMapContainers[1].GetChild(0).GetComponent<ChapterMapUIHandler>();
-        PlanetUIHandler planet = chapterMap.GetPlanetHandler(1);
-        Assert.True(planet.gameObject.activeSelf);
-        Assert.Equal("1", planet.MissionNumberText.text);
-
-        planet.PlanetButtonPressed();
-
-        Assert.True(map.PlanetDetailsPopup.gameObject.activeSelf);
-        Assert.EndsWith(" 1", map.PlanetDetailsPopup.HeaderText.text);
+        Assert.Equal("150/300", ((Text)Field(menu.HunterPointsPopup, "rewardProgressText")).text);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

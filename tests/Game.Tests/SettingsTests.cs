@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -79,10 +78,17 @@ public class SettingsTests : GameTest
         if (!accepted) Assert.Equal("This name is not allowed.", popup.PopupText.text);
     }
 
-    [Fact]
-    public void ConsentPopupAcceptedFromTheTermsButton()
+    // A first-time player (tutorial not done) accepts with both consents on; a returning player keeps the stored choice.
+    [Theory]
+    [InlineData(false, true)]
+    [InlineData(true, false)]
+    public void ConsentPopupAcceptedFromTheTermsButton(bool returningPlayer, bool personalizedAds)
     {
         OpenSettings();
+        GameData data = GameData.Instance;
+        data.SetGDPRPersonalizedAds(false);
+        data.tutorialAbilityUpgradeCompleted = data.tutorialGearUpgradeCompleted = data.tutorialFirstGameplayCompleted =
+            data.tutorialMedkitGameplayCompleted = data.tutorialDailyRewardsCompleted = returningPlayer;
         GameScenes.Tap(SceneButton("TermsButton"));
         PopupHandler popup = Object.FindObjectOfType<PlayerPanelHandler>().GDPRPopup.PopupHandler;
         Assert.True(popup.IsOpened());
@@ -92,8 +98,8 @@ public class SettingsTests : GameTest
         GameScenes.Frame();
 
         Assert.False(popup.IsOpened());
-        Assert.True(GameData.Instance.GetGDPRPopupWasShown());
-        Assert.True(GameData.Instance.GetGDPRPersonalizedAds());
+        Assert.True(data.GetGDPRPopupWasShown());
+        Assert.Equal(personalizedAds, data.GetGDPRPersonalizedAds());
     }
 
     [Fact]

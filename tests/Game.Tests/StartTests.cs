@@ -81,9 +81,9 @@ public class StartTests : GameTest
     }
 
     [Theory]
-    [InlineData("not a profile")]
-    [InlineData("")]
-    public void AnUnreadableSaveStartsANewProfile(string json)
+    [InlineData("not a profile", "loadFailed True")]
+    [InlineData("", "loadPlayerData True saveSize 0")]
+    public void AnUnreadableSaveStartsANewProfile(string json, string logged)
     {
         PlayerPrefs.SetString("profile", json.Length > 0 ? PackedProfile(Encoding.UTF8.GetBytes(json)) : Convert.ToBase64String(new byte[] { 1, 2, 3, 4, 5, 6 }));
 
@@ -91,6 +91,7 @@ public class StartTests : GameTest
 
         Assert.Equal(1, GameData.Instance.getPlayerLevel());
         Assert.Equal(0, GameData.Instance.Player.sessionCount);
+        Assert.Contains(Debug.Messages, m => m.message == logged);
         Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
     }
 

@@ -418,7 +418,9 @@ namespace UnityEngine
         // Ends every object and clears time, scenes and logs: a fresh player for the next test.
         public static void Reset()
         {
-            foreach (GameObject go in gameObjects.Where(g => g.transform.parent == null).ToArray()) DestroyNow(go);
+            // An object made while the others end (a singleton an OnDisable asks for) is ended too, so none outlives the reset.
+            for (int pass = 0; pass < 10 && gameObjects.Any(g => !g.isDestroyed); pass++)
+                foreach (GameObject go in gameObjects.Where(g => !g.isDestroyed && g.transform.parent == null).ToArray()) DestroyNow(go);
             foreach (ScriptableObject so in scriptableObjects.ToArray()) DestroyNow(so);
             gameObjects.Clear();
             scriptableObjects.Clear();

@@ -1,0 +1,243 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Jobs 4, 7 and 8: a campaign mission from the menu's play button: its objective, enemies, health, stars, results,
+// pause and leave, revive after failing.
+public class MissionTests : GameTest
+{
+    // The menu's play button on the campaign's first mission, until the mission's objective is active.
+    static void StartMission()
+    {
+        StartToMainMenu();
+        Assert.True(MissionScene.PlayFirstMission());
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game" && Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true,
+            what: "the mission's objective");
+    }
+
+    static GameObject Player => LevelController.Instance.player;
+
+    // The living enemies the mission has spawned.
+    static HealthHandler[] Enemies() =>
+        Object.FindObjectsOfType<AIController>().Select(e => e.GetComponent<HealthHandler>()).Where(h => !h.isDead()).ToArray();
+
+    // The objective's wave of three, each shot down as the player's bullets hit it.
+    static void KillTheEnemies()
+    {
+        RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
+        foreach (HealthHandler enemy in Enemies())
+            enemy.getHit(Vector3.forward, 1000f, DamageType.TYPE_DEFAULT, Player);
+    }
+
+    static void HitThePlayer(float damage) =>
+        Player.GetComponent<HealthHandler>().getHit(Vector3.back, damage, DamageType.TYPE_DEFAULT, Enemies().FirstOrDefault()?.gameObject);
+
+    static bool Shown(Component c) => c != null && c.gameObject.activeInHierarchy;
+
+    // Job 4: killing the objective's enemies completes it; the results count the three stars and save the level; continue leads back to the menu.
+    [Fact]
+    public void AMissionWonByItsObjectiveCountsItsStarsAndReturnsToTheMenu()
+    {
+        StartMission();
+        KillTheEnemies();
+        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
+        RunUntil(() => Shown(results), what: "the results");
+        Assert.True(results.victoryPanel.activeSelf);
+
+        GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
+        RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
+        Assert.Equal(3, GameData.Instance.LastMissionStarsObtained);
+        Assert.True(new[] { 0, 1, 2 }.All(star => GameData.Instance.isMissionStarObtained(0, star)));
+        Assert.Equal(0, GameData.Instance.getHighestCompletedLevel());
+
+        GameScenes.Tap(results.continueButton);
+        results.chestOpeningPanel.OnContinue();
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
+    }
+
+    // Job 4: a drag on the move zone's joystick runs the player in the stick's direction, turned by the mission's joystick angle (-45°).
+    [Fact]
+    public void DraggingTheJoystickRunsThePlayerThatWay()
+    {
+        StartMission();
+        MissionScene.MoveZone.OnTouchStart();
+        Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(100f, 100f), phase = TouchPhase.Began });
+        GameScenes.Frame();
+        Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(100f, 300f), phase = TouchPhase.Moved });
+        for (int frame = 0; frame < 5; frame++) GameScenes.Frame();
+
+        Vector3 velocity = Player.GetComponent<Rigidbody>().velocity;
+        Input.SetTouches();
+        Assert.True(velocity.magnitude > 0f);
+        Assert.Equal(45f, Vector3.Angle(Vector3.forward, velocity), 1);
+        Assert.True(velocity.x > 0f);
+    }
+
+    // Job 4: the player's health run out: the failure screen, nothing saved as completed (ads are never ready, so no revive offer).
+    [Fact]
+    public void APlayerKilledLosesTheMission()
+    {
+        StartMission();
+        HitThePlayer(1000f);
+        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
+        RunUntil(() => Shown(results), what: "the results");
+
+        Assert.False(results.victoryPanel.activeSelf);
+        Assert.True(Shown(results.failureScreen));
+        Assert.False(Shown(LevelController.Instance.revivePopup));
+        Assert.Equal(-1, GameData.Instance.getHighestCompletedLevel());
+    }
+
+    // Job 7: the pause panel stops time; back resumes only after its three-second countdown.
+    [Fact]
+    public void PausingStopsTimeAndResumingCountsDownFirst()
+    {
+        StartMission();
+        GameScenes.Tap(MissionScene.PauseButton);
+        SettingPanel pause = Object.FindObjectOfType<SettingPanel>();
+        Assert.Equal(0f, Time.timeScale);
+
+        GameScenes.Tap(pause.pausePanel.GetComponent<Button>());
+        for (int frame = 0; frame < 150; frame++) GameScenes.Frame();
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(pause.countNum.gameObject.activeSelf);
+        RunUntil(() => Time.timeScale == 1f, 120, "time running again");
+        Assert.False(pause.gameObject.activeSelf);
+    }
+
+    // Job 7: leaving from the mission's pause screen loads the menu, the mission left uncompleted.
+    [Fact]
+    public void LeavingFromThePauseScreenLoadsTheMenu()
+    {
+        StartMission();
+        PauseScreenHandler pause = LevelController.Instance.pauseScreen;
+        pause.togglePause();
+        Assert.True(pause.isPaused());
+        Assert.Equal(0f, Time.timeScale);
+
+        pause.exitGame();
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
+        GameScenes.Frame();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(-1, GameData.Instance.getHighestCompletedLevel());
+    }
+
+    // The device's ad network with the revive ad loaded (the ad stand-in is never ready on its own).
+    class ReviveAdReady : AdsPlayer
+    {
+        protected override void InitAdsPlugin(Action<AdsPos> onAdsPlayEnd, Action<AdsPos> onAdsClicked = null) =>
+            OnAdsLoaded(AdsPos.Revive, AdsType.RewardedVideo);
+    }
+
+    // Job 8: a player who fails with a revive ad on offer is offered a revive; a stored revive brings the player back at full health.
+    [Fact]
+    public void FailingOffersAReviveAndAStoredReviveRestoresThePlayer()
+    {
+        StartMission();
+        var ads = new GameObject("Ads");
+        ads.SetActive(false);
+        ads.AddComponent<AdsManager>().player = ads.AddComponent<ReviveAdReady>();
+        ads.SetActive(true);
+        GameData.Instance.AddUsableRevives(1);
+
+        HitThePlayer(1000f);
+        FailureScreenHandler revive = LevelController.Instance.revivePopup;
+        RunUntil(() => Shown(revive), what: "the revive offer");
+        var storedRevive = (Button)typeof(FailureScreenHandler).GetField("reviveForUsableRevivesButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(revive);
+        Assert.True(Shown(storedRevive));
+        Assert.False(Shown(LevelController.Instance.resultsScreen));
+
+        GameScenes.Tap(storedRevive);
+        RunUntil(() => !Shown(revive), 60, "the revive offer closed");
+        HealthHandler health = Player.GetComponent<HealthHandler>();
+        Assert.False(health.isDead());
+        Assert.Equal(health.getMaxHealth(), health.getHealth());
+        Assert.Equal(0, GameData.Instance.getUsableRevives());
+        Assert.True(LevelController.Instance.gameRunning);
+    }
+
+    // Rules of health (HealthHandler): a hit takes its damage off, healing (negative damage) stops at the maximum,
+    // health at zero is one death (its callbacks run once; later hits change nothing).
+    [Theory]
+    [InlineData(new[] { 30f }, 70f, false)]
+    [InlineData(new[] { 30f, -50f }, 100f, false)]
+    [InlineData(new[] { 60f, 60f, 60f }, 0f, true)]
+    public void HitsTakeHealthHealingStopsAtTheMaximumAndZeroIsOneDeath(float[] hits, float health, bool dead)
+    {
+        StartMission();
+        RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
+        HealthHandler enemy = Enemies()[0];
+        int deaths = 0;
+        enemy.addOnDeathCallback(go => deaths++);
+
+        foreach (float damage in hits)
+            enemy.getHit(Vector3.forward, damage, DamageType.TYPE_DEFAULT, Player);
+
+        Assert.Equal(health, enemy.getHealth());
+        Assert.Equal(dead, enemy.isDead());
+        Assert.Equal(dead ? 1 : 0, deaths);
+    }
+
+    // God mode (HealthHandler's GodModeTimedElements): damage is blocked while any element lasts, healing still passes;
+    // a timed element ends by itself, an untimed one when switched off.
+    [Fact]
+    public void GodModeBlocksDamageUntilItsLastElementEnds()
+    {
+        StartMission();
+        HealthHandler health = Player.GetComponent<HealthHandler>();
+        HitThePlayer(30f);
+        health.SetGodMode(true, "Stimpack", 1f);
+        health.SetGodMode(true, "Evacuation");
+
+        HitThePlayer(50f);
+        HitThePlayer(-20f);
+        Assert.Equal(90f, health.getHealth());
+
+        for (int frame = 0; frame < 90; frame++) GameScenes.Frame();
+        HitThePlayer(50f);
+        Assert.Equal(90f, health.getHealth());
+
+        health.SetGodMode(false, "Evacuation");
+        HitThePlayer(50f);
+        Assert.Equal(40f, health.getHealth());
+    }
+
+    // Star conditions: a star whose condition failed (health kept above half) is not awarded; the others are.
+    [Fact]
+    public void AStarWhoseConditionFailedIsNotAwarded()
+    {
+        StartMission();
+        HitThePlayer(60f);
+        for (int frame = 0; frame < 150; frame++) GameScenes.Frame();
+        KillTheEnemies();
+        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
+        RunUntil(() => Shown(results), what: "the results");
+        GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
+
+        Assert.Equal(2, GameData.Instance.LastMissionStarsObtained);
+        Assert.Equal(new[] { true, false, true }, new[] { 0, 1, 2 }.Select(star => GameData.Instance.isMissionStarObtained(0, star)));
+    }
+
+    // AI conditions: the distance condition holds only while the enemy is within its distance of where its agent is headed.
+    [Theory]
+    [InlineData(3f, true)]
+    [InlineData(6f, false)]
+    public void TheDistanceConditionHoldsOnlyWithinItsDistance(float away, bool fulfilled)
+    {
+        StartMission();
+        RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
+        GameObject enemy = Enemies()[0].gameObject;
+        var condition = new AIDistanceToTargetCondition();
+        typeof(AIDistanceToTargetCondition).GetField("distanceToTarget", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(condition, 5f);
+        condition.RootAiAction = enemy.GetComponent<ChaseAIAction>();
+        condition.InitCondition();
+
+        enemy.GetComponent<UnityEngine.AI.NavMeshAgent>().SetDestination(enemy.transform.position + Vector3.forward * away);
+
+        Assert.Equal(fulfilled, condition.IsConditionFulfilled());
+    }
+}
