@@ -50,7 +50,8 @@ public static class GameScenes
                 // The loading overlay stays across scene loads: it hides itself once the scene it loads is up.
                 UnityEngine.Object.DontDestroyOnLoad(Add("LoadingPanel", "LoadingPanel"));
                 var splash = (Spalsh)Add("Splash", "Spalsh").GetComponent("Spalsh");
-                Wire(splash, "btn", splash.OnClick);
+                // The splash image takes no taps until the splash has initialised and asks for one.
+                Wire(splash, "btn", splash.OnClick).GetComponent<Image>().raycastTarget = false;
                 Add("EventSystem", "UnityEngine.EventSystems.EventSystem, Stubs");
                 break;
             case "LoadingScene":
@@ -258,7 +259,7 @@ public static class GameScenes
                 // planet and link templates) in each of the three containers; a chosen planet shows the mission popup.
                 var galaxyMap = Add("GalaxyMapPanel", "MenuPanel", "GalaxyMapPanel").GetComponent<GalaxyMapPanel>();
                 galaxyMap.gameObject.SetActive(false);
-                MissionScene.Set(galaxyMap, "PlanetDetailsPopup", Resources.FindObjectsOfTypeAll<PlanetDetailsPopup>().First(p => p != galaxyMap.PlanetDetailsPopup));
+                MissionScene.Set(galaxyMap, "PlanetDetailsPopup", Resources.FindObjectsOfTypeAll<PlanetDetailsPopup>().First(p => p && p != galaxyMap.PlanetDetailsPopup));
                 var chaptersView = galaxyMap.ChaptersScrollView;
                 chaptersView.gameObject.SetActive(true);
                 foreach (var container in new[] { chaptersView.ChapterContainerLeft, chaptersView.ChapterContainerCenter, chaptersView.ChapterContainerRight })
@@ -270,7 +271,7 @@ public static class GameScenes
                 chaptersView.ChapterMapContainers.AddRange(new[] { chaptersView.ChapterContainerLeft, chaptersView.ChapterContainerCenter, chaptersView.ChapterContainerRight });
                 var chapterMap = chaptersView.ChapterUIControlTemplate.AddComponent<ChapterMapUIHandler>();
                 chapterMap.transform.SetParent(chaptersView.ChapterContainerCenter, false);
-                var planet = chapterMap.PlanetTemplate.AddComponent<PlanetUIHandler>();
+                chapterMap.PlanetTemplate.AddComponent<PlanetUIHandler>();
                 chapterMap.PlanetLinkTemplate.AddComponent<PlanetLinkUIHandler>();
                 // The hunter points popup: the current goal's rewards, claimed with its button once the points reach the goal.
                 Fill(menu.HunterPointsPopup);
@@ -286,6 +287,8 @@ public static class GameScenes
                 daily.gameObject.SetActive(false);
                 daily.rows = new[] { Add("DailySignRow").transform };
                 giftBar.dailyPanel = daily.gameObject;
+                // The lobby's chest panel (league chests) makes its card slots from the skill card prefab.
+                giftBar.chestOpeningPanelHandler.SkillCardPrefab.AddComponent<SkillCardHandler>();
                 Wire(giftBar, "dailyBtn", giftBar.OnDailyBtn);
                 Wire(giftBar, "giftBtn", giftBar.OnGiftBtn);
                 Wire(daily, "signBtn", daily.OnGetBtn);
@@ -308,6 +311,9 @@ public static class GameScenes
                 liveEventsPanel.bestPlayersLeaderboard.glows = new[] { 1, 2, 3 }.Select(i => Add("PrizeGlow" + i)).ToArray();
                 liveEventsPanel.bestPlayersLeaderboard.descs = new[] { 1, 2, 3 }.Select(i => Add("PrizeText" + i, "UnityEngine.UI.Text, Stubs").GetComponent<Text>()).ToArray();
                 liveEventsPanel.bestPlayersButton.AddComponent<Button>().onClick.AddListener(liveEventsPanel.ShowBestPlayersLeaderboard);
+                // The league chests won at the last settlement, each opened with its button.
+                liveEventsPanel.getBigChestButton.AddComponent<Button>().onClick.AddListener(() => liveEventsPanel.OnGetChestBtn(true));
+                liveEventsPanel.getMidChestButton.AddComponent<Button>().onClick.AddListener(() => liveEventsPanel.OnGetChestBtn(false));
                 menu.liveEventsButton = Add("LiveEventsButton", "NavigationButton", "UnityEngine.UI.Button, Stubs").GetComponent<NavigationButton>();
                 menu.liveEventsButton.GetComponent<Button>().onClick.AddListener(() => MenuPanelsManager.inst.ChangeActivePanel(menu.liveEventsPanel));
                 Add("EventSystem", "UnityEngine.EventSystems.EventSystem, Stubs");

@@ -32,10 +32,10 @@ public static class Program
         if (target == "Game" && GameScenes.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", frames))
             MissionScene.PlayFirstMission();
         // Runs the frames asked for, or stops a second after the asked scene is running.
-        for (int i = 0; i < frames; i++)
+        for (int i = 0, inTarget = 0; i < frames; i++)
         {
             GameScenes.Frame();
-            if (i >= 60 && SceneManager.GetActiveScene().name == target) break;
+            if (SceneManager.GetActiveScene().name == target && ++inTarget >= 60) break;
         }
         string reached = SceneManager.GetActiveScene().name;
         Console.WriteLine("host: ran " + Time.frameCount + " frames; active scene " + reached + "; " + EngineLoop.Exceptions.Count + " exceptions logged");

@@ -1,4 +1,4 @@
-// The main menu's shop as the editor laid it out: the gem shop with its free chests, the gems-for-keys tile, the coin doubler tile and the premium battle pass popup, each with its buy button.
+// The main menu's shop as the editor laid it out: the shop tab with its chests and daily cards, the gem shop with its free chests, the gems-for-keys tile, the coin doubler tile and the premium battle pass popup, each with its buy button.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,6 +33,31 @@ public static class ShopScene
             badge.transform.SetParent(chest.transform, false);
             badge.SetActive(true);
         }
+
+        // The shop tab: the three chests bought with gems, each button showing its price, and the four daily cards bought with coins.
+        ShopPanel shop = shopPanel.GetComponent<ShopPanel>();
+        shop.prices = new Text[3];
+        for (int i = 0; i < 3; i++)
+        {
+            int id = i;
+            var chestButton = GameScenes.Add("ChestButton" + i, "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs");
+            chestButton.transform.SetParent(shopPanel, false);
+            chestButton.GetComponent<Button>().onClick.AddListener(() => shop.OnPurchaseBtn(id));
+            shop.prices[i] = GameScenes.Add("Price", "UnityEngine.UI.Text, Stubs").GetComponent<Text>();
+            shop.prices[i].transform.SetParent(chestButton.transform, false);
+        }
+        for (int i = 0; i < 4; i++)
+        {
+            var card = GameScenes.Add("DailyCard" + i, "ShopItemCard").GetComponent<ShopItemCard>();
+            card.transform.SetParent(shopPanel, false);
+            card.btn.gameObject.AddComponent<Image>();
+            card.btn.onClick.AddListener(() => shop.OnPurchaseBtn(card));
+            shop.dailyCards.Add(card);
+        }
+
+        // The fireworks a bought daily card plays: a particle effect.
+        var fireworks = Resources.Load<GameObject>("Effects/Particles/VFX_UI_Fireworks2");
+        if (fireworks.GetComponent<ParticleSystem>() == null) fireworks.AddComponent<ParticleSystem>();
 
         var keysTile = GameScenes.Add("KeysForGemsTile", "ShopKeysForGemsTileHandler").GetComponent<ShopKeysForGemsTileHandler>();
         keysTile.transform.SetParent(shopPanel, false);

@@ -19,6 +19,7 @@ public class EconomyTests : GameTest
         new GameObject("MainCanvas", typeof(Canvas));
         if (ShopManager.Instance == null) GameScenes.Add("ShopManager", "ShopVerificationOnSWIM");
         RunUntil(() => InternetConnectionManager.Instance.isConnected(), 300, "the connection check");
+        GameScenes.Frame();
         return ShopManager.Instance;
     }
 
@@ -63,6 +64,10 @@ public class EconomyTests : GameTest
     }
 
     static int TotalTokens() => GameData.Instance.getSkills().SkillsDictionary.Keys.Sum(GameData.Instance.getTokenCount);
+
+    // Every card kind the shop's chests can give: the skills and the characters.
+    static int AllCardTokens() =>
+        System.Enum.GetNames(typeof(SkillType)).Concat(System.Enum.GetNames(typeof(CharacterType))).Distinct().Sum(GameData.Instance.getTokenCount);
 
     [Fact]
     public void RealMoneyPurchaseEndsUnpaidAndGrantsNothing()
@@ -304,5 +309,56 @@ public class EconomyTests : GameTest
         var chest = Resources.Load<TokenCurrencyChest>("Config/Chests/FreeChest");
 
         Assert.Equal((coins, tokens), (chest.CoinsAmount, chest.TotalTokenAmount));
+    }
+    [Fact]
+    public void ASmallChestBoughtWithGemsGrantsItsCoinsAndACard()
+    {
+        StartWithShop();
+        OpenShop();
+        ShopPanel shop = Object.FindObjectOfType<ShopPanel>();
+        HoldGems(25);
+        int coins = GameData.Instance.getCoins(), tokens = AllCardTokens();
+
+        GameScenes.Tap(GameObject.Find("ChestButton0").GetComponent<Button>());
+
+        Assert.Equal("20", shop.prices[0].text);
+        Assert.Equal(5, GameData.Instance.getGems());
+        Assert.Equal(coins + 100, GameData.Instance.getCoins());
+        Assert.InRange(AllCardTokens() - tokens, 1, 3);
+        Assert.True(shop.openChestPanel.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AChestCostingMoreGemsThanHeldIsRefused()
+    {
+        StartWithShop();
+        OpenShop();
+        ShopPanel shop = Object.FindObjectOfType<ShopPanel>();
+        HoldGems(40);
+        int coins = GameData.Instance.getCoins();
+
+        GameScenes.Tap(GameObject.Find("ChestButton1").GetComponent<Button>());
+
+        Assert.Equal((40, coins), (GameData.Instance.getGems(), GameData.Instance.getCoins()));
+        Assert.False(shop.openChestPanel.gameObject.activeSelf);
+        Assert.True(shop.notEnoughTip.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ADailyCardBoughtWithCoinsGrantsItsCards()
+    {
+        StartWithShop();
+        OpenShop();
+        ShopItemCard card = Object.FindObjectOfType<ShopPanel>().dailyCards[0];
+        DailyReward offered = card.reward;
+        string id = offered.IsWeapon() ? offered.weapon.ToString() : offered.skill.ToString();
+        GameData.Instance.addCoins(2000, "test");
+        int coins = GameData.Instance.getCoins(), tokens = GameData.Instance.getTokenCount(id), cost = offered.cost, count = offered.count;
+        Assert.Equal(cost.ToString(), card.price.text);
+
+        GameScenes.Tap(card.btn);
+
+        Assert.Equal(coins - cost, GameData.Instance.getCoins());
+        Assert.Equal(tokens + count, GameData.Instance.getTokenCount(id));
     }
 }

@@ -38,6 +38,7 @@ public abstract class GameTest : IDisposable
         RunUntil(() => splashImage.raycastTarget, what: "the splash asking for a tap");
         GameScenes.Tap(splashImage.GetComponent<Button>());
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the main menu");
+        GameScenes.Frame();
     }
 
     public virtual void Dispose()

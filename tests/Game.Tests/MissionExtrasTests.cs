@@ -90,6 +90,8 @@ public class MissionExtrasTests : GameTest
         go.transform.position = position;
         foreach (Type component in ai)
             go.AddComponent(component);
+        // The AI's own thinking is the mission's (job 4): its controller stays off.
+        if (go.GetComponent<AIController>()) go.GetComponent<AIController>().enabled = false;
         go.AddComponent<StatusEffectHandler>();
         var health = go.AddComponent<HealthHandler>();
         health.type = type;
@@ -107,8 +109,10 @@ public class MissionExtrasTests : GameTest
     static void Frames(int count) => GameScenes.RunUntil(() => false, count);
 
     // The exceptions the stage's own scripts logged (the menu behind it is other jobs').
-    static readonly string[] StageScripts = { "SkillSlot", "SkillSlotAimedButton", "StimpackSkill", "Decoy", "AISoundSource", "ChaseAIAction", "Airstrike", "AirstrikeBombExplosion", "VirtualCameraShake", "WeaponSwitcher", "Activatable", "HealthHandler", "StatusEffectHandler", "TapToMove", "ThirdPersonCharacter",
-        "EnemySpawner", "HordeEnemySpawner", "GhostController", "GhostMovementHandler", "GhostBeacon", "LevelInfo", "SpawnerUtils", "EnemyConfig", "Objective", "KillXEnemies", "MissionController", "LevelController" };
+    static readonly string[] StageScripts = { "SkillSlot", "SkillSlotAimedButton", "StimpackSkill", "Activatable", "Decoy", "AISoundSource", "ChaseAIAction",
+        "Airstrike", "AirstrikeBombExplosion", "VirtualCameraShake", "WeaponSwitcher", "HealthHandler", "StatusEffectHandler", "TapToMove", "ThirdPersonCharacter",
+        "EnemySpawner", "HordeEnemySpawner", "SpawnerUtils", "EnemyConfig", "Objective", "KillXEnemies", "GhostController", "GhostMovementHandler", "GhostBeacon",
+        "LevelInfo", "MissionController", "LevelController", "AIController" };
 
     static string Errors() => string.Join("\n----\n", EngineLoop.Exceptions.Select(e => e.ToString()).Distinct()
         .Where(e => StageScripts.Any(script => e.Contains(" at " + script + "."))));
@@ -193,7 +197,7 @@ public class MissionExtrasTests : GameTest
         Assert.Equal(1.25f, GameData.Instance.getDamageDifficultyMultiplier(), 3);
         Assert.Equal(2f, GameData.Instance.getEliteHealthDifficultyMultiplier(), 3);
 
-        // The wave is cleared when its enemies are gone; the next wave is the second one.
+        // The wave is cleared when its enemies are gone; the next wave (HordeLiveEvent starts it after its announcement) is the second one.
         bool cleared = false;
         spawner.WaveClearedCallback += () => cleared = true;
         foreach (GameObject zombie in SpawnedZombies()) zombie.SetActive(false);
@@ -267,6 +271,7 @@ public class MissionExtrasTests : GameTest
     public void AirstrikeBombHitsOnlyTheHostilesWithinItsRadius()
     {
         StartMission();
+        // The level running, as its StartGame leaves it.
         level.gameRunning = true;
         // The cameras the level shakes: the main camera's brain and the live virtual camera with its shake.
         level.mainCamera.gameObject.AddComponent<Cinemachine.CinemachineBrain>();
@@ -312,15 +317,12 @@ public class MissionExtrasTests : GameTest
     public void DecoyDrawsTheChasersWithinItsReachAfterASecond()
     {
         StartMission();
-        // Chasing zombies; their AI's own thinking is the mission's (job 4).
+        // Zombies chasing the player.
         Type[] chaser = { typeof(UnityEngine.AI.NavMeshAgent), typeof(AIController), typeof(ChaseAIAction) };
         HealthHandler near = Standing("ZombieNear", HealthType.TYPE_HOSTILE, new Vector3(10, 0, 0), chaser);
         HealthHandler far = Standing("ZombieFar", HealthType.TYPE_HOSTILE, new Vector3(0, 0, 20), chaser);
         foreach (HealthHandler zombie in new[] { near, far })
-        {
-            zombie.GetComponent<AIController>().enabled = false;
             zombie.GetComponent<ChaseAIAction>().SetTarget(player);
-        }
         var decoy = new GameObject("Decoy");
         decoy.SetActive(false);
         decoy.AddComponent<AISoundSource>();

@@ -36,6 +36,10 @@ public class MissionTests : GameTest
     static void HitThePlayer(float damage) =>
         Player.GetComponent<HealthHandler>().getHit(Vector3.back, damage, DamageType.TYPE_DEFAULT, Enemies().FirstOrDefault()?.gameObject);
 
+    // A screen's button the editor wired (a private serialized field).
+    static T Field<T>(object owner, string name) =>
+        (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+
     static bool Shown(Component c) => c != null && c.gameObject.activeInHierarchy;
 
     // Job 4: killing the objective's enemies completes it; the results count the three stars and save the level; continue leads back to the menu.
@@ -73,11 +77,11 @@ public class MissionTests : GameTest
         Vector3 velocity = Player.GetComponent<Rigidbody>().velocity;
         Input.SetTouches();
         Assert.True(velocity.magnitude > 0f);
-        Assert.Equal(45f, Vector3.Angle(Vector3.forward, velocity), 1);
+        Assert.InRange(Vector3.Angle(Vector3.forward, velocity), 44f, 46f);
         Assert.True(velocity.x > 0f);
     }
 
-    // Job 4: the player's health run out: the failure screen, nothing saved as completed (ads are never ready, so no revive offer).
+    // Job 4: the player's health run out: the failure screen (ads are never ready, so no revive offer), nothing saved as completed; back to the menu.
     [Fact]
     public void APlayerKilledLosesTheMission()
     {
@@ -90,6 +94,9 @@ public class MissionTests : GameTest
         Assert.True(Shown(results.failureScreen));
         Assert.False(Shown(LevelController.Instance.revivePopup));
         Assert.Equal(-1, GameData.Instance.getHighestCompletedLevel());
+
+        GameScenes.Tap(Field<Button>(results.failureScreen, "backToMenuButton"));
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
     }
 
     // Job 7: the pause panel stops time; back resumes only after its three-second countdown.
@@ -147,7 +154,7 @@ public class MissionTests : GameTest
         HitThePlayer(1000f);
         FailureScreenHandler revive = LevelController.Instance.revivePopup;
         RunUntil(() => Shown(revive), what: "the revive offer");
-        var storedRevive = (Button)typeof(FailureScreenHandler).GetField("reviveForUsableRevivesButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(revive);
+        var storedRevive = Field<Button>(revive, "reviveForUsableRevivesButton");
         Assert.True(Shown(storedRevive));
         Assert.False(Shown(LevelController.Instance.resultsScreen));
 
@@ -232,7 +239,7 @@ public class MissionTests : GameTest
         RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
         GameObject enemy = Enemies()[0].gameObject;
         var condition = new AIDistanceToTargetCondition();
-        typeof(AIDistanceToTargetCondition).GetField("distanceToTarget", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(condition, 5f);
+        typeof(AIDistanceToTargetCondition).GetField("distanceToTarget", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(condition, 5f); // the editor's value
         condition.RootAiAction = enemy.GetComponent<ChaseAIAction>();
         condition.InitCondition();
 

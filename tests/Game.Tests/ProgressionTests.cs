@@ -110,6 +110,20 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Job 12: the city map's mission details play the chosen mission: the Game scene loads with it.
+    [Fact]
+    public void PlayingAMissionFromItsCityMapDetailsStartsIt()
+    {
+        OpenPanel<CityMapPanel>("CityMapPanel");
+        Resources.FindObjectsOfTypeAll<CityTileView>().Single(t => t.name == "Tile_1_0").OnSelected();
+
+        Resources.FindObjectsOfTypeAll<MissionDetailsPopup>().Single().ButtonPlayPressed();
+
+        RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game", 600, "the Game scene");
+        Assert.Equal("MISSION_1", Data.GetCurrentMission().id);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // Job 13: the weapons tab's upgrade button spends the rarity table's coins and cards and raises the level.
     [Fact]
     public void UpgradingAWeaponSpendsCoinsAndCardsAndRaisesItsLevel()

@@ -175,9 +175,37 @@ public class ServerTests : GameTest
         Assert.Equal(new[] { "1 rival-b 3", "2 rival-a 2", "3 " + PlayerId + " 1" }, rows);
     }
 
+    [Fact]
+    public void FirstPlaceOfASettledLeagueOpensItsBigChest()
+    {
+        StartToMainMenu();
+        Tournament feast = LiveEventsController.Instance.GetTournaments(false)[1];
+        GameData.Instance.setSessionLiveEvent(feast);
+        GameData.Instance.setTournamentHighScore(feast.tournamentId, 50);
+        LiveEventsController.Instance.SendTrophyScore();
+        RunUntil(() => GameData.Instance.getTournamentLeaderboardPosition(feast.tournamentId) == 1, what: "the league place");
+        PostRecord("rival-a", "GetCarter", 10);
+        GameServer.AdvanceClock(TimeSpan.FromSeconds(GameServer.LeaguePeriodSeconds));
+
+        MenuStateManager menu = MenuStateManager.Instance;
+        GameScenes.Tap(menu.liveEventsButton.GetComponent<Button>());
+        LiveEventsPanel panel = menu.liveEventsPanel.GetComponent<LiveEventsPanel>();
+        RunUntil(() => panel.bestPlayersButton.activeSelf, what: "the league info");
+        Assert.True(panel.getBigChestButton.activeSelf);
+        Assert.False(panel.getMidChestButton.activeSelf);
+        int coins = GameData.Instance.getCoins();
+        GameScenes.Tap(panel.getBigChestButton.GetComponent<Button>());
+        ChestOpeningPanelHandler chests = GiftNaviBar.inst.chestOpeningPanelHandler;
+        RunUntil(() => chests.gameObject.activeSelf, what: "the chest opening");
+
+        Assert.Equal("LARGE_CHEST", chests.ChestsConfigs.Single().ChestName);
+        RunUntil(() => GameData.Instance.getCoins() == coins + 500, what: "the chest's coins");
+        Assert.False(panel.getBigChestButton.activeSelf);
+    }
+
     [Theory]
-    [InlineData(1, GameMode.LimitedMode, TournamentGameMode.HORDE)]
     [InlineData(2, GameMode.QuickMode, TournamentGameMode.CHALLENGE_RUSH)]
+    [InlineData(4, GameMode.PracticeMode, TournamentGameMode.NONE)]
     public void LobbyModeStartsItsTournamentMissionInTheGameScene(int block, GameMode mode, TournamentGameMode tournament)
     {
         StartToMainMenu();
@@ -190,6 +218,7 @@ public class ServerTests : GameTest
         Assert.True(GameData.Instance.isLiveEventSession());
         Assert.Equal(tournament, GameData.Instance.getSessionTournament().gameMode);
         Assert.Equal(MissionType.LiveEvent, GameData.Instance.GetCurrentMission().MissionType);
+        RunUntil(() => GameData.Instance.GetCurrentMission().ObjectivesData[0].Objective is LiveEventMode, what: "the mode's objective");
     }
 
     [Fact]
@@ -270,16 +299,65 @@ public class ServerTests : GameTest
         Assert.Equal(better, LiveEventModeController.IsScoreBetter(mode, score, best));
     }
 
-    [Fact]
-    public void Debug_TimeMode()
+    // The lobby's time mode until its horde objective runs.
+    static HordeLiveEvent StartTimeMode()
     {
         StartToMainMenu();
-        ModePanel lobby = UnityEngine.Object.FindObjectOfType<ModePanel>();
-        GameScenes.Tap(lobby.blocks[1].goBtn);
-        RunUntil(() => SceneManager.GetActiveScene().name == "Game", what: "the game scene");
-        for (int i = 0; i < 600; i++) GameScenes.Frame();
-        var obj = GameData.Instance.GetCurrentMission().ObjectivesData[0].Objective;
-        Debug.LogError("OBJ " + obj + " active " + (obj != null && obj.IsObjectiveActive) + " score " + (obj as LiveEventMode)?.GetScore());
-        System.IO.File.WriteAllLines("/tmp/srvhelper-dbg.txt", Debug.Messages.Where(m => m.type != LogType.Log).Select(m => m.type + " " + m.message).Concat(EngineLoop.Exceptions.Select(e => e.ToString())));
+        GameScenes.Tap(UnityEngine.Object.FindObjectOfType<ModePanel>().blocks[1].goBtn);
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game" && UnityEngine.Object.FindObjectOfType<HordeLiveEvent>()?.IsObjectiveActive == true,
+            what: "the horde objective");
+        return UnityEngine.Object.FindObjectOfType<HordeLiveEvent>();
     }
+
+    // The player falls; the mode's result panel counts up its score, best and rewards.
+    static ResultPanel PlayerFalls()
+    {
+        LevelController.Instance.player.GetComponent<HealthHandler>().getHit(Vector3.back, 10000f, DamageType.TYPE_DEFAULT, null);
+        ResultPanel result = LiveEventModeController.Instance.result;
+        RunUntil(() => result.gameObject.activeSelf && result.lobbyBtn.gameObject.activeSelf, what: "the result panel's counters");
+        return result;
+    }
+
+    [Fact]
+    public void TimeModeScoresTheHordeTimeAsTheHighScoreAndReturnsToTheLiveEvents()
+    {
+        HordeLiveEvent horde = StartTimeMode();
+        RunUntil(() => Enemies().Length == 3, what: "the wave");
+        // The wave's enemies, each shot down as the player's bullets hit it, until the wave is cleared.
+        RunUntil(() =>
+        {
+            foreach (HealthHandler enemy in Enemies()) enemy.getHit(Vector3.forward, 1000f, DamageType.TYPE_DEFAULT, LevelController.Instance.player);
+            return horde.GetScore() > 0;
+        }, what: "the wave cleared");
+        int coins = GameData.Instance.getCoins();
+
+        ResultPanel result = PlayerFalls();
+
+        int best = GameData.Instance.getTournamentHighScore(1);
+        Assert.InRange(best, 1, 6000);
+        Assert.Equal(LiveEventModeController.GetProgressRepresentation(TournamentGameMode.HORDE, best), result.score.text);
+        Assert.Equal(result.score.text, result.best.text);
+        Assert.Equal("1", result.coin.text);
+        Assert.Equal(coins + 1, GameData.Instance.getCoins());
+
+        GameScenes.Tap(result.lobbyBtn);
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && MenuStateManager.Instance.liveEventsPanel.gameObject.activeSelf,
+            what: "the live events panel");
+    }
+
+    [Fact]
+    public void HordeLeftBeforeItsWaveIsClearedScoresNothingAndKeepsNoBest()
+    {
+        StartTimeMode();
+        RunUntil(() => Enemies().Length == 3, what: "the wave");
+
+        ResultPanel result = PlayerFalls();
+
+        Assert.Equal("00:00", result.score.text);
+        Assert.Equal("00:00", result.best.text);
+        Assert.True(GameData.Instance.getTournamentHighScore(1) <= 0);
+    }
+
+    static HealthHandler[] Enemies() =>
+        UnityEngine.Object.FindObjectsOfType<AIController>().Select(e => e.GetComponent<HealthHandler>()).Where(h => !h.isDead()).ToArray();
 }
