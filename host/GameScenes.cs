@@ -137,6 +137,7 @@ public static class GameScenes
                 var tabs = Add("BottomNaviBar", "BottomNaviBar").GetComponent<BottomNaviBar>();
                 string[] panels = { "ModePanel", "WeaponPanel", "SkillPanel", "ShopPanel" };
                 tabs.panels = panels.Select((p, i) => { var go = Add(p, p); go.SetActive(i == 0); return go; }).ToArray();
+                // The shop: the tab's chests and daily cards, the gem shop with the free chests, its tiles and the premium pass popup.
                 ShopScene.Build(tabs.panels[3].transform);
                 // The lobby's mode blocks: the tutorial first, then time, quick, endless and practice, each entered with its go button.
                 var lobby = tabs.panels[0].GetComponent<ModePanel>();

@@ -7,7 +7,8 @@ public static class ShopScene
     public static void Build(Transform shopPanel)
     {
         // The gem shop the menu turns to when gems run short: a menu panel, hidden until then.
-        ShopPanelHandler gemShop = Object.FindObjectOfType<MenuStateManager>().ShopPanelHandler;
+        MenuStateManager menu = Object.FindObjectOfType<MenuStateManager>();
+        ShopPanelHandler gemShop = menu.ShopPanelHandler;
         gemShop.gameObject.AddComponent<MenuPanel>();
         gemShop.gameObject.SetActive(false);
         // Its tiles scroll in a scroll view.
@@ -18,7 +19,6 @@ public static class ShopScene
 
         // The free chests sit in the gem shop; each is a button with its notification badge and opens into the shop's chest panel,
         // whose card slots are made from the skill card prefab.
-        MenuStateManager menu = Object.FindObjectOfType<MenuStateManager>();
         ChestOpeningPanelHandler chestPanel = gemShop.chestOpeningPanel;
         chestPanel.SkillCardPrefab.AddComponent<SkillCardHandler>();
         menu.FreeChestsHandler.transform.SetParent(gemShop.transform, false);
@@ -33,6 +33,21 @@ public static class ShopScene
             badge.transform.SetParent(chest.transform, false);
             badge.SetActive(true);
         }
+
+        // The subscription tile in the gem shop: its purchaser's button buys, its claim button claims the daily reward; both fade in.
+        var subscription = GameScenes.Add("SubscriptionTile", "SubscriptionTileHandler").GetComponent<SubscriptionTileHandler>();
+        subscription.transform.SetParent(gemShop.transform, false);
+        ShopPurchaser purchaser = GameScenes.Add("SubscriptionPurchaser", "ShopPurchaser", "UnityEngine.CanvasGroup, Stubs", "UnityEngine.UI.Image, Stubs",
+            "UnityEngine.UI.Button, Stubs", "DisableableButton").GetComponent<ShopPurchaser>();
+        purchaser.transform.SetParent(subscription.transform, false);
+        Set(subscription, typeof(ShopTileOffer), "activePurchaser", purchaser);
+        purchaser.GetComponent<Button>().onClick.AddListener(subscription.ButtonBuyClicked);
+        purchaser.GetComponent<Button>().onClick.AddListener(purchaser.BuyProduct);
+        GameObject claim = Get<Component>(subscription, "claimButton").gameObject;
+        claim.AddComponent<CanvasGroup>();
+        claim.AddComponent<DisableableButton>();
+        claim.SetActive(true);
+        Get<GameObject>(subscription, "BuyNowAndGetWrapperRef").AddComponent<CanvasGroup>();
 
         // The shop tab: the three chests bought with gems, each button showing its price, and the four daily cards bought with coins.
         ShopPanel shop = shopPanel.GetComponent<ShopPanel>();
@@ -83,4 +98,10 @@ public static class ShopScene
         buy.onClick.AddListener(passPopup.ButtonBuyClicked);
         buy.onClick.AddListener(passPopup.ActivePurchaser.BuyProduct);
     }
+
+    static T Get<T>(object owner, string field) =>
+        (T)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
+
+    static void Set(object owner, System.Type declaring, string field, object value) =>
+        declaring.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(owner, value);
 }

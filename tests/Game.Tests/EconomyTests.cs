@@ -69,6 +69,7 @@ public class EconomyTests : GameTest
     static int AllCardTokens() =>
         System.Enum.GetNames(typeof(SkillType)).Concat(System.Enum.GetNames(typeof(CharacterType))).Distinct().Sum(GameData.Instance.getTokenCount);
 
+    // Job 18: a gem pack bought with real money: the store answers unpaid, nothing is granted.
     [Fact]
     public void RealMoneyPurchaseEndsUnpaidAndGrantsNothing()
     {
@@ -85,6 +86,7 @@ public class EconomyTests : GameTest
         Assert.Equal(wallet, Wallet());
     }
 
+    // Job 18: the buy button's purchaser goes through the payment plugin, which fails; the purchaser is ready again, nothing granted.
     [Fact]
     public void TheBuyButtonEndsUnpaidThroughThePaymentPlugin()
     {
@@ -104,6 +106,7 @@ public class EconomyTests : GameTest
         Assert.Equal(wallet, Wallet());
     }
 
+    // Job 19 rule: a subscription bought at the store ends unpaid; the store then reads not subscribed and expired.
     [Fact]
     public void SubscriptionEndsUnpaidAndTheStoreReadsNotSubscribed()
     {
@@ -120,7 +123,7 @@ public class EconomyTests : GameTest
         Assert.Equal(Result.True, shop.GetSubscriptionInfo().isExpired());
     }
 
-    // A store answer of paid still grants nothing while the receipt's signature can't be checked.
+    // Job 18 rule: a store answer of paid still grants nothing while the receipt's signature can't be checked.
     [Fact]
     public void APaidAnswerWithAReceiptThatCannotBeValidatedGrantsNothing()
     {
@@ -140,6 +143,7 @@ public class EconomyTests : GameTest
         Assert.Equal(wallet, Wallet());
     }
 
+    // Job 18 rule: a receipt naming another product is refused.
     [Fact]
     public void AReceiptForAnotherProductIsRefused()
     {
@@ -152,7 +156,7 @@ public class EconomyTests : GameTest
         Assert.False(ShopLocalVerification.VerifyPurchase(args, new List<ShopItem>()));
     }
 
-    // The welcome offer's store id is the transaction suffix the offers use: a purchaser set to it sells it.
+    // Job 18 rule: the welcome offer's store id is the transaction suffix the offers use: a purchaser set to it sells it.
     [Theory]
     [InlineData("welcome_offers_d1")]
     [InlineData("battle_pass")]
@@ -166,6 +170,7 @@ public class EconomyTests : GameTest
         Assert.Equal(Prefix + suffix, purchaser.ProductID);
         Assert.True(System.Enum.IsDefined(typeof(TransactionIDSuffix), suffix));
     }
+    // Job 17: the keys tile: gems spent, five keys of each kind granted.
     [Fact]
     public void KeysBoughtWithGemsSpendTheGemsAndGrantEveryKind()
     {
@@ -182,6 +187,7 @@ public class EconomyTests : GameTest
         Assert.Equal(keys.Select(k => k + 5), Keys());
     }
 
+    // Job 17 rule: too few gems: nothing spent or granted, the gem shop opened with the shortfall.
     [Fact]
     public void KeysCostingMoreGemsThanHeldAreRefusedWithTheShortfall()
     {
@@ -200,6 +206,7 @@ public class EconomyTests : GameTest
         Assert.Equal(keys, Keys());
     }
 
+    // Job 26: the doubler tile: gems spent, doubling for its 30 minutes; a second buy adds 30 more.
     [Fact]
     public void TheCoinDoublerBoughtWithGemsRunsForItsTimeAndAnotherBuyExtendsIt()
     {
@@ -221,7 +228,7 @@ public class EconomyTests : GameTest
         Assert.InRange(CoinsDoublerController.Instance.SecondsLeft(), 3598, 3600);
     }
 
-    // Time left counts from the doubling's start; a doubling that has run out starts again from now.
+    // Job 26 rule: time left counts from the doubling's start; a doubling that has run out starts again from now.
     [Theory]
     [InlineData(600, 1200)]
     [InlineData(4000, 0)]
@@ -239,6 +246,7 @@ public class EconomyTests : GameTest
         Assert.InRange(CoinsDoublerController.Instance.SecondsLeft(), left + 1798, left + 1800);
     }
 
+    // Job 20: the premium pass's buy button ends unpaid; the pass stays free.
     [Fact]
     public void BuyingThePremiumBattlePassEndsUnpaidAndThePassStaysFree()
     {
@@ -259,6 +267,7 @@ public class EconomyTests : GameTest
         // The pass's challenges stay off without the remote feature flag.
         Assert.False(BattlePassManager.Instance.IsEnabled());
     }
+    // Job 16: a free chest tapped with an ad ready: its coins and cards granted, the slot replaced by a new chest counting down.
     [Fact]
     public void AFreeChestOpensForAWatchedAdWithItsRewardsAndStartsItsSlotAnew()
     {
@@ -278,7 +287,7 @@ public class EconomyTests : GameTest
         Assert.NotSame(slot, GameData.Instance.GetFreeChests()[0]);
         Assert.True(GameData.Instance.GetFreeChests()[0].GetRemainingTime() > 0);
     }
-    // Without an ad ready the free chest stays shut: nothing granted, its slot kept.
+    // Job 16 rule: without an ad ready the free chest stays shut: nothing granted, its slot kept.
     [Fact]
     public void AFreeChestStaysShutWhenNoAdIsReady()
     {
@@ -297,7 +306,7 @@ public class EconomyTests : GameTest
         Assert.Same(slot, GameData.Instance.GetFreeChests()[0]);
     }
 
-    // A chest's rewards are those of the last step whose player level is reached.
+    // Job 16 rule: a chest's rewards are those of the last step whose player level is reached.
     [Theory]
     [InlineData(4, 15, 5)]
     [InlineData(5, 30, 10)]
@@ -310,6 +319,7 @@ public class EconomyTests : GameTest
 
         Assert.Equal((coins, tokens), (chest.CoinsAmount, chest.TotalTokenAmount));
     }
+    // Job 17: the shop tab's small chest: 20 gems spent, its coins and a card granted, the opened chest shown.
     [Fact]
     public void ASmallChestBoughtWithGemsGrantsItsCoinsAndACard()
     {
@@ -328,6 +338,7 @@ public class EconomyTests : GameTest
         Assert.True(shop.openChestPanel.gameObject.activeSelf);
     }
 
+    // Job 17 rule: a chest costing more gems than held: nothing spent or granted, the shortage tip shown.
     [Fact]
     public void AChestCostingMoreGemsThanHeldIsRefused()
     {
@@ -344,6 +355,7 @@ public class EconomyTests : GameTest
         Assert.True(shop.notEnoughTip.gameObject.activeSelf);
     }
 
+    // Job 17: a daily card bought with coins: its price spent, its cards granted.
     [Fact]
     public void ADailyCardBoughtWithCoinsGrantsItsCards()
     {
@@ -360,5 +372,28 @@ public class EconomyTests : GameTest
 
         Assert.Equal(coins - cost, GameData.Instance.getCoins());
         Assert.Equal(tokens + count, GameData.Instance.getTokenCount(id));
+    }
+    // Job 19: the subscription tile reads the store and offers the purchase; buying it ends unpaid and the tile still offers it.
+    [Fact]
+    public void TheSubscriptionTileOffersThePurchaseWhichEndsUnpaid()
+    {
+        StartWithShop();
+        MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
+        var tile = Object.FindObjectOfType<SubscriptionTileHandler>();
+        ShopPurchaser purchaser = tile.GetComponentInChildren<ShopPurchaser>();
+        CanvasGroup offer = purchaser.GetComponent<CanvasGroup>();
+        RunUntil(() => offer.alpha == 1f && offer.interactable, 120, "the purchase offered");
+        var wallet = Wallet();
+        PurchaseFailureReason? failure = null;
+        purchaser.OnPurchaseFailed.AddListener((p, reason) => failure = reason);
+
+        GameScenes.Tap(purchaser.GetComponent<Button>());
+        RunUntil(() => failure != null, 300, "the purchase's end");
+        GameScenes.Frame();
+
+        Assert.Equal(Prefix + "subscription_vip_m", purchaser.ProductID);
+        Assert.Equal(PurchaseFailureReason.PurchasingUnavailable, failure);
+        Assert.True(offer.interactable && tile.PurchaseButton.interactable);
+        Assert.Equal(wallet, Wallet());
     }
 }

@@ -243,7 +243,7 @@ public class MissionExtrasTests : GameTest
     }
 
     [Fact]
-    public void GhostLandsAtItsBeaconWithAPickedWeaponAndHeadsForAFarPlayer()
+    public void GhostLandsAtItsBeaconWithAPickedWeaponAndRunsToAFarPlayer()
     {
         new GameObject("BulletSpawnPoint").transform.SetParent(Prefab("Prefabs/Weapons/AssaultRifle").transform, false);
         StartMission(typeof(PlayerShootingHandler), typeof(PlayerHealthHandler));
@@ -264,6 +264,7 @@ public class MissionExtrasTests : GameTest
         Frames(30);
         Vector3 velocity = ghost.GetComponent<Rigidbody>().velocity;
         Assert.True(velocity.x < -1f && Mathf.Abs(velocity.z) < 0.1f, "ghost velocity " + velocity);
+        Assert.True(ghost.transform.position.x < 29f, "ghost position " + ghost.transform.position);
         NoStageErrors();
     }
 

@@ -348,6 +348,8 @@ namespace UnityEngine
                 float saved = Time.deltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 ForEachActive(b => { if (started.Contains(b)) CallMessage(b, "FixedUpdate", null); });
+                foreach (GameObject go in gameObjects.ToArray())
+                    if (!go.isDestroyed && go.activeInHierarchy && go.GetComponent(typeof(Rigidbody)) is Rigidbody body) body.Simulate(Time.fixedDeltaTime);
                 Time.deltaTime = saved;
                 Time.inFixedTimeStep = false;
                 ResumeCoroutines(c => c.Waiting is WaitForFixedUpdate);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine Rigidbody, RigidbodyConstraints, ForceMode: keeps its values; forces change the velocity, nothing is simulated.
+// Stand-in for UnityEngine Rigidbody, RigidbodyConstraints, ForceMode: forces change the velocity, and each physics step moves a non-kinematic body by it (no gravity, no collisions: there is no ground).
 namespace UnityEngine
 {
     public enum ForceMode
@@ -41,6 +41,17 @@ namespace UnityEngine
         }
 
         public void MovePosition(Vector3 position) => transform.position = position;
+
+        // One physics step: the body moves by its velocity along the axes not frozen.
+        internal void Simulate(float dt)
+        {
+            if (isKinematic || velocity == Vector3.zero) return;
+            Vector3 v = velocity;
+            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
+            transform.position += v * dt;
+        }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
