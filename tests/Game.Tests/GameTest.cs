@@ -18,6 +18,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
         Debug.WriteToConsole = false;
         EngineLoop.Reset();
+        UnityEngine.Random.InitState(20261214);
         Debug.Messages.Clear();
         if (!GameServer.IsRunning) Environment.SetEnvironmentVariable(GameServer.UrlVariable, GameServer.Start());
         GameServer.Reset();
