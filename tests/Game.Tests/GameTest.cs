@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -19,6 +20,9 @@ public abstract class GameTest : IDisposable
         Debug.WriteToConsole = false;
         EngineLoop.Reset();
         UnityEngine.Random.InitState(20261214);
+        // A new player process: the game's once-per-process flag and the device's notification list start empty.
+        typeof(SocialManager).GetField("created", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.Clear();
         Debug.Messages.Clear();
         if (!GameServer.IsRunning) Environment.SetEnvironmentVariable(GameServer.UrlVariable, GameServer.Start());
         GameServer.Reset();

@@ -8,12 +8,6 @@ using Xunit;
 // Progression: the campaign map and mission details, upgrades with coins and cards, gear and characters, xp, ranks and their rewards.
 public class ProgressionTests : GameTest
 {
-    public ProgressionTests()
-    {
-        // A new player process: SocialManager's once-per-process flag starts unset, so this run's SocialManager stays (a level-up calls it).
-        typeof(SocialManager).GetField("created", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-    }
-
     static GameData Data => GameData.Instance;
 
     // The main menu reached and started; `before` arranges the profile, then the menu panel of the host's name opens as its navigation button does.

@@ -12,11 +12,6 @@ using Object = UnityEngine.Object;
 // Services around the game: anti-cheat reactions, local notifications, ads, social links, tutorials, debug tools, challenges.
 public class ServicesTests : GameTest
 {
-    public ServicesTests()
-    {
-        NotificationManager.Scheduled.Clear();
-    }
-
     // Job 34: a detector in the first scene reports a cheat; HackAlert marks the player as a cheater.
     [Fact]
     public void ASpeedHackDetectionMarksThePlayerAsCheating()
