@@ -315,6 +315,16 @@ public static class GameScenes
                 // The league chests won at the last settlement, each opened with its button.
                 liveEventsPanel.getBigChestButton.AddComponent<Button>().onClick.AddListener(() => liveEventsPanel.OnGetChestBtn(true));
                 liveEventsPanel.getMidChestButton.AddComponent<Button>().onClick.AddListener(() => liveEventsPanel.OnGetChestBtn(false));
+                // The event leaderboard (daily and global tabs; the daily tab's bar takes the league colour), given its tournament by the results popup.
+                var leaderboard = Add("LeaderboardPanel", "LeaderboardPanel").GetComponent<LeaderboardPanel>();
+                leaderboard.gameObject.SetActive(false);
+                leaderboard.dailyFocusBar.gameObject.AddComponent<Image>();
+                // Each board's reward tier row template.
+                foreach (BoardHandler board in new[] { leaderboard.dailyBoard, leaderboard.globalBoard })
+                {
+                    board.boardRewards.rewardItemPrefab = Add("RewardTierRow", "TournamentRewardHandler").GetComponent<TournamentRewardHandler>();
+                    board.boardRewards.rewardItemPrefab.gameObject.SetActive(false);
+                }
                 menu.liveEventsButton = Add("LiveEventsButton", "NavigationButton", "UnityEngine.UI.Button, Stubs").GetComponent<NavigationButton>();
                 menu.liveEventsButton.GetComponent<Button>().onClick.AddListener(() => MenuPanelsManager.inst.ChangeActivePanel(menu.liveEventsPanel));
                 Add("EventSystem", "UnityEngine.EventSystems.EventSystem, Stubs");

@@ -187,14 +187,56 @@ public class BoardHandler : MonoBehaviour
 
     void GetLeaderboardScores()
     {
+        // The server answers the board from its top, so the rows before the first position are
+        // skipped; the player's row index is kept to scroll to it.
+        ZalviToServer.inst.GetLeaderboard(_boardLastPosition, ret =>
+        {
+            int playerIndex = -1;
+            for (int i = _boardFirstPosition; i < ret.data.leaderboard.Count; i++)
+            {
+                LeaderboardItem e = ret.data.leaderboard[i];
+                if (e.playerid == BelveDex.Utils.GetUniqueDeviceId())
+                {
+                    playerIndex = _boardItems.Count;
+                }
+                AddPlayerScoreItem(e.order.ToString(), e.playername, e.score, e.playerid == BelveDex.Utils.GetUniqueDeviceId());
+            }
+
+            // A player below the top rows is fetched with the positions around them.
+            if (playerIndex < 0 && _boardFirstPosition == 0 && _positionsAroundThePlayer > 0)
+            {
+                GetLeaderboardPlayerScore();
+            }
+            else
+            {
+                GetLeaderboardScoresFinished(playerIndex);
+            }
+        }, () => RequestFailed("GetLeaderboardScores"));
     }
 
     void GetLeaderboardPlayerScore()
     {
+        ZalviToServer.inst.GetLeaderboard(int.MaxValue, ret =>
+        {
+            int playerPosition = ret.data.leaderboard.FindIndex(e => e.playerid == BelveDex.Utils.GetUniqueDeviceId());
+            if (playerPosition < _boardLastPosition)
+            {
+                GetLeaderboardScoresFinished(-1);
+                return;
+            }
+            // A gap between the top rows and the player's rows is marked by a separator.
+            if (scoreSeparatorPrefab && playerPosition - _positionsAroundThePlayer > _boardLastPosition)
+            {
+                AddScoreSeparator();
+            }
+            GetLeaderboardScores(Mathf.Max(playerPosition - _positionsAroundThePlayer, _boardLastPosition), playerPosition + _positionsAroundThePlayer + 1);
+        }, () => RequestFailed("GetLeaderboardPlayerScore"));
     }
 
     void GetLeaderboardId()
     {
+        // The server keeps a single league board, so the tournament's id names it.
+        GetLeaderboardIdCompleted(true, _tournamentId);
     }
 
     void GetLeaderboardIdCompleted(bool success, int leaderboardId)

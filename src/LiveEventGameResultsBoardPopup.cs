@@ -125,6 +125,11 @@ public class LiveEventGameResultsBoardPopup : MonoBehaviour
 
     private void GetPlayerTournamentPosition()
     {
+        ZalviToServer.inst.GetLeaderboard(int.MaxValue, ret =>
+        {
+            GameData.Instance.setTournamentLeaderboardPosition(_tournament.tournamentId, ret.data.leaderboard.FindIndex(e => e.playerid == BelveDex.Utils.GetUniqueDeviceId()) + 1);
+            GetGlobalBoardId();
+        }, () => RequestFailed("GetPlayerTournamentPosition"));
     }
 
     private void SendTournamentScoreCompleted(bool success)
@@ -163,5 +168,7 @@ public class LiveEventGameResultsBoardPopup : MonoBehaviour
 
     private void GetBoardId()
     {
+        // The server keeps a single league board, so the tournament's id names it.
+        GetBoardIdCompleted(true, _tournament.tournamentId);
     }
 }

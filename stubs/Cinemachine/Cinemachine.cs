@@ -1,4 +1,4 @@
-// Stand-in for Cinemachine: virtual cameras keep their lens, targets, priority and pipeline components; the brain's active camera is the highest-priority enabled one. No camera is moved.
+// Stand-in for Cinemachine: virtual cameras keep their lens, look-at target, priority and pipeline components; the brain's active camera is the highest-priority enabled one. No camera is moved.
 using System;
 using UnityEngine;
 
@@ -13,17 +13,8 @@ namespace Cinemachine
     public struct LensSettings
     {
         public float FieldOfView;
-        public float OrthographicSize;
         public float NearClipPlane;
         public float FarClipPlane;
-
-        public LensSettings(float verticalFOV, float orthographicSize, float nearClip, float farClip)
-        {
-            FieldOfView = verticalFOV;
-            OrthographicSize = orthographicSize;
-            NearClipPlane = nearClip;
-            FarClipPlane = farClip;
-        }
     }
 
     public class CinemachineVirtualCamera : MonoBehaviour, ICinemachineCamera
@@ -31,13 +22,11 @@ namespace Cinemachine
         static int activationCount;
 
         public int m_Priority = 10;
-        public LensSettings m_Lens = new LensSettings(40f, 10f, 0.1f, 5000f);
+        public LensSettings m_Lens = new LensSettings { FieldOfView = 40f, NearClipPlane = 0.1f, FarClipPlane = 5000f };
 
         internal int activationOrder;
 
-        public int Priority { get => m_Priority; set => m_Priority = value; }
         public Transform LookAt { get; set; }
-        public Transform Follow { get; set; }
         public GameObject VirtualCameraGameObject => gameObject;
 
         // The pipeline stage of type T, added to this camera's object the first time it is asked for.
@@ -78,8 +67,8 @@ namespace Cinemachine
                 foreach (var cam in FindObjectsOfType<CinemachineVirtualCamera>())
                 {
                     if (!cam.isActiveAndEnabled) continue;
-                    if (best == null || cam.Priority > best.Priority ||
-                        (cam.Priority == best.Priority && cam.activationOrder > best.activationOrder))
+                    if (best == null || cam.m_Priority > best.m_Priority ||
+                        (cam.m_Priority == best.m_Priority && cam.activationOrder > best.activationOrder))
                         best = cam;
                 }
                 return best;

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace CodeStage.AdvancedFPSCounter
 {
-    public enum OperationMode { Disabled, Background, Normal }
+    public enum OperationMode { Background, Normal }
 
     public class AFPSCounter : MonoBehaviour
     {
@@ -46,9 +46,8 @@ namespace CodeStage.AdvancedFPSCounter
 
         private void Update()
         {
-            if (OperationMode == OperationMode.Disabled || Time.unscaledDeltaTime <= 0f) return;
-            fpsCounter.LastValue = 1f / Time.unscaledDeltaTime;
-            samples.Add(fpsCounter.LastValue);
+            if (Time.unscaledDeltaTime <= 0f) return;
+            samples.Add(1f / Time.unscaledDeltaTime);
             if (samples.Count > MaxSamples) samples.RemoveAt(0);
         }
 
@@ -67,7 +66,6 @@ namespace CodeStage.AdvancedFPSCounter.CountersData
         public bool Render;
         public bool RenderAutoAdd;
         public bool RenderNewLine;
-        public float LastValue;
     }
 
     [System.Serializable]

@@ -7,15 +7,11 @@ namespace CodeStage.AntiCheat.Detectors
     public abstract class CheatDetector : MonoBehaviour
     {
         public UnityEvent detectionEvent = new UnityEvent();
-        public bool IsRunning { get; private set; }
 
         public void StartDetection(UnityAction callback)
         {
             if (callback != null) detectionEvent.AddListener(callback);
-            IsRunning = true;
         }
-
-        public void StopDetection() => IsRunning = false;
     }
 
     public class SpeedHackDetector : CheatDetector { }

@@ -16,16 +16,12 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public static implicit operator ObscuredInt(int value) => new ObscuredInt(value);
         public static implicit operator int(ObscuredInt value) => value.value;
-        public static ObscuredInt operator ++(ObscuredInt input) => new ObscuredInt(input.value + 1);
-        public static ObscuredInt operator --(ObscuredInt input) => new ObscuredInt(input.value - 1);
 
         public bool Equals(ObscuredInt other) => value == other.value;
         public override bool Equals(object obj) => obj is ObscuredInt other && Equals(other);
         public override int GetHashCode() => value.GetHashCode();
 
         public override string ToString() => value.ToString();
-        public string ToString(string format) => value.ToString(format);
-        public string ToString(IFormatProvider provider) => value.ToString(provider);
         public string ToString(string format, IFormatProvider provider) => value.ToString(format, provider);
     }
 
@@ -39,16 +35,12 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public static implicit operator ObscuredLong(long value) => new ObscuredLong(value);
         public static implicit operator long(ObscuredLong value) => value.value;
-        public static ObscuredLong operator ++(ObscuredLong input) => new ObscuredLong(input.value + 1);
-        public static ObscuredLong operator --(ObscuredLong input) => new ObscuredLong(input.value - 1);
 
         public bool Equals(ObscuredLong other) => value == other.value;
         public override bool Equals(object obj) => obj is ObscuredLong other && Equals(other);
         public override int GetHashCode() => value.GetHashCode();
 
         public override string ToString() => value.ToString();
-        public string ToString(string format) => value.ToString(format);
-        public string ToString(IFormatProvider provider) => value.ToString(provider);
         public string ToString(string format, IFormatProvider provider) => value.ToString(format, provider);
     }
 
@@ -62,16 +54,12 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public static implicit operator ObscuredFloat(float value) => new ObscuredFloat(value);
         public static implicit operator float(ObscuredFloat value) => value.value;
-        public static ObscuredFloat operator ++(ObscuredFloat input) => new ObscuredFloat(input.value + 1f);
-        public static ObscuredFloat operator --(ObscuredFloat input) => new ObscuredFloat(input.value - 1f);
 
         public bool Equals(ObscuredFloat other) => value.Equals(other.value);
         public override bool Equals(object obj) => obj is ObscuredFloat other && Equals(other);
         public override int GetHashCode() => value.GetHashCode();
 
         public override string ToString() => value.ToString();
-        public string ToString(string format) => value.ToString(format);
-        public string ToString(IFormatProvider provider) => value.ToString(provider);
         public string ToString(string format, IFormatProvider provider) => value.ToString(format, provider);
     }
 

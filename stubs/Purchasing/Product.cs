@@ -8,14 +8,12 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        public ProductDefinition(string id, ProductType type)
         {
             this.id = id;
-            this.storeSpecificId = storeSpecificId;
+            storeSpecificId = id;
             this.type = type;
         }
-
-        public ProductDefinition(string id, ProductType type) : this(id, id, type) { }
 
         public string id { get; }
         public string storeSpecificId { get; }
@@ -27,20 +25,16 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string currencyCode, decimal localizedPrice)
-        {
-            localizedPriceString = priceString;
-            localizedTitle = title;
-            isoCurrencyCode = currencyCode;
-            this.localizedPrice = localizedPrice;
-        }
-
         // What a store that sent no product details reports.
-        public ProductMetadata() : this("", "", "", 0m) { }
+        public ProductMetadata()
+        {
+            localizedPriceString = "";
+            localizedTitle = "";
+            localizedPrice = 0m;
+        }
 
         public string localizedPriceString { get; }
         public string localizedTitle { get; }
-        public string isoCurrencyCode { get; }
         public decimal localizedPrice { get; }
     }
 
@@ -56,7 +50,6 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        public bool availableToPurchase => true;
         public string receipt { get; private set; }
         public string transactionID { get; private set; }
         public bool hasReceipt => !string.IsNullOrEmpty(receipt);

@@ -12,7 +12,6 @@ namespace UnityEngine.Purchasing.Security
     {
         string productID { get; }
         string transactionID { get; }
-        DateTime purchaseDate { get; }
     }
 
     public class CrossPlatformValidator

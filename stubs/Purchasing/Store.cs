@@ -9,11 +9,11 @@ namespace UnityEngine.Purchasing
 {
     public enum AppStore { GooglePlay, AppleAppStore }
 
-    public enum FakeStoreUIMode { Default, StandardUser }
+    public enum FakeStoreUIMode { StandardUser }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { PurchasingUnavailable }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
     public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, PaymentDeclined }
 
@@ -66,7 +66,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
 
@@ -130,9 +129,6 @@ namespace UnityEngine.Purchasing
                 product.Hold(GooglePlayReceipt(product, transactionID), transactionID);
                 listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
-
-            public void InitiatePurchase(string productId) =>
-                InitiatePurchase(products.WithID(productId) ?? new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata()));
 
             public void ConfirmPendingPurchase(Product product) { }
 

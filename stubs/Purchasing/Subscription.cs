@@ -5,14 +5,12 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine.Purchasing
 {
-    public enum Result { True, False, Unsupported }
+    public enum Result { True, False }
 
     public class SubscriptionManager
     {
         readonly string receipt;
         readonly string introJson;
-
-        public SubscriptionManager(Product product, string intro_json) : this(product.receipt, product.definition.storeSpecificId, intro_json) { }
 
         public SubscriptionManager(string receipt, string id, string intro_json)
         {

@@ -1,11 +1,8 @@
-// Stand-in for the NativeShare plugin: Share records and logs what would be shared; nothing is sent.
-using System.Collections.Generic;
+// Stand-in for the NativeShare plugin: Share logs what would be shared; nothing is sent.
 using UnityEngine;
 
 public class NativeShare
 {
-    public static readonly List<NativeShare> Shared = new List<NativeShare>();
-
     public string Subject { get; private set; } = "";
     public string Text { get; private set; } = "";
     public string Title { get; private set; } = "";
@@ -16,7 +13,6 @@ public class NativeShare
 
     public void Share()
     {
-        Shared.Add(this);
         Debug.Log("NativeShare: " + Title + " | " + Subject + " | " + Text);
     }
 }

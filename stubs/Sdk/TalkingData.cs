@@ -14,14 +14,11 @@ public static class TalkingDataGA
 
 public class TDGAProfile
 {
-    public string ProfileId { get; }
-    public ProfileType Type { get; private set; }
+    private TDGAProfile() { }
 
-    private TDGAProfile(string profileId) { ProfileId = profileId; }
+    public static TDGAProfile SetProfile(string profileId) => new TDGAProfile();
 
-    public static TDGAProfile SetProfile(string profileId) => new TDGAProfile(profileId);
-
-    public void SetProfileType(ProfileType type) => Type = type;
+    public void SetProfileType(ProfileType type) { }
 }
 
 public static class TDGAVirtualCurrency

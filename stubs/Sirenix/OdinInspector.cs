@@ -1,13 +1,13 @@
-// Stand-in for Sirenix.OdinInspector: the inspector attributes src uses (they keep their arguments and draw nothing) and the Serialized base classes as plain subclasses.
+// Stand-in for Sirenix.OdinInspector: the inspector attributes src uses (they take their arguments and draw nothing) and the Serialized base classes as plain subclasses.
 using System;
 using Sirenix.Serialization;
 using UnityEngine;
 
 namespace Sirenix.OdinInspector
 {
-    public enum InfoMessageType { None, Info, Warning, Error }
+    public enum InfoMessageType { Error }
 
-    public enum TitleAlignments { Left, Centered, Right, Split }
+    public enum TitleAlignments { Centered }
 
     public abstract class SerializedMonoBehaviour : MonoBehaviour { }
 
@@ -24,41 +24,25 @@ namespace Sirenix.OdinInspector
 
     public sealed class ShowIfAttribute : Attribute
     {
-        public string Condition;
-        public object Value;
-        public bool Animate;
-
-        public ShowIfAttribute(string condition, bool animate = true) { Condition = condition; Animate = animate; }
-        public ShowIfAttribute(string condition, object optionalValue, bool animate = true) { Condition = condition; Value = optionalValue; Animate = animate; }
+        public ShowIfAttribute(string condition, bool animate = true) { }
+        public ShowIfAttribute(string condition, object optionalValue, bool animate = true) { }
     }
 
     public sealed class HideIfAttribute : Attribute
     {
-        public string Condition;
-        public object Value;
-        public bool Animate;
-
-        public HideIfAttribute(string condition, bool animate = true) { Condition = condition; Animate = animate; }
-        public HideIfAttribute(string condition, object optionalValue, bool animate = true) { Condition = condition; Value = optionalValue; Animate = animate; }
+        public HideIfAttribute(string condition, bool animate = true) { }
+        public HideIfAttribute(string condition, object optionalValue, bool animate = true) { }
     }
 
     public sealed class OnValueChangedAttribute : Attribute
     {
-        public string Action;
-        public OnValueChangedAttribute(string action) { Action = action; }
+        public OnValueChangedAttribute(string action) { }
     }
 
     public sealed class ValidateInputAttribute : Attribute
     {
-        public string Condition;
-        public string DefaultMessage;
-        public InfoMessageType MessageType;
-
         public ValidateInputAttribute(string condition, string defaultMessage = null, InfoMessageType messageType = InfoMessageType.Error)
         {
-            Condition = condition;
-            DefaultMessage = defaultMessage;
-            MessageType = messageType;
         }
     }
 
@@ -69,14 +53,12 @@ namespace Sirenix.OdinInspector
 
     public sealed class LabelWidthAttribute : Attribute
     {
-        public float Width;
-        public LabelWidthAttribute(float width) { Width = width; }
+        public LabelWidthAttribute(float width) { }
     }
 
     public sealed class LabelTextAttribute : Attribute
     {
-        public string Text;
-        public LabelTextAttribute(string text) { Text = text; }
+        public LabelTextAttribute(string text) { }
     }
 
     public sealed class ListDrawerSettingsAttribute : Attribute
@@ -88,8 +70,7 @@ namespace Sirenix.OdinInspector
 
     public sealed class PropertyOrderAttribute : Attribute
     {
-        public float Order;
-        public PropertyOrderAttribute(float order) { Order = order; }
+        public PropertyOrderAttribute(float order) { }
     }
 
     public sealed class TableMatrixAttribute : Attribute
@@ -100,31 +81,18 @@ namespace Sirenix.OdinInspector
 
     public sealed class BoxGroupAttribute : Attribute
     {
-        public string GroupID;
-        public BoxGroupAttribute(string group) { GroupID = group; }
+        public BoxGroupAttribute(string group) { }
     }
 
     public sealed class HorizontalGroupAttribute : Attribute
     {
-        public string GroupID;
-        public HorizontalGroupAttribute(string group) { GroupID = group; }
+        public HorizontalGroupAttribute(string group) { }
     }
 
     public sealed class TitleAttribute : Attribute
     {
-        public string Title;
-        public string Subtitle;
-        public TitleAlignments TitleAlignment;
-        public bool HorizontalLine;
-        public bool Bold;
-
         public TitleAttribute(string title, string subtitle, TitleAlignments titleAlignment, bool horizontalLine, bool bold)
         {
-            Title = title;
-            Subtitle = subtitle;
-            TitleAlignment = titleAlignment;
-            HorizontalLine = horizontalLine;
-            Bold = bold;
         }
     }
 }

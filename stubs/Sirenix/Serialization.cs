@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace Sirenix.Serialization
 {
-    public enum DataFormat { Binary, JSON, Nodes }
+    public enum DataFormat { Binary }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class OdinSerializeAttribute : Attribute { }

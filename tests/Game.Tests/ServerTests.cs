@@ -358,6 +358,30 @@ public class ServerTests : GameTest
         Assert.True(GameData.Instance.getTournamentHighScore(1) <= 0);
     }
 
+    [Fact]
+    public void TournamentGlobalBoardShowsTheServersStandingWithThePlayersRow()
+    {
+        PostRecord("rival-a", "GetCarter", 10);
+        PostRecord("rival-a", "Quickattack", 10);
+        StartToMainMenu();
+        Tournament feast = LiveEventsController.Instance.GetTournaments(false)[1];
+        GameData.Instance.setSessionLiveEvent(feast);
+        GameData.Instance.setTournamentHighScore(feast.tournamentId, 50);
+        LiveEventsController.Instance.SendTrophyScore();
+        RunUntil(() => GameData.Instance.getTournamentLeaderboardPosition(feast.tournamentId) == 1, what: "the league place");
+
+        // The event's leaderboard, given its tournament as the results popup gives it; its global tab fetches the board.
+        LeaderboardPanel board = UnityEngine.Object.FindObjectsOfType<LeaderboardPanel>(true).Single(p => p.name == "LeaderboardPanel");
+        board.SetTournament(feast);
+        board.gameObject.SetActive(true);
+        board.GlobalLeaderboardButtonOnClick();
+        RunUntil(() => board.globalBoard.GetComponentsInChildren<BoardPlayerScoreItem>().Length == 2, what: "the board's rows");
+
+        var rows = board.globalBoard.GetComponentsInChildren<BoardPlayerScoreItem>()
+            .Select(r => r.playerPosition.text + " " + r.playerName.text + " " + r.playerScore.text).ToArray();
+        Assert.Equal(new[] { "1 rival-a 2", "2 " + PlayerId + " 1" }, rows);
+    }
+
     static HealthHandler[] Enemies() =>
         UnityEngine.Object.FindObjectsOfType<AIController>().Select(e => e.GetComponent<HealthHandler>()).Where(h => !h.isDead()).ToArray();
 }

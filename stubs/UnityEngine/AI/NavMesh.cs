@@ -62,7 +62,6 @@ namespace UnityEngine.AI
         public bool updateRotation { get; set; } = true;
         public Vector3 velocity { get; set; }
         public bool hasPath { get; private set; }
-        public bool pathPending => false;
 
         public Vector3 destination
         {
@@ -76,11 +75,6 @@ namespace UnityEngine.AI
             hasPath = true;
             return true;
         }
-
-        public void ResetPath() => hasPath = false;
-
-        // Straight-line distance to the destination; 0 without a path.
-        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, _destination) : 0f;
 
         // Full speed toward the destination while there is a path, the agent is not stopped and it is farther than the stopping distance.
         public Vector3 desiredVelocity

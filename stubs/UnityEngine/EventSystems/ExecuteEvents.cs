@@ -14,14 +14,9 @@ namespace UnityEngine.EventSystems
         static readonly EventFunction<IPointerUpHandler> s_PointerUpHandler =
             (handler, eventData) => handler.OnPointerUp((PointerEventData)eventData);
 
-        static readonly EventFunction<IPointerClickHandler> s_PointerClickHandler =
-            (handler, eventData) => handler.OnPointerClick((PointerEventData)eventData);
-
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get { return s_PointerDownHandler; } }
 
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get { return s_PointerUpHandler; } }
-
-        public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return s_PointerClickHandler; } }
 
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {

@@ -11,9 +11,7 @@ namespace UnityEngine.Events
 
     public enum UnityEventCallState
     {
-        Off = 0,
-        EditorAndRuntime = 1,
-        RuntimeOnly = 2
+        Off = 0
     }
 
     [Serializable]
@@ -118,8 +116,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
 
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
-
         public void Invoke(T0 arg0)
         {
             InvokePersistent();
@@ -132,8 +128,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { AddDelegate(call); }
-
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
 
         public void Invoke(T0 arg0, T1 arg1)
         {

@@ -15,10 +15,6 @@ namespace UnityEngine
         [JsonIgnore] internal bool smooth;
 
         public Keyframe(float time, float value) { this.time = time; this.value = value; inSlope = 0f; outSlope = 0f; smooth = false; }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; inSlope = inTangent; outSlope = outTangent; smooth = false;
-        }
 
         [JsonIgnore] public float inTangent { get => inSlope; set => inSlope = value; }
         [JsonIgnore] public float outTangent { get => outSlope; set => outSlope = value; }
@@ -30,22 +26,14 @@ namespace UnityEngine
         [SerializeField, JsonProperty] List<Keyframe> m_Curve = new List<Keyframe>();
 
         public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         [JsonIgnore]
         public Keyframe[] keys
         {
             get => m_Curve.ToArray();
-            set
-            {
-                m_Curve = new List<Keyframe>(value ?? new Keyframe[0]);
-                m_Curve.Sort((a, b) => a.time.CompareTo(b.time));
-            }
         }
 
         [JsonIgnore] public int length => m_Curve.Count;
-
-        public Keyframe this[int index] => m_Curve[index];
 
         // Adds a key in time order; returns its index, or -1 when a key already has that time.
         public int AddKey(Keyframe key)

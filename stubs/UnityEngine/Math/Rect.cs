@@ -15,11 +15,6 @@ namespace UnityEngine
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
         public Rect(Vector2 position, Vector2 size) { x = position.x; y = position.y; width = size.x; height = size.y; }
-        public Rect(Rect source) { x = source.x; y = source.y; width = source.width; height = source.height; }
-
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
         [JsonIgnore] public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
         [JsonIgnore] public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
@@ -55,16 +50,8 @@ namespace UnityEngine
         public int height;
 
         public RectInt(int xMin, int yMin, int width, int height) { x = xMin; y = yMin; this.width = width; this.height = height; }
-        public RectInt(Vector2Int position, Vector2Int size) { x = position.x; y = position.y; width = size.x; height = size.y; }
 
         [JsonIgnore] public Vector2Int position { get => new Vector2Int(x, y); set { x = value.x; y = value.y; } }
-        [JsonIgnore] public Vector2Int size { get => new Vector2Int(width, height); set { width = value.x; height = value.y; } }
-        [JsonIgnore] public int xMin => Math.Min(x, x + width);
-        [JsonIgnore] public int yMin => Math.Min(y, y + height);
-        [JsonIgnore] public int xMax => Math.Max(x, x + width);
-        [JsonIgnore] public int yMax => Math.Max(y, y + height);
-
-        public bool Contains(Vector2Int p) => p.x >= xMin && p.y >= yMin && p.x < xMax && p.y < yMax;
 
         public bool Equals(RectInt other) => x == other.x && y == other.y && width == other.width && height == other.height;
         public override bool Equals(object other) => other is RectInt r && Equals(r);

@@ -35,7 +35,6 @@ namespace UnityEngine
         }
 
         public static Vector2Int zero => new Vector2Int(0, 0);
-        public static Vector2Int one => new Vector2Int(1, 1);
         public static Vector2Int up => new Vector2Int(0, 1);
         public static Vector2Int down => new Vector2Int(0, -1);
         public static Vector2Int left => new Vector2Int(-1, 0);
@@ -45,8 +44,6 @@ namespace UnityEngine
         [JsonIgnore] public float magnitude => (float)Math.Sqrt(x * x + y * y);
 
         public void Set(int newX, int newY) { x = newX; y = newY; }
-
-        public static float Distance(Vector2Int a, Vector2Int b) => (a - b).magnitude;
 
         public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
         public static Vector2Int operator -(Vector2Int a, Vector2Int b) => new Vector2Int(a.x - b.x, a.y - b.y);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: a Linux player on this machine; folders from environment variables; OpenURL and Quit are recorded, not acted on.
+// Stand-in for UnityEngine.Application: a Linux player on this machine; folders from environment variables; OpenURL is recorded and Quit logged, not acted on.
 using System;
 using System.IO;
 
@@ -21,7 +21,6 @@ namespace UnityEngine
         public static string identifier => "com.zalvito.modernpioneer";
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
         public static string loadedLevelName => SceneManagement.SceneManager.GetActiveScene().name;
@@ -44,7 +43,6 @@ namespace UnityEngine
         }
 
         public static string lastOpenedURL { get; private set; }
-        public static bool quitRequested { get; private set; }
 
         public static void OpenURL(string url)
         {
@@ -57,7 +55,6 @@ namespace UnityEngine
         // Saves PlayerPrefs as the player does on quit; the process keeps running.
         public static void Quit(int exitCode)
         {
-            quitRequested = true;
             Debug.Log("Application.Quit(" + exitCode + ")");
             PlayerPrefs.Save();
         }
@@ -85,19 +82,16 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXEditor = 0,
-        OSXPlayer = 1,
         WindowsPlayer = 2,
         WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        LinuxPlayer = 13
     }
 
     public enum NetworkReachability
     {
         NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2
     }
 

@@ -20,11 +20,7 @@ namespace UnityEngine
 
     public enum ScreenOrientation
     {
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
+        LandscapeLeft = 3
     }
 
     public sealed class SleepTimeout
@@ -42,13 +38,11 @@ namespace UnityEngine
 
         public static void SetQualityLevel(int index) => SetQualityLevel(index, true);
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = index;
-        public static int GetQualityLevel() => level;
     }
 
     public enum ShadowQuality
     {
         Disable = 0,
-        HardOnly = 1,
         All = 2
     }
 }

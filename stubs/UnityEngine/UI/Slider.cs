@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Slider: value is clamped to [minValue, maxValue] and onValueChanged fires when it changes.
+// Stand-in for UnityEngine.UI.Slider: value is clamped to its serialized minimum and maximum and onValueChanged fires when it changes.
 using System;
 using UnityEngine.Events;
 
@@ -13,18 +13,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_MaxValue = 1f;
         [SerializeField] protected float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value, false); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value, false); }
-        }
 
         public virtual float value
         {

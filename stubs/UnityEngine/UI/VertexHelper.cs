@@ -26,11 +26,6 @@ namespace UnityEngine.UI
             m_Vertices[i] = vertex;
         }
 
-        public void AddVert(UIVertex v)
-        {
-            m_Vertices.Add(v);
-        }
-
         public void AddVert(Vector3 position, Color32 color, Vector4 uv0)
         {
             m_Vertices.Add(new UIVertex { position = position, normal = Vector3.back, color = color, uv0 = uv0 });
@@ -41,21 +36,6 @@ namespace UnityEngine.UI
             m_Indices.Add(idx0);
             m_Indices.Add(idx1);
             m_Indices.Add(idx2);
-        }
-
-        public void GetUIVertexStream(List<UIVertex> stream)
-        {
-            stream.Clear();
-            foreach (int index in m_Indices)
-                stream.Add(m_Vertices[index]);
-        }
-
-        public void AddUIVertexTriangleStream(List<UIVertex> verts)
-        {
-            int start = m_Vertices.Count;
-            m_Vertices.AddRange(verts);
-            for (int i = 0; i < verts.Count; i++)
-                m_Indices.Add(start + i);
         }
     }
 }

@@ -5,9 +5,7 @@ namespace UnityEngine
 {
     public enum AnimatorCullingMode
     {
-        AlwaysAnimate = 0,
-        CullUpdateTransforms = 1,
-        CullCompletely = 2
+        AlwaysAnimate = 0
     }
 
     public class RuntimeAnimatorController : Object
@@ -37,7 +35,6 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public AnimatorCullingMode cullingMode { get; set; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         // FNV-1a: a fixed id per name.
         public static int StringToHash(string name)
@@ -59,8 +56,6 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value) => _parameters[id] = value;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) => Get<bool>(id);
 
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) => _parameters[id] = value;

@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         CustomRolloff = 0,
         SpatialBlend = 1,
-        ReverbZoneMix = 2,
         Spread = 3
     }
 
@@ -93,7 +92,5 @@ namespace UnityEngine
         }
 
         public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) => _curves[type] = curve;
-
-        public AnimationCurve GetCustomCurve(AudioSourceCurveType type) => _curves.TryGetValue(type, out var c) ? c : null;
     }
 }

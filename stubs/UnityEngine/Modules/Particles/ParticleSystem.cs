@@ -7,14 +7,12 @@ namespace UnityEngine
     {
         Constant = 0,
         Curve = 1,
-        TwoCurves = 2,
         TwoConstants = 3
     }
 
     public enum ParticleSystemShapeType
     {
         Sphere = 0,
-        Hemisphere = 2,
         Cone = 4,
         Box = 5,
         Circle = 10,
@@ -51,8 +49,6 @@ namespace UnityEngine
 
             public ParticleSystemCurveMode mode { get => m_Mode; set => m_Mode = value; }
             public float constant { get => m_ConstantMax; set => m_ConstantMax = value; }
-            public float constantMin { get => m_ConstantMin; set => m_ConstantMin = value; }
-            public float constantMax { get => m_ConstantMax; set => m_ConstantMax = value; }
 
             // The largest value the curve can give (curves are not kept, only constants).
             internal float Max => m_Mode == ParticleSystemCurveMode.TwoConstants ? Mathf.Max(m_ConstantMin, m_ConstantMax) : m_ConstantMax;

@@ -55,7 +55,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
 
         public override Bounds bounds => sharedMesh != null ? Mesh.TransformBounds(sharedMesh.bounds, transform) : base.bounds;
     }

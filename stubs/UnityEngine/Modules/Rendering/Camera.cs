@@ -71,8 +71,6 @@ namespace UnityEngine
 
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-
         public Ray ScreenPointToRay(Vector3 pos)
         {
             Vector3 viewport = ScreenToViewportPoint(pos);

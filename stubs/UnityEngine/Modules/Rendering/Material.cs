@@ -39,8 +39,6 @@ namespace UnityEngine
         public static void EnableKeyword(string keyword) { lock (_keywords) _keywords.Add(keyword); }
 
         public static void DisableKeyword(string keyword) { lock (_keywords) _keywords.Remove(keyword); }
-
-        public static bool IsKeywordEnabled(string keyword) { lock (_keywords) return _keywords.Contains(keyword); }
     }
 
     public class Material : Object
@@ -100,8 +98,6 @@ namespace UnityEngine
 
         public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
         public void SetVector(int nameID, Vector4 value) => _values[nameID] = value;
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-        public Vector4 GetVector(int nameID) => Get(nameID, new Vector4(0f, 0f, 0f, 0f));
 
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => _values[nameID] = value;

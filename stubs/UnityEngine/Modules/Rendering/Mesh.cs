@@ -30,8 +30,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3[] normals => (Vector3[])_normals.Clone();
-
         public int[] triangles
         {
             get => (int[])_triangles.Clone();

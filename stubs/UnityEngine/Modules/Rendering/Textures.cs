@@ -5,10 +5,7 @@ namespace UnityEngine
     {
         ARGB32 = 0,
         Depth = 1,
-        ARGBHalf = 2,
-        Default = 7,
-        ARGBFloat = 11,
-        R8 = 16
+        Default = 7
     }
 
     public class Texture : Object

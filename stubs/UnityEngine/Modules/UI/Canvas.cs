@@ -17,7 +17,6 @@ namespace UnityEngine
         public float scaleFactor { get; set; } = 1f;
         public bool overrideSorting { get; set; }
         public int sortingLayerID { get; set; }
-        public int sortingOrder { get; set; }
 
         public static void ForceUpdateCanvases() { }
     }
