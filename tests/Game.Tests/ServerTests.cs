@@ -149,8 +149,8 @@ public class ServerTests : GameTest
         GameScenes.RunUntil(() => done, 60);
     }
 
-    [Fact]
-    public void LiveEventsPanelShowsTheLeagueBoardSortedByTrophies()
+    // A rival on the league boards, then the player's killing-feast best sent to its league, where it places first.
+    static Tournament PlayerPlacedInTheFeastLeague()
     {
         PostRecord("rival-a", "GetCarter", 10);
         PostRecord("rival-a", "Quickattack", 10);
@@ -160,6 +160,17 @@ public class ServerTests : GameTest
         GameData.Instance.setTournamentHighScore(feast.tournamentId, 50);
         LiveEventsController.Instance.SendTrophyScore();
         RunUntil(() => GameData.Instance.getTournamentLeaderboardPosition(feast.tournamentId) == 1, what: "the league place");
+        return feast;
+    }
+
+    // A board's rows as shown: place, name, score.
+    static string[] Rows(Component board) => board.GetComponentsInChildren<BoardPlayerScoreItem>()
+        .Select(r => r.playerPosition.text + " " + r.playerName.text + " " + r.playerScore.text).ToArray();
+
+    [Fact]
+    public void LiveEventsPanelShowsTheLeagueBoardSortedByTrophies()
+    {
+        Tournament feast = PlayerPlacedInTheFeastLeague();
         PostRecord("rival-b", "GetCarter", 60);
         PostRecord("rival-b", "GetCarter", 70);
         PostRecord("rival-b", "Groupattack", 500);
@@ -170,9 +181,7 @@ public class ServerTests : GameTest
         RunUntil(() => panel.bestPlayersButton.activeSelf, what: "the best players button");
         GameScenes.Tap(panel.bestPlayersButton.GetComponent<Button>());
 
-        var rows = panel.bestPlayersLeaderboard.GetComponentsInChildren<BoardPlayerScoreItem>()
-            .Select(r => r.playerPosition.text + " " + r.playerName.text + " " + r.playerScore.text).ToArray();
-        Assert.Equal(new[] { "1 rival-b 3", "2 rival-a 2", "3 " + PlayerId + " 1" }, rows);
+        Assert.Equal(new[] { "1 rival-b 3", "2 rival-a 2", "3 " + PlayerId + " 1" }, Rows(panel.bestPlayersLeaderboard));
     }
 
     [Fact]
@@ -361,14 +370,7 @@ public class ServerTests : GameTest
     [Fact]
     public void TournamentGlobalBoardShowsTheServersStandingWithThePlayersRow()
     {
-        PostRecord("rival-a", "GetCarter", 10);
-        PostRecord("rival-a", "Quickattack", 10);
-        StartToMainMenu();
-        Tournament feast = LiveEventsController.Instance.GetTournaments(false)[1];
-        GameData.Instance.setSessionLiveEvent(feast);
-        GameData.Instance.setTournamentHighScore(feast.tournamentId, 50);
-        LiveEventsController.Instance.SendTrophyScore();
-        RunUntil(() => GameData.Instance.getTournamentLeaderboardPosition(feast.tournamentId) == 1, what: "the league place");
+        Tournament feast = PlayerPlacedInTheFeastLeague();
 
         // The event's leaderboard, given its tournament as the results popup gives it; its global tab fetches the board.
         LeaderboardPanel board = UnityEngine.Object.FindObjectsOfType<LeaderboardPanel>(true).Single(p => p.name == "LeaderboardPanel");
@@ -377,9 +379,7 @@ public class ServerTests : GameTest
         board.GlobalLeaderboardButtonOnClick();
         RunUntil(() => board.globalBoard.GetComponentsInChildren<BoardPlayerScoreItem>().Length == 2, what: "the board's rows");
 
-        var rows = board.globalBoard.GetComponentsInChildren<BoardPlayerScoreItem>()
-            .Select(r => r.playerPosition.text + " " + r.playerName.text + " " + r.playerScore.text).ToArray();
-        Assert.Equal(new[] { "1 rival-a 2", "2 " + PlayerId + " 1" }, rows);
+        Assert.Equal(new[] { "1 rival-a 2", "2 " + PlayerId + " 1" }, Rows(board.globalBoard));
     }
 
     static HealthHandler[] Enemies() =>
