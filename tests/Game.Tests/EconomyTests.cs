@@ -267,15 +267,21 @@ public class EconomyTests : GameTest
         // The pass's challenges stay off without the remote feature flag.
         Assert.False(BattlePassManager.Instance.IsEnabled());
     }
+    // The gem shop opened from the menu, with its first free chest slot.
+    static FreeChest FirstFreeChestInTheGemShop()
+    {
+        MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
+        GameScenes.Frame();
+        return MenuStateManager.Instance.FreeChestsHandler.FreeChests[0];
+    }
+
     // Job 16: a free chest tapped with an ad ready: its coins and cards granted, the slot replaced by a new chest counting down.
     [Fact]
     public void AFreeChestOpensForAWatchedAdWithItsRewardsAndStartsItsSlotAnew()
     {
         StartWithShop();
         MakeAdsReady();
-        MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
-        GameScenes.Frame();
-        FreeChest chest = MenuStateManager.Instance.FreeChestsHandler.FreeChests[0];
+        FreeChest chest = FirstFreeChestInTheGemShop();
         FreeChestData slot = GameData.Instance.GetFreeChests()[0];
         int coins = GameData.Instance.getCoins(), tokens = TotalTokens();
 
@@ -292,9 +298,7 @@ public class EconomyTests : GameTest
     public void AFreeChestStaysShutWhenNoAdIsReady()
     {
         StartWithShop();
-        MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
-        GameScenes.Frame();
-        FreeChest chest = MenuStateManager.Instance.FreeChestsHandler.FreeChests[0];
+        FreeChest chest = FirstFreeChestInTheGemShop();
         FreeChestData slot = GameData.Instance.GetFreeChests()[0];
         int coins = GameData.Instance.getCoins(), tokens = TotalTokens();
 
