@@ -51,7 +51,7 @@ public class CoinsDoublerController
     /// </summary>
     public bool AddDoublingExtraTime(int seconds)
     {
-        if (!IsFeatureEnabled() || seconds <= 0)
+        if (!IsFeatureEnabled())
         {
             return false;
         }

@@ -13,7 +13,7 @@ public class IapItemManager
         ZalviToServer.inst.AlipayVerify(orderId, json =>
         {
             ZalviToServer.AlipayVerifyRet ret = JsonUtility.FromJson<ZalviToServer.AlipayVerifyRet>(json);
-            if (ret != null && ret.code == 0)
+            if (ret.code == 0)
             {
                 onConfirmed?.Invoke(ret.data);
             }

@@ -570,7 +570,7 @@ public class LevelController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Any mission type other than StarterMission returns right away. Otherwise the guard flag
+    /// Any mission type other than Campaign returns right away. Otherwise the guard flag
     /// makes repeated calls start only one results coroutine.
     /// </summary>
     public virtual void endGame(float delay) {

@@ -103,7 +103,7 @@ public class MapGeneratorTileBrushPlacer
 		{
 			for (int j = 0; j < 3; j++)
 			{
-				// None cells are ignored; an out-of-bounds cell fails only a Match rule, so
+				// DontCare cells are ignored; an out-of-bounds cell fails only a Match rule, so
 				// DontMatch patterns still fit along the map edge.
 				if (pattern[i, j] == TileRule.DontCare)
 				{

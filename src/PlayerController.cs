@@ -365,7 +365,7 @@ public class PlayerController : MonoBehaviour
     {
         yield return CoroutineUtils.General.WaitFor3500Ms;
 
-        // Elimination missions end the level; every other mission type reports the death to the
+        // Campaign missions end the level; every other mission type reports the death to the
         // live event mode.
         if (currentMission.MissionType == MissionType.Campaign)
             levelController.endGame(0f);

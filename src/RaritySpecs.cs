@@ -48,12 +48,9 @@ public class RaritySpecs : IListItem<RarityIds> {
 
     /// <summary>
     /// The level is clamped into the table, so a level past the end reads the last entry and a
-    /// negative one the first. An empty table gives 0.
+    /// negative one the first.
     /// </summary>
     private static int getAtLevel(int[] table, int level) {
-        if (table == null || table.Length == 0) {
-            return 0;
-        }
         return table[Mathf.Clamp(level, 0, table.Length - 1)];
     }
 }

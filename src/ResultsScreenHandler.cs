@@ -586,7 +586,7 @@ public class ResultsScreenHandler : MonoBehaviour
         {
             // If the stored state already includes the session changes, earlier and new boxes look
             // the same here.
-            var boxAvailable = GameData.Instance.isBoxObtained(currentLevel, i, false);
+            var boxAvailable = GameData.Instance.isBoxObtained(currentLevel, i);
             previousBoxesAvailability.Add(boxAvailable);
         }        
 

@@ -150,8 +150,8 @@ public class ShopManager : MonoBehaviour, IStoreListener
             builder.AddProduct(item.id, item.type);
         }
 
-        // The store answers through OnInitialized, which also reads the subscription state.
         UnityPurchasing.Initialize(this, builder);
+        UpdateSubscriptionInformation();
 
         // isInitialized is set here whether or not the store has reported OnInitialized yet. Until
         // it does, storeController stays null, GetProduct returns null, and prices fall back to 0
@@ -809,11 +809,6 @@ public class ShopManager : MonoBehaviour, IStoreListener
         // A subscription product whose receipt the subscription manager can read gives the info;
         // without one, a subscription product of the store reads as not subscribed.
         info = null;
-        if (storeController == null)
-        {
-            return;
-        }
-
         foreach (Product product in storeController.products.all)
         {
             bool readable = product.definition.type == ProductType.Subscription && product.hasReceipt && checkIfProductIsAvailableForSubscriptionManager(product.receipt);
@@ -821,11 +816,6 @@ public class ShopManager : MonoBehaviour, IStoreListener
             {
                 info = new SubscriptionManager(readable ? product.receipt : null, product.definition.storeSpecificId, null).getSubscriptionInfo();
             }
-        }
-
-        if (debugToConsole && info != null)
-        {
-            Debug.Log("SHOP: subscription isSubscribed=" + info.isSubscribed() + " isExpired=" + info.isExpired() + " remaining=" + info.getRemainingTime());
         }
     }
     public UnityEngine.Purchasing.SubscriptionInfo GetSubscriptionInfo()

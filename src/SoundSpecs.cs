@@ -28,11 +28,6 @@ public class SoundSpecs : IListItem<SoundIds> {
     /// survives scene loads like the config holding it.
     /// </summary>
     public AudioSource getSource(AudioClip clip) {
-        if (sources == null) {
-            sources = new List<AudioSource>();
-        }
-        // Sources destroyed elsewhere are dropped and made again.
-        sources.RemoveAll(s => s == null);
         for (int i = 0; i < sources.Count; i++) {
             if (sources[i].clip == clip) {
                 return sources[i];

@@ -94,7 +94,6 @@ public static class Utils
     /// </summary>
     public static string timeInSecondsToHMS(long seconds, bool alwaysShowHours = true)
     {
-        seconds = Math.Max(0, seconds);
         long hours = seconds / 3600;
         if (hours > 0 || alwaysShowHours)
         {
@@ -109,7 +108,6 @@ public static class Utils
     /// </summary>
     public static string timeInSecondsToMS(int seconds)
     {
-        seconds = Math.Max(0, seconds);
         return string.Format("{0:00}:{1:00}", seconds / 60, seconds % 60);
     }
 
@@ -120,7 +118,6 @@ public static class Utils
     /// </summary>
     public static string timeInSecondsToDHMS(long seconds, int units = 2, bool skipZeroUnits = false)
     {
-        seconds = Math.Max(0, seconds);
         long[] values = { seconds / 86400, seconds / 3600 % 24, seconds / 60 % 60, seconds % 60 };
         string[] names = { "d", "h", "m", "s" };
 
@@ -174,15 +171,10 @@ public static class Utils
     }
 
     /// <summary>
-    /// 0 to max - 1 from the seeded generator; 0 when max is not positive.
+    /// 0 to max - 1 from the seeded generator.
     /// </summary>
     public static int random(int max)
     {
-        if (max <= 0)
-        {
-            return 0;
-        }
-
         return (int)(((ulong)nextRandom() * (ulong)max) >> 32);
     }
 
@@ -240,11 +232,6 @@ public static class Utils
     /// </summary>
     public static float ScaleValue(float value, float fromMin, float fromMax, float toMin, float toMax)
     {
-        if (fromMax == fromMin)
-        {
-            return toMin;
-        }
-
         return toMin + (value - fromMin) * (toMax - toMin) / (fromMax - fromMin);
     }
 
@@ -274,7 +261,7 @@ public static class Utils
 
     public static bool isInArray<T>(T value, T[] array)
     {
-        return array != null && Array.IndexOf(array, value) >= 0;
+        return Array.IndexOf(array, value) >= 0;
     }
 
     public static bool isHealthTypeInArray(HealthType type, HealthType[] types)

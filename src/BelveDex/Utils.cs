@@ -21,7 +21,7 @@ namespace BelveDex
         {
             using (MD5 hasher = MD5.Create())
             {
-                byte[] hash = hasher.ComputeHash(Encoding.UTF8.GetBytes(text ?? ""));
+                byte[] hash = hasher.ComputeHash(Encoding.UTF8.GetBytes(text));
                 StringBuilder builder = new StringBuilder(hash.Length * 2);
                 foreach (byte b in hash)
                 {

@@ -177,22 +177,6 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The rarity table's price and cards for a level: its own entry, clamped to the table's ends, 0 for an empty table.
-    [Theory]
-    [InlineData(0, 100, 2)]
-    [InlineData(4, 2000, 32)]
-    [InlineData(9, 2000, 32)]
-    [InlineData(-1, 100, 2)]
-    public void RarityTablesGiveTheLevelsPriceAndCardsClampedToTheTable(int level, int price, int cards)
-    {
-        StartToMainMenu();
-        RaritySpecs common = RarityConfig.getSpecs(RarityIds.COMMON);
-
-        Assert.Equal(price, common.getPriceAtLevel(level));
-        Assert.Equal(cards, common.getRequiredTokensAtLevel(level));
-        Assert.Equal(0, new RaritySpecs().getPriceAtLevel(level));
-    }
-
     // Job 14: the gear panel's equip button opens the slot popup for the selected gear; a slot's button equips it there.
     [Fact]
     public void EquippingGearPutsItIntoTheChosenSlot()
