@@ -65,6 +65,8 @@ public static class GameScenes
             }
             case "MainMenu":
             {
+                // The shop manager: the first menu after the first mission is won keeps it (the splash's copy is gone by then).
+                Add("ShopManager", "ShopVerificationOnSWIM");
                 var menu = Add("Menu", "MenuStateManager", "MenuPanelsManager").GetComponent<MenuStateManager>();
                 Add("TutorialManager", "TutorialManager");
                 Add("AbsenceNotifications", "AbsenceNotificationsScheduler");
@@ -206,7 +208,7 @@ public static class GameScenes
                 // The gear and characters panels (hidden until opened) on the menu's canvas: each lists its skills in a scroll view
                 // (buttons cloned from the template), with the selected skill's details (its card, upgrade button), its 3D preview
                 // and the equip button; the gear panel's popup has a button a gear slot.
-                var canvas = Add("Canvas", "UnityEngine.UI.GraphicRaycaster, Stubs");
+                var canvas = Add("MainCanvas", "UnityEngine.Canvas, Stubs", "UnityEngine.UI.GraphicRaycaster, Stubs");
                 // The top bar with the player's level and xp, where an upgrade's xp flies to.
                 var xpTopBar = Add("TopBar", "TopBarHandler", "XpToTopbarTransportHandler").GetComponent<TopBarHandler>();
                 xpTopBar.GetComponent<XpToTopbarTransportHandler>().FlyingXpsPrefab.AddComponent<ResourceFlyToTargetInMenuHandler>();

@@ -288,6 +288,7 @@ public class DailySignPanel : MonoBehaviour
         // Init runs before the save, so the screen already shows the new state even if the save is
         // slow.
         Init();
+        TopNaviBar.inst.Refresh();
         GameData.Instance.savePlayerData(true);
 
     }

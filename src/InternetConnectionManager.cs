@@ -129,6 +129,7 @@ public class InternetConnectionManager : MonoBehaviour
 		_checkConnectionRunning = true;
 		// Waiting a frame lets the callbacks run after the current frame's updates.
 		yield return CoroutineUtils.General.WaitForEndOfFrame;
+		_isConnected = Application.internetReachability != NetworkReachability.NotReachable;
 
 		if (_isConnected && isOnlineAction != null)
 		{

@@ -11,13 +11,13 @@ public class EconomyTests : GameTest
 {
     const string Prefix = "com.zalvito.modernpioneer.";
 
-    // The main menu with the kept shop manager: the game makes one only once the first tutorial mission is done.
+    // The main menu again after the first tutorial mission is done: the menu's shop manager is kept from then on.
     static ShopManager StartWithShop()
     {
         StartToMainMenu();
         GameData.Instance.tutorialFirstGameplayCompleted = true;
-        new GameObject("MainCanvas", typeof(Canvas));
-        if (ShopManager.Instance == null) GameScenes.Add("ShopManager", "ShopVerificationOnSWIM");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+        RunUntil(() => ShopManager.Instance != null, 60, "the shop manager");
         RunUntil(() => InternetConnectionManager.Instance.isConnected(), 300, "the connection check");
         GameScenes.Frame();
         return ShopManager.Instance;

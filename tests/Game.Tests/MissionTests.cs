@@ -61,6 +61,13 @@ public class MissionTests : GameTest
         GameScenes.Tap(results.continueButton);
         results.chestOpeningPanel.OnContinue();
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
+
+        // The first win opens the gem shop (its kept shop manager) without a restart.
+        GameScenes.Frame();
+        int exceptions = EngineLoop.Exceptions.Count;
+        MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
+        Assert.True(MenuStateManager.Instance.ShopPanelHandler.gameObject.activeInHierarchy);
+        Assert.Equal(exceptions, EngineLoop.Exceptions.Count);
     }
 
     // Job 4: a drag on the move zone's joystick runs the player in the stick's direction, turned by the mission's joystick angle (-45°).

@@ -84,6 +84,7 @@ public class ServerTests : GameTest
         GameScenes.Tap(panel.signBtn);
 
         Assert.Equal(coins + 100, GameData.Instance.getCoins());
+        Assert.Equal((coins + 100).ToString(), TopNaviBar.inst.coin.text);
         Assert.Equal(1, GameData.Instance.Player.signDay);
         Assert.False(panel.signBtn.gameObject.activeSelf);
         Assert.True(panel.gotTip.gameObject.activeSelf);
@@ -271,6 +272,26 @@ public class ServerTests : GameTest
         {
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
+    }
+
+    // The connection checks follow the device: offline while the network is lost, online again once it is back.
+    [Fact]
+    public void TheGameIsOnlineAgainWhenTheNetworkReturns()
+    {
+        StartToMainMenu();
+        InternetConnectionManager connection = InternetConnectionManager.Instance;
+        RunUntil(connection.isConnected, 400, "online");
+        try
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            RunUntil(() => !connection.isConnected(), 400, "offline");
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+
+        RunUntil(connection.isConnected, 400, "online again");
     }
 
     [Fact]

@@ -35,6 +35,8 @@ namespace UnityEngine
                 foreach (FieldInfo f in SerializedFields(c.GetType()))
                     if (f.GetValue(c) == null)
                         f.SetValue(c, MakeDefault(f.FieldType, f.Name, c.gameObject, 0));
+                    else if (IsDataStruct(f.FieldType))
+                        f.SetValue(c, FillData(f.GetValue(c), c.gameObject, 0));
             }
             finally { depth--; }
         }
@@ -56,14 +58,24 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(type)) return depth <= MaxDepth ? Blank(type, name, owner) : null;
             if (type.IsSerializable && !type.IsValueType && type.GetConstructor(Type.EmptyTypes) != null && nesting < 4
                 && !typeof(Delegate).IsAssignableFrom(type) && !typeof(IEnumerable).IsAssignableFrom(type))
-            {
-                object instance = Activator.CreateInstance(type);
-                foreach (FieldInfo f in SerializedFields(type))
-                    if (f.GetValue(instance) == null && !typeof(Object).IsAssignableFrom(f.FieldType))
-                        f.SetValue(instance, MakeDefault(f.FieldType, f.Name, owner, nesting + 1));
-                return instance;
-            }
+                return FillData(Activator.CreateInstance(type), owner, nesting);
             return null;
+        }
+
+        // A serializable struct of the game's own: Unity serializes it in place, so its arrays, lists and strings are never null either.
+        static bool IsDataStruct(Type type) => type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.IsSerializable && type.Assembly != engineAssembly;
+
+        static object FillData(object instance, GameObject owner, int nesting)
+        {
+            foreach (FieldInfo f in SerializedFields(instance.GetType()))
+            {
+                object value = f.GetValue(instance);
+                if (value == null && !typeof(Object).IsAssignableFrom(f.FieldType))
+                    f.SetValue(instance, MakeDefault(f.FieldType, f.Name, owner, nesting + 1));
+                else if (value != null && nesting < 4 && IsDataStruct(f.FieldType))
+                    f.SetValue(instance, FillData(value, owner, nesting + 1));
+            }
+            return instance;
         }
 
         // A blank object of the type: a child GameObject (with the component) or a blank engine asset; the game's own data assets stay unset.
