@@ -329,6 +329,8 @@ public static class GameScenes
                 }
                 menu.liveEventsButton = Add("LiveEventsButton", "NavigationButton", "UnityEngine.UI.Button, Stubs").GetComponent<NavigationButton>();
                 menu.liveEventsButton.GetComponent<Button>().onClick.AddListener(() => MenuPanelsManager.inst.ChangeActivePanel(menu.liveEventsPanel));
+                // The static labels (tab names, panel titles, button captions) localise themselves.
+                MenuLabels.Build(menu);
                 Add("EventSystem", "UnityEngine.EventSystems.EventSystem, Stubs");
                 break;
             }

@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -102,12 +104,17 @@ public class SettingsTests : GameTest
         Assert.Equal(personalizedAds, data.GetGDPRPersonalizedAds());
     }
 
+    // The tab names and the settings panel's frame rate line, as the menu shows them.
+    static string[] MenuLabels() => Object.FindObjectOfType<BottomNaviBar>().btns.Select(b => b.GetComponentInChildren<Text>().text)
+        .Append(TopNaviBar.inst.setting.GetComponentInChildren<LocalizeMultiple>().GetComponent<Text>().text).ToArray();
+
     [Fact]
     public void ChoosingALanguageShowsItsTextsAfterTheMenuReloads()
     {
         OpenSettings();
         try
         {
+            Assert.Equal(new[] { "PLAY", "WEAPONS", "SKILLS", "SHOP", "FRAME RATE (FPS)" }, MenuLabels());
             GameScenes.Tap(SceneButton("LanguagesButton"));
             var popup = Object.FindObjectOfType<PlayerPanelHandler>().LanguageSelectPopupHandlerRef;
             Button german = popup.Content.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == "DEUTSCH");
@@ -116,6 +123,8 @@ public class SettingsTests : GameTest
             RunUntil(() => oldMenu == null && Object.FindObjectOfType<MenuStateManager>() != null, 300, "the menu reloaded");
 
             Assert.Equal("EINSTELLUNGEN", Localizer.text("SETTINGS"));
+            GameScenes.Tap(SceneButton("SettingButton"));
+            Assert.Equal(new[] { "SPIELEN", "WAFFEN", "FÄHIGKEITEN", "SHOP", "BILDRATE (FPS)" }, MenuLabels());
             Assert.Equal("de", GameData.Instance.GetPlayerLanguage());
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
@@ -127,7 +136,7 @@ public class SettingsTests : GameTest
 
     [Theory]
     [InlineData("de", "POPUP_NAME_ACCEPT", "AKZEPTIEREN")]
-    [InlineData("de", "BACK", "BACK")]
+    [InlineData("de", "OK", "OK")]
     [InlineData("fr", "POPUP_NAME_ACCEPT", "ACCEPT")]
     [InlineData("string", "POPUP_NAME_ACCEPT", "POPUP_NAME_ACCEPT")]
     [InlineData("x", "POPUP_NAME_ACCEPT", "XXXX")]
@@ -145,6 +154,25 @@ public class SettingsTests : GameTest
         finally
         {
             Localizer.Instance.loadStrings("en");
+        }
+    }
+
+    // Every key src names (a literal the Localizer is given, a {KEY} for LocalizeBracketsText, a key built from an enum) has a text.
+    [Fact]
+    public void EveryKeyTheCodeNamesIsInBothLanguages()
+    {
+        string root = System.AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(root, "src", "Game.csproj"))) root = Path.GetDirectoryName(root);
+        var named = new Regex(@"(?:Localizer\s*\.\s*text|getLocalizedText|hasLocalizationFor|ShowLocalized\w+Text)\s*\(\s*(?:[^;""]*\?\s*(?:""(?<k>[\w!]+)""|[^;""]*?)\s*:\s*)?""(?<k>[\w!]+)""\s*\)|\{(?<k>[A-Z][A-Z0-9_]+)\}");
+        var keys = Directory.GetFiles(Path.Combine(root, "src"), "*.cs", SearchOption.AllDirectories)
+            .SelectMany(f => named.Matches(File.ReadAllText(f))).SelectMany(m => m.Groups["k"].Captures).Select(c => c.Value)
+            .Concat(System.Enum.GetNames(typeof(GameCurrency)).Select(c => "NOT_ENOUGH_" + c)).Concat(System.Enum.GetNames(typeof(RarityIds)).Select(r => "RARITY_" + r))
+            .Concat(System.Enum.GetNames(typeof(TournamentGameMode)).Skip(1).SelectMany(m => new[] { m, m + "_DESCRIPTION" })).Distinct().ToList();
+        foreach (string language in new[] { "en", "de" })
+        {
+            var texts = Resources.Load<TextAsset>("Localization/" + language).text.Split('\n').Skip(1).Where(l => l.Contains(';'))
+                .ToDictionary(l => l.Split(';')[0], l => l.Split(';')[1].Trim());
+            Assert.Equal(language + ":", language + ":" + string.Join(" ", keys.Where(k => !texts.ContainsKey(k) || language == "en" && texts[k] == "")));
         }
     }
 
