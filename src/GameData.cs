@@ -175,6 +175,7 @@ public class GameData : MonoBehaviour
     static readonly int[] profilePrimes = new int[] {3, 11, 7, 13, 17, 1, 5};
     private bool _savePlayerDataOnEndOfFrame;
     private bool _syncPlayerDataOnEndOfFrame;
+    private bool _cloudProfileAnswered;
     private static bool sendEventLoadEnd = true;
 
     public float finalPlayerHealthPercentage { get; set; }
@@ -591,6 +592,9 @@ public class GameData : MonoBehaviour
 
     public void SyncSave()
     {
+        // Nothing goes up before the server has answered for its copy, so a fresh install's blank profile overwrites none.
+        if (_cloudProfileAnswered)
+            SyncDataToServer(() => { }, reason => Debug.LogWarning("SyncSave failed " + reason));
     }
 
     /// <summary>
@@ -685,6 +689,7 @@ public class GameData : MonoBehaviour
         // transport error goes to onError.
         ZalviToServer.inst.DownloadSyncData((ret) =>
         {
+            _cloudProfileAnswered = true;
             if (ret.ret == 0)
             {
                 ApplyPlayerData(ret.data);

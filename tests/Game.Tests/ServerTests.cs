@@ -10,15 +10,6 @@ public class ServerTests : GameTest
 {
     static string PlayerId => BelveDex.Utils.GetUniqueDeviceId();
 
-    // Uploads the running profile through the game's own sync and waits for the server's answer.
-    static void Upload()
-    {
-        bool done = false;
-        GameData.Instance.SyncDataToServer(() => done = true, reason => throw new Exception("upload failed: " + reason));
-        GameScenes.RunUntil(() => done, 60);
-        Assert.True(done, "upload answered");
-    }
-
     // The menu has asked the server for its time (milliseconds since 1970) and has not counted it on by much.
     static bool ServerTimeKnown() => Math.Abs(GameServer.NowMilliseconds - ZalviToServer.inst.serverTime) < 60000;
 
@@ -29,12 +20,13 @@ public class ServerTests : GameTest
         GameScenes.Install();
     }
 
+    // Job 3: progress saved in the menu goes up with the save; a fresh install on the same device takes it back at loading, its blank profile overwriting nothing.
     [Fact]
-    public void CloudProfileIsLoadedAtTheStart()
+    public void SavedProgressReachesTheServerAndAFreshInstallTakesItBack()
     {
         StartToMainMenu();
         GameData.Instance.addGems(55 - GameData.Instance.getGems(), "test");
-        Upload();
+        GameScenes.Frame();
         Assert.Contains("\"gems\":55", GameServer.GetProfile(PlayerId));
 
         PlayerPrefs.DeleteAll();
@@ -42,6 +34,7 @@ public class ServerTests : GameTest
         StartToMainMenu();
 
         Assert.Equal(55, GameData.Instance.getGems());
+        Assert.Contains("\"gems\":55", GameServer.GetProfile(PlayerId));
     }
 
     [Fact]
@@ -182,7 +175,7 @@ public class ServerTests : GameTest
         RunUntil(() => panel.bestPlayersButton.activeSelf, what: "the best players button");
         GameScenes.Tap(panel.bestPlayersButton.GetComponent<Button>());
 
-        Assert.Equal(new[] { "1 rival-b 3", "2 rival-a 2", "3 " + PlayerId + " 1" }, Rows(panel.bestPlayersLeaderboard));
+        Assert.Equal(new[] { "1 rival-b 3", "2 rival-a 2", "3 " + GameData.Instance.getPlayerName() + " 1" }, Rows(panel.bestPlayersLeaderboard));
     }
 
     [Fact]
@@ -400,7 +393,7 @@ public class ServerTests : GameTest
         board.GlobalLeaderboardButtonOnClick();
         RunUntil(() => board.globalBoard.GetComponentsInChildren<BoardPlayerScoreItem>().Length == 2, what: "the board's rows");
 
-        Assert.Equal(new[] { "1 rival-a 2", "2 " + PlayerId + " 1" }, Rows(board.globalBoard));
+        Assert.Equal(new[] { "1 rival-a 2", "2 " + GameData.Instance.getPlayerName() + " 1" }, Rows(board.globalBoard));
     }
 
     static HealthHandler[] Enemies() =>
