@@ -179,10 +179,17 @@ public class PushNotificationsManager : MonoBehaviour
 
     public void OnApplicationQuit()
     {
+        SaveAndroidNotificationsToPrefs();
     } //End of OnApplicationQuit(void)
 
     void SaveAndroidNotificationsToPrefs()
     {
+        MemoryStream s = new MemoryStream();
+        DataContractSerializer bf = new DataContractSerializer( typeof( List<AndroidPushNotification> ) );
+        bf.WriteObject( s, AndroidNotifications );
+        PlayerPrefs.SetString( AndroidNotificationsKey, Convert.ToBase64String( s.ToArray() ) );
+        PlayerPrefs.Save();
+        s.Close();
     }
 
     void LoadAndroidNotificationsFromPrefs()

@@ -66,6 +66,23 @@ public class ServicesTests : GameTest
         Assert.Equal(Tomorrow(14, 0), DateTime.Now + test.Delay, TimeSpan.FromSeconds(2));
     }
 
+    // Job 30: the next start cancels the notifications the last run scheduled and schedules again, once, those its saved list still holds.
+    [Fact]
+    public void TheNextStartCancelsTheLastRunsNotificationsAndSchedulesItsListAgain()
+    {
+        StartToMainMenu();
+        PushNotificationsManager.Instance.ScheduleLocalNotification(LocalPushNotificationIds.NOTIFY_TEST, Tomorrow(12, 0) - DateTime.Now, "Zombie Blast Crew", "test");
+        List<NotificationParams> lastRun = NotificationManager.Scheduled.ToList();
+
+        StartTests.Restart();
+        RunUntil(() => NotificationManager.Scheduled.Count > 0, 10, "notifications scheduled");
+
+        Assert.DoesNotContain(NotificationManager.Scheduled, lastRun.Contains);
+        NotificationParams test = NotificationManager.Scheduled.Single(n => n.Id == (int)LocalPushNotificationIds.NOTIFY_TEST);
+        Assert.Equal(Tomorrow(12, 0), DateTime.Now + test.Delay, TimeSpan.FromSeconds(2));
+        Assert.Equal(lastRun.Count, NotificationManager.Scheduled.Count);
+    }
+
     static DateTime Tomorrow(int hour, int minute) => DateTime.Today.AddDays(1).AddHours(hour).AddMinutes(minute);
 
     // An ad network with every placement loaded, as the device's ad SDK reports them; an ad plays to its end at once.
