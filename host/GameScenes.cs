@@ -135,6 +135,7 @@ public static class GameScenes
                 Wire(gdpr.PopupHandler, "OkButton", gdpr.PopupHandler.OnOkClick);
                 Wire(gdpr.PopupHandler, "BackButton", gdpr.PopupHandler.OnBackClick);
                 Wire(gdpr.PopupHandler, "AdditionalButton", gdpr.PopupHandler.OnAdditionalClick);
+                ServicesScene.BuildMenu(menu, options);
                 // The tabs: play (the mode lobby, shown first), weapons, skills, shop; each tab's button opens its panel.
                 var tabs = Add("BottomNaviBar", "BottomNaviBar").GetComponent<BottomNaviBar>();
                 string[] panels = { "ModePanel", "WeaponPanel", "SkillPanel", "ShopPanel" };
@@ -342,6 +343,7 @@ public static class GameScenes
                 LiveEventScene.Build(liveEventMode);
                 MapScene.BuildPrefabs();
                 MissionScene.Build();
+                ServicesScene.BuildGame(UnityEngine.Object.FindObjectOfType<LevelController>());
                 // The ghost players' controller: ghosts land where a level's ghost beacon drops.
                 Add("GhostController", "GhostController");
                 liveEventMode.MapGenerator = UnityEngine.Object.FindObjectOfType<MapGenerator>();

@@ -26,6 +26,22 @@ public class ConsoleManager : MonoBehaviour
 
 	private void registerConsoleCommands()
 	{
+		// Each command goes by its method's name, less "Cmd"; the rest of the typed line is its argument.
+		foreach (Action<string> command in new Action<string>[] { addTickets, changeStage, spendTickets, getSwrve, addKeysCmd, addCoinsCmd, addTrophiesCmd,
+			addGemsCmd, addXpCmd, setLevelCmd, setEventTrophies, showPopupOffer, godModeCmd, roboGodModeCmd, cooldownCmd, showPlayerDamageCmd, reloadCmd,
+			unlockLevelsCmd, addTokensCmd, addRandTokensCmd, setDamageCmd, resetProfileCmd, logSpawnersCmd, camDistCmd, camClipCmd, camFovCmd, cmdLvlObjOffset,
+			loadLevelCmd, loadScene, sendExampleMultiPushCmd, sendExamplePushCmd, killPlayerCmd, turnOffCameraCmd, turnOnCameraCmd, setLowQualityCmd,
+			setHighQualityCmd, setUnlitMaterialCmd, turnOffAnimationsCmd, turnOnAnimationsCmd, unlockActiveSkillsCmd, sendSwrveEvents, crashlyticsCrashCmd,
+			deeplinkCmd, addStarsCmd, setStarsOnMissionCmd, cutscenesCmd, causeApplicationCrash, disableObjectsByName, enableObjectsByName, unlockAchievementCmd,
+			adsDebug, showRewardVideo, showInterstitialVideo, setRealAds, setTimeScale, setTimeScaleInf, setFPS, swrvePopupsCmd, dirCmd, setLeagueCmd,
+			registerAchievementOffer, registerAchievementOfferIndex, addRedisConsoleCommand, removeRedisConsoleCommand, setPlayerProgressionRank, setMeshMerging,
+			setShadows, setSelectedCharacter, addInvs, setPortionMerge, setFakeReferrer })
+			VGConsole.RegisterCommand(command.Method.Name.Replace("Cmd", ""), command);
+		foreach (Action command in new Action[] { ChangeTime, UnlockMost, DebugExplorerShow, PushEnable, CheckTexturesMemory, getSVNRevisionCmd, setLowResolution,
+			FakeBuyCmd, FakeRestorCmd, RepeatAutoRestoreCmd, ShowWelcOfferCmd, openBaseBuilding, delayedNativePopup1, delayedNativePopup2, nativePopup1,
+			nativePopup2, getAchievementOffersData, toggleRedisCommandsVisibility, getAllRedisConsoleCommands, logGDPRConsent, enableRuntimeInspector,
+			getSelectedCharacter, checkTexts, rewardedVideoStats, logQualityLevels, calculateQualityLevel, sumAllObtainedStars })
+			VGConsole.RegisterCommand(command.Method.Name.Replace("Cmd", ""), args => command());
 	}
 
 	private void addTickets(string obj)
@@ -46,6 +62,7 @@ public class ConsoleManager : MonoBehaviour
 	private void getSwrve(string obj)
 	{
 		var arg = obj.Split(' ');
+		Debug.Log(obj + ": " + SWRVE.GetResourceAttribute<string>(arg[0], arg[1]));
 	}
 
 	private void ChangeTime()

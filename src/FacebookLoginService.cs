@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Collections.Generic;
+using Facebook.Unity;
 using UnityEngine;
 
 public class FacebookLoginService : MonoBehaviour
@@ -26,6 +28,11 @@ public class FacebookLoginService : MonoBehaviour
 
 	private void Start()
 	{
+	}
+
+	private void Update()
+	{
+		fbLoginLogoutDoubleTapPreventTime -= Time.unscaledDeltaTime;
 	}
 
 	private void OnDestroy()
@@ -68,6 +75,21 @@ public class FacebookLoginService : MonoBehaviour
 			return;
 		}
 		fbLoginLogoutDoubleTapPreventTime = 1f;
+		if (FB.IsLoggedIn)
+		{
+			FB.LogOut();
+			UserLogout();
+		}
+		else
+		{
+			FB.LogInWithReadPermissions(new List<string> { "public_profile" }, result =>
+			{
+				if (FB.IsLoggedIn)
+					BeginRegisteringWithFBAndSWIM();
+				else
+					LoginErrorOccured();
+			});
+		}
 	}
 
 	public bool IsLogginInProgress()

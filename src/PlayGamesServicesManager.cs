@@ -8,6 +8,7 @@ public class PlayGamesServicesManager
 
 	public void LogIn()
     {
+        Social.localUser.Authenticate(success => CrashlyticsHelper.SetKeyValue<bool>("GPGS_Logged_In", success));
     }
 	
     /// <summary>

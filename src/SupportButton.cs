@@ -14,8 +14,9 @@ public class SupportButton : MonoBehaviour
 
     public void SupportButtonClicked()
     {
-        // Opens the support page in the external browser.
-        Application.OpenURL("https://support.example/website");
+        // Opens the support page in the external browser, with the device in its query.
+        VGCS.Initialize("https://support.example/website");
+        VGCS.OpenSupportSite();
     }
     
 }

@@ -21,6 +21,8 @@ public class VGConsole : MonoBehaviour
 
     static string currentMessage = "";
 
+    static Dictionary<string, Action<string>> commands = new Dictionary<string, Action<string>>(StringComparer.OrdinalIgnoreCase);
+
     static int scoreCheatLevel = 0;
     private bool showConsole;
 
@@ -72,8 +74,7 @@ public class VGConsole : MonoBehaviour
 
     private string resh = "1920";
     /// <summary>
-    /// Lazy accessor. WakeUp returns null, so instance stays null and WakeUp runs again on every
-    /// access.
+    /// Lazy accessor: the first access wakes the console up.
     /// </summary>
     public static VGConsole Instance => instance ?? (instance = WakeUp());
 
@@ -83,7 +84,38 @@ public class VGConsole : MonoBehaviour
 
     public static VGConsole WakeUp()
     {
-        return null;
+        if (!instance)
+        {
+            instance = new GameObject("VGConsole").AddComponent<VGConsole>();
+            DontDestroyOnLoad(instance.gameObject);
+        }
+        return instance;
+    }
+
+    public static void RegisterCommand(string name, Action<string> command)
+    {
+        commands[name] = command;
+    }
+
+    /// <summary>
+    /// Runs the typed line: its first word names the command, the rest is the command's argument.
+    /// </summary>
+    public void RunCommand(string line)
+    {
+        consoleCommand = line.Trim();
+        int space = consoleCommand.IndexOf(' ');
+        string name = space < 0 ? consoleCommand : consoleCommand.Substring(0, space);
+        if (commands.TryGetValue(name, out var command))
+        {
+            currentMessage = "> " + consoleCommand;
+            Debug.Log(currentMessage);
+            command(space < 0 ? "" : consoleCommand.Substring(space + 1));
+        }
+        else
+        {
+            currentMessage = "Unknown command: " + name;
+            Debug.LogWarning(currentMessage);
+        }
     }
     
     private void OnDisable()

@@ -140,17 +140,53 @@ public class ServicesTests : GameTest
         Assert.True(GameData.Instance.SawRateUsPopup);
     }
 
-    // Job 31 rule: the support site gets the device and game in its query, the device model escaped.
-    [Fact]
-    public void TheSupportSiteIsOpenedWithTheDeviceInItsQuery()
+    // The options of the menu's settings panel, opened with the top bar's settings button.
+    static PlayerPanelHandler OpenOptions()
     {
-        var support = new GameObject("Support").AddComponent<DrasaTix.VGCustomerSupport.VGCustomerSupport>();
-        support.Initialize("https://support.example/help");
+        StartToMainMenu();
+        GameScenes.Tap(Object.FindObjectsOfType<Button>(true).First(b => b.name == "SettingButton"));
+        GameScenes.Frame();
+        return Object.FindObjectOfType<PlayerPanelHandler>();
+    }
 
-        support.OpenSupportSite();
+    // Job 31: the options' contact entry shows the contact panel, whose support button opens the support site with the device and game in its query.
+    [Fact]
+    public void TheContactEntryOpensTheSupportSiteWithTheDeviceInItsQuery()
+    {
+        PlayerPanelHandler options = OpenOptions();
 
-        Assert.Equal("https://support.example/help?appid=&aid=&did=&sid=&dm=" + WWW.EscapeURL(SystemInfo.deviceModel.Trim()) + "&osn=android&osv="
+        GameScenes.Tap(options.contactButton);
+        GameScenes.Frame();
+        GameScenes.Tap(options.contactPanel.GetComponentInChildren<SupportButton>().GetComponent<Button>());
+
+        Assert.Equal("https://support.example/website?appid=&aid=&did=&sid=&dm=" + WWW.EscapeURL(SystemInfo.deviceModel.Trim()) + "&osn=android&osv="
             + SystemInfo.operatingSystem + "&storeid=1&gv=" + Application.version, Application.lastOpenedURL);
+    }
+
+    // Job 31: the options' sign-in entries ask their services, which answer signed out: Facebook takes a second tap only a second later;
+    // the game services' entry shows its failure popup when no sign-in came, and its OK lifts the fade.
+    [Fact]
+    public void TheSignInEntriesAnswerSignedOut()
+    {
+        PlayerPanelHandler options = OpenOptions();
+        int FacebookLogins() => Debug.Messages.Count(m => m.message.StartsWith("Facebook: login"));
+
+        GameScenes.Tap(options.LoginToFacebookButton);
+        GameScenes.Tap(options.LoginToFacebookButton);
+        Assert.Equal(1, FacebookLogins());
+        for (int i = 0; i < 61; i++) GameScenes.Frame();
+        GameScenes.Tap(options.LoginToFacebookButton);
+        Assert.Equal(2, FacebookLogins());
+        Assert.Equal(Localizer.text("LOGIN_TO_FACEBOOK"), options.LoginToFacebookButtonText.text);
+
+        GameScenes.Tap(options.GetComponentInChildren<GooglePlayGamesButton>().GetComponent<Button>());
+        Assert.True(FadeManager.Instance.Fade.activeSelf);
+        Assert.False(Social.localUser.authenticated);
+        PopupHandler popup = MenuStateManager.Instance.PopupScreen;
+        RunUntil(() => popup.IsOpened(), 700, "the sign-in failure popup");
+        Assert.Equal(Localizer.text("GOOGLE_PLAY_FAIL_CAPTION"), popup.HeaderText.text);
+        GameScenes.Tap(popup.OkButton);
+        Assert.False(FadeManager.Instance.Fade.activeSelf);
     }
 
     // Job 27: the lobby's tutorial mode lists the device's key-mapping guides; this device offers none, so no guide can start.
@@ -186,22 +222,42 @@ public class ServicesTests : GameTest
         Assert.False(fade.activeSelf);
     }
 
-    // Job 33: the debug tools: the debug canvas's coin button, and the FPS counter measuring unseen until it is shown.
+    // Job 33: in a mission the FPS counter measures unseen from the start and shows on request; the pause screen's debug canvas ends the mission.
     [Fact]
-    public void TheDebugCanvasGivesCoinsAndTheFpsCounterShowsOnRequest()
+    public void InAMissionTheFpsCounterRunsAndTheDebugCanvasEndsTheMission()
     {
         StartToMainMenu();
-        int coins = GameData.Instance.getCoins();
-        new GameObject("DebugCanvas").AddComponent<DebugCanvasHandler>().addCoins(500);
-        Assert.Equal(coins + 500, GameData.Instance.getCoins());
+        Assert.True(MissionScene.PlayFirstMission());
+        RunUntil(() => Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true, what: "the mission's objective");
 
-        var fps = new GameObject("FPS").AddComponent<AFPSCounterContainer>();
-        GameScenes.Frame();
-        GameScenes.Frame();
         Assert.Equal(OperationMode.Background, AFPSCounter.Instance.OperationMode);
-        fps.toggleAFPSCounterVisibility();
+        Assert.Equal(60f, AFPSCounter.Instance.CountFPSMedian(), 1);
+        Object.FindObjectOfType<AFPSCounterContainer>().toggleAFPSCounterVisibility();
         Assert.Equal(OperationMode.Normal, AFPSCounter.Instance.OperationMode);
         Assert.True(AFPSCounter.Instance.fpsCounter.Render);
+
+        Object.FindObjectsOfType<DebugCanvasHandler>(true).Single().debugEndGame(true);
+        RunUntil(() => LevelController.Instance.resultsScreen.gameObject.activeInHierarchy, what: "the results");
+        Assert.True(MissionController.Instance.AreAllMandatoryObjectivesCompleted());
+    }
+
+    // Job 33: a line typed into the console runs the command it names with the rest as its argument; an unknown command is reported.
+    [Fact]
+    public void AConsoleLineRunsItsCommandAndAnUnknownOneIsReported()
+    {
+        StartToMainMenu();
+        GameData data = GameData.Instance;
+        int coins = data.getCoins(), keys = data.getKeys(GameCurrency.KEYS_A);
+        VGConsole console = VGConsole.WakeUp();
+        console.ShowConsole();
+
+        console.RunCommand("addCoins 500");
+        console.RunCommand("addKeys a 3");
+        console.RunCommand("addCoin 500");
+
+        Assert.Equal(coins + 500, data.getCoins());
+        Assert.Equal(keys + 3, data.getKeys(GameCurrency.KEYS_A));
+        Assert.Contains(Debug.Messages, m => m.type == LogType.Warning && m.message == "Unknown command: addCoin");
     }
 
     // Job 33 rule: a console switch's argument: none flips it, a number above zero sets it, anything else clears it.

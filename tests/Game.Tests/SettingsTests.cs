@@ -104,6 +104,43 @@ public class SettingsTests : GameTest
         Assert.Equal(personalizedAds, data.GetGDPRPersonalizedAds());
     }
 
+    // Job 28: the name popup's close button closes it and keeps the name.
+    [Fact]
+    public void TheNamePopupsCloseButtonKeepsTheName()
+    {
+        OpenSettings();
+        string before = GameData.Instance.getPlayerName();
+        GameScenes.Tap(Object.FindObjectOfType<PlayerPanelHandler>().changeNameButton);
+        PopupHandler popup = MenuStateManager.Instance.PopupScreen;
+        popup.mainInputField.text = "Hunter";
+
+        GameScenes.Tap(popup.CloseButton.GetComponent<Button>());
+
+        Assert.False(popup.IsOpened());
+        Assert.Equal(before, GameData.Instance.getPlayerName());
+    }
+
+    // Job 28: the consent popup's settings step: its two switches turn both consents (off for a new player) on, then off again, as accepted.
+    [Fact]
+    public void TheConsentSwitchesTurnBothConsentsOffAndOn()
+    {
+        OpenSettings();
+        PopupHandlerGDPR gdpr = Object.FindObjectOfType<PlayerPanelHandler>().GDPRPopup;
+        Assert.False(GameData.Instance.GetGDPRPersonalizedAds() || GameData.Instance.GetGDPRAnalyticsAndSupport());
+        foreach (bool consent in new[] { true, false })
+        {
+            GameScenes.Tap(SceneButton("TermsButton"));
+            GameScenes.Tap(gdpr.PopupHandler.AdditionalButton);
+            GameScenes.Tap(gdpr.adsConsentToggle.GetComponent<Button>());
+            GameScenes.Tap(gdpr.analyticsConsentToggle.GetComponent<Button>());
+            GameScenes.Tap(gdpr.PopupHandler.OkButton);
+
+            Assert.False(gdpr.PopupHandler.IsOpened());
+            Assert.Equal(consent, GameData.Instance.GetGDPRPersonalizedAds());
+            Assert.Equal(consent, GameData.Instance.GetGDPRAnalyticsAndSupport());
+        }
+    }
+
     // The tab names and the settings panel's frame rate line, as the menu shows them.
     static string[] MenuLabels() => Object.FindObjectOfType<BottomNaviBar>().btns.Select(b => b.GetComponentInChildren<Text>().text)
         .Append(TopNaviBar.inst.setting.GetComponentInChildren<LocalizeMultiple>().GetComponent<Text>().text).ToArray();

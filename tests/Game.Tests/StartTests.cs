@@ -104,6 +104,8 @@ public class StartTests : GameTest
         EngineLoop.Reset();
         PlayerPrefs.SetString("profile", plain);
         PlayerPrefs.Save();
+        // The server holds no copy, so the local save is what loads.
+        GameServer.Reset();
 
         Restart();
 
