@@ -736,7 +736,7 @@ public class MenuStateManager : MonoBehaviour
         bool completedRequiredMissions = GameData.Instance.getHighestCompletedLevel() == missionAfterWhichRateUsShouldBeShown;
         bool rateUsPopupNotSeenBefore = !GameData.Instance.SawRateUsPopup;
 
-        return false;
+        return completedRequiredMissions && rateUsPopupNotSeenBefore;
     }
     
     public void ShowPopupChooseName()

@@ -160,14 +160,14 @@ public class SWRVE : MonoBehaviour {
     
     public static T GetResourceAttribute<T>(string resourceUID, string attributeName, T defaultValue = default)
     {
-        T result = defaultValue;
+        T result = SwrveResources.GetAttribute(resourceUID, attributeName, defaultValue);
 
         return result;
     }
 
     public static T[] GetResourceAttributeArray<T>(string resourceUID, string attributeName, T[] defaultValue = default)
     {
-        var result = defaultValue;
+        var result = SwrveResources.GetAttribute(resourceUID, attributeName, defaultValue);
 
         return result;
     }

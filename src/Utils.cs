@@ -478,12 +478,11 @@ public static class Utils
     }
 
     /// <summary>
-    /// The Swrve SDK is not part of this build and SWRVE answers every attribute with its default,
-    /// so remote resources are never downloaded.
+    /// Whether the Swrve service has its remote resources, which SWRVE reads its attributes from.
     /// </summary>
     public static bool isSwrveInitializedAndDownloadedResources()
     {
-        return false;
+        return SwrveResources.IsLoaded;
     }
 
     /// <summary>

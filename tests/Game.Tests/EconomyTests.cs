@@ -246,14 +246,17 @@ public class EconomyTests : GameTest
         Assert.InRange(CoinsDoublerController.Instance.SecondsLeft(), left + 1798, left + 1800);
     }
 
-    // Job 20: the premium pass's buy button ends unpaid; the pass stays free.
+    // Job 20: the challenges panel's buy button opens the premium pass popup, whose buy ends unpaid; the pass stays free and its premium rewards locked.
     [Fact]
     public void BuyingThePremiumBattlePassEndsUnpaidAndThePassStaysFree()
     {
         StartWithShop();
-        var popup = Object.FindObjectOfType<BuyBattlePassPopupHandler>(true);
-        popup.gameObject.SetActive(true);
+        OpenChallenges();
+        var panel = Object.FindObjectOfType<ChallengesPanelHandler>();
+        GameScenes.Tap(panel.BuyButton.GetComponent<Button>());
         GameScenes.Frame();
+        var popup = panel.BuyBattlePassPopupHandlerRef;
+        Assert.True(popup.isActiveAndEnabled);
         var wallet = Wallet();
         PurchaseFailureReason? failure = null;
         popup.ActivePurchaser.OnPurchaseFailed.AddListener((p, reason) => failure = reason);
@@ -264,8 +267,7 @@ public class EconomyTests : GameTest
         Assert.Equal(PurchaseFailureReason.PurchasingUnavailable, failure);
         Assert.False(GameData.Instance.GetBattlePassVip());
         Assert.Equal(wallet, Wallet());
-        // The pass's challenges stay off without the remote feature flag.
-        Assert.False(BattlePassManager.Instance.IsEnabled());
+        Assert.True(panel.BuyButton.activeSelf);
     }
     // The gem shop opened from the menu, with its first free chest slot.
     static FreeChest FirstFreeChestInTheGemShop()

@@ -46,6 +46,14 @@ public abstract class GameTest : IDisposable
         GameScenes.Frame();
     }
 
+    // The battle pass challenges panel, opened with its button in the menu: its rows, a row a challenge.
+    protected static ChallengeContainerHandler[] OpenChallenges()
+    {
+        GameScenes.Tap(UnityEngine.Object.FindObjectOfType<DisableIfBattlePassManagerIsDisabled>().GetComponent<Button>());
+        GameScenes.Frame();
+        return UnityEngine.Object.FindObjectOfType<ChallengesPanelHandler>().ContentRef.GetComponentsInChildren<ChallengeContainerHandler>();
+    }
+
     public virtual void Dispose()
     {
         EngineLoop.Reset();

@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 public class MissionTests : GameTest
 {
     // The menu's play button on the campaign's first mission, until the mission's objective is active.
-    static void StartMission()
+    internal static void StartMission()
     {
         StartToMainMenu();
         Assert.True(MissionScene.PlayFirstMission());
@@ -26,7 +26,7 @@ public class MissionTests : GameTest
         Object.FindObjectsOfType<AIController>().Select(e => e.GetComponent<HealthHandler>()).Where(h => !h.isDead()).ToArray();
 
     // The objective's wave of three, each shot down as the player's bullets hit it.
-    static void KillTheEnemies()
+    internal static void KillTheEnemies()
     {
         RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
         foreach (HealthHandler enemy in Enemies())

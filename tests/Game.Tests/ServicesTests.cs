@@ -125,7 +125,7 @@ public class ServicesTests : GameTest
         Assert.False(tile.DelayedButtonRef.interactable);
     }
 
-    // Job 31: the menu's rate-us popup (which the menu's own check never asks for in this build) sends the player to the store page, and is not shown again.
+    // Job 31: the menu's rate-us popup sends the player to the store page, and is not shown again.
     [Fact]
     public void RatingTheGameOpensTheStorePageAndClosesThePopupForGood()
     {
@@ -274,44 +274,44 @@ public class ServicesTests : GameTest
         Assert.Equal(after, flag);
     }
 
-    // The battle pass season of the scene data, started afresh (its remote switch is off in this build, so nothing starts it).
-    static BattlePassManager FreshSeason()
-    {
-        BattlePassManager pass = BattlePassManager.Instance;
-        pass.SetInitialValues(true);
-        return pass;
-    }
-
     static List<BattlePassChallengeParameters> LevelType(string type) =>
         new List<BattlePassChallengeParameters> { new BattlePassChallengeParameters { ParamName = "LEVEL_TYPE", ParamValue = type } };
 
-    // Job 21: kills complete the first challenge; its row offers the reward, and claiming it pays the coins and marks it claimed.
+    // Job 21: a mission won with three stars and three kills finishes the first challenge and moves the second; the challenges
+    // panel offers the finished one's reward, whose claim pays its coins, and no claim on the unfinished one.
     [Fact]
-    public void AChallengeCompletedByKillsIsClaimedFromTheChallengesPanel()
+    public void AWonMissionMovesTwoChallengesAndTheFinishedOneIsClaimed()
     {
-        StartToMainMenu();
-        BattlePassManager pass = FreshSeason();
-        pass.AddLevelValue(EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES, 12);
+        MissionTests.StartMission();
+        MissionTests.KillTheEnemies();
+        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
+        RunUntil(() => results.isActiveAndEnabled, what: "the results");
+        GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
+        RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
+        GameScenes.Tap(results.continueButton);
+        results.chestOpeningPanel.OnContinue();
+        RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
+        GameScenes.Frame();
         int coins = GameData.Instance.getCoins();
 
-        // The panel as the menu holds it (the menu shows no challenges while the switch is off).
-        var panel = new GameObject("ChallengesPanel").AddComponent<ChallengesPanelHandler>();
-        ChallengeContainerHandler first = panel.ContentRef.GetComponentsInChildren<ChallengeContainerHandler>(true)[0];
-        Assert.Equal("10/10", first.ChallengeProgressTextRef.text);
-        Assert.True(first.RewardStandardButton.activeSelf);
-        Assert.Equal("FINISH 3 MISSION WITHOUT GETTING ANY DAMAGE", panel.CurrentChallengeTextRef.text);
+        ChallengeContainerHandler[] rows = OpenChallenges();
+        Assert.Equal(new[] { "1/1", "3/10", "0/3" }, rows.Select(r => r.ChallengeProgressTextRef.text));
+        Assert.Equal(new[] { true, false, false }, rows.Select(r => r.RewardStandardButton.activeSelf));
+        var panel = Object.FindObjectOfType<ChallengesPanelHandler>();
+        Assert.Equal("KILL 10 ENEMIES", panel.CurrentChallengeTextRef.text);
+        Assert.Equal("2", panel.ChallengesNotificationHandlerRef.NotificationTextRef.text);
 
         ChallengeRewardClaimPanelHandler claim = panel.ChallengeRewardClaimPanelHandlerRef;
-        claim.Skills3DPrefab.AddComponent<Skills3DPreview>();
-        claim.SoftCurrency3dObjects = new[] { new GameObject("Coins3D") };
-        claim.SoftCurrencyLevels = new[] { 0 };
-        first.ClaimStandardReward();
+        GameScenes.Tap(rows[0].RewardStandardButton.GetComponent<Button>());
         RunUntil(() => claim.ContinueButton.activeSelf, 120, "the reward shown");
-        claim.GiveRewardToPlayer();
+        GameScenes.Tap(claim.ContinueButton.GetComponent<Button>());
 
         Assert.Equal(coins + 100, GameData.Instance.getCoins());
-        Assert.True(pass.GetChallengeData(0).IsClaimed);
+        Assert.True(BattlePassManager.Instance.GetChallengeData(0).IsClaimed);
         Assert.False(claim.gameObject.activeSelf);
+        Assert.False(rows[0].RewardStandardButton.activeSelf);
+        BattlePassManager.Instance.ClaimReward(1, false);
+        Assert.False(BattlePassManager.Instance.GetChallengeData(1).IsClaimed);
     }
 
     // Job 21 rules: progress counts only on the current challenge, of its type and with its parameters; a reward is claimed only once completed.
@@ -319,20 +319,19 @@ public class ServicesTests : GameTest
     public void ChallengeProgressCountsOnlyOnTheCurrentMatchingChallenge()
     {
         StartToMainMenu();
-        BattlePassManager pass = FreshSeason();
+        BattlePassManager pass = BattlePassManager.Instance;
 
-        Assert.False(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_FINISH_MISSION_WITHOUT_GETTING_HIT, 1, LevelType("MISSION")));
-        Assert.True(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES, 4));
+        Assert.False(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES, 4));
+        Assert.False(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_GET_ALL_STARS_IN_X_MISSIONS_IN_A_ROW, 1, LevelType("EVENT")));
         pass.ClaimReward(0, false);
         Assert.False(pass.GetChallengeData(0).IsClaimed);
         Assert.Equal(0, pass.GetCurrentSlotIndex());
 
-        pass.AddLevelValue(EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES, 6);
+        Assert.True(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_GET_ALL_STARS_IN_X_MISSIONS_IN_A_ROW, 1, LevelType("MISSION")));
         Assert.True(pass.GetChallengeData(0).IsCompleted);
         Assert.Equal(1, pass.GetCurrentSlotIndex());
-        Assert.False(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES, 5));
-        Assert.False(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_FINISH_MISSION_WITHOUT_GETTING_HIT, 1, LevelType("EVENT")));
-        Assert.True(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_FINISH_MISSION_WITHOUT_GETTING_HIT, 1, LevelType("MISSION")));
-        Assert.Equal(1, pass.GetChallengeData(1).CurrentValue);
+        Assert.False(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_GET_ALL_STARS_IN_X_MISSIONS_IN_A_ROW, 2, LevelType("MISSION")));
+        Assert.True(pass.AddLevelValue(EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES, 4));
+        Assert.Equal(4, pass.GetChallengeData(1).CurrentValue);
     }
 }
