@@ -135,13 +135,13 @@ public static class GameScenes
                 Wire(gdpr.PopupHandler, "OkButton", gdpr.PopupHandler.OnOkClick);
                 Wire(gdpr.PopupHandler, "BackButton", gdpr.PopupHandler.OnBackClick);
                 Wire(gdpr.PopupHandler, "AdditionalButton", gdpr.PopupHandler.OnAdditionalClick);
-                ServicesScene.BuildMenu(menu, options);
                 // The tabs: play (the mode lobby, shown first), weapons, skills, shop; each tab's button opens its panel.
                 var tabs = Add("BottomNaviBar", "BottomNaviBar").GetComponent<BottomNaviBar>();
                 string[] panels = { "ModePanel", "WeaponPanel", "SkillPanel", "ShopPanel" };
                 tabs.panels = panels.Select((p, i) => { var go = Add(p, p); go.SetActive(i == 0); return go; }).ToArray();
                 // The shop: the tab's chests and daily cards, the gem shop with the free chests, its tiles and the premium pass popup.
                 ShopScene.Build(tabs.panels[3].transform);
+                ServicesScene.BuildMenu(menu, options);
                 // The lobby's mode blocks: the tutorial first, then time, quick, endless and practice, each entered with its go button.
                 var lobby = tabs.panels[0].GetComponent<ModePanel>();
                 UnityAction[] enters = { lobby.OnEnterTutorialMode, lobby.OnEnterTimeMode, lobby.OnEnterQuickMode, lobby.OnEnterEndlessMode, lobby.OnEnterPracticeMode };

@@ -1,5 +1,5 @@
 // The service parts of the scenes as the editor wired them: the consent switches, the name popup's close button, the options' Facebook, contact and
-// game-services entries (MainMenu); the debug canvas and the FPS counter (Game).
+// game-services entries, the gem shop's invite tile (MainMenu); the debug canvas and the FPS counter (Game).
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -37,6 +37,11 @@ public static class ServicesScene
         GameObject games = GameScenes.Add("GooglePlayGamesButton", "UnityEngine.UI.Button, Stubs", "GooglePlayGamesButton");
         games.transform.SetParent(options.transform, false);
         games.GetComponent<Button>().onClick.AddListener(games.GetComponent<GooglePlayGamesButton>().ChangeStatus);
+        // The gem shop's invite tile (shown while invites are switched on remotely): its button shares an invite link.
+        var invite = GameScenes.Add("InviteFriendButton", "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs", "InviteFriendButton").GetComponent<InviteFriendButton>();
+        invite.ScrollContentRect = menu.ShopPanelHandler.scrollHandler.GetComponent<ScrollRect>().content;
+        invite.transform.SetParent(invite.ScrollContentRect, false);
+        invite.GetComponent<Button>().onClick.AddListener(invite.InviteAFriend);
     }
 
     public static void BuildGame(LevelController level)

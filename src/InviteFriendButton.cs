@@ -28,6 +28,7 @@ public class InviteFriendButton : MonoBehaviour
 		{
 			{"channel", "OptionsPanel"}
 		};
+		AppsFlyer.generateUserInviteLink(parameters, gameObject.name, "inviteSuccess", "inviteFail");
     }
 
 	/// <summary>

@@ -102,6 +102,7 @@ public class InviteFriendTile : SerializedMonoBehaviour
 			{"referrer", BelveDex.Utils.GetUniqueDeviceId()},
 			{"referrer_name", GameData.Instance.getPlayerName()}
 		};
+		AppsFlyer.generateUserInviteLink(parameters, gameObject.name, "inviteSuccess", "inviteFail");
     }
 
 	public static void ShareInvitationLink(string link)

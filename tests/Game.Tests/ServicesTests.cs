@@ -189,6 +189,20 @@ public class ServicesTests : GameTest
         Assert.False(FadeManager.Instance.Fade.activeSelf);
     }
 
+    // Job 31: with invites switched on remotely, the gem shop's invite tile shares the link service's invite link with the game's greeting.
+    [Fact]
+    public void TheInviteTileSharesAnInviteLink()
+    {
+        StartToMainMenu();
+        MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
+        GameScenes.Frame();
+
+        GameScenes.Tap(Object.FindObjectOfType<InviteFriendButton>().GetComponent<Button>());
+
+        Assert.Contains(Debug.Messages, m => m.message == "NativeShare: Invite a friend to your crew! | Zombie Blast Crew - Invitation link | Join my crew in Zombie Blast Crew Game!"
+            + Environment.NewLine + "https://invite.link.example/" + Application.identifier + "?channel=OptionsPanel");
+    }
+
     // Job 27: the lobby's tutorial mode lists the device's key-mapping guides; this device offers none, so no guide can start.
     [Fact]
     public void TheKeyMappingTutorialOffersNoGuideWhenTheDeviceHasNone()
