@@ -255,7 +255,8 @@ public class ServicesTests : GameTest
         Assert.True(MissionController.Instance.AreAllMandatoryObjectivesCompleted());
     }
 
-    // Job 33: a line typed into the console runs the command it names with the rest as its argument; an unknown command is reported.
+    // Job 33: a line typed into the console runs the command it names with the rest as its argument; an unknown command is reported; getSwrve
+    // logs a remote setting.
     [Fact]
     public void AConsoleLineRunsItsCommandAndAnUnknownOneIsReported()
     {
@@ -268,10 +269,12 @@ public class ServicesTests : GameTest
         console.RunCommand("addCoins 500");
         console.RunCommand("addKeys a 3");
         console.RunCommand("addCoin 500");
+        console.RunCommand("getSwrve Features InviteFriend");
 
         Assert.Equal(coins + 500, data.getCoins());
         Assert.Equal(keys + 3, data.getKeys(GameCurrency.KEYS_A));
         Assert.Contains(Debug.Messages, m => m.type == LogType.Warning && m.message == "Unknown command: addCoin");
+        Assert.Contains(Debug.Messages, m => m.message == "Features InviteFriend: True");
     }
 
     // Job 33 rule: a console switch's argument: none flips it, a number above zero sets it, anything else clears it.
