@@ -331,6 +331,7 @@ public static class GameScenes
                 menu.liveEventsButton = Add("LiveEventsButton", "NavigationButton", "UnityEngine.UI.Button, Stubs").GetComponent<NavigationButton>();
                 menu.liveEventsButton.GetComponent<Button>().onClick.AddListener(() => MenuPanelsManager.inst.ChangeActivePanel(menu.liveEventsPanel));
                 ChallengesScene.Build();
+                MenuScene.Build(menu);
                 // The static labels (tab names, panel titles, button captions) localise themselves.
                 MenuLabels.Build(menu);
                 Add("EventSystem", "UnityEngine.EventSystems.EventSystem, Stubs");

@@ -68,23 +68,27 @@ public class ProgressionTests : GameTest
     }
 
     // Job 12: the galaxy map shows the player's chapter with its planets; the current mission's planet opens the mission popup.
-    [Fact]
-    public void ChoosingThePlayersPlanetOnTheGalaxyMapShowsItsMission()
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void ChoosingThePlayersPlanetOnTheGalaxyMapShowsItsMission(int number)
     {
-        var map = OpenPanel<GalaxyMapPanel>("GalaxyMapPanel");
+        var map = OpenPanel<GalaxyMapPanel>("GalaxyMapPanel", () => Data.setCompletedLevels(number - 1));
         var chapterMap = map.ChaptersScrollView.ChapterMapContainers[1].GetChild(0).GetComponent<ChapterMapUIHandler>();
-        PlanetUIHandler planet = chapterMap.GetPlanetHandler(1);
+        PlanetUIHandler planet = chapterMap.GetPlanetHandler(number);
         Assert.True(planet.gameObject.activeSelf);
-        Assert.Equal("1", planet.MissionNumberText.text);
+        Assert.Equal(number.ToString(), planet.MissionNumberText.text);
 
         planet.PlanetButtonPressed();
 
         Assert.True(map.PlanetDetailsPopup.gameObject.activeSelf);
-        Assert.EndsWith(" 1", map.PlanetDetailsPopup.HeaderText.text);
+        Assert.EndsWith(" " + number, map.PlanetDetailsPopup.HeaderText.text);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 12: the city map shows the current chapter's tiles; a mission tile's tap opens its details popup,
+    static void TapTile(string name) => GameScenes.Tap(Resources.FindObjectsOfTypeAll<CityTileView>().Single(t => t.name == name && t.gameObject.activeInHierarchy).GetComponent<Button>());
+
+    // Job 12: the city map shows the current chapter's nine tiles; a mission tile's tap opens its details popup,
     // playable next to the start tile until the mission is completed.
     [Theory]
     [InlineData(false)]
@@ -95,8 +99,9 @@ public class ProgressionTests : GameTest
         {
             if (completed) Data.SetLevelAsCompleted(Data.getCampaign().Chapters[0].tileArray[1, 0].mission);
         });
+        Assert.Equal(9, Resources.FindObjectsOfTypeAll<CityTileView>().Count(t => t.gameObject.activeInHierarchy));
 
-        Resources.FindObjectsOfTypeAll<CityTileView>().Single(t => t.name == "Tile_1_0").OnSelected();
+        TapTile("Tile_1_0");
 
         var popup = Resources.FindObjectsOfTypeAll<MissionDetailsPopup>().Single();
         Assert.True(popup.gameObject.activeSelf);
@@ -104,17 +109,18 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 12: the city map's mission details play the chosen mission: the Game scene loads with it.
+    // Job 12: two missions chosen on the city map; the details' play button plays the last chosen: the Game scene loads with it.
     [Fact]
     public void PlayingAMissionFromItsCityMapDetailsStartsIt()
     {
         OpenPanel<CityMapPanel>("CityMapPanel");
-        Resources.FindObjectsOfTypeAll<CityTileView>().Single(t => t.name == "Tile_1_0").OnSelected();
+        TapTile("Tile_1_0");
+        TapTile("Tile_0_1");
 
-        Resources.FindObjectsOfTypeAll<MissionDetailsPopup>().Single().ButtonPlayPressed();
+        GameScenes.Tap(Resources.FindObjectsOfTypeAll<MissionDetailsPopup>().Single().playButton);
 
         RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game", 600, "the Game scene");
-        Assert.Equal("MISSION_1", Data.GetCurrentMission().id);
+        Assert.Equal("MISSION_2", Data.GetCurrentMission().id);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
