@@ -8,6 +8,49 @@ public static class MenuScene
     public static void Build(MenuStateManager menu)
     {
         BuildCityMap(menu.galaxyMapPanel.GetComponent<CityMapPanel>());
+        BuildChests(menu);
+    }
+
+    // The chest opening panels (the lobby's and the gem shop's): tap to open, then continue. The lobby's panel opens the server gift's,
+    // the daily sign-in's and the galaxy map's stars chest; the gift panel holds its chest configs.
+    static void BuildChests(MenuStateManager menu)
+    {
+        GiftNaviBar giftBar = Object.FindObjectOfType<GiftNaviBar>();
+        ChestOpeningPanelHandler lobbyChests = giftBar.chestOpeningPanelHandler;
+        foreach (ChestOpeningPanelHandler panel in new[] { lobbyChests, menu.ShopPanelHandler.chestOpeningPanel })
+        {
+            panel.TapToOpen.AddComponent<Button>().onClick.AddListener(panel.TapToOpenClicked);
+            panel.ContinueButton.AddComponent<Button>().onClick.AddListener(panel.OnContinueClicked);
+        }
+        GameScenes.Fill(giftBar.giftPanel);
+        MissionScene.Set(giftBar.giftPanel, "ChestOpeningPanel", lobbyChests);
+        MissionScene.Set(giftBar.dailyPanel.GetComponent<DailySignPanel>(), "ChestOpeningPanel", lobbyChests);
+
+        // The galaxy map's chapter chest, claimed with its button once the stars reach it; the last mission's stars fly into it first.
+        var chest = new GameObject("ChapterChest");
+        chest.SetActive(false);
+        chest.AddComponent<Image>();
+        chest.AddComponent<Button>();
+        var starsChest = chest.AddComponent<ChapterChestRewardUIHandler>();
+        chest.GetComponent<Button>().onClick.AddListener(starsChest.ClaimButtonClicked);
+        MissionScene.Set(starsChest, "ChestOpeningPanelHandler", lobbyChests);
+        ChapterChestStarsAnimation stars = starsChest.ChapterChestStarsAnimation;
+        for (int i = 0; i < 3; i++)
+        {
+            var parent = new GameObject("StarParent" + i).transform;
+            parent.SetParent(stars.transform, false);
+            new GameObject("Star", typeof(Image)).transform.SetParent(parent, false);
+            stars.StarsParents.Add(parent);
+            stars.StarsIcons.Add(parent.GetChild(0));
+        }
+        chest.transform.SetParent(Object.FindObjectOfType<GalaxyMapPanel>(true).transform, false);
+        chest.SetActive(true);
+
+        // The live events panel's keys chest, claimed with its button once the keys of each kind reach its level's price.
+        var keysChest = GameScenes.Add("KeysChest", "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs", "KeysChestRewardUIHandler").GetComponent<KeysChestRewardUIHandler>();
+        keysChest.GetComponent<Button>().onClick.AddListener(keysChest.ClaimClicked);
+        MissionScene.Set(keysChest, "ChestOpeningPanelHandler", lobbyChests);
+        keysChest.transform.SetParent(menu.liveEventsPanel.transform, false);
     }
 
     // The city map's tile prefab (under an inactive object, as a prefab is out of the scene): a tile's tap selects it.

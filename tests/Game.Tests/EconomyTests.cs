@@ -288,7 +288,7 @@ public class EconomyTests : GameTest
         int coins = GameData.Instance.getCoins(), tokens = TotalTokens();
 
         GameScenes.Tap(chest.GetComponent<Button>());
-        RunUntil(() => chest.ChestOpeningPanel.gameObject.activeSelf, 60, "the chest opening");
+        OpenAndClose(chest.ChestOpeningPanel);
 
         Assert.Equal(coins + 15, GameData.Instance.getCoins());
         Assert.Equal(tokens + 5, TotalTokens());
@@ -310,6 +310,84 @@ public class EconomyTests : GameTest
         Assert.False(chest.ChestOpeningPanel.gameObject.activeSelf);
         Assert.Equal((coins, tokens), (GameData.Instance.getCoins(), TotalTokens()));
         Assert.Same(slot, GameData.Instance.GetFreeChests()[0]);
+    }
+
+    // A chest opening panel opened with a tap, its cards shown, closed with continue; the coins counted once it is closed.
+    static void OpenAndClose(ChestOpeningPanelHandler panel)
+    {
+        RunUntil(() => panel.gameObject.activeSelf, 60, "the chest opening");
+        GameScenes.Tap(panel.TapToOpen.GetComponent<Button>());
+        RunUntil(() => panel.ContinueButton.activeSelf, 600, "the chest's cards");
+        GameScenes.Tap(panel.ContinueButton.GetComponent<Button>());
+        GameScenes.Frame();
+        Assert.False(panel.gameObject.activeSelf);
+    }
+
+    // Job 16: the server gift's chest (a small chest) opens in the lobby's chest panel; closing it counts its coins.
+    [Fact]
+    public void AServerGiftsChestOpensAndClosesWithItsCoins()
+    {
+        GameServer.AddImage("gift", 64, 64);
+        GameServer.AddActivity("Gift", System.TimeSpan.FromDays(1), "gift", new GameServer.Reward((int)DailyRewardType.Chest, 1, 1));
+        StartToMainMenu();
+        GiftNaviBar bar = GiftNaviBar.inst;
+        RunUntil(() => bar.giftIcon.texture != null, what: "the gift icon");
+        GameScenes.Tap(bar.giftBtn);
+        int coins = GameData.Instance.getCoins(), tokens = TotalTokens();
+
+        GameScenes.Tap(bar.giftPanel.getBtn);
+        OpenAndClose(bar.chestOpeningPanelHandler);
+
+        Assert.Equal("SMALL_CHEST", bar.chestOpeningPanelHandler.ChestsConfigs.Single().ChestName);
+        Assert.Equal(coins + 100, GameData.Instance.getCoins());
+        Assert.Equal(tokens + 5, TotalTokens());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 16: the galaxy map's chapter chest, claimed with three stars: the first stars chest opens and closes with its coins,
+    // and the next chest asks for nine stars.
+    [Fact]
+    public void TheChapterChestClaimedWithEnoughStarsOpensAndClosesAndTheNextNeedsMore()
+    {
+        StartToMainMenu();
+        GameScenes.Frame();
+        for (int star = 0; star < 3; star++) GameData.Instance.setMissionStar(0, star);
+        var map = Object.FindObjectOfType<GalaxyMapPanel>(true);
+        MenuPanelsManager.inst.ChangeActivePanel(map.GetComponent<MenuPanel>());
+        GameScenes.Frame();
+        var chest = map.GetComponentInChildren<ChapterChestRewardUIHandler>();
+        Assert.True(chest.ClaimNotification.activeSelf);
+        int coins = GameData.Instance.getCoins();
+
+        GameScenes.Tap(chest.GetComponent<Button>());
+        OpenAndClose(GiftNaviBar.inst.chestOpeningPanelHandler);
+
+        Assert.Equal(coins + 100, GameData.Instance.getCoins());
+        Assert.Equal(1, GameData.Instance.GetClaimedCampaignChestsAmount());
+        Assert.Equal("3/9", chest.StarsAmountText.text);
+        Assert.False(chest.ClaimNotification.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 16: the keys chest in the live events panel: a key of each kind opens it, spends them and raises its level.
+    [Fact]
+    public void TheKeysChestOpensForItsKeysAndRaisesItsLevel()
+    {
+        StartToMainMenu();
+        GameScenes.Frame();
+        foreach (GameCurrency kind in new[] { GameCurrency.KEYS_A, GameCurrency.KEYS_B, GameCurrency.KEYS_C }) GameData.Instance.addKeys(kind, 1, "test", false);
+        MenuStateManager menu = MenuStateManager.Instance;
+        GameScenes.Tap(menu.liveEventsButton.GetComponent<Button>());
+        var chest = menu.liveEventsPanel.GetComponentInChildren<KeysChestRewardUIHandler>();
+        RunUntil(() => chest.KeyAValueTextRef.text == "1/1", 60, "the chest's price");
+        Assert.True(chest.ClaimNotification.activeSelf);
+
+        GameScenes.Tap(chest.GetComponent<Button>());
+        OpenAndClose(GiftNaviBar.inst.chestOpeningPanelHandler);
+
+        Assert.Equal(new[] { 0, 0, 0 }, Keys());
+        Assert.Equal(1, GameData.Instance.getLiveEventChestLevel());
+        Assert.Equal("0/2", chest.KeyAValueTextRef.text);
     }
 
     // Job 16 rule: a chest's rewards are those of the last step whose player level is reached.
