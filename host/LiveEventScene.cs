@@ -64,10 +64,25 @@ public static class LiveEventScene
             MissionScene.Set(spawner, "objective", objective);
             MissionScene.Set(objective, "hordeEnemySpawner", spawner);
         }
-        // The quick mode's challenge rush objective.
+        // The quick mode's challenge rush objective: its challenges from the scene data, an enemy spawner a challenge, and the
+        // item the pickup challenge drops.
         GameObject rush = Resources.Load<GameObject>("Prefabs/Objectives/ChallengeRushLiveEvent");
         if (rush.GetComponent<Objective>() == null)
-            typeof(Objective).GetField("objectiveGeneralData", Fields).SetValue(rush.AddComponent<ChallengeRushLiveEvent>(),
+        {
+            var challengeRush = rush.AddComponent<ChallengeRushLiveEvent>();
+            typeof(Objective).GetField("objectiveGeneralData", Fields).SetValue(challengeRush,
                 new ObjectiveGeneralData { ObjectiveName = "CHALLENGE_RUSH_START_DESCRIPTION", ObjectiveCompletedText = "OBJECTIVE_COMPLETED" });
+            Resources.Load<GameObject>("Prefabs/Pickups/ChallengePickupItem").AddComponent<CollectHandler>();
+            GameScenes.Fill(challengeRush);
+            var challenges = (System.Collections.IList)typeof(ChallengeRushLiveEvent).GetField("challenges", Fields).GetValue(challengeRush);
+            var spawners = new ChallengeEnemySpawner[challenges.Count];
+            for (int i = 0; i < spawners.Length; i++)
+            {
+                var spawner = new GameObject("ChallengeEnemySpawner" + i);
+                spawner.transform.SetParent(rush.transform, false);
+                GameScenes.Fill(spawners[i] = spawner.AddComponent<ChallengeEnemySpawner>());
+            }
+            typeof(ChallengeRushLiveEvent).GetField("challengeEnemySpawners", Fields).SetValue(challengeRush, spawners);
+        }
     }
 }

@@ -392,7 +392,7 @@ public abstract class LiveEventMode : Objective {
     /// wrongly.
     /// </summary>
     static uint encodeCounter(uint x) {
-        return x ^ 0xdeadbeef ^ ((x ^ 0xc11e) & 0xffffu) << 16;
+        return x ^ 0xdeadbeef ^ ((x ^ 0xbeef) & 0xffffu) << 16;
     }
 
     static uint decodeCounter(uint x) {

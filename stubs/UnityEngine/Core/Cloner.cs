@@ -13,9 +13,13 @@ namespace UnityEngine
         static readonly Assembly engineAssembly = typeof(Object).Assembly;
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
-        internal static bool IsSerialized(FieldInfo f) =>
-            !f.IsStatic && !f.IsNotSerialized && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType)
-            && (f.IsPublic || f.IsDefined(typeof(SerializeField), true) || Attribute.GetCustomAttributes(f).Any(a => a.GetType().Name == "OdinSerializeAttribute"));
+        // Odin's fields count even when Unity's serializer skips them ([NonSerialized, OdinSerialize]): Odin keeps their data.
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            bool odin = Attribute.GetCustomAttributes(f).Any(a => a.GetType().Name == "OdinSerializeAttribute");
+            return !f.IsStatic && (!f.IsNotSerialized || odin) && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType)
+                && (f.IsPublic || f.IsDefined(typeof(SerializeField), true) || odin);
+        }
 
         // The fields a clone copies: serialized fields of the game's types, every field of a stand-in's own types.
         static FieldInfo[] Fields(Type type)
