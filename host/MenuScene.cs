@@ -9,6 +9,19 @@ public static class MenuScene
     {
         BuildCityMap(menu.galaxyMapPanel.GetComponent<CityMapPanel>());
         BuildChests(menu);
+        BuildExchange(Object.FindObjectOfType<PlayerPanelHandler>(true));
+    }
+
+    // The player options' redeem code panel (hidden until its button opens it): a code field, the exchange and close buttons.
+    static void BuildExchange(PlayerPanelHandler options)
+    {
+        var exchange = options.exchangePanel.AddComponent<ExchangePanel>();
+        options.exchangePanel.SetActive(false);
+        options.exchangeButton.onClick.AddListener(options.OnExchangeBtn);
+        exchange.exchangeBtn.onClick.AddListener(exchange.OnExchangeBtn);
+        var close = GameScenes.Add("CloseButton", "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs").GetComponent<Button>();
+        close.transform.SetParent(exchange.transform, false);
+        close.onClick.AddListener(exchange.OnCloseBtn);
     }
 
     // The chest opening panels (the lobby's and the gem shop's): tap to open, then continue. The lobby's panel opens the server gift's,

@@ -225,7 +225,7 @@ public class GiftNaviBar : MonoBehaviour
         PopupScreen.BackButton.gameObject.SetActive(false);
     }
 
-    private void GetReward(ZalviToServer.ExchangeProduct[] products)
+    public void GetReward(ZalviToServer.ExchangeProduct[] products)
     {
         StartCoroutine(DoGetReward(products));
     }

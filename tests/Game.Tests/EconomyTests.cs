@@ -390,6 +390,34 @@ public class EconomyTests : GameTest
         Assert.Equal("0/2", chest.KeyAValueTextRef.text);
     }
 
+    // Job 23: the settings' redeem code panel: an unknown code is refused with the server's message; a known code grants
+    // its products (two medium gem packs) as a redeemed purchase, closes the panel and shows the new gems in the top bar.
+    [Fact]
+    public void AKnownRedeemCodeGrantsItsProductsAndAnUnknownOneIsRefused()
+    {
+        GameServer.RedeemCodeEnabled = true;
+        GameServer.AddCdKey("PIONEER", Prefix + "medium_hc", 2);
+        StartWithShop();
+        GameScenes.Tap(GameObject.Find("SettingButton").GetComponent<Button>());
+        PlayerPanelHandler options = Object.FindObjectOfType<PlayerPanelHandler>();
+        GameScenes.Tap(options.exchangeButton);
+        ExchangePanel exchange = options.exchangePanel.GetComponent<ExchangePanel>();
+        HoldGems(0);
+
+        exchange.codeInput.text = "NOPE";
+        GameScenes.Tap(exchange.exchangeBtn);
+        RunUntil(() => exchange.tip.gameObject.activeSelf, 60, "the refusal");
+        Assert.Equal(0, GameData.Instance.getGems());
+
+        exchange.codeInput.text = "PIONEER";
+        GameScenes.Tap(exchange.exchangeBtn);
+        RunUntil(() => !exchange.gameObject.activeSelf, 60, "the redeemed code");
+
+        Assert.Equal(1100, GameData.Instance.getGems());
+        Assert.Equal("1100", TopNaviBar.inst.gem.text);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // Job 16 rule: a chest's rewards are those of the last step whose player level is reached.
     [Theory]
     [InlineData(4, 15, 5)]
