@@ -194,17 +194,21 @@ public class SettingsTests : GameTest
         }
     }
 
-    // Every key src names (a literal the Localizer is given, a {KEY} for LocalizeBracketsText, a key built from an enum) has a text.
+    // Every key src names (a literal the Localizer is given, a {KEY} for LocalizeBracketsText, a key built from an enum, an id in
+    // src/Resources data) has a text in both languages.
     [Fact]
     public void EveryKeyTheCodeNamesIsInBothLanguages()
     {
         string root = System.AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "src", "Game.csproj"))) root = Path.GetDirectoryName(root);
         var named = new Regex(@"(?:Localizer\s*\.\s*text|getLocalizedText|hasLocalizationFor|ShowLocalized\w+Text)\s*\(\s*(?:[^;""]*\?\s*(?:""(?<k>[\w!]+)""|[^;""]*?)\s*:\s*)?""(?<k>[\w!]+)""\s*\)|\{(?<k>[A-Z][A-Z0-9_]+)\}");
+        var dataIds = new Regex(@"""(?:ChestName|HintId|CategoryNameId|DescriptionText)""\s*:\s*""(?<k>[^""]+)""");
         var keys = Directory.GetFiles(Path.Combine(root, "src"), "*.cs", SearchOption.AllDirectories)
             .SelectMany(f => named.Matches(File.ReadAllText(f))).SelectMany(m => m.Groups["k"].Captures).Select(c => c.Value)
             .Concat(System.Enum.GetNames(typeof(GameCurrency)).Select(c => "NOT_ENOUGH_" + c)).Concat(System.Enum.GetNames(typeof(RarityIds)).Select(r => "RARITY_" + r))
-            .Concat(System.Enum.GetNames(typeof(TournamentGameMode)).Skip(1).SelectMany(m => new[] { m, m + "_DESCRIPTION" })).Distinct().ToList();
+            .Concat(System.Enum.GetNames(typeof(TournamentGameMode)).Skip(1).SelectMany(m => new[] { m, m + "_DESCRIPTION" }))
+            .Concat(Directory.GetFiles(Path.Combine(root, "src", "Resources"), "*.json", SearchOption.AllDirectories)
+                .SelectMany(f => dataIds.Matches(File.ReadAllText(f))).Select(m => m.Groups["k"].Value)).Distinct().ToList();
         foreach (string language in new[] { "en", "de" })
         {
             var texts = Resources.Load<TextAsset>("Localization/" + language).text.Split('\n').Skip(1).Where(l => l.Contains(';'))
