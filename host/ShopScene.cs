@@ -1,4 +1,4 @@
-// The main menu's shop as the editor laid it out: the shop tab with its chests and daily cards, the gem shop with its free chests, the gems-for-keys tile, the coin doubler tile and the premium battle pass popup, each with its buy button.
+// The main menu's shop as the editor laid it out: the shop tab with its chests and daily cards, the gem shop with its free chests and tiles (coins, tickets, cards, gem packs, offers), the gems-for-keys tile, the coin doubler tile and the premium battle pass popup, each with its buy button.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,6 +33,12 @@ public static class ShopScene
             badge.transform.SetParent(chest.transform, false);
             badge.SetActive(true);
         }
+
+        BuildGemShopTiles(gemShop, scroll.content);
+        // The shop manager's popup prefab (confirm, purchase failed, no connection): its ok and back buttons.
+        PopupHandler shopPopup = Object.FindObjectOfType<ShopManager>().popupHandlerRef;
+        shopPopup.OkButton.onClick.AddPersistentListener(shopPopup, nameof(PopupHandler.OnOkClick));
+        shopPopup.BackButton.onClick.AddPersistentListener(shopPopup, nameof(PopupHandler.OnBackClick));
 
         // The subscription tile in the gem shop: its purchaser's button buys, its claim button claims the daily reward; both fade in.
         var subscription = GameScenes.Add("SubscriptionTile", "SubscriptionTileHandler").GetComponent<SubscriptionTileHandler>();
@@ -97,6 +103,89 @@ public static class ShopScene
         Button buy = passPopup.ActivePurchaser.gameObject.AddComponent<Button>();
         buy.onClick.AddListener(passPopup.ButtonBuyClicked);
         buy.onClick.AddListener(passPopup.ActivePurchaser.BuyProduct);
+    }
+
+    // The gem shop's tiles: coins and event tickets for gems (the coins after the shop's confirm popup), three card slots bought with coins
+    // or an ad with a reroll for gems, three gem packs and the special and custom offers bought with real money, each with its purchaser.
+    static void BuildGemShopTiles(ShopPanelHandler gemShop, Transform content)
+    {
+        var coinsTile = Tile<ShopCoinsForGemsTileHandler>("CoinsForGemsTile", content);
+        coinsTile.gameObject.AddComponent<Button>().onClick.AddListener(coinsTile.ExchangeCurrency);
+        var ticketsTile = Tile<ShopTicketsForGemsTileHandler>("TicketsForGemsTile", content);
+        ticketsTile.gameObject.AddComponent<Button>().onClick.AddListener(ticketsTile.ExchangeCurrency);
+
+        // Tiles with nothing to offer move under an inactive holder.
+        var inactive = new GameObject("InactiveTiles").transform;
+        inactive.gameObject.SetActive(false);
+        inactive.SetParent(gemShop.transform, false);
+        var cardsTile = Tile<ShopCardsTileHandler>("CardsTile", content);
+        MissionScene.Set(cardsTile, "ParentForInactiveState", inactive);
+        cardsTile.ShopCardHandlers = new ShopCardHandler[3];
+        for (int i = 0; i < 3; i++)
+        {
+            var slot = new GameObject("ShopCard" + i);
+            slot.SetActive(false);
+            slot.transform.SetParent(cardsTile.transform, false);
+            var card = slot.AddComponent<ShopCardHandler>();
+            GameScenes.Fill(card);
+            card.CardIndex = i;
+            card.SkillCardPrefab.AddComponent<SkillCardHandler>();
+            card.BuyCardButton.AddComponent<Button>().onClick.AddListener(card.BuyCardClicked);
+            card.adButton.AddComponent<Button>().onClick.AddListener(card.OnAdBtn);
+            slot.SetActive(true);
+            cardsTile.ShopCardHandlers[i] = card;
+        }
+        var reroll = GameScenes.Add("RerollButton", "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs").GetComponent<Button>();
+        reroll.transform.SetParent(cardsTile.transform, false);
+        reroll.onClick.AddListener(cardsTile.RerollButtonClicked);
+
+        string[] packs = { "small_hc_1", "medium_hc", "large_hc" };
+        for (int i = 0; i < packs.Length; i++)
+        {
+            var gems = new GameObject("GemsTile" + i);
+            gems.SetActive(false);
+            gems.transform.SetParent(content, false);
+            var purchaser = gems.AddComponent<ShopPurchaser>();
+            JsonUtility.FromAssetJsonOverwrite("{ \"packageKey\": \"" + packs[i].ToUpper() + "\" }", purchaser);
+            var tile = gems.AddComponent<ShopGemsTileHandler>();
+            tile.ShopItem = Resources.Load<ShopItem>("Config/ShopItems/" + packs[i]);
+            tile.SlotIndex = i;
+            Button buy = gems.AddComponent<Button>();
+            buy.onClick.AddListener(tile.ButtonBuyClicked);
+            buy.onClick.AddListener(purchaser.BuyProduct);
+            gems.SetActive(true);
+        }
+
+        // The generated special offer's 3D scene (an offer prefab): its camera renders it into the tile.
+        GameObject offerScene = Resources.Load<GameObject>("Prefabs/Offers/3DGeneratedSpecialOffer");
+        if (offerScene.GetComponentInChildren<Camera>(true) == null) offerScene.AddComponent<Camera>();
+        foreach (ShopTileOffer offer in new ShopTileOffer[] { Tile<ShopSpecialOfferTileHandler>("SpecialOfferTile", content), Tile<ShopCustomOfferTileHandler>("CustomOfferTile", content) })
+        {
+            var offerPurchaser = Get<ShopPurchaser>(offer, "activePurchaser");
+            offerPurchaser.gameObject.SetActive(true);
+            Button buy = offerPurchaser.gameObject.AddComponent<Button>();
+            buy.onClick.AddListener(offer is ShopSpecialOfferTileHandler special ? special.ButtonBuyClicked : (UnityEngine.Events.UnityAction)((ShopCustomOfferTileHandler)offer).ButtonBuyClicked);
+            buy.onClick.AddListener(offerPurchaser.BuyProduct);
+            Set(offer, typeof(ShopTileOffer), "ChestOpeningPanel", gemShop.chestOpeningPanel);
+            MissionScene.Set(offer, "ParentForInactiveState", inactive);
+            Get<RenderedToTextureObjectHandler>(offer, "RenderedToTextureObjectHandler").gameObject.SetActive(true);
+            // Its three item rows (coins, gems, chest), each a button showing the chest's content.
+            var items = new ShopSpecialOfferItemHandler[3];
+            for (int i = 0; i < items.Length; i++)
+            {
+                items[i] = GameScenes.Add("OfferItem" + i, "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs", "ShopSpecialOfferItemHandler").GetComponent<ShopSpecialOfferItemHandler>();
+                items[i].transform.SetParent(offer.transform, false);
+            }
+            Set(offer, typeof(ShopTileOffer), "ItemHandlers", items);
+        }
+    }
+
+    // A tile of the gem shop with its scene data, under the tiles' scroll content.
+    static T Tile<T>(string name, Transform content) where T : Component
+    {
+        T tile = GameScenes.Add(name, "UnityEngine.UI.Image, Stubs", typeof(T).Name).GetComponent<T>();
+        tile.transform.SetParent(content, false);
+        return tile;
     }
 
     static T Get<T>(object owner, string field) =>

@@ -71,7 +71,7 @@ public class ShopGemsTileHandler : MonoBehaviour
     {
         displayedOffer = new ShopOffer();
         displayedOffer.Name = ShopItem.Name;
-        displayedOffer.productTransactionIdSuffix = (TransactionIDSuffix)Enum.Parse(typeof(TransactionIDSuffix), purchaser.ProductID.ToLower());
+        displayedOffer.productTransactionIdSuffix = (TransactionIDSuffix)Enum.Parse(typeof(TransactionIDSuffix), purchaser.ProductID.Replace(ShopManager.GetProductIdPrefix(), "").ToLower());
         displayedOffer.TransactionIdSuffix = displayedOffer.productTransactionIdSuffix.ToString();
         displayedOffer.ShopItems = new System.Collections.Generic.List<ShopItem> { ShopItem };
         ShopManager.Instance.IsPurchase = true;

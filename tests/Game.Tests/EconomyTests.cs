@@ -32,6 +32,13 @@ public class EconomyTests : GameTest
         GameScenes.Frame();
     }
 
+    // The gem shop, opened from the menu.
+    static void OpenGemShop()
+    {
+        MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
+        GameScenes.Frame();
+    }
+
     // The player's gems set to the given amount.
     static void HoldGems(int gems)
     {
@@ -170,6 +177,67 @@ public class EconomyTests : GameTest
         Assert.Equal(Prefix + suffix, purchaser.ProductID);
         Assert.True(System.Enum.IsDefined(typeof(TransactionIDSuffix), suffix));
     }
+    // Job 17: the gem shop's coins tile: confirmed in the shop's popup, its gems spent and its coins granted.
+    [Fact]
+    public void CoinsBoughtWithGemsAfterTheConfirmPopupSpendTheGemsAndGrantTheCoins()
+    {
+        StartWithShop();
+        OpenGemShop();
+        var tile = Object.FindObjectOfType<ShopCoinsForGemsTileHandler>();
+        HoldGems(60);
+        int coins = GameData.Instance.getCoins();
+
+        GameScenes.Tap(tile.GetComponent<Button>());
+        PopupHandler popup = Object.FindObjectsOfType<PopupHandler>().Single(p => p.name == "InternetConnectionCheckPopup");
+        Assert.Equal((10, coins), (GameData.Instance.getGems() - 50, GameData.Instance.getCoins()));
+        GameScenes.Tap(popup.OkButton);
+
+        Assert.Equal(("1000", "50"), (tile.CoinsText.text, tile.GemsText.text));
+        Assert.Equal((10, coins + 1000), (GameData.Instance.getGems(), GameData.Instance.getCoins()));
+        Assert.False(popup.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 17: a card slot of the gem shop's cards tile bought with coins: the slot's price spent, its cards granted.
+    [Fact]
+    public void ACardSlotBoughtWithCoinsGrantsItsCards()
+    {
+        StartWithShop();
+        OpenGemShop();
+        ShopCardHandler card = Object.FindObjectOfType<ShopCardsTileHandler>().ShopCardHandlers.First(c => c.gameObject.activeSelf);
+        Skill skill = card.GetSkill();
+        GameData.Instance.addCoins(1000, "test");
+        int coins = GameData.Instance.getCoins(), tokens = GameData.Instance.getTokenCount(skill.Id), price = int.Parse(card.PriceText.text);
+
+        GameScenes.Tap(card.BuyCardButton.GetComponent<Button>());
+
+        Assert.Equal(coins - price, GameData.Instance.getCoins());
+        Assert.True(GameData.Instance.getTokenCount(skill.Id) > tokens);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 18: a gem pack the server's shop lists shows in the gem shop; its buy button ends unpaid, nothing granted.
+    [Fact]
+    public void AGemPackOfTheGemShopEndsUnpaid()
+    {
+        GameServer.ShopConfigJson = GameServer.ShopConfigJson.Replace("\"shop_gems\":[]", "\"shop_gems\":[{\"gemid\":\"1\",\"price\":\"6\",\"productid\":\"" + Prefix
+            + "small_hc_1\",\"rewards\":[{\"id\":\"gem\",\"count\":100}],\"discountdesc\":\"0\",\"hotdesc\":\"1\"}]");
+        StartWithShop();
+        OpenGemShop();
+        ShopPurchaser purchaser = Object.FindObjectOfType<ShopGemsTileHandler>().GetComponent<ShopPurchaser>();
+        var wallet = Wallet();
+        PurchaseFailureReason? failure = null;
+        purchaser.OnPurchaseFailed.AddListener((p, reason) => failure = reason);
+
+        GameScenes.Tap(purchaser.GetComponent<Button>());
+        RunUntil(() => failure != null, 300, "the purchase's end");
+
+        Assert.Equal(Prefix + "small_hc_1", purchaser.ProductID);
+        Assert.Equal(PurchaseFailureReason.PurchasingUnavailable, failure);
+        Assert.Equal(wallet, Wallet());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // Job 17: the keys tile: gems spent, five keys of each kind granted.
     [Fact]
     public void KeysBoughtWithGemsSpendTheGemsAndGrantEveryKind()
@@ -272,8 +340,7 @@ public class EconomyTests : GameTest
     // The gem shop opened from the menu, with its first free chest slot.
     static FreeChest FirstFreeChestInTheGemShop()
     {
-        MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
-        GameScenes.Frame();
+        OpenGemShop();
         return MenuStateManager.Instance.FreeChestsHandler.FreeChests[0];
     }
 
