@@ -37,6 +37,11 @@ public static class GameScenes
                 var server = UnityEngine.Object.FindObjectOfType<ZalviToServer>();
                 server.transform.SetParent(UnityEngine.Object.FindObjectOfType<GameData>().transform, false);
                 server.GetComponentInParent<GameData>().server = server;
+                // The ads manager's cross-promotion banner (kept across scenes), shown in the lobby; a tap opens the ad's link.
+                var linkAds = Add("LinkAds", "LinkAds").GetComponent<LinkAds>();
+                UnityEngine.Object.DontDestroyOnLoad(linkAds);
+                UnityEngine.Object.FindObjectOfType<AdsManager>().linkAds = linkAds;
+                linkAds.linkObj.gameObject.AddComponent<Button>().onClick.AddListener(linkAds.OnLinkClicked);
                 foreach (string service in new[] { "ConsoleManager", "SocialManager", "PushNotificationsManager" })
                     Add(service, service);
                 // The anti-cheat detectors (kept alive across scenes), each calling HackAlert when it detects a cheat.
@@ -298,10 +303,6 @@ public static class GameScenes
                 Wire(daily, "signBtn", daily.OnGetBtn);
                 Wire(daily, "getChestBtn", daily.OnGetChestBtn);
                 Wire(giftBar.giftPanel, "getBtn", giftBar.giftPanel.OnGetBtn);
-                // The cross-promotion banner of the lobby; a tap opens the ad's link.
-                var linkAds = Add("LinkAds", "LinkAds").GetComponent<LinkAds>();
-                AdsManager.inst.linkAds = linkAds;
-                linkAds.linkObj.gameObject.AddComponent<Button>().onClick.AddListener(linkAds.OnLinkClicked);
                 // The live events menu panel, opened by its navigation button; its best players button shows the league board.
                 var liveEvents = Add("LiveEventsPanel", "MenuPanel", "LiveEventsPanel");
                 liveEvents.SetActive(false);
@@ -318,7 +319,7 @@ public static class GameScenes
                 // The league chests won at the last settlement, each opened with its button.
                 liveEventsPanel.getBigChestButton.AddComponent<Button>().onClick.AddListener(() => liveEventsPanel.OnGetChestBtn(true));
                 liveEventsPanel.getMidChestButton.AddComponent<Button>().onClick.AddListener(() => liveEventsPanel.OnGetChestBtn(false));
-                // The event leaderboard (daily and global tabs; the daily tab's bar takes the league colour), given its tournament by the results popup.
+                // The event leaderboard (daily and global tabs; the daily tab's bar takes the league colour), given its tournament by the event popup.
                 var leaderboard = Add("LeaderboardPanel", "LeaderboardPanel").GetComponent<LeaderboardPanel>();
                 leaderboard.gameObject.SetActive(false);
                 leaderboard.dailyFocusBar.gameObject.AddComponent<Image>();
@@ -326,8 +327,9 @@ public static class GameScenes
                 foreach (BoardHandler board in new[] { leaderboard.dailyBoard, leaderboard.globalBoard })
                 {
                     board.boardRewards.rewardItemPrefab = Add("RewardTierRow", "TournamentRewardHandler").GetComponent<TournamentRewardHandler>();
-                    board.boardRewards.rewardItemPrefab.gameObject.SetActive(false);
+                    board.boardRewards.rewardItemPrefab.transform.SetParent(prefabs.transform, false);
                 }
+                LiveEventScene.BuildEventPopup(liveEventsPanel, leaderboard);
                 menu.liveEventsButton = Add("LiveEventsButton", "NavigationButton", "UnityEngine.UI.Button, Stubs").GetComponent<NavigationButton>();
                 menu.liveEventsButton.GetComponent<Button>().onClick.AddListener(() => MenuPanelsManager.inst.ChangeActivePanel(menu.liveEventsPanel));
                 ChallengesScene.Build();

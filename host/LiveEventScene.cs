@@ -2,6 +2,7 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class LiveEventScene
 {
@@ -21,6 +22,25 @@ public static class LiveEventScene
         var resultsBase = (GameObject)typeof(LiveEventFailScreenController).GetField("resultsBase", Fields).GetValue(failScreen);
         resultsBase.SetActive(false);
         resultsBase.AddComponent<ResultsScreenHandler>();
+    }
+
+    // The live events panel's event popup, hidden until a tile's enter button shows it: its play button starts the event; beside
+    // it the event's leaderboard (daily and global tabs).
+    public static void BuildEventPopup(LiveEventsPanel panel, LeaderboardPanel leaderboard)
+    {
+        var popup = Child(panel.gameObject, "LiveEventPopup", false).AddComponent<LiveEventPopup>();
+        popup.liveEventPanel = panel;
+        panel.eventTilePrefab.liveEventPopup = popup;
+        GameScenes.Wire(popup, "playButton", popup.PlayEvent).gameObject.AddComponent<CanvasGroup>();
+        popup.playButton.gameObject.SetActive(true);
+        MissionScene.Set(popup, "leaderboardPanel", leaderboard);
+        leaderboard.transform.SetParent(popup.transform, false);
+        leaderboard.gameObject.SetActive(true);
+        leaderboard.dailyFocusBar.gameObject.AddComponent<Button>().onClick.AddListener(leaderboard.DailyLeaderboardButtonOnClick);
+        leaderboard.globalFocusBar.gameObject.AddComponent<Button>().onClick.AddListener(leaderboard.GlobalLeaderboardButtonOnClick);
+        // The reward tier rows carry no promotion badge.
+        foreach (BoardHandler board in new[] { leaderboard.dailyBoard, leaderboard.globalBoard })
+            board.boardRewards.rewardItemPrefab.promotionReward = null;
     }
 
     // Null scene references of a serialized class get blank objects (a game component's object starts inactive, as a panel does).
@@ -57,8 +77,12 @@ public static class LiveEventScene
         if (horde.GetComponent<Objective>() == null)
         {
             var objective = horde.AddComponent<HordeLiveEvent>();
+            GameScenes.Fill(objective);
             typeof(Objective).GetField("objectiveGeneralData", Fields)
                 .SetValue(objective, new ObjectiveGeneralData { ObjectiveName = "HORDE_START_DESCRIPTION", ObjectiveCompletedText = "MESSAGE_HORDE_END" });
+            // Its waves cleared, the horde ends through the live event's end callback.
+            ((UnityEngine.Events.UnityEvent)typeof(Objective).GetField("objectiveCompletedCallback", Fields).GetValue(objective))
+                .AddPersistentListener(objective, "LiveEventEndObjectiveCallback");
             var spawner = horde.AddComponent<HordeEnemySpawner>();
             GameScenes.Fill(spawner);
             MissionScene.Set(spawner, "objective", objective);

@@ -10,6 +10,8 @@ public static class MapScene
         // Cars and trash are placed only where their bounding box is free.
         Give<PrefabBoundingBox>("Map/Car").Size = new Vector3(2f, 1.5f, 4.5f);
         Give<PrefabBoundingBox>("Map/Trash").Size = new Vector3(0.5f, 0.5f, 0.5f);
+        // A level file's floor: a box collider its entity data sizes.
+        Give<FloorColliderEntity>("Level/FloorCollider");
     }
 
     static T Give<T>(string path) where T : Component

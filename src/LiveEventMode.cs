@@ -81,16 +81,17 @@ public abstract class LiveEventMode : Objective {
     }
 
     public void GetRewards(Action<Rewards> onGetRewards) {
-        updateRewards(onGetRewards);
+        LiveEventsController.Instance.GetRunRewards(GetScore(), serverRewards => {
+            rewardData = serverRewards;
+            updateRewards(onGetRewards);
+        });
     }
 
     /// <summary>
-    /// Builds rewardData, then routes each entry through giveReward into the rewards object that
-    /// onGetRewards receives. rewardData.cups stays 0 and rewardData.keys stays null here, so only
-    /// coins and gems are given.
+    /// Builds rewardData on the server's answer (its cups and keys), then routes each entry
+    /// through giveReward into the rewards object that onGetRewards receives.
     /// </summary>
     void updateRewards(Action<Rewards> onGetRewards) {
-        rewardData = default;
         rewardData.explevel = 1;
 
         ShopUnit coins = default;
@@ -272,7 +273,7 @@ public abstract class LiveEventMode : Objective {
 
             NavMeshHit hit;
 
-            if (NavMesh.SamplePosition(enemyPos.transform.position, out hit, 15, -1)) {
+            if (NavMesh.SamplePosition(new Vector3(point.x, enemyPos.position.y, point.y), out hit, 15, -1)) {
                 spawnInfo.Add(hit.position);
             } else {
                 i++;

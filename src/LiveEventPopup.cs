@@ -120,6 +120,7 @@ public class LiveEventPopup : SerializedMonoBehaviour {
 		_tournament = tournament;
 		renderPanel.SetTournament(_tournament);
 		infoPanel.SetTournament(tournament);
+		leaderboardPanel.SetTournament(tournament);
 		popupHeaderText.text = Localizer.text(tournament.gameMode.ToString());
 		playPanel.SetActive(true);
 		// Play is enabled only when both the profile-level and the skill requirement hold;
@@ -172,6 +173,7 @@ public class LiveEventPopup : SerializedMonoBehaviour {
 	{
 		SetTournament(tournament);
 		base.gameObject.SetActive(true);
+		leaderboardPanel.dailyBoard.GetDailyScores(tournament);
 		inputBlocker.SetActive(false);
 		GameData.Instance.pushWindowOnStack(base.gameObject);
 		// The Android back action only hides the popup; OnDisable then clears the action and pops

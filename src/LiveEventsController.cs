@@ -340,6 +340,22 @@ public class LiveEventsController : MonoBehaviour
     }
 
     /// <summary>
+    /// Records a run's score in the session tournament's server league and hands on the server's
+    /// rewards for it (a cup for a new best); none for a mode without a league, a run without a
+    /// score, or when the server does not answer.
+    /// </summary>
+    public void GetRunRewards(int score, Action<ZalviToServer.LiveEventRewards> onDone)
+    {
+        if (score <= 0 || !leagueTypes.TryGetValue(GameData.Instance.getSessionTournament().gameMode, out ZalviToServer.LiveEventType leagueType))
+        {
+            onDone(default);
+            return;
+        }
+
+        ZalviToServer.inst.GetLiveEventRewards(leagueType, score, ret => onDone(ret.ret == 0 ? ret.data : default), () => onDone(default));
+    }
+
+    /// <summary>
     /// Writes the campaign star count into the player's cloud profile.
     /// </summary>
     public void SendStarsScore()

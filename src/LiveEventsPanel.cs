@@ -105,7 +105,8 @@ public class LiveEventsPanel : MonoBehaviour
 	System.Collections.IEnumerator showSpecialEventCharacterCoroutine(Action actionAfterShopInitialize)
 	{
 		ShopManager shopManager = ShopManager.Instance;
-		while (!shopManager.IsInitialized())
+		// The shop is made once the first gameplay is over, so it may not be there yet.
+		while (!(shopManager = ShopManager.Instance) || !shopManager.IsInitialized())
 		{
 			yield return CoroutineUtils.General.WaitFor50Ms;
 		}
@@ -145,6 +146,9 @@ public class LiveEventsPanel : MonoBehaviour
 			}
 		}, () =>
 		{
+			// Offline the tiles still show: the port modes play without the server.
+			HideRequestInProgressIndicator();
+			RefreshEvents();
 		});
 		
 

@@ -52,7 +52,11 @@ public class MapGenerator : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		generate();
+		// A session started on a level file (the console's loadLevel) plays that level instead.
+		if (GameData.Instance && !string.IsNullOrEmpty(GameData.Instance.getSessionLevelFilePath()))
+			Level.LoadLevel(GameData.Instance.getSessionLevelFilePath());
+		else
+			generate();
 	}
 
 	/// <summary>

@@ -55,6 +55,12 @@ public class ModePanel : MonoBehaviour
         }
 
         Debug.LogWarning("On Enter Lobby");
+        AdsManager.inst.ToggleLinkAd(true);
+    }
+
+    void OnDisable()
+    {
+        AdsManager.inst.ToggleLinkAd(false);
     }
 
     public void OnEnterTutorialMode()

@@ -186,64 +186,23 @@ public class MapTests : GameTest
     }
 
     [Fact]
-    public void ALevelFileWrittenWithTheByteBufferLoadsBackIntoTheScene()
+    public void TheConsolesLoadLevelPlaysTheShippedLevelFileInTheGameScene()
     {
-        // The level editor's write: the magic word and version, the map header, tiles, objects, entities and lighting.
-        GameObject floorPrefab = Resources.Load<GameObject>("Level/FloorCollider");
-        floorPrefab.AddComponent<BoxCollider>();
-        floorPrefab.AddComponent<FloorColliderEntity>();
-        var source = new GameObject("Source");
-        source.AddComponent<BoxCollider>().size = new Vector3(8, 1, 12);
-        var b = new ByteBuffer();
-        foreach (char c in "Lvl") b.WriteChar(c);
-        b.WriteInt8(Level.FILE_VERSION);
-        b.WriteInt8(3);
-        b.WriteInt16(2); b.WriteInt16(1);
-        b.WriteInt16(-1); b.WriteInt16(2);
-        b.WriteInt16(1); b.WriteString("Map/Road");
-        b.WriteInt16(1); b.WriteByte(Level.AngleToInt8(90));
-        b.WriteInt16(0); b.WriteByte(0);
-        b.WriteInt16(1); b.WriteString("Map/Trash");
-        b.WriteInt16(1);
-        b.WriteInt16(0); b.WriteFloat16(12.5f); b.WriteFloat16(0); b.WriteFloat16(-7.5f);
-        b.WriteByte(0); b.WriteByte(Level.AngleToInt8(180)); b.WriteByte(0);
-        b.WriteFloat8(1.5f); b.WriteFloat8(2); b.WriteFloat8(1.5f);
-        b.WriteInt16(1); b.WriteString("Level/FloorCollider");
-        b.WriteInt16(1);
-        b.WriteInt16(0); b.WriteFloat16(3); b.WriteFloat16(-4); b.WriteByte(Level.AngleToInt8(270));
-        b.WriteBytes(source.AddComponent<FloorColliderEntity>().SerializeEntityObject());
-        b.WriteColor(Color.red); b.WriteColor(Color.green); b.WriteColor(Color.blue);
-        b.WriteByte((byte)RainType.Heavy); b.WriteByte((byte)LightType.SpotLight); b.WriteColor(Color.white);
-        b.WriteFloat16(1.25f); b.WriteFloat16(50); b.WriteFloat16(-30); b.WriteFloat16(0); b.WriteFloat16(20); b.WriteFloat16(45);
-        b.WriteByte(1);
-        string file = System.IO.Path.Combine(DataPath, "level.bytes");
-        b.SaveBuffer(file);
+        StartToMainMenu();
 
-        var level = new GameObject("LevelContainer").transform;
-        Transform Container(string name) { var t = new GameObject(name).transform; t.SetParent(level); return t; }
-        Transform tiles = Container("Tiles"), objects = Container("Objects"), buildings = Container("Buildings"), entities = Container("Entities");
-        LevelData data = Level.LoadLevelData(file, tiles, objects, buildings, entities, level);
+        VGConsole.WakeUp().RunCommand("loadLevel Level01");
+        RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game" && LevelController.Instance.player.activeSelf, what: "the level");
 
-        Assert.Empty(EngineLoop.Exceptions);
-        Assert.Equal((2, 1, -1, 2), (data.mapWidth, data.mapHeight, data.mapOriginX, data.mapOriginZ));
-        Transform[] placed = level.GetComponentsInChildren<Transform>(true);
-        Transform tile = Assert.Single(placed, t => t.name == "Road(Clone)");
-        Assert.Equal(new Vector3(-5, 0, 10), tile.position);
-        Assert.Equal(90f, tile.rotation.eulerAngles.y, 3);
-        Transform trash = Assert.Single(placed, t => t.name == "Trash");
-        Assert.Equal(new Vector3(12.5f, 0, -7.5f), trash.position);
-        Assert.Equal(new Vector3(1.5f, 2, 1.5f), trash.localScale);
-        Assert.Equal(180f, trash.rotation.eulerAngles.y, 3);
-        Transform floor = Assert.Single(placed, t => t.name == "FloorCollider");
-        Assert.Same(entities, floor.parent);
-        Assert.True(floor.gameObject.activeSelf);
-        Assert.Equal(new Vector3(3, 0, -4), floor.localPosition);
-        Assert.Equal(new Vector3(8, 1, 12), floor.GetComponent<BoxCollider>().size);
-        DayTimeConfig light = data.dayTimeConfig;
-        Assert.Equal((Color.red, Color.green, Color.blue, Color.white), (light.SkyColor, light.EquatorColor, light.GroundColor, light.Color));
-        Assert.Equal((RainType.Heavy, LightType.SpotLight, true), (light.RainType, light.LightType, light.IsNight));
+        // The level sits under the level controller at z 500: its floor entity sized from the file's data, its lighting the mission's.
+        Transform level = LevelController.Instance.transform.Find("LevelContainer");
+        Assert.Equal(new Vector3(0, 0, 500), level.position);
+        Transform floor = level.Find("Entities").Cast<Transform>().Single();
+        Assert.Equal(new Vector3(15, 1, 15), floor.GetComponent<BoxCollider>().size);
+        DayTimeConfig light = GameData.Instance.GetCurrentMission().DayTimeConfig;
+        Assert.Equal((RainType.None, LightType.DirectionalLight, false), (light.RainType, light.LightType, light.IsNight));
         Assert.Equal(new Vector3(50, -30, 0), light.Rotation);
-        Assert.Equal((1.25f, 20f, 45f), (light.Intensity, light.Range, light.SpotAngle));
+        Assert.Empty(Object.FindObjectOfType<MapGenerator>().GetComponentsInChildren<Transform>().Where(t => t.name == "MapContainer"));
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]

@@ -150,21 +150,6 @@ public class MissionExtrasTests : GameTest
         NoStageErrors();
     }
 
-    const string HordeData = @"{
-      ""spawnerSettings"": { ""MaxEnemiesCount"": 10, ""EnemiesPerWaveCount"": 0, ""WaveInterval"": 0 },
-      ""hordeWaves"": [
-        { ""SingleSpawns"": [ { ""Enemies"": [ { ""EnemyId"": ""ENEMY_ZOMBIE_PLAIN"", ""EnemyCount"": 3, ""EnemySpawnRange"": 6, ""EnemyMode"": ""Normal"" } ] } ] },
-        { ""SingleSpawns"": [ { ""Enemies"": [ { ""EnemyId"": ""ENEMY_ZOMBIE_PLAIN"", ""EnemyCount"": 2, ""EnemySpawnRange"": 6, ""EnemyMode"": ""Normal"" } ] },
-                             { ""Enemies"": [ { ""EnemyId"": ""ENEMY_ZOMBIE_PLAIN"", ""EnemyCount"": 2, ""EnemySpawnRange"": 6, ""EnemyMode"": ""Normal"" } ] } ] }
-      ],
-      ""waveMultipliers"": {
-        ""HealthForWaveMultiplier"": { ""m_Curve"": [ { ""time"": 0, ""value"": 1 }, { ""time"": 1, ""value"": 1.5 }, { ""time"": 2, ""value"": 2 } ] },
-        ""EliteHealthForWaveMultiplier"": { ""m_Curve"": [ { ""time"": 0, ""value"": 1 }, { ""time"": 1, ""value"": 2 } ] },
-        ""DamageForWaveMultiplier"": { ""m_Curve"": [ { ""time"": 0, ""value"": 1 }, { ""time"": 1, ""value"": 1.25 } ] },
-        ""EliteDamageForWaveMultiplier"": { ""m_Curve"": [ { ""time"": 0, ""value"": 1 }, { ""time"": 1, ""value"": 1.5 } ] }
-      }
-    }";
-
     [Fact]
     public void HordeWaveSpawnsItsEnemiesWhenItsObjectiveStartsAndTheNextWaveIsHarder()
     {
@@ -178,7 +163,7 @@ public class MissionExtrasTests : GameTest
         var spawnerObject = new GameObject("HordeEnemySpawner");
         spawnerObject.SetActive(false);
         var spawner = spawnerObject.AddComponent<HordeEnemySpawner>();
-        JsonUtility.FromAssetJsonOverwrite(HordeData, spawner);
+        GameScenes.Fill(spawner);
         MissionScene.Set(spawner, "objective", objective);
         spawnerObject.SetActive(true);
         // The level's start: the enemy pools sized for the mission and its spawners.

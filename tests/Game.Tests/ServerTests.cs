@@ -116,22 +116,23 @@ public class ServerTests : GameTest
     }
 
     [Fact]
-    public void CrossPromotionBannerShowsTheServersImageAndOpensItsLink()
+    public void LobbyBannerShowsTheServersAdAndOpensItsLink()
     {
         GameServer.AddImage("ad1", 300, 100);
         GameServer.AddLinkAd(1, false, "https://promo.example/self", "ad1");
         StartToMainMenu();
         LinkAds banner = UnityEngine.Object.FindObjectOfType<LinkAds>();
-        RunUntil(() => banner.linkObj.texture != null, what: "the banner image");
-        Assert.Equal(300, banner.linkObj.texture.width);
 
-        AdsManager.inst.ToggleLinkAd(true);
-        GameScenes.Frame();
         Assert.True(banner.linkObj.gameObject.activeSelf);
+        Assert.Equal(300, banner.linkObj.texture.width);
         GameScenes.Tap(banner.linkObj.GetComponent<Button>());
-
         Assert.Contains("openadurl", Application.lastOpenedURL);
         Assert.Contains("selfad", Uri.UnescapeDataString(Application.lastOpenedURL));
+
+        // Leaving the lobby for a mode takes the banner away.
+        GameScenes.Tap(UnityEngine.Object.FindObjectOfType<ModePanel>().blocks[1].goBtn);
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game", what: "the game scene");
+        Assert.False(banner.linkObj.gameObject.activeSelf);
     }
 
     // Another player's league record, sent to the server as the game sends one.
@@ -287,16 +288,31 @@ public class ServerTests : GameTest
         RunUntil(connection.isConnected, 400, "online again");
     }
 
-    [Fact]
-    public void BannerStaysHiddenWhenTheServerHasNoAds()
+    [Theory]
+    [InlineData(false, false)]
+    [InlineData(true, true)]
+    public void LobbyBannerStaysHiddenWithoutAnAdOrOffline(bool serverHasAd, bool offline)
     {
+        if (serverHasAd)
+        {
+            GameServer.AddImage("ad1", 300, 100);
+            GameServer.AddLinkAd(1, false, "https://promo.example/self", "ad1");
+        }
         StartToMainMenu();
         LinkAds banner = UnityEngine.Object.FindObjectOfType<LinkAds>();
-        GameScenes.Frame();
+        BottomNaviBar tabs = UnityEngine.Object.FindObjectOfType<BottomNaviBar>();
+        try
+        {
+            if (offline) Application.internetReachability = NetworkReachability.NotReachable;
+            GameScenes.Tap(tabs.btns[1]);
+            GameScenes.Tap(tabs.btns[0]);
 
-        AdsManager.inst.ToggleLinkAd(true);
-
-        Assert.False(banner.linkObj.gameObject.activeSelf);
+            Assert.False(banner.linkObj.gameObject.activeSelf);
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
     }
 
     [Theory]
@@ -322,56 +338,109 @@ public class ServerTests : GameTest
         Assert.Equal(better, LiveEventModeController.IsScoreBetter(mode, score, best));
     }
 
-    // The lobby's time mode until its horde objective runs.
-    static HordeLiveEvent StartTimeMode()
+    // The lobby's horde mode (1 time, 3 endless) until its horde objective runs.
+    static HordeLiveEvent StartHorde(int block = 1)
     {
         StartToMainMenu();
-        GameScenes.Tap(UnityEngine.Object.FindObjectOfType<ModePanel>().blocks[1].goBtn);
+        GameScenes.Tap(UnityEngine.Object.FindObjectOfType<ModePanel>().blocks[block].goBtn);
         RunUntil(() => SceneManager.GetActiveScene().name == "Game" && UnityEngine.Object.FindObjectOfType<HordeLiveEvent>()?.IsObjectiveActive == true,
             what: "the horde objective");
         return UnityEngine.Object.FindObjectOfType<HordeLiveEvent>();
+    }
+
+    // The horde's two waves (3, then 4 enemies), each shot down a second after it is out; each wave's enemies (health, place) as they came.
+    static (int health, Vector3 at)[][] ClearWaves()
+    {
+        var waves = new (int, Vector3)[2][];
+        for (int wave = 0; wave < 2; wave++)
+        {
+            int count = 3 + wave;
+            RunUntil(() => Enemies().Length == count, what: "wave " + (wave + 1));
+            waves[wave] = Enemies().Select(e => (e.getMaxHealth(), e.transform.position)).ToArray();
+            // Meanwhile the HUD's horde clock counts the seconds played.
+            for (int i = 0; i < 60; i++, GameScenes.Frame()) Assert.StartsWith("0:", ModeInfo.inst.time.text);
+            foreach (HealthHandler enemy in Enemies()) enemy.getHit(Vector3.forward, 1000f, DamageType.TYPE_DEFAULT, LevelController.Instance.player);
+        }
+        return waves;
+    }
+
+    // The mode's result panel once it has counted up its score, best and rewards.
+    static ResultPanel Result()
+    {
+        ResultPanel result = LiveEventModeController.Instance.result;
+        RunUntil(() => result.gameObject.activeSelf && result.lobbyBtn.gameObject.activeSelf, what: "the result panel's counters");
+        return result;
     }
 
     // The player falls; the mode's result panel counts up its score, best and rewards.
     static ResultPanel PlayerFalls()
     {
         LevelController.Instance.player.GetComponent<HealthHandler>().getHit(Vector3.back, 10000f, DamageType.TYPE_DEFAULT, null);
-        ResultPanel result = LiveEventModeController.Instance.result;
-        RunUntil(() => result.gameObject.activeSelf && result.lobbyBtn.gameObject.activeSelf, what: "the result panel's counters");
-        return result;
+        return Result();
     }
 
     [Fact]
-    public void TimeModeScoresTheHordeTimeAsTheHighScoreAndReturnsToTheLiveEvents()
+    public void TimeModeEndsWhenItsHarderWavesAreClearedWithItsTimeAsScoreAndBest()
     {
-        HordeLiveEvent horde = StartTimeMode();
-        RunUntil(() => Enemies().Length == 3, what: "the wave");
-        // The wave's enemies, each shot down as the player's bullets hit it, until the wave is cleared.
-        RunUntil(() =>
-        {
-            foreach (HealthHandler enemy in Enemies()) enemy.getHit(Vector3.forward, 1000f, DamageType.TYPE_DEFAULT, LevelController.Instance.player);
-            return horde.GetScore() > 0;
-        }, what: "the wave cleared");
+        StartHorde();
         int coins = GameData.Instance.getCoins();
 
-        ResultPanel result = PlayerFalls();
+        var waves = ClearWaves();
+        ResultPanel result = Result();
 
+        // The second wave's enemies are tougher and come from two spawn points apart.
+        Assert.All(waves[0], e => Assert.Equal(100, e.health));
+        Assert.All(waves[1], e => Assert.Equal(150, e.health));
+        Assert.True(waves[1].Max(a => waves[1].Max(b => Vector3.Distance(a.at, b.at))) > 20f);
         int best = GameData.Instance.getTournamentHighScore(1);
-        Assert.InRange(best, 1, 6000);
+        Assert.InRange(best, 200, 500);
         Assert.Equal(LiveEventModeController.GetProgressRepresentation(TournamentGameMode.HORDE, best), result.score.text);
         Assert.Equal(result.score.text, result.best.text);
-        Assert.Equal("1", result.coin.text);
-        Assert.Equal(coins + 1, GameData.Instance.getCoins());
+        Assert.Equal("3", result.coin.text);
+        Assert.Equal(coins + 3, GameData.Instance.getCoins());
 
         GameScenes.Tap(result.lobbyBtn);
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && MenuStateManager.Instance.liveEventsPanel.gameObject.activeSelf,
             what: "the live events panel");
     }
 
+    // The live events panel's tile of the tournament, entered: its popup with the event's leaderboard.
+    static LiveEventPopup EnterEventTile(int tournamentId)
+    {
+        LiveEventsPanel panel = MenuStateManager.Instance.liveEventsPanel.GetComponent<LiveEventsPanel>();
+        if (!panel.gameObject.activeSelf) GameScenes.Tap(MenuStateManager.Instance.liveEventsButton.GetComponent<Button>());
+        RunUntil(() => panel.GetEventTilesList().Count == 3, what: "the event tiles");
+        LiveEventTile tile = panel.GetEventTilesList().Single(t => t.GetTournament().tournamentId == tournamentId);
+        GameScenes.Tap(tile.enterButton);
+        Assert.True(tile.liveEventPopup.gameObject.activeInHierarchy);
+        return tile.liveEventPopup;
+    }
+
+    [Fact]
+    public void EndlessModesScoreReachesTheServersBoardWithThePlayersRowAndPlace()
+    {
+        PostRecord("rival-a", "Groupattack", 100);
+        StartHorde(3);
+        ClearWaves();
+        ResultPanel result = Result();
+
+        Assert.Equal(1, GameData.Instance.GetEventTrophies());
+        Assert.Equal(LiveEventModeController.GetProgressRepresentation(TournamentGameMode.HORDE, GameData.Instance.getTournamentHighScore(1)), result.best.text);
+        RunUntil(() => GameData.Instance.getTournamentLeaderboardPosition(1) == 2, what: "the league place");
+        GameScenes.Tap(result.lobbyBtn);
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the main menu");
+        LiveEventPopup popup = EnterEventTile(1);
+        RunUntil(() => Rows(popup.leaderboardPanel.dailyBoard).Length == 2, what: "the board's rows");
+
+        Assert.Equal(new[] { "1 rival-a 1", "2 " + GameData.Instance.getPlayerName() + " 1" }, Rows(popup.leaderboardPanel.dailyBoard));
+        GameScenes.Tap(popup.playButton.GetComponent<Button>());
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game", what: "the event played again");
+    }
+
     [Fact]
     public void HordeLeftBeforeItsWaveIsClearedScoresNothingAndKeepsNoBest()
     {
-        StartTimeMode();
+        StartHorde();
         RunUntil(() => Enemies().Length == 3, what: "the wave");
 
         ResultPanel result = PlayerFalls();
@@ -382,18 +451,37 @@ public class ServerTests : GameTest
     }
 
     [Fact]
-    public void TournamentGlobalBoardShowsTheServersStandingWithThePlayersRow()
+    public void EventPopupsGlobalTabShowsTheServersStandingWithThePlayersRow()
     {
         Tournament feast = PlayerPlacedInTheFeastLeague();
 
-        // The event's leaderboard, given its tournament as the results popup gives it; its global tab fetches the board.
-        LeaderboardPanel board = UnityEngine.Object.FindObjectsOfType<LeaderboardPanel>(true).Single(p => p.name == "LeaderboardPanel");
-        board.SetTournament(feast);
-        board.gameObject.SetActive(true);
-        board.GlobalLeaderboardButtonOnClick();
-        RunUntil(() => board.globalBoard.GetComponentsInChildren<BoardPlayerScoreItem>().Length == 2, what: "the board's rows");
+        LeaderboardPanel board = EnterEventTile(feast.tournamentId).leaderboardPanel;
+        GameScenes.Tap(board.globalFocusBar.GetComponent<Button>());
+        RunUntil(() => Rows(board.globalBoard).Length == 2, what: "the board's rows");
 
         Assert.Equal(new[] { "1 rival-a 2", "2 " + GameData.Instance.getPlayerName() + " 1" }, Rows(board.globalBoard));
+    }
+
+    [Fact]
+    public void LiveEventsPanelShowsItsEventsWhenTheServerIsDown()
+    {
+        StartToMainMenu();
+        int port = new Uri(GameServer.BaseUrl).Port;
+        GameServer.Stop();
+        try
+        {
+            GameScenes.Tap(MenuStateManager.Instance.liveEventsButton.GetComponent<Button>());
+            LiveEventsPanel panel = MenuStateManager.Instance.liveEventsPanel.GetComponent<LiveEventsPanel>();
+            RunUntil(() => panel.GetEventTilesList().Count == 3, what: "the event tiles");
+
+            Assert.False(panel.requestInProgressIndicator.activeSelf);
+            Assert.True(panel.panelView.activeSelf);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+        finally
+        {
+            GameServer.Start(port);
+        }
     }
 
     static HealthHandler[] Enemies() =>
