@@ -286,10 +286,6 @@ public static class GameScenes
                 Fill(menu.HunterPointsPopup);
                 var claimButton = (GameObject)typeof(HunterPointsPopup).GetField("rewardClaimButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu.HunterPointsPopup);
                 claimButton.AddComponent<Button>().onClick.AddListener(menu.HunterPointsPopup.OnClaimRewards);
-                // The first-run tutorial points at the skills tab, the skill panel's upgrade button and the play tab.
-                menu.TutorialAbilityUpgrade.SkillsSectionButton = tabs.btns[2].gameObject;
-                menu.TutorialAbilityUpgrade.AbilityUpgradeButton = tabs.panels[2].GetComponent<SkillPanel>().upgradeBtn.gameObject;
-                menu.TutorialAbilityUpgrade.PlaySectionButton = tabs.btns[0].gameObject;
                 // The lobby's server bar: its daily button opens the sign-in panel, its gift button the server gift.
                 var giftBar = Add("GiftNaviBar", "GiftNaviBar").GetComponent<GiftNaviBar>();
                 var daily = Add("DailySignPanel", "DailySignPanel").GetComponent<DailySignPanel>();

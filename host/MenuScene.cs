@@ -10,6 +10,7 @@ public static class MenuScene
         BuildCityMap(menu.galaxyMapPanel.GetComponent<CityMapPanel>());
         BuildChests(menu);
         BuildExchange(Object.FindObjectOfType<PlayerPanelHandler>(true));
+        BuildTutorial(menu);
     }
 
     // The player options' redeem code panel (hidden until its button opens it): a code field, the exchange and close buttons.
@@ -78,6 +79,43 @@ public static class MenuScene
         MissionScene.Set(cityMap, "tilePrefab", tile);
         var details = Get<MissionDetailsPopup>(cityMap, "missionDetailsPopup");
         details.playButton.onClick.AddListener(details.ButtonPlayPressed);
+    }
+
+    // The first-run tutorial walks through the menu's navigation buttons as the editor laid them out: the characters button opens the
+    // characters panel (its list held still) where it upgrades its skill (the rifle) with the details' upgrade button; the play button
+    // opens the galaxy map (its scroll held still), whose chapter map's second planet it points at, then the mission popup's play button
+    // (the popup's close button hidden meanwhile).
+    static void BuildTutorial(MenuStateManager menu)
+    {
+        TutorialAbilityUpgrade tutorial = menu.TutorialAbilityUpgrade;
+        // The menu's main camera, which the kept camera helper caches for each scene loaded (the tutorial places its hint with it).
+        GameScenes.Add("Main Camera", "UnityEngine.Camera, Stubs").tag = "MainCamera";
+        GameScenes.Add("CameraMain", "CameraMain");
+        // The tutorial's hint bubble fades in and types its text.
+        RectTransform hintBubble = Object.FindObjectOfType<TutorialManager>().TutorialHint;
+        hintBubble.gameObject.AddComponent<CanvasGroup>();
+        var hint = GameScenes.Add("HintText", "UnityEngine.UI.Text, Stubs", "Typewriter").GetComponent<Typewriter>();
+        hint.transform.SetParent(hintBubble, false);
+        MissionScene.Set(hint, "targetText", hint.GetComponent<Text>());
+        var galaxyMap = Object.FindObjectOfType<GalaxyMapPanel>(true);
+        var characters = GameScenes.Add("CharactersButton", "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs", "NavigationButton");
+        characters.GetComponent<Button>().onClick.AddListener(() => MenuPanelsManager.inst.ChangeActivePanel(menu.CharactersPanelHandler.GetComponent<MenuPanel>()));
+        tutorial.SkillsSectionButton = characters;
+        MissionScene.Set(tutorial, "SkillsPanelHandler", menu.CharactersPanelHandler);
+        tutorial.AbilityUpgradeButton = menu.CharactersPanelHandler.SkillDetailsHandler.UpgradeButton.gameObject;
+        var play = menu.playButton.gameObject;
+        play.SetActive(true);
+        play.AddComponent<Image>();
+        play.AddComponent<Button>().onClick.AddListener(() => MenuPanelsManager.inst.ChangeActivePanel(galaxyMap.GetComponent<MenuPanel>()));
+        tutorial.PlaySectionButton = play;
+        MissionScene.Set(tutorial, "GalaxyMapScroll", galaxyMap.ChaptersScrollView.ScrollRect);
+        MissionScene.Set(tutorial, "ChapterMap", galaxyMap.ChaptersScrollView.ChapterUIControlTemplate.GetComponent<ChapterMapUIHandler>());
+        PlanetDetailsPopup popup = galaxyMap.PlanetDetailsPopup;
+        var close = GameScenes.Add("CloseButton", "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs").GetComponent<Button>();
+        close.transform.SetParent(popup.transform, false);
+        close.onClick.AddListener(popup.ButtonClosePopupPressed);
+        MissionScene.Set(tutorial, "CloseMissionPopupButton", close.gameObject);
+        MissionScene.Set(tutorial, "PlayButton", popup.startMissionButton.gameObject);
     }
 
     static T Get<T>(object owner, string field) =>

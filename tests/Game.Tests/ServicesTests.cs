@@ -219,6 +219,31 @@ public class ServicesTests : GameTest
         Assert.Equal(ObvaTixTutorialType.Close, ObvaTixGameConfigs.tutorial);
     }
 
+    // Job 27: a new player's first menu walks through the characters button, the rifle's upgrade (the first mission's chest gave a
+    // card, the walk-through the rest), the play button and the galaxy map's second planet to the mission popup's play button.
+    [Fact]
+    public void TheMenuWalkThroughAdvancesStepByStepToTheMissionsPlayButton()
+    {
+        StartToMainMenu();
+        GameData.Instance.addTokens("CHARACTER_ASSAULT_RIFLE", 1);
+        TutorialAbilityUpgrade tutorial = MenuStateManager.Instance.TutorialAbilityUpgrade;
+        Assert.True(tutorial.gameObject.activeSelf);
+
+        foreach (GameObject step in new[] { tutorial.SkillsSectionButton, tutorial.AbilityUpgradeButton, tutorial.PlaySectionButton })
+        {
+            RunUntil(() => step.GetComponent<Canvas>() != null && step.activeInHierarchy, 60, step.name + " highlighted");
+            GameScenes.Tap(step.GetComponent<Button>());
+        }
+        Assert.Equal(1, GameData.Instance.getSkillLevel("CHARACTER_ASSAULT_RIFLE"));
+        PlanetUIHandler planet = tutorial.ChapterMap.GetPlanetHandler(2);
+        RunUntil(() => planet.GetComponent<Canvas>() != null, 60, "the second planet highlighted");
+        Assert.False(tutorial.CloseMissionPopupButton.activeSelf);
+        GameScenes.Tap(planet.PlanetSelectButton);
+
+        RunUntil(() => tutorial.PlayButton.GetComponent<Canvas>() != null, 60, "the mission's play button highlighted");
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // Job 27: the chest screen's tutorial dims the menu and raises the continue button; tapping continue ends it and lifts the dimming.
     [Fact]
     public void TheChestTutorialEndsWhenContinueIsTapped()
