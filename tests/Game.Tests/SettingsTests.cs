@@ -202,7 +202,7 @@ public class SettingsTests : GameTest
         string root = System.AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "src", "Game.csproj"))) root = Path.GetDirectoryName(root);
         var named = new Regex(@"(?:Localizer\s*\.\s*text|getLocalizedText|hasLocalizationFor|ShowLocalized\w+Text)\s*\(\s*(?:[^;""]*\?\s*(?:""(?<k>[\w!]+)""|[^;""]*?)\s*:\s*)?""(?<k>[\w!]+)""\s*\)|\{(?<k>[A-Z][A-Z0-9_]+)\}");
-        var dataIds = new Regex(@"""(?:ChestName|HintId|CategoryNameId|DescriptionText)""\s*:\s*""(?<k>[^""]+)""");
+        var dataIds = new Regex(@"""(?:ChestName|HintId|CategoryNameId|DescriptionText|Name)""\s*:\s*""(?<k>[^""]+)""");
         var keys = Directory.GetFiles(Path.Combine(root, "src"), "*.cs", SearchOption.AllDirectories)
             .SelectMany(f => named.Matches(File.ReadAllText(f))).SelectMany(m => m.Groups["k"].Captures).Select(c => c.Value)
             .Concat(System.Enum.GetNames(typeof(GameCurrency)).Select(c => "NOT_ENOUGH_" + c)).Concat(System.Enum.GetNames(typeof(RarityIds)).Select(r => "RARITY_" + r))
