@@ -394,8 +394,12 @@ public static class GameScenes
         return button;
     }
 
-    // A player's tap on the button: its own click handling.
-    public static void Tap(Button button) => button.OnPointerClick(new PointerEventData(EventSystem.current));
+    // A player's tap on the button: its own click handling; a graphic that takes no raycasts lets no tap reach it.
+    public static void Tap(Button button)
+    {
+        Graphic graphic = button.GetComponent<Graphic>();
+        if (graphic == null || graphic.raycastTarget) button.OnPointerClick(new PointerEventData(EventSystem.current));
+    }
 
     // Adds a scene object with the named game components; a component whose class is not in the build yet is skipped.
     public static GameObject Add(string objectName, params string[] componentTypes)

@@ -1,5 +1,6 @@
-// The start: builds the splash scene, runs frames, prints the game's log; exit 0 when the asked scene is running and no exception was logged.
+// The start: builds the splash scene, runs frames, prints the game's log; exit 0 when the asked scene is running and no exception was logged; the player quits at the end.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -38,7 +39,10 @@ public static class Program
             if (SceneManager.GetActiveScene().name == target && ++inTarget >= 60) break;
         }
         string reached = SceneManager.GetActiveScene().name;
-        Console.WriteLine("host: ran " + Time.frameCount + " frames; active scene " + reached + "; " + EngineLoop.Exceptions.Count + " exceptions logged");
-        return reached == target && EngineLoop.Exceptions.Count == 0 ? 0 : 1;
+        // The player quits: the live objects' OnApplicationQuit (the game's final save).
+        EngineLoop.Quit();
+        int exceptions = Debug.Messages.Count(m => m.type == LogType.Exception);
+        Console.WriteLine("host: ran " + Time.frameCount + " frames; active scene " + reached + "; " + exceptions + " exceptions logged");
+        return reached == target && exceptions == 0 ? 0 : 1;
     }
 }

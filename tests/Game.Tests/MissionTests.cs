@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -25,12 +26,58 @@ public class MissionTests : GameTest
     static HealthHandler[] Enemies() =>
         Object.FindObjectsOfType<AIController>().Select(e => e.GetComponent<HealthHandler>()).Where(h => !h.isDead()).ToArray();
 
-    // The objective's wave of three, each shot down as the player's bullets hit it.
+    // A finger on a HUD control: down, held for the frames (moving to the end point), up; the event system sends the control
+    // pointer down and up, the screen reports the touch.
+    static void Touch(GameObject control, Vector2 from, Vector2 to, int frames)
+    {
+        var data = new PointerEventData(EventSystem.current) { position = from };
+        ExecuteEvents.Execute(control, data, ExecuteEvents.pointerDownHandler);
+        Input.SetTouches(new Touch { fingerId = 0, position = from, phase = TouchPhase.Began });
+        GameScenes.Frame();
+        for (int frame = 0; frame < frames; frame++)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Moved });
+            GameScenes.Frame();
+        }
+        Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended });
+        GameScenes.Frame();
+        Input.SetTouches();
+        data.position = to;
+        ExecuteEvents.Execute(control, data, ExecuteEvents.pointerUpHandler);
+    }
+
+    // The player drags the move zone's stick so the player runs the given way on the ground (the stick turned by the camera's angle).
+    static void Walk(Vector3 direction, int frames)
+    {
+        Vector2 stick = Quaternion.Euler(0f, 0f, -GameData.Instance.GetCurrentMission().JoystickMoveAngle) * new Vector2(direction.x, direction.z) * 100f;
+        Touch(MissionScene.MoveZone.gameObject, new Vector2(300f, 300f), new Vector2(300f, 300f) + stick, frames);
+    }
+
+    // The player holds the fire button for the frames.
+    static void Fire(int frames) => Touch(TargetAimJoystickHandler.Instance.gameObject, new Vector2(1500f, 200f), new Vector2(1500f, 200f), frames);
+
+    // The player steps off the landing point (where the objective's wave comes out) and waits for the wave.
+    static void AwaitTheWave()
+    {
+        RunUntil(() => TargetAimJoystickHandler.Instance.GetInteractable(), what: "the landing over");
+        Walk(Vector3.back, 90);
+        RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
+    }
+
+    // The player shoots the wave down: the gun fires the way the player faces (north, as landed), so the player steps sideways until
+    // the muzzle lines up with the nearest enemy, then fires.
     internal static void KillTheEnemies()
     {
-        RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
-        foreach (HealthHandler enemy in Enemies())
-            enemy.getHit(Vector3.forward, 1000f, DamageType.TYPE_DEFAULT, Player);
+        AwaitTheWave();
+        Transform muzzle = Player.GetComponent<PlayerShootingHandler>().getWeaponGameObject().transform;
+        for (int round = 0; round < 60 && Enemies().Length > 0; round++)
+        {
+            HealthHandler enemy = Enemies().OrderBy(e => Vector3.Distance(e.transform.position, Player.transform.position)).First();
+            float offset = enemy.transform.position.x - muzzle.position.x;
+            if (Mathf.Abs(offset) > 0.3f)
+                Walk(offset > 0f ? Vector3.right : -Vector3.right, Mathf.Max(1, (int)(Mathf.Abs(offset) * 12f)));
+            Fire(40);
+        }
     }
 
     static void HitThePlayer(float damage) =>
@@ -42,9 +89,10 @@ public class MissionTests : GameTest
 
     static bool Shown(Component c) => c != null && c.gameObject.activeInHierarchy;
 
-    // Job 4: killing the objective's enemies completes it; the results count the three stars and save the level; continue leads back to the menu.
+    // Job 4: the player's shots kill the objective's enemies and complete it; the results count the three stars and save the level;
+    // continue leads back to the menu.
     [Fact]
-    public void AMissionWonByItsObjectiveCountsItsStarsAndReturnsToTheMenu()
+    public void AMissionWonByThePlayersShotsCountsItsStarsAndReturnsToTheMenu()
     {
         StartMission();
         KillTheEnemies();
@@ -75,7 +123,9 @@ public class MissionTests : GameTest
     public void DraggingTheJoystickRunsThePlayerThatWay()
     {
         StartMission();
-        MissionScene.MoveZone.OnTouchStart();
+        RunUntil(() => TargetAimJoystickHandler.Instance.GetInteractable(), what: "the landing over");
+        GameObject zone = MissionScene.MoveZone.gameObject;
+        ExecuteEvents.Execute(zone, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
         Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(100f, 100f), phase = TouchPhase.Began });
         GameScenes.Frame();
         Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(100f, 300f), phase = TouchPhase.Moved });
@@ -88,15 +138,18 @@ public class MissionTests : GameTest
         Assert.True(velocity.x > 0f);
     }
 
-    // Job 4: the player's health run out: the failure screen (ads are never ready, so no revive offer), nothing saved as completed; back to the menu.
+    // Job 4: the player walks up to the enemies and lets them bite until the health runs out: the failure screen (ads are never ready,
+    // so no revive offer), nothing saved as completed; back to the menu.
     [Fact]
-    public void APlayerKilledLosesTheMission()
+    public void APlayerBittenToDeathLosesTheMission()
     {
         StartMission();
-        HitThePlayer(1000f);
+        AwaitTheWave();
+        Walk(Vector3.forward, 45);
         ResultsScreenHandler results = LevelController.Instance.resultsScreen;
-        RunUntil(() => Shown(results), what: "the results");
+        RunUntil(() => Shown(results), 3600, "the results");
 
+        Assert.True(Player.GetComponent<HealthHandler>().isDead());
         Assert.False(results.victoryPanel.activeSelf);
         Assert.True(Shown(results.failureScreen));
         Assert.False(Shown(LevelController.Instance.revivePopup));
@@ -183,7 +236,7 @@ public class MissionTests : GameTest
     public void HitsTakeHealthHealingStopsAtTheMaximumAndZeroIsOneDeath(float[] hits, float health, bool dead)
     {
         StartMission();
-        RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
+        AwaitTheWave();
         HealthHandler enemy = Enemies()[0];
         int deaths = 0;
         enemy.addOnDeathCallback(go => deaths++);
@@ -203,21 +256,22 @@ public class MissionTests : GameTest
     {
         StartMission();
         HealthHandler health = Player.GetComponent<HealthHandler>();
+        float full = health.getMaxHealth();
         HitThePlayer(30f);
         health.SetGodMode(true, "Stimpack", 1f);
         health.SetGodMode(true, "Evacuation");
 
         HitThePlayer(50f);
         HitThePlayer(-20f);
-        Assert.Equal(90f, health.getHealth());
+        Assert.Equal(full - 10f, health.getHealth());
 
         for (int frame = 0; frame < 90; frame++) GameScenes.Frame();
         HitThePlayer(50f);
-        Assert.Equal(90f, health.getHealth());
+        Assert.Equal(full - 10f, health.getHealth());
 
         health.SetGodMode(false, "Evacuation");
         HitThePlayer(50f);
-        Assert.Equal(40f, health.getHealth());
+        Assert.Equal(full - 60f, health.getHealth());
     }
 
     // Star conditions: a star whose condition failed (health kept above half) is not awarded; the others are.
@@ -225,7 +279,7 @@ public class MissionTests : GameTest
     public void AStarWhoseConditionFailedIsNotAwarded()
     {
         StartMission();
-        HitThePlayer(60f);
+        HitThePlayer(Player.GetComponent<HealthHandler>().getMaxHealth() * 0.6f);
         for (int frame = 0; frame < 150; frame++) GameScenes.Frame();
         KillTheEnemies();
         ResultsScreenHandler results = LevelController.Instance.resultsScreen;
@@ -243,7 +297,7 @@ public class MissionTests : GameTest
     public void TheDistanceConditionHoldsOnlyWithinItsDistance(float away, bool fulfilled)
     {
         StartMission();
-        RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
+        AwaitTheWave();
         GameObject enemy = Enemies()[0].gameObject;
         var condition = new AIDistanceToTargetCondition();
         typeof(AIDistanceToTargetCondition).GetField("distanceToTarget", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(condition, 5f); // the editor's value

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AI NavMesh, NavMeshAgent, NavMeshPath, NavMeshHit, NavMeshModifier: no navigation mesh, so every point is on it, every path is the straight line, and agents keep their values without moving.
+// Stand-in for UnityEngine.AI NavMesh, NavMeshAgent, NavMeshPath, NavMeshHit, NavMeshModifier: no navigation mesh, so every point is on it, every path is the straight line, and an agent walks straight to its destination at its speed each frame.
 namespace UnityEngine.AI
 {
     public enum NavMeshPathStatus
@@ -86,6 +86,16 @@ namespace UnityEngine.AI
                 if (to.magnitude <= Mathf.Max(stoppingDistance, 1e-4f)) return Vector3.zero;
                 return to.normalized * speed;
             }
+        }
+
+        // One frame's walk: at full speed toward the destination, stopping within the stopping distance (on it when it is zero).
+        internal void Step(float dt)
+        {
+            Vector3 to = _destination - transform.position;
+            velocity = desiredVelocity;
+            if (velocity == Vector3.zero) return;
+            if (updatePosition) transform.position = to.magnitude <= speed * dt ? _destination : transform.position + velocity * dt;
+            if (updateRotation && new Vector3(to.x, 0f, to.z).sqrMagnitude > 1e-8f) transform.rotation = Quaternion.LookRotation(new Vector3(to.x, 0f, to.z));
         }
 
         public bool Warp(Vector3 newPosition)

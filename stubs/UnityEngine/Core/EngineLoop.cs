@@ -350,6 +350,7 @@ namespace UnityEngine
                 ForEachActive(b => { if (started.Contains(b)) CallMessage(b, "FixedUpdate", null); });
                 foreach (GameObject go in gameObjects.ToArray())
                     if (!go.isDestroyed && go.activeInHierarchy && go.GetComponent(typeof(Rigidbody)) is Rigidbody body) body.Simulate(Time.fixedDeltaTime);
+                Physics.SendContacts();
                 Time.deltaTime = saved;
                 Time.inFixedTimeStep = false;
                 ResumeCoroutines(c => c.Waiting is WaitForFixedUpdate);
@@ -360,6 +361,13 @@ namespace UnityEngine
                 if (started.Add(b)) CallMessage(b, "Start", null);
             });
             ForEachActive(b => { if (started.Contains(b)) CallMessage(b, "Update", null); });
+            // Navigation agents walk and animators play after the scripts' Update, as in Unity.
+            foreach (GameObject go in gameObjects.ToArray())
+            {
+                if (go.isDestroyed || !go.activeInHierarchy) continue;
+                if (go.GetComponent(typeof(AI.NavMeshAgent)) is AI.NavMeshAgent agent && agent.enabled) agent.Step(Time.deltaTime);
+                if (go.GetComponent(typeof(Animator)) is Animator animator && animator.enabled) animator.Step(Time.deltaTime);
+            }
             RunInvokes();
             ResumeCoroutines(c => !(c.Waiting is WaitForEndOfFrame) && !(c.Waiting is WaitForFixedUpdate));
             foreach (AsyncOperation op in operations.ToArray())
@@ -417,6 +425,13 @@ namespace UnityEngine
             RunPendingSceneLoads();
         }
 
+        // The player quits: OnApplicationQuit on the scripts of the active objects, then PlayerPrefs saved.
+        public static void Quit()
+        {
+            ForEachActive(b => CallMessage(b, "OnApplicationQuit", null));
+            PlayerPrefs.Save();
+        }
+
         // Ends every object and clears time, scenes and logs: a fresh player for the next test.
         public static void Reset()
         {
@@ -437,6 +452,7 @@ namespace UnityEngine
             deferred.Clear();
             Exceptions.Clear();
             fixedAccumulator = 0f;
+            Physics.Reset();
             Time.Reset();
             SceneManager.Reset();
         }

@@ -1,8 +1,7 @@
-// Stand-in for UnityEngine.SystemInfo: plain values read from this machine; no graphics device (Unity's "Null Device").
+// Stand-in for UnityEngine.SystemInfo: plain values read from this machine, the operating system an Android phone's; no graphics device (Unity's "Null Device").
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -33,7 +32,8 @@ namespace UnityEngine
         public static string deviceModel => model.Value;
         public static string deviceUniqueIdentifier => uniqueId.Value;
         public static DeviceType deviceType => DeviceType.Desktop;
-        public static string operatingSystem => RuntimeInformation.OSDescription;
+        // The phone the game is made for, in the form Unity reports on Android.
+        public static string operatingSystem => "Android OS 10 / API-29 (QP1A.190711.020)";
         public static int processorCount => Environment.ProcessorCount;
         public static int processorFrequency => frequency.Value;
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine Animation, AnimationState, AnimationClip, AnimationEvent: states and clips are kept by name; Play marks the named clip playing for its length; nothing moves.
+// Stand-in for UnityEngine Animation, AnimationState, AnimationClip, AnimationEvent: states and clips are kept by name, clips with their events; Play marks the named clip playing for its length; nothing moves.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -12,12 +12,15 @@ namespace UnityEngine
         }
 
         public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
 
         public void SampleAnimation(GameObject go, float time) { }
     }
 
     public sealed class AnimationEvent
     {
+        public float time { get; set; }
+        public string functionName { get; set; }
         public AnimatorClipInfo animatorClipInfo { get; set; }
     }
 

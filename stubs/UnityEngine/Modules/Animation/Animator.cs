@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine Animator, AnimatorStateInfo, AnimatorClipInfo, AnimatorCullingMode, RuntimeAnimatorController: parameters, layer weights and the played state are kept; nothing animates.
+// Stand-in for UnityEngine Animator, AnimatorStateInfo, AnimatorClipInfo, AnimatorCullingMode, RuntimeAnimatorController: parameters, layer weights and the played state are kept; nothing moves, but a trigger plays the controller's clip of its name, whose events reach the object's scripts at their times.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,6 +10,8 @@ namespace UnityEngine
 
     public class RuntimeAnimatorController : Object
     {
+        // The controller's clips; a clip is entered when the trigger of its name is set (the editor's transitions).
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
 
     public struct AnimatorClipInfo
@@ -33,6 +35,10 @@ namespace UnityEngine
         private readonly Dictionary<int, float> _layerWeights = new Dictionary<int, float>();
         private readonly Dictionary<int, string> _states = new Dictionary<int, string>();
 
+        private AnimationClip _playing;
+        private float _playTime;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
         public AnimatorCullingMode cullingMode { get; set; }
 
@@ -50,7 +56,32 @@ namespace UnityEngine
         private T Get<T>(int id) => _parameters.TryGetValue(id, out var v) && v is T t ? t : default;
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void SetTrigger(int id) => _parameters[id] = true;
+        public void SetTrigger(int id)
+        {
+            _parameters[id] = true;
+            AnimationClip clip = System.Array.Find(runtimeAnimatorController?.animationClips ?? new AnimationClip[0], c => StringToHash(c.name) == id);
+            if (clip == null) return;
+            _parameters[id] = false;
+            _playing = clip;
+            _playTime = 0f;
+            _states[0] = clip.name;
+        }
+
+        // One frame of the playing clip: the events it passes are sent to the object's scripts; at its end the state is left.
+        internal void Step(float deltaTime)
+        {
+            if (_playing == null) return;
+            float from = _playTime;
+            _playTime += deltaTime * speed;
+            AnimationClip clip = _playing;
+            foreach (AnimationEvent e in clip.events)
+                if (e.time >= from && (e.time < _playTime || _playTime >= clip.length) && _playing == clip) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+            if (_playing == clip && _playTime >= clip.length)
+            {
+                _playing = null;
+                _states.Remove(0);
+            }
+        }
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => _parameters[id] = false;
 

@@ -116,13 +116,14 @@ namespace UnityEngine
         {
             Vector3 c = local.center, e = local.extents;
             Vector3 min = Vector3.zero, max = Vector3.zero;
+            Matrix4x4 m = t.localToWorldMatrix;
             for (int i = 0; i < 8; i++)
             {
                 var corner = new Vector3(
                     c.x + ((i & 1) == 0 ? -e.x : e.x),
                     c.y + ((i & 2) == 0 ? -e.y : e.y),
                     c.z + ((i & 4) == 0 ? -e.z : e.z));
-                Vector3 w = t.TransformPoint(corner);
+                Vector3 w = m.MultiplyPoint3x4(corner);
                 if (i == 0) { min = w; max = w; }
                 else
                 {
