@@ -276,7 +276,7 @@ public enum GameMode
     QuickMode,
     EndlessMode,
     PracticeMode,
-    // Modes older code compares against; nothing sets them.
+    // Modes older code compares against; a campaign mission's session sets CAMPAIGN, nothing sets the others.
     Normal,
     STANDARD,
     Challenge,

@@ -1423,6 +1423,7 @@ public class GameData : MonoBehaviour
         switch (mission.MissionType)
         {
             case MissionType.Campaign:
+                ObvaTixGameConfigs.mode = GameMode.CAMPAIGN;
                 addOrChangeDifficultyMultiplier(MultiplierType.EnemyHealth, GetHashCode(),
                     _galaxyCampaign.EasyModeMultipliers.EnemyHealthMultiplier.Evaluate(
                         missionCount));
@@ -1475,6 +1476,7 @@ public class GameData : MonoBehaviour
         switch (mission.MissionType)
         {
             case MissionType.Campaign:
+                ObvaTixGameConfigs.mode = GameMode.CAMPAIGN;
 
                 float enemyHealthMultiplier =
                     _galaxyCampaign.EasyModeMultipliers.EnemyHealthMultiplier.Evaluate(getSessionLevel()) *

@@ -27,7 +27,7 @@ public class MapTests : GameTest
         map.SetActive(false);
         var born = new GameObject("BornPoint").transform;
         born.position = new Vector3(100, 0, 100);
-        map.AddComponent<MapPosManager>().bornPoses = Enumerable.Repeat(born, 8).ToArray();
+        map.AddComponent<MapPosManager>().bornPoses = Enumerable.Repeat(born, System.Enum.GetValues(typeof(GameMode)).Length).ToArray();
         var generator = map.AddComponent<MapGenerator>();
         GameScenes.Fill(generator);
         generator.MapGeneratedCallback += onGenerated;

@@ -244,6 +244,21 @@ public class ServicesTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Job 27: a campaign mission runs in the campaign mode, whatever mode the process started in: the key-mapping guide stays off.
+    [Fact]
+    public void ACampaignMissionRunsInTheCampaignModeWithoutTheKeyMappingGuide()
+    {
+        ObvaTixGameConfigs.mode = GameMode.Tutorial;
+        StartToMainMenu();
+
+        Assert.True(MissionScene.PlayFirstMission());
+        RunUntil(() => Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true, what: "the mission's objective");
+
+        Assert.Equal(GameMode.CAMPAIGN, ObvaTixGameConfigs.mode);
+        Assert.NotNull(ObvaTixTutorialManager.inst);
+        Assert.NotSame(ObvaTixTutorialManager.inst, AndroidWrapper.KeyMapUtilsWrapper.Instance.guideListener);
+    }
+
     // Job 27: the chest screen's tutorial dims the menu and raises the continue button; tapping continue ends it and lifts the dimming.
     [Fact]
     public void TheChestTutorialEndsWhenContinueIsTapped()
