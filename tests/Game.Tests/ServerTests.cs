@@ -484,6 +484,33 @@ public class ServerTests : GameTest
         }
     }
 
+    // Job 5: quick mode runs its challenges one after another (keep health up, then pick up the items its enemies drop), each
+    // completed one scoring its points; the last one ends the run in its result, the score its best.
+    [Fact]
+    public void QuickModeScoresTheChallengesItCompletes()
+    {
+        StartToMainMenu();
+        GameScenes.Tap(UnityEngine.Object.FindObjectOfType<ModePanel>().blocks[2].goBtn);
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<ChallengeRushLiveEvent>()?.IsObjectiveActive == true, what: "the challenge rush");
+        var rush = UnityEngine.Object.FindObjectOfType<ChallengeRushLiveEvent>();
+        Transform player = LevelController.Instance.player.transform;
+        // The enemies that come at the player are shot down as they reach it.
+        bool ShootNear(Func<bool> until)
+        {
+            foreach (HealthHandler enemy in Enemies().Where(e => Vector3.Distance(e.transform.position, player.position) < 2.5f))
+                enemy.getHit(Vector3.forward, 1000f, DamageType.TYPE_DEFAULT, player.gameObject);
+            return until();
+        }
+
+        RunUntil(() => ShootNear(() => rush.GetScore() > 0), 60 * 30, "the first challenge");
+        Assert.Equal(100, rush.GetScore());
+        RunUntil(() => ShootNear(() => LiveEventModeController.Instance.result.gameObject.activeSelf), 60 * 60, "the last challenge");
+        ResultPanel result = Result();
+
+        Assert.Equal("300", result.score.text);
+        Assert.Equal(300, GameData.Instance.getTournamentHighScore(3));
+    }
+
     static HealthHandler[] Enemies() =>
         UnityEngine.Object.FindObjectsOfType<AIController>().Select(e => e.GetComponent<HealthHandler>()).Where(h => !h.isDead()).ToArray();
 }
