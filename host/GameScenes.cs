@@ -280,7 +280,7 @@ public static class GameScenes
                 chaptersView.ChapterMapContainers.AddRange(new[] { chaptersView.ChapterContainerLeft, chaptersView.ChapterContainerCenter, chaptersView.ChapterContainerRight });
                 var chapterMap = chaptersView.ChapterUIControlTemplate.AddComponent<ChapterMapUIHandler>();
                 chapterMap.transform.SetParent(chaptersView.ChapterContainerCenter, false);
-                chapterMap.PlanetTemplate.AddComponent<PlanetUIHandler>();
+                MissionScene.JoinPlanet(chapterMap.PlanetTemplate.AddComponent<PlanetUIHandler>());
                 chapterMap.PlanetLinkTemplate.AddComponent<PlanetLinkUIHandler>();
                 // The hunter points popup: the current goal's rewards, claimed with its button once the points reach the goal.
                 Fill(menu.HunterPointsPopup);

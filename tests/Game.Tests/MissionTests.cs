@@ -87,6 +87,9 @@ public class MissionTests : GameTest
     static T Field<T>(object owner, string name) =>
         (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 
+    // The skill cards the player holds.
+    static int Cards() => GameData.Instance.Player.tokens.Sum(t => (int)t.value);
+
     static bool Shown(Component c) => c != null && c.gameObject.activeInHierarchy;
 
     // Job 4: the player's shots kill the objective's enemies and complete it; the results count the three stars and save the level;
@@ -106,9 +109,17 @@ public class MissionTests : GameTest
         Assert.True(new[] { 0, 1, 2 }.All(star => GameData.Instance.isMissionStarObtained(0, star)));
         Assert.Equal(0, GameData.Instance.getHighestCompletedLevel());
 
+        Assert.Equal(3, GameData.Instance.getSessionKillCount());
+
+        // Continue opens the mission's chest, whose continue leads back to the menu with the chest's cards and the mission's xp.
+        int cards = Cards();
         GameScenes.Tap(results.continueButton);
-        results.chestOpeningPanel.OnContinue();
+        ChestOpeningPanelHandler chest = results.chestOpeningPanel;
+        RunUntil(() => chest.ContinueButton.activeInHierarchy, what: "the chest's cards");
+        GameScenes.Tap(chest.ContinueButton.GetComponent<Button>());
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
+        Assert.Equal(cards + 2, Cards());
+        Assert.True(GameData.Instance.getPlayerXp() > 0);
 
         // The first win opens the gem shop (its kept shop manager) without a restart.
         GameScenes.Frame();
@@ -159,12 +170,12 @@ public class MissionTests : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
     }
 
-    // Job 7: the pause panel stops time; back resumes only after its three-second countdown.
+    // Job 7: the pause panel (the HUD's settings button) stops time; back resumes only after its three-second countdown.
     [Fact]
     public void PausingStopsTimeAndResumingCountsDownFirst()
     {
         StartMission();
-        GameScenes.Tap(MissionScene.PauseButton);
+        GameScenes.Tap(MissionScene.SettingsButton);
         SettingPanel pause = Object.FindObjectOfType<SettingPanel>();
         Assert.Equal(0f, Time.timeScale);
 
@@ -176,17 +187,17 @@ public class MissionTests : GameTest
         Assert.False(pause.gameObject.activeSelf);
     }
 
-    // Job 7: leaving from the mission's pause screen loads the menu, the mission left uncompleted.
+    // Job 7: the HUD's pause button pauses the campaign; the pause screen's exit loads the menu, the mission left uncompleted.
     [Fact]
     public void LeavingFromThePauseScreenLoadsTheMenu()
     {
         StartMission();
+        GameScenes.Tap(MissionScene.PauseButton);
         PauseScreenHandler pause = LevelController.Instance.pauseScreen;
-        pause.togglePause();
         Assert.True(pause.isPaused());
         Assert.Equal(0f, Time.timeScale);
 
-        pause.exitGame();
+        GameScenes.Tap(pause.GetComponentsInChildren<Button>().Single(b => b.name == "ExitButton"));
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
         GameScenes.Frame();
         Assert.Equal(1f, Time.timeScale);
