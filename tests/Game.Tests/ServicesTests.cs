@@ -236,7 +236,7 @@ public class ServicesTests : GameTest
         }
         Assert.Equal(1, GameData.Instance.getSkillLevel("CHARACTER_ASSAULT_RIFLE"));
         PlanetUIHandler planet = tutorial.ChapterMap.GetPlanetHandler(2);
-        RunUntil(() => planet.GetComponent<Canvas>() != null, 60, "the second planet highlighted");
+        RunUntil(() => planet.GetComponent<Canvas>() != null && planet.MissionNumberText.text == "2", 60, "the second planet highlighted");
         Assert.False(tutorial.CloseMissionPopupButton.activeSelf);
         GameScenes.Tap(planet.PlanetSelectButton);
 
