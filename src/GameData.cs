@@ -1221,11 +1221,7 @@ public class GameData : MonoBehaviour
 
     public EquipmentIds[] getActiveSkills()
     {
-        return new EquipmentIds[]
-        {
-            EquipmentIds.GRENADE, EquipmentIds.HEALTH_PACK, EquipmentIds.ORBITAL_STRIKE, EquipmentIds.FREEZING_GRENADE,
-            EquipmentIds.STIMPACK, EquipmentIds.MINEFIELD, EquipmentIds.TURRET
-        };
+        return _playerData.equippedActiveSkills;
     }
 
     public void setActiveSkill(int index, EquipmentIds id)

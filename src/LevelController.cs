@@ -379,7 +379,7 @@ public class LevelController : MonoBehaviour {
         _skillSlots = skillSlotsBase.GetComponentsInChildren<SkillSlot>();
         foreach (var skillSlot in _skillSlots) {
             if (skillSlot.skillIndex < GameData.Instance.getActiveSkills().Length) {
-                var slotId = skillSlot.id;
+                var slotId = GameData.Instance.getActiveSkills()[skillSlot.skillIndex];
                 if (slotId != EquipmentIds.NONE) {
                     EquipmentSpecs equipmentSpec = ListConfig<EquipmentSpecs, EquipmentIds>.getSpecs(slotId);
                     skillSlot.init(equipmentSpec, player);

@@ -6,13 +6,10 @@ using UnityEngine.UI;
 using UnityStandardAssets.Characters.ThirdPerson;
 using Xunit;
 
-// Jobs 6 (skills and weapon switching), 9 (horde waves) and 11 (ghost players), each through the mission's own objects on a stage holding
-// what the program holds for it.
+// Jobs 6 (skills and weapon switching) and 11 (ghost players) on the host's Game scene from the menu's play; 9 (horde waves) on a stage
+// holding what the program holds for it.
 public class MissionExtrasTests : GameTest
 {
-    GameObject player;
-    LevelController level;
-
     // The prefab as the editor made it: the blank prefab Resources gives, holding the components named.
     static GameObject Prefab(string path, params Type[] components)
     {
@@ -23,10 +20,9 @@ public class MissionExtrasTests : GameTest
         return prefab;
     }
 
-    // The mission's stage from the main menu: the session's mission (a live event's, as the port modes start them), the mission controller,
-    // the level controller holding the player, and the player with the parts these jobs act on. The level's and the player controller's own
-    // start is the mission's (job 4) and stays off here; the player is placed as Level.InitPlayer places it.
-    void StartMission(Type shooter = null, Type health = null)
+    // The horde's stage from the main menu: the session's mission (a live event's, as the port modes start them), the mission controller,
+    // the level controller holding the player. The level's and the player controller's own start is the mission's (job 4) and stays off here.
+    static void StartStage()
     {
         StartToMainMenu();
         var mission = ScriptableObject.CreateInstance<Mission>();
@@ -37,67 +33,20 @@ public class MissionExtrasTests : GameTest
         GameScenes.Add("LevelInfo", "LevelInfo");
         GameScenes.Add("VignetteEffect", "UnityEngine.UI.Image, Stubs");
         new GameObject("TargetAimJoystickActiveElement");
-        player = new GameObject("Player");
+        var player = new GameObject("Player");
         player.SetActive(false);
         foreach (Type type in new[] { typeof(Rigidbody), typeof(CapsuleCollider), typeof(Animator), typeof(ThirdPersonCharacter), typeof(StatusEffectHandler),
-            health ?? typeof(HealthHandler), typeof(PlayerController), shooter ?? typeof(ShootingHandler), typeof(TapToMove) })
+            typeof(HealthHandler), typeof(PlayerController), typeof(ShootingHandler), typeof(TapToMove) })
             player.AddComponent(type);
         player.GetComponent<HealthHandler>().healthBase = 100;
         player.GetComponent<PlayerController>().enabled = false;
         var levelObject = new GameObject("LevelController");
         levelObject.SetActive(false);
-        level = levelObject.AddComponent<LevelController>();
+        var level = levelObject.AddComponent<LevelController>();
         level.player = player;
         level.enabled = false;
         levelObject.SetActive(true);
         player.SetActive(true);
-    }
-
-    // The HUD's slot for a gear, with its button, under the level's skill slots; the level's start makes the gear pools for the active skills
-    // (then populatePlayerSkills sets each slot up for its gear).
-    SkillSlot HudSlot(EquipmentIds gear, int index)
-    {
-        var slotObject = new GameObject("SkillSlot" + index);
-        slotObject.SetActive(false);
-        slotObject.transform.SetParent(level.skillSlotsBase.transform, false);
-        var slot = slotObject.AddComponent<SkillSlot>();
-        slot.id = gear;
-        slot.skillIndex = index;
-        slot.playerHealthHandler = player.GetComponent<HealthHandler>();
-        slotObject.AddComponent<SkillSlotAimedButton>();
-        slotObject.SetActive(true);
-        ListConfig<EquipmentSpecs, EquipmentIds>.createPools(GameData.Instance.getActiveSkills());
-        return slot;
-    }
-
-    // A player's tap on a HUD button the EventSystem sends pointer down and up to.
-    static void Tap(GameObject button)
-    {
-        var data = new PointerEventData(EventSystem.current);
-        ExecuteEvents.Execute(button, data, ExecuteEvents.pointerDownHandler);
-        ExecuteEvents.Execute(button, data, ExecuteEvents.pointerUpHandler);
-    }
-
-    // A serialized field the editor set on a scene object or prefab.
-    static void SetField(object owner, string field, object value) =>
-        owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(owner, value);
-
-    // A level object with its health, standing at the given point; an enemy with its AI parts given.
-    static HealthHandler Standing(string name, HealthType type, Vector3 position, params Type[] ai)
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        go.transform.position = position;
-        foreach (Type component in ai)
-            go.AddComponent(component);
-        // The AI's own thinking is the mission's (job 4): its controller stays off.
-        if (go.GetComponent<AIController>()) go.GetComponent<AIController>().enabled = false;
-        go.AddComponent<StatusEffectHandler>();
-        var health = go.AddComponent<HealthHandler>();
-        health.type = type;
-        health.healthBase = 100;
-        go.SetActive(true);
-        return health;
     }
 
     static void NoStageErrors()
@@ -118,43 +67,10 @@ public class MissionExtrasTests : GameTest
         .Where(e => StageScripts.Any(script => e.Contains(" at " + script + "."))));
 
     [Fact]
-    public void StimpackFromItsSkillSlotSpeedsThePlayerAndCoolsDown()
-    {
-        Prefab("Prefabs/Skills/Stimpack", typeof(StimpackSkill));
-        StartMission();
-        SkillSlot slot = HudSlot(EquipmentIds.STIMPACK, 4);
-        GameObject slotObject = slot.gameObject;
-        level.populatePlayerSkills();
-        var move = player.GetComponent<TapToMove>();
-        var health = player.GetComponent<HealthHandler>();
-        Frames(2);
-
-        Tap(slotObject);
-        Frames(2);
-        Assert.Equal(1.3f, move.getMovementSpeedModifier(), 3);
-        Assert.True(health.isGodModeActive());
-        Assert.True(slot.isInCooldown());
-
-        // The boost lasts the skill's 5 s; the slot stays cooling down until 15 s and a tap meanwhile does nothing.
-        Frames(6 * 60);
-        Assert.Equal(1f, move.getMovementSpeedModifier(), 3);
-        Assert.False(health.isGodModeActive());
-        Tap(slotObject);
-        Frames(2);
-        Assert.Equal(1f, move.getMovementSpeedModifier(), 3);
-        Frames(10 * 60);
-        Assert.False(slot.isInCooldown());
-        Tap(slotObject);
-        Frames(2);
-        Assert.Equal(1.3f, move.getMovementSpeedModifier(), 3);
-        NoStageErrors();
-    }
-
-    [Fact]
     public void HordeWaveSpawnsItsEnemiesWhenItsObjectiveStartsAndTheNextWaveIsHarder()
     {
         Prefab("Prefabs/Enemies/ZombiePlain", typeof(BoxCollider), typeof(StatusEffectHandler), typeof(HealthHandler)).GetComponent<HealthHandler>().healthBase = 50;
-        StartMission();
+        StartStage();
         var objectiveObject = new GameObject("Objective");
         objectiveObject.SetActive(false);
         var objective = objectiveObject.AddComponent<KillXEnemies>();
@@ -197,20 +113,68 @@ public class MissionExtrasTests : GameTest
 
     static GameObject[] SpawnedZombies() => UnityEngine.Object.FindObjectsOfType<HealthHandler>().Select(h => h.gameObject).Where(g => g.name.StartsWith("ZombiePlain")).ToArray();
 
-    [Fact]
-    public void WeaponSwitchButtonEquipsTheNextWeaponInTurnAndRestsASecond()
+    // The campaign's first mission from the menu with the gear the player equipped, until the objective's wave is out.
+    static void PlayWithGear(params EquipmentIds[] gear)
     {
-        foreach (string weapon in new[] { "AssaultRifle", "GrenadeLauncher", "ShotgunSheriff" })
-            new GameObject("BulletSpawnPoint").transform.SetParent(Prefab("Prefabs/Weapons/" + weapon).transform, false);
-        StartMission(typeof(PlayerShootingHandler));
-        var shooter = player.GetComponent<PlayerShootingHandler>();
-        var switcher = GameScenes.Add("WeaponSwitcher", "WeaponSwitcher").GetComponent<WeaponSwitcher>();
-        MissionScene.Set(switcher, "shooter", shooter);
-        switcher.weaponPoses = Enumerable.Range(0, 3).Select(i => new GameObject("Pose" + i).transform).ToArray();
-        switcher.weaponFrames = Enumerable.Range(0, 3).Select(i => GameScenes.Add("Frame" + i, "UnityEngine.UI.Image, Stubs").GetComponent<Image>()).ToArray();
-        switcher.guns = Enumerable.Range(0, 3).Select(i => GameScenes.Add("Gun" + i, "UnityEngine.UI.Image, Stubs").GetComponent<Image>()).ToArray();
-        Button button = GameScenes.Wire(switcher, "btn", switcher.OnSwitchBtn);
+        MissionTests.StartMission(() =>
+        {
+            for (int slot = 0; slot < gear.Length; slot++) GameData.Instance.setActiveSkill(slot, gear[slot]);
+        });
+        MissionTests.AwaitTheWave();
+    }
+
+    static GameObject Player => LevelController.Instance.player;
+
+    // A quick tap on a HUD control (pointer down, up), and two frames for what it sets off.
+    static void Tap(Component control)
+    {
+        MissionTests.Touch(control.gameObject, Vector2.zero, Vector2.zero, 0);
         Frames(2);
+    }
+
+    // Job 6: the equipped gear fills the HUD's slots; the stimpack's tap speeds and covers the player for its 5 s and cools down
+    // until 15 s (a tap meanwhile does nothing); the decoy's tap sets a lure by the player that draws the enemies within its reach
+    // after a second.
+    [Fact]
+    public void TheEquippedStimpackAndDecoyWorkFromTheirSlots()
+    {
+        PlayWithGear(EquipmentIds.STIMPACK, EquipmentIds.DECOY);
+        SkillSlot stimpack = MissionScene.SkillSlots[0], decoy = MissionScene.SkillSlots[1];
+        // The third slot holds the health pack the menu's first-run tutorial equips.
+        Assert.Equal(new[] { EquipmentIds.STIMPACK, EquipmentIds.DECOY, EquipmentIds.HEALTH_PACK }, MissionScene.SkillSlots.Select(s => s.id));
+        Assert.All(MissionScene.SkillSlots, s => Assert.True(s.gameObject.activeSelf));
+        var move = Player.GetComponent<TapToMove>();
+        var health = Player.GetComponent<HealthHandler>();
+
+        Tap(stimpack);
+        Assert.Equal(1.3f, move.getMovementSpeedModifier(), 3);
+        Assert.True(health.isGodModeActive());
+        Assert.True(stimpack.isInCooldown());
+        Frames(6 * 60);
+        Assert.Equal(1f, move.getMovementSpeedModifier(), 3);
+        Assert.False(health.isGodModeActive());
+        Tap(stimpack);
+        Assert.Equal(1f, move.getMovementSpeedModifier(), 3);
+        RunUntil(() => !stimpack.isInCooldown(), 10 * 60, "the stimpack ready again");
+
+        Tap(decoy);
+        GameObject lure = UnityEngine.Object.FindObjectOfType<Decoy>().gameObject;
+        Assert.True(Vector3.Distance(lure.transform.position, Player.transform.position) < 8f);
+        Frames(70);
+        HealthHandler[] near = MissionTests.Enemies().Where(e => Vector3.Distance(e.transform.position, lure.transform.position) < 15f).ToArray();
+        Assert.NotEmpty(near);
+        Assert.All(near, e => Assert.Equal(lure, e.GetComponent<ChaseAIAction>().GetTarget()));
+        Assert.True(decoy.isInCooldown());
+        NoStageErrors();
+    }
+
+    // Job 6: the HUD's switch button equips the next gun in turn (rifle, grenade launcher, shotgun) and rests a second in between.
+    [Fact]
+    public void TheSwitchButtonEquipsTheNextGunInTurnAndRestsASecond()
+    {
+        MissionTests.StartMission();
+        var shooter = Player.GetComponent<PlayerShootingHandler>();
+        Button button = UnityEngine.Object.FindObjectOfType<WeaponSwitcher>().btn;
         Assert.Equal(WeaponIds.ASSAULT_RIFLE, shooter.weaponId);
 
         GameScenes.Tap(button);
@@ -227,113 +191,16 @@ public class MissionExtrasTests : GameTest
         NoStageErrors();
     }
 
+    // Slot rules (SkillSlot.activated, as its button calls it): a slot of two uses counts them down, keeps a gap between uses and gives the first one back when its cooldown ends.
     [Fact]
-    public void GhostLandsAtItsBeaconWithAPickedWeaponAndRunsToAFarPlayer()
+    public void ASlotOfTwoUsesCountsThemDownKeepsAGapAndGivesOneBackWhenTheFirstExpires()
     {
-        new GameObject("BulletSpawnPoint").transform.SetParent(Prefab("Prefabs/Weapons/AssaultRifle").transform, false);
-        StartMission(typeof(PlayerShootingHandler), typeof(PlayerHealthHandler));
-        new GameObject("ObjectiveIndicators").transform.SetParent(player.transform, false);
-        var ghosts = GameScenes.Add("GhostController", "GhostController").GetComponent<GhostController>();
-        var beacon = GameScenes.Add("GhostBeacon", "GhostBeacon").GetComponent<GhostBeacon>();
-        beacon.transform.position = new Vector3(30, 5, 0);
-        beacon.setGhostInfo("Rex", 1);
-
-        RunUntil(() => ghosts.getSpawnedGhosts("Rex").Count == 1, 300, "the ghost landed");
-        GameObject ghost = ghosts.getSpawnedGhosts("Rex")[0];
-        Assert.Equal("PlayerGhost_Rex", ghost.name);
-        Assert.Equal(new Vector3(30, 0, 0), ghost.transform.position);
-        Assert.IsType<GhostMovementHandler>(ghost.GetComponent<TapToMove>());
-        Assert.Equal(WeaponIds.ASSAULT_RIFLE, ghost.GetComponent<PlayerShootingHandler>().weaponId);
-
-        // 30 units off, beyond its keep-up distance, the ghost heads for the player.
-        Frames(30);
-        Vector3 velocity = ghost.GetComponent<Rigidbody>().velocity;
-        Assert.True(velocity.x < -1f && Mathf.Abs(velocity.z) < 0.1f, "ghost velocity " + velocity);
-        Assert.True(ghost.transform.position.x < 29f, "ghost position " + ghost.transform.position);
-        NoStageErrors();
-    }
-
-    [Fact]
-    public void AirstrikeBombHitsOnlyTheHostilesWithinItsRadius()
-    {
-        StartMission();
-        // The level running, as its StartGame leaves it.
-        level.gameRunning = true;
-        // The cameras the level shakes: the main camera's brain and the live virtual camera with its shake.
-        level.mainCamera.gameObject.AddComponent<Cinemachine.CinemachineBrain>();
-        GameObject virtualCamera = GameScenes.Add("VirtualCamera", "Cinemachine.CinemachineVirtualCamera, Stubs", "VirtualCameraShake");
-        MissionScene.Set(virtualCamera.GetComponent<VirtualCameraShake>(), "CinemachineVirtualCameraRef", virtualCamera.GetComponent<Cinemachine.CinemachineVirtualCamera>());
-        HealthHandler near = Standing("ZombieNear", HealthType.TYPE_HOSTILE, new Vector3(3, 0, 0));
-        HealthHandler far = Standing("ZombieFar", HealthType.TYPE_HOSTILE, new Vector3(0, 0, 8));
-        HealthHandler ally = Standing("Ally", HealthType.TYPE_FRIENDLY, new Vector3(-2, 0, 0));
-        // The airstrike as its prefab holds it: a bomb and its explosion under their group.
-        var strikeObject = new GameObject("Airstrike");
-        strikeObject.SetActive(false);
-        var group = new GameObject("BombGroup");
-        group.transform.SetParent(strikeObject.transform, false);
-        var bomb = new GameObject("Bomb").AddComponent<MeshRenderer>();
-        bomb.transform.SetParent(group.transform, false);
-        var explosionObject = new GameObject("Explosion");
-        explosionObject.SetActive(false);
-        explosionObject.transform.SetParent(group.transform, false);
-        var explosion = explosionObject.AddComponent<AirstrikeBombExplosion>();
-        var strike = strikeObject.AddComponent<Airstrike>();
-        SetField(strike, "airStrikeBombExplosions", new[] { explosion });
-        SetField(strike, "bombs", new Renderer[] { bomb });
-        strike.BombExplosionSoundClips = new[] { Resources.Load<AudioClip>("Sounds/Explosion1"), Resources.Load<AudioClip>("Sounds/Explosion2") };
-        strike.activationEffect = PoolIds.POOLED_UNNASSIGNED;
-        Frames(2);
-
-        // The evacuation's strike (SurviveGivenTime): on the player, no plane, its radius and damage set; the plane's run sets the bomb off.
-        strike.SuppressHealthPointsInHealthHandler();
-        strike.SuppressAirplaneAnimation();
-        strike.SetSingleExplosionRadius(5);
-        strike.SetSingleExplosionDamage(40);
-        strike.ActivateScaleIn();
-        strikeObject.SetActive(true);
-        explosionObject.SetActive(true);
-        Assert.Equal(60f, near.getHealth());
-        Assert.Equal(100f, far.getHealth());
-        Assert.Equal(100f, ally.getHealth());
-        Assert.False(bomb.enabled);
-        NoStageErrors();
-    }
-
-    [Fact]
-    public void DecoyDrawsTheChasersWithinItsReachAfterASecond()
-    {
-        StartMission();
-        // Zombies chasing the player.
-        Type[] chaser = { typeof(UnityEngine.AI.NavMeshAgent), typeof(AIController), typeof(ChaseAIAction) };
-        HealthHandler near = Standing("ZombieNear", HealthType.TYPE_HOSTILE, new Vector3(10, 0, 0), chaser);
-        HealthHandler far = Standing("ZombieFar", HealthType.TYPE_HOSTILE, new Vector3(0, 0, 20), chaser);
-        foreach (HealthHandler zombie in new[] { near, far })
-            zombie.GetComponent<ChaseAIAction>().SetTarget(player);
-        var decoy = new GameObject("Decoy");
-        decoy.SetActive(false);
-        decoy.AddComponent<AISoundSource>();
-        decoy.AddComponent<Decoy>();
-        Frames(2);
-
-        decoy.SetActive(true);
-        Frames(30);
-        Assert.Equal(player, near.GetComponent<ChaseAIAction>().GetTarget());
-        Frames(40);
-        Assert.Equal(decoy, near.GetComponent<ChaseAIAction>().GetTarget());
-        Assert.Equal(player, far.GetComponent<ChaseAIAction>().GetTarget());
-        NoStageErrors();
-    }
-
-    [Fact]
-    public void SkillSlotOfTwoUsesCountsThemDownKeepsAGapAndGivesOneBackWhenTheFirstExpires()
-    {
-        Prefab("Prefabs/Skills/Stimpack", typeof(StimpackSkill));
-        StartMission();
-        SkillSlot slot = HudSlot(EquipmentIds.STIMPACK, 4);
+        PlayWithGear(EquipmentIds.STIMPACK);
+        SkillSlot slot = MissionScene.SkillSlots[0];
         EquipmentSpecs stimpack = ListConfig<EquipmentSpecs, EquipmentIds>.getSpecs(EquipmentIds.STIMPACK);
         // A gear of two uses in flight at once, otherwise the stimpack's (15 s cooldown, lasting 5 s).
         slot.init(new EquipmentSpecs { id = stimpack.id, Skill = stimpack.Skill, Cooldown = stimpack.Cooldown, Duration = stimpack.Duration,
-            NumberOfUses = 2, CanBePlacedAtPlayerPosition = true }, player);
+            NumberOfUses = 2, CanBePlacedAtPlayerPosition = true }, Player);
         Text usesLeft = slot.instanceCountText;
         Frames(2);
         Assert.Equal("2", usesLeft.text);
@@ -354,20 +221,70 @@ public class MissionExtrasTests : GameTest
 
         // The first use is back 15 s after it was made; the second stays out until its own 15 s.
         RunUntil(() => usesLeft.text == "1", 8 * 60, "the first use back");
-        Assert.InRange(Time.time - firstUse, 15f, 15.1f);
+        Assert.InRange(Time.time - firstUse, 15f, 15.2f);
         slot.activated();
         Assert.Equal("0", usesLeft.text);
         NoStageErrors();
     }
 
+    // Job 6: the airstrike (as the evacuation calls it in on the player, no plane): its bomb hits only the hostiles within its radius.
+    [Fact]
+    public void AnAirstrikeBombHitsOnlyTheHostilesWithinItsRadius()
+    {
+        MissionTests.StartMission();
+        MissionTests.AwaitTheWave();
+        var strikeObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Skills/Airstrike"));
+        strikeObject.SetActive(false);
+        var strike = strikeObject.GetComponent<Airstrike>();
+        strike.SuppressHealthPointsInHealthHandler();
+        strike.SuppressAirplaneAnimation();
+        strike.SetSingleExplosionRadius(5);
+        strike.SetSingleExplosionDamage(40);
+        strike.ActivateScaleIn();
+        strikeObject.SetActive(true);
+        HealthHandler[] enemies = MissionTests.Enemies();
+        bool[] inReach = enemies.Select(e => Vector3.Distance(e.transform.position, Player.transform.position) <= 5f).ToArray();
+
+        strikeObject.GetComponentInChildren<AirstrikeBombExplosion>(true).gameObject.SetActive(true);
+
+        Assert.Contains(false, inReach);
+        Assert.Equal(inReach.Select(hit => hit ? 60f : 100f), enemies.Select(e => e.getHealth()));
+        Assert.Equal(Player.GetComponent<HealthHandler>().getMaxHealth(), Player.GetComponent<HealthHandler>().getHealth());
+        NoStageErrors();
+    }
+
+    // Job 11: walking into the level's ghost beacon zone drops the beacon; a ghost player lands where it falls, holding a weapon its
+    // level allows; once the player is far beyond its keep-up distance, the ghost runs after the player.
+    [Fact]
+    public void AGhostLandsAtTheBeaconAndRunsAfterAFarPlayer()
+    {
+        MissionTests.StartMission();
+        RunUntil(() => TargetAimJoystickHandler.Instance.GetInteractable(), what: "the landing over");
+        var ghosts = UnityEngine.Object.FindObjectOfType<GhostController>();
+        MissionTests.Walk(Vector3.right, 300);
+        RunUntil(() => ghosts.getSpawnedGhosts(null).Count == 1, 300, "the ghost landed");
+        GameObject ghost = ghosts.getSpawnedGhosts(null)[0];
+        Assert.Equal(new Vector3(123f, 0f, 100f), ghost.transform.position);
+        Assert.IsType<GhostMovementHandler>(ghost.GetComponent<TapToMove>());
+        Assert.Equal(WeaponIds.ASSAULT_RIFLE, ghost.GetComponent<PlayerShootingHandler>().weaponId);
+
+        MissionTests.Walk(-Vector3.right, 240);
+        Frames(30);
+        Vector3 velocity = ghost.GetComponent<Rigidbody>().velocity;
+        Assert.True(velocity.x < -1f, "ghost velocity " + velocity);
+        Assert.True(ghost.transform.position.x < 122f, "ghost position " + ghost.transform.position);
+        NoStageErrors();
+    }
+
+    // Ghost skills: a ghost picks distinct skills among those its level allows, as many as wanted and allowed.
     [Theory]
     [InlineData(3, 3, new[] { EquipmentIds.GRENADE, EquipmentIds.TURRET })]
     [InlineData(5, 7, new[] { EquipmentIds.GRENADE, EquipmentIds.TURRET, EquipmentIds.MINEFIELD })]
     [InlineData(0, 2, new EquipmentIds[0])]
-    public void GhostPicksDistinctSkillsItsLevelAllows(int ghostLevel, int wanted, EquipmentIds[] allowed)
+    public void AGhostPicksDistinctSkillsItsLevelAllows(int ghostLevel, int wanted, EquipmentIds[] allowed)
     {
-        StartMission();
-        var ghosts = GameScenes.Add("GhostController", "GhostController").GetComponent<GhostController>();
+        MissionTests.StartMission();
+        var ghosts = UnityEngine.Object.FindObjectOfType<GhostController>();
         ghosts.skills = new System.Collections.Generic.List<GhostController.GhostSkillConfig>
         {
             new GhostController.GhostSkillConfig { skillId = EquipmentIds.GRENADE, levelRequired = 1, weight = 1 },

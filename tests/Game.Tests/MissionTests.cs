@@ -11,10 +11,11 @@ using Object = UnityEngine.Object;
 // pause and leave, revive after failing.
 public class MissionTests : GameTest
 {
-    // The menu's play button on the campaign's first mission, until the mission's objective is active.
-    internal static void StartMission()
+    // The menu's play button on the campaign's first mission, until the mission's objective is active; `inMenu` arranges the profile first.
+    internal static void StartMission(Action inMenu = null)
     {
         StartToMainMenu();
+        inMenu?.Invoke();
         Assert.True(MissionScene.PlayFirstMission());
         RunUntil(() => SceneManager.GetActiveScene().name == "Game" && Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true,
             what: "the mission's objective");
@@ -23,12 +24,12 @@ public class MissionTests : GameTest
     static GameObject Player => LevelController.Instance.player;
 
     // The living enemies the mission has spawned.
-    static HealthHandler[] Enemies() =>
+    internal static HealthHandler[] Enemies() =>
         Object.FindObjectsOfType<AIController>().Select(e => e.GetComponent<HealthHandler>()).Where(h => !h.isDead()).ToArray();
 
     // A finger on a HUD control: down, held for the frames (moving to the end point), up; the event system sends the control
     // pointer down and up, the screen reports the touch.
-    static void Touch(GameObject control, Vector2 from, Vector2 to, int frames)
+    internal static void Touch(GameObject control, Vector2 from, Vector2 to, int frames)
     {
         var data = new PointerEventData(EventSystem.current) { position = from };
         ExecuteEvents.Execute(control, data, ExecuteEvents.pointerDownHandler);
@@ -47,7 +48,7 @@ public class MissionTests : GameTest
     }
 
     // The player drags the move zone's stick so the player runs the given way on the ground (the stick turned by the camera's angle).
-    static void Walk(Vector3 direction, int frames)
+    internal static void Walk(Vector3 direction, int frames)
     {
         Vector2 stick = Quaternion.Euler(0f, 0f, -GameData.Instance.GetCurrentMission().JoystickMoveAngle) * new Vector2(direction.x, direction.z) * 100f;
         Touch(MissionScene.MoveZone.gameObject, new Vector2(300f, 300f), new Vector2(300f, 300f) + stick, frames);
@@ -57,7 +58,7 @@ public class MissionTests : GameTest
     static void Fire(int frames) => Touch(TargetAimJoystickHandler.Instance.gameObject, new Vector2(1500f, 200f), new Vector2(1500f, 200f), frames);
 
     // The player steps off the landing point (where the objective's wave comes out) and waits for the wave.
-    static void AwaitTheWave()
+    internal static void AwaitTheWave()
     {
         RunUntil(() => TargetAimJoystickHandler.Instance.GetInteractable(), what: "the landing over");
         Walk(Vector3.back, 90);

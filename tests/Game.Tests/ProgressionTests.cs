@@ -183,11 +183,16 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 14: the gear panel's equip button opens the slot popup for the selected gear; a slot's button equips it there.
+    // Job 14: the gear panel's equip button opens the slot popup for the selected gear (a player whose slots hold gear); a slot's
+    // button equips it there.
     [Fact]
     public void EquippingGearPutsItIntoTheChosenSlot()
     {
-        var panel = OpenPanel<EquipmentPanelHandler>("GearPanel");
+        var panel = OpenPanel<EquipmentPanelHandler>("GearPanel", () =>
+        {
+            Data.setActiveSkill(0, EquipmentIds.GRENADE);
+            Data.setActiveSkill(1, EquipmentIds.HEALTH_PACK);
+        });
         SelectSkill(panel, "DECOY");
 
         GameScenes.Tap(panel.EquipButton.GetComponent<Button>());
