@@ -29,7 +29,7 @@ public static class Program
         var splashImage = splash.GetComponentInChildren<Image>();
         GameScenes.RunUntil(() => splashImage.raycastTarget, frames);
         GameScenes.Tap(splashImage.GetComponent<Button>());
-        // --mission: from the main menu, the mission popup's play button starts the campaign's first mission.
+        // --mission: from the main menu, the play button, the galaxy map's first planet and the mission popup's play button start the mission.
         if (target == "Game" && GameScenes.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", frames))
             MissionScene.PlayFirstMission();
         // Runs the frames asked for, or stops a second after the asked scene is running.

@@ -8,7 +8,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // Jobs 4, 7 and 8: a campaign mission from the menu's play button: its objective, enemies, health, stars, results,
-// pause and leave, revive after failing.
+// pause and leave (also a port mode's), revive after failing.
 public class MissionTests : GameTest
 {
     // The menu's play button on the campaign's first mission, until the mission's objective is active; `inMenu` arranges the profile first.
@@ -205,6 +205,25 @@ public class MissionTests : GameTest
         Assert.Equal(-1, GameData.Instance.getHighestCompletedLevel());
     }
 
+    // Job 7: in a port mode (the lobby's time mode), the pause panel's exit shows the mode's result, whose lobby button leads back to the menu.
+    [Fact]
+    public void LeavingAPortModeFromThePausePanelShowsItsResultThenTheLobby()
+    {
+        StartToMainMenu();
+        GameScenes.Tap(Object.FindObjectOfType<ModePanel>().blocks[1].goBtn);
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game" && LevelController.Instance.gameRunning, what: "the time mode");
+        GameScenes.Tap(MissionScene.SettingsButton);
+        SettingPanel pause = Object.FindObjectOfType<SettingPanel>();
+
+        GameScenes.Tap(pause.GetComponentsInChildren<Button>().Single(b => b.name == "ExitButton"));
+        ResultPanel result = Object.FindObjectOfType<ResultPanel>();
+        Assert.Equal(1f, Time.timeScale);
+        RunUntil(() => result.lobbyBtn.gameObject.activeInHierarchy, 600, "the result's lobby button");
+        GameScenes.Tap(result.lobbyBtn);
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // The device's ad network with the revive ad loaded (the ad stand-in is never ready on its own).
     class ReviveAdReady : AdsPlayer
     {
@@ -212,7 +231,7 @@ public class MissionTests : GameTest
             OnAdsLoaded(AdsPos.Revive, AdsType.RewardedVideo);
     }
 
-    // Job 8: a player who fails with a revive ad on offer is offered a revive; a stored revive brings the player back at full health.
+    // Job 8: a player bitten to death with a revive ad on offer is offered a revive; a stored revive brings the player back at full health.
     [Fact]
     public void FailingOffersAReviveAndAStoredReviveRestoresThePlayer()
     {
@@ -223,9 +242,10 @@ public class MissionTests : GameTest
         ads.SetActive(true);
         GameData.Instance.AddUsableRevives(1);
 
-        HitThePlayer(1000f);
+        AwaitTheWave();
+        Walk(Vector3.forward, 45);
         FailureScreenHandler revive = LevelController.Instance.revivePopup;
-        RunUntil(() => Shown(revive), what: "the revive offer");
+        RunUntil(() => Shown(revive), 3600, "the revive offer");
         var storedRevive = Field<Button>(revive, "reviveForUsableRevivesButton");
         Assert.True(Shown(storedRevive));
         Assert.False(Shown(LevelController.Instance.resultsScreen));
