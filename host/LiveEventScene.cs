@@ -48,7 +48,7 @@ public static class LiveEventScene
     {
         foreach (FieldInfo f in panel.GetType().GetFields(Fields))
         {
-            if (f.IsNotSerialized || f.GetValue(panel) != null) continue;
+            if (f.IsDefined(typeof(NonSerializedAttribute)) || f.GetValue(panel) != null) continue;
             if (f.FieldType == typeof(GameObject)) f.SetValue(panel, Child(owner, f.Name, true));
             else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
             {
@@ -57,7 +57,7 @@ public static class LiveEventScene
             }
         }
         foreach (FieldInfo f in panel.GetType().GetFields(Fields))
-            if (depth < 2 && f.FieldType.IsClass && f.FieldType.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)
+            if (depth < 2 && f.FieldType.IsClass && f.FieldType.IsDefined(typeof(SerializableAttribute)) && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)
                 && f.FieldType != typeof(string) && !f.FieldType.IsArray && !f.FieldType.IsGenericType && f.GetValue(panel) != null)
                 Blanks(f.GetValue(panel), owner, depth + 1);
     }

@@ -152,9 +152,14 @@ public static partial class GameServer
         set { lock (gate) { state.shopConfig = Newtonsoft.Json.Linq.JObject.Parse(value); } }
     }
 
-    public static void AddCharacter(string name, int cost)
+    // A league prize: the chest the next place (first place first) wins at settlement, the coins it holds and its drop rates.
+    public static void AddLeaguePrize(string chest, int coins, string dropRate)
     {
-        lock (gate) { state.characters.Add((name, cost)); }
+        lock (gate)
+        {
+            state.prizes.Add(chest);
+            state.chests[chest] = (coins, dropRate);
+        }
     }
 
     public static void AddCdKey(string code, string productId, int count)
@@ -176,12 +181,6 @@ public static partial class GameServer
         {
             return state.profiles.TryGetValue(playerId ?? "", out var profile) ? profile.ToString(Newtonsoft.Json.Formatting.None) : null;
         }
-    }
-
-    // The bodies of the tracking events received (Event endpoint), oldest first.
-    public static IReadOnlyList<string> TrackedEvents
-    {
-        get { lock (gate) { return state.events.ToArray(); } }
     }
 
     private static async Task Serve(HttpListener l)

@@ -56,20 +56,15 @@ public static partial class GameServer
         public readonly HashSet<string> usedCdKeys = new HashSet<string>();
         public bool redeemCodeEnabled;
         public readonly Dictionary<string, Order> orders = new Dictionary<string, Order>();
-        public readonly List<string> events = new List<string>();
         public readonly Dictionary<(string player, string tag, int index), long> cooldownEnds = new Dictionary<(string, string, int), long>();
         public readonly Dictionary<(string player, int index), int> gemAdViews = new Dictionary<(string, int), int>();
         // Best record per league period, league type and player; a new best earns one trophy (cup) in that period.
         public readonly Dictionary<(long period, string league, string player), Record> records = new Dictionary<(long, string, string), Record>();
         public readonly Dictionary<(long period, string player), Record> cups = new Dictionary<(long, string), Record>();
         public readonly Dictionary<(string player, string chest), int> chestsClaimed = new Dictionary<(string, string), int>();
-        // League prizes by place at settlement, and what each chest holds.
-        public readonly string[] prizes = { "bigbox", "midbox", "midbox" };
-        public readonly Dictionary<string, (int coins, string dropRate)> chests = new Dictionary<string, (int, string)>
-        {
-            { "bigbox", (500, "0.5-0.35-0.15") },
-            { "midbox", (200, "0.7-0.25-0.05") }
-        };
+        // League prizes by place at settlement, and what each chest holds; none until a test adds them.
+        public readonly List<string> prizes = new List<string>();
+        public readonly Dictionary<string, (int coins, string dropRate)> chests = new Dictionary<string, (int, string)>();
         public JObject shopConfig = JObject.Parse(
             "{\"feedback_characters\":[],\"firstrechargebag\":[],\"shop_giftpacks\":[],\"shop_chests\":[]," +
             "\"shop_cards\":{\"flushcost\":[],\"cardcost\":[],\"flushcd\":0},\"shop_coins\":[],\"shop_gems\":[]}");
@@ -128,7 +123,7 @@ public static partial class GameServer
             case "Advertising/openadurl": return AdUrl(query["data"]);
             case "Admin/Ajax/usecdkey": return UseCdKey(Body(body));
             case "Gamecontroller/getredeemcodeswitch": return Text(state.redeemCodeEnabled ? "true" : "false");
-            case "Event": state.events.Add(body); return Json(Ret(0, "ok"));
+            case "Event": return Json(Ret(0, "ok"));
             case "Lock": return Json(Ret(1, "signature not recognised", ""));
             case "GetBillNumber/getbillno": return NewOrder(Body(FromBase64(query["data"])), null);
             case "Alipay/prepareorder": return NewOrder(Body(FromBase64(body)), "alipay");
@@ -392,7 +387,7 @@ public static partial class GameServer
         foreach (long period in state.cups.Keys.Select(k => k.period).Distinct().Where(p => p < state.Period))
         {
             int place = Standing(period).FindIndex(s => s.player == player);
-            if (place >= 0 && place < state.prizes.Length && state.prizes[place] == chest)
+            if (place >= 0 && place < state.prizes.Count && state.prizes[place] == chest)
             {
                 earned++;
             }

@@ -201,7 +201,7 @@ public class MapTests : GameTest
         DayTimeConfig light = GameData.Instance.GetCurrentMission().DayTimeConfig;
         Assert.Equal((RainType.None, LightType.DirectionalLight, false), (light.RainType, light.LightType, light.IsNight));
         Assert.Equal(new Vector3(50, -30, 0), light.Rotation);
-        Assert.Empty(Object.FindObjectOfType<MapGenerator>().GetComponentsInChildren<Transform>().Where(t => t.name == "MapContainer"));
+        Assert.DoesNotContain(Object.FindObjectOfType<MapGenerator>().GetComponentsInChildren<Transform>(), t => t.name == "MapContainer");
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -182,6 +182,7 @@ public class ServerTests : GameTest
     [Fact]
     public void FirstPlaceOfASettledLeagueOpensItsBigChest()
     {
+        GameServer.AddLeaguePrize("bigbox", 500, "0.5-0.35-0.15");
         StartToMainMenu();
         Tournament feast = LiveEventsController.Instance.GetTournaments(false)[1];
         GameData.Instance.setSessionLiveEvent(feast);

@@ -26,7 +26,6 @@ namespace UnityEngine
         public static readonly List<(LogType type, string message)> Messages = new List<(LogType, string)>();
         public static bool WriteToConsole = true;
         public static bool WriteStackTraces;
-        public static event Action<string, string, LogType> MessageLogged;
 
         static void Write(LogType type, object message, string stackTrace = "")
         {
@@ -34,7 +33,6 @@ namespace UnityEngine
             string text = message?.ToString() ?? "Null";
             lock (Messages) Messages.Add((type, text));
             if (WriteToConsole) Console.WriteLine("[" + type + "] " + text + (WriteStackTraces && stackTrace != "" ? "\n" + stackTrace : ""));
-            MessageLogged?.Invoke(text, stackTrace, type);
         }
 
         public static void Log(object message) => Write(LogType.Log, message);

@@ -254,9 +254,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
             invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invokes.Any(i => i.Owner == (object)owner && (method == null || i.Method == method));
-
         static void RunInvokes()
         {
             foreach (Invocation inv in invokes.ToArray())
@@ -395,17 +392,6 @@ namespace UnityEngine
         public static void RunFrames(int count)
         {
             for (int i = 0; i < count; i++) RunFrame();
-        }
-
-        // Runs frames until the condition holds; false when maxFrames pass first.
-        public static bool RunUntil(Func<bool> condition, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (condition()) return true;
-                RunFrame();
-            }
-            return condition();
         }
 
         static void ForEachActive(Action<MonoBehaviour> action)

@@ -53,7 +53,6 @@ namespace UnityEngine
             }
         }
 
-        [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
 
         public void SetActive(bool value)
         {

@@ -24,7 +24,6 @@ namespace UnityEngine
 
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() => instanceId;
 
         public override int GetHashCode() => instanceId;
 

@@ -15,9 +15,7 @@ namespace UnityEngine.SceneManagement
 
         public string name => sceneName;
         public int buildIndex => index;
-        public bool isLoaded { get { int h = handle; return h != 0 && SceneManager.loaded.Any(s => s.handle == h); } }
         public bool IsValid() => handle != 0;
-        public int rootCount => GetRootGameObjects().Length;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -25,8 +23,6 @@ namespace UnityEngine.SceneManagement
             return EngineLoop.AllGameObjects().Where(g => g.transform.parent == null && g.scene.handle == h).ToArray();
         }
 
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object o) => o is Scene s && s.handle == handle;
         public override int GetHashCode() => handle;
     }
@@ -39,15 +35,12 @@ namespace UnityEngine.SceneManagement
         internal static Scene DontDestroyOnLoadScene = new Scene { handle = -1, sceneName = "DontDestroyOnLoad", index = -1 };
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
         public static int sceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => EngineLoop.Scenes.Count;
 
         public static Scene GetActiveScene() => active;
         public static Scene GetSceneAt(int index) => loaded[index];
-        public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
 
         public static Scene GetSceneByBuildIndex(int buildIndex)
         {
@@ -56,15 +49,6 @@ namespace UnityEngine.SceneManagement
             return buildIndex >= 0 && buildIndex < EngineLoop.Scenes.Count
                 ? new Scene { sceneName = EngineLoop.Scenes[buildIndex], index = buildIndex }
                 : default;
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            Scene old = active;
-            active = scene;
-            EngineLoop.Raise(activeSceneChanged, old, active);
-            return true;
         }
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
@@ -114,7 +98,6 @@ namespace UnityEngine.SceneManagement
                 {
                     foreach (GameObject root in old.GetRootGameObjects()) EngineLoop.DestroyNow(root);
                     loaded.Remove(old);
-                    EngineLoop.Raise(sceneUnloaded, old);
                 }
             }
             var scene = new Scene { handle = nextHandle++, sceneName = sceneName, index = EngineLoop.Scenes.IndexOf(sceneName) };

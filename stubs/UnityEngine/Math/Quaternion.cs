@@ -26,9 +26,7 @@ namespace UnityEngine
             set => this = Euler(value);
         }
 
-        [JsonIgnore] public Quaternion normalized => Normalize(this);
 
-        public void Normalize() { this = Normalize(this); }
 
         public static Quaternion Normalize(Quaternion q)
         {

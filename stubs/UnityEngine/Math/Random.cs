@@ -54,15 +54,5 @@ namespace UnityEngine
             }
         }
 
-        public static Quaternion rotation
-        {
-            get
-            {
-                // Uniform over all rotations (a random unit quaternion).
-                float u1 = value, u2 = value * 2f * Mathf.PI, u3 = value * 2f * Mathf.PI;
-                float a = (float)Math.Sqrt(1f - u1), b = (float)Math.Sqrt(u1);
-                return new Quaternion(a * (float)Math.Sin(u2), a * (float)Math.Cos(u2), b * (float)Math.Sin(u3), b * (float)Math.Cos(u3));
-            }
-        }
     }
 }

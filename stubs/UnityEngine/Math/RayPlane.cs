@@ -29,19 +29,6 @@ namespace UnityEngine
 
         public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(normal, point) + distance;
 
-        public bool Raycast(Ray ray, out float enter)
-        {
-            float along = Vector3.Dot(ray.direction, normal);
-            float toPlane = -Vector3.Dot(ray.origin, normal) - distance;
-            if (Math.Abs(along) < Mathf.Epsilon)
-            {
-                enter = 0f;
-                return false;
-            }
-            enter = toPlane / along;
-            return enter > 0f;
-        }
-
         public override string ToString() => "(normal:" + normal + ", distance:" + distance + ")";
     }
 }

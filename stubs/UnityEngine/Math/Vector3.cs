@@ -53,9 +53,7 @@ namespace UnityEngine
         [JsonIgnore] public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
         [JsonIgnore] public Vector3 normalized => Normalize(this);
 
-        public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
         public void Normalize() { this = Normalize(this); }
-        public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
         public static Vector3 Normalize(Vector3 value)
         {

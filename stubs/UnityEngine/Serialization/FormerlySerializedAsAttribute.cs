@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Serialization.FormerlySerializedAsAttribute: records a field's old serialized name.
+// Stand-in for UnityEngine.Serialization.FormerlySerializedAsAttribute: marks a field's old serialized name.
 using System;
 
 namespace UnityEngine.Serialization
@@ -6,8 +6,6 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
-
-        public string oldName { get; }
+        public FormerlySerializedAsAttribute(string oldName) { }
     }
 }

@@ -25,12 +25,6 @@ namespace UnityEngine.UI
             set { m_Horizontal = value; }
         }
 
-        public bool vertical
-        {
-            get { return m_Vertical; }
-            set { m_Vertical = value; }
-        }
-
         RectTransform viewRect
         {
             get { return (RectTransform)transform; }

@@ -16,7 +16,6 @@ namespace UnityEngine
 
     public struct AnimatorClipInfo
     {
-        public AnimationClip clip { get; set; }
         public float weight { get; set; }
     }
 
@@ -92,8 +91,6 @@ namespace UnityEngine
         public void SetFloat(int id, float value) => _parameters[id] = value;
         public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
         public void SetFloat(int id, float value, float dampTime, float deltaTime) => SetFloat(id, value);
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => Get<float>(id);
 
         public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public void SetInteger(int id, int value) => _parameters[id] = value;

@@ -70,11 +70,9 @@ namespace UnityEngine
             internal ParticleSystem m_ParticleSystem;
 
             public float duration { get => m_ParticleSystem._duration; set => m_ParticleSystem._duration = value; }
-            public bool loop { get => m_ParticleSystem._loop; set => m_ParticleSystem._loop = value; }
             public bool playOnAwake { get => m_ParticleSystem._playOnAwake; set => m_ParticleSystem._playOnAwake = value; }
             public MinMaxCurve startDelay { get => m_ParticleSystem._startDelay; set => m_ParticleSystem._startDelay = value; }
             public MinMaxCurve startLifetime { get => m_ParticleSystem._startLifetime; set => m_ParticleSystem._startLifetime = value; }
-            public MinMaxCurve startSpeed { get => m_ParticleSystem._startSpeed; set => m_ParticleSystem._startSpeed = value; }
             public MinMaxCurve startSize { get => m_ParticleSystem._startSize; set => m_ParticleSystem._startSize = value; }
         }
 

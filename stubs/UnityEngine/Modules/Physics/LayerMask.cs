@@ -24,18 +24,6 @@ namespace UnityEngine
             _layers[name] = layer;
         }
 
-        [SerializeField] private int m_Mask;
-
-        public int value
-        {
-            get => m_Mask;
-            set => m_Mask = value;
-        }
-
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
-
         // -1 for an empty name or when all 32 layers are taken.
         public static int NameToLayer(string layerName)
         {

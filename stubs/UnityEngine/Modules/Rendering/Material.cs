@@ -48,7 +48,6 @@ namespace UnityEngine
         private Dictionary<int, Vector2> _offsets = new Dictionary<int, Vector2>();
         internal Renderer _owner;
         private static readonly int ColorId = Shader.PropertyToID("_Color");
-        private static readonly int MainTexId = Shader.PropertyToID("_MainTex");
 
         private Material() : this((Shader)null) { }
 
@@ -77,12 +76,6 @@ namespace UnityEngine
             set => SetColor(ColorId, value);
         }
 
-        public Texture mainTexture
-        {
-            get => GetTexture(MainTexId);
-            set => SetTexture(MainTexId, value);
-        }
-
         public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
         public bool HasProperty(int nameID) => _values.ContainsKey(nameID) || _offsets.ContainsKey(nameID);
 
@@ -101,9 +94,6 @@ namespace UnityEngine
 
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => _values[nameID] = value;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-        public Texture GetTexture(int nameID) => Get<Texture>(nameID, null);
-
         public void SetTextureOffset(string name, Vector2 value) => SetTextureOffset(Shader.PropertyToID(name), value);
         public void SetTextureOffset(int nameID, Vector2 value) => _offsets[nameID] = value;
         public Vector2 GetTextureOffset(string name) => GetTextureOffset(Shader.PropertyToID(name));
