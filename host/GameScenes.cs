@@ -343,6 +343,7 @@ public static class GameScenes
                 LiveEventScene.Build(liveEventMode);
                 MapScene.BuildPrefabs();
                 MissionScene.Build();
+                TutorialScene.Build();
                 ServicesScene.BuildGame(UnityEngine.Object.FindObjectOfType<LevelController>());
                 // The ghost players' controller: ghosts land where a level's ghost beacon drops.
                 Add("GhostController", "GhostController");

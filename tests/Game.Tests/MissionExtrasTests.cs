@@ -233,15 +233,17 @@ public class MissionExtrasTests : GameTest
     {
         MissionTests.StartMission();
         MissionTests.AwaitTheWave();
-        var strikeObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Skills/Airstrike"));
-        strikeObject.SetActive(false);
+        // The strike waits inactive (under the objective that calls it in) until it is set up.
+        var objective = new GameObject("Objective");
+        objective.SetActive(false);
+        var strikeObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Skills/Airstrike"), objective.transform);
         var strike = strikeObject.GetComponent<Airstrike>();
         strike.SuppressHealthPointsInHealthHandler();
         strike.SuppressAirplaneAnimation();
         strike.SetSingleExplosionRadius(5);
         strike.SetSingleExplosionDamage(40);
         strike.ActivateScaleIn();
-        strikeObject.SetActive(true);
+        objective.SetActive(true);
         HealthHandler[] enemies = MissionTests.Enemies();
         bool[] inReach = enemies.Select(e => Vector3.Distance(e.transform.position, Player.transform.position) <= 5f).ToArray();
 

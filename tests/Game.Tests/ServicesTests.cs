@@ -259,6 +259,34 @@ public class ServicesTests : GameTest
         Assert.NotSame(ObvaTixTutorialManager.inst, AndroidWrapper.KeyMapUtilsWrapper.Instance.guideListener);
     }
 
+    // Job 27: the gameplay walk-through of a player's third mission: hurt below 80% health, the mission slows, the bars ask for the
+    // medkit and the hand points at its slot; the medkit's tap heals, resumes the mission and marks the walk-through done.
+    [Fact]
+    public void TheMedkitWalkThroughAsksForTheMedkitWhenHurtAndEndsWhenItIsUsed()
+    {
+        StartToMainMenu();
+        GameData.Instance.setCompletedLevels(2);
+        GameScenes.Tap(MenuStateManager.Instance.playButton.GetComponent<Button>());
+        GameScenes.Frame();
+        var galaxyMap = Object.FindObjectOfType<GalaxyMapPanel>();
+        GameScenes.Tap(galaxyMap.ChaptersScrollView.ChapterMapContainers[1].GetComponentInChildren<ChapterMapUIHandler>().GetPlanetHandler(3).PlanetSelectButton);
+        GameScenes.Tap(galaxyMap.PlanetDetailsPopup.startMissionButton);
+        RunUntil(() => LevelController.Instance?.gameRunning == true, what: "the mission running");
+        var tutorial = Object.FindObjectOfType<GameplayTutorialManager>();
+        HealthHandler health = LevelController.Instance.player.GetComponent<HealthHandler>();
+
+        health.getHit(Vector3.back, 40f, DamageType.TYPE_DEFAULT, null);
+        RunUntil(() => tutorial.HandIndicator.activeSelf, 60, "the medkit prompt");
+        Assert.Equal(Localizer.text("TUTORIAL_USE_MEDKIT"), tutorial.TalkingPortraits.BottomFadeText.text);
+        RunUntil(() => Time.timeScale < 0.5f, 120, "the mission slowed");
+        MissionTests.Touch(MissionScene.SkillSlots[2].gameObject, Vector2.zero, Vector2.zero, 0);
+
+        RunUntil(() => GameData.Instance.tutorialMedkitGameplayCompleted, 120, "the walk-through's end");
+        Assert.False(tutorial.HandIndicator.activeSelf);
+        RunUntil(() => Time.timeScale == 1f && health.getHealth() > 110f, 300, "the mission resumed and the player healed");
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // Job 27: the chest screen's tutorial dims the menu and raises the continue button; tapping continue ends it and lifts the dimming.
     [Fact]
     public void TheChestTutorialEndsWhenContinueIsTapped()
