@@ -376,8 +376,11 @@ public static class GameScenes
     public static void Frame()
     {
         EngineLoop.RunFrame();
-        if (Http.PendingRequests > 0) Http.WaitForAnswers();
+        if (PendingRequests() > 0) System.Threading.SpinWait.SpinUntil(() => PendingRequests() == 0, 10000);
     }
+
+    // The requests the game's Http loader has sent whose answer has not been queued yet.
+    static int PendingRequests() => (int)typeof(Http).GetField("inFlight", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
     // Runs frames until the condition holds; false when maxFrames pass first.
     public static bool RunUntil(Func<bool> condition, int maxFrames)

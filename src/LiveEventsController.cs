@@ -181,12 +181,6 @@ public class LiveEventsController : MonoBehaviour
     private void requestTournaments(Action onDone)
     {
         onEventRequestAction?.Invoke();
-        if (ZalviToServer.inst == null)
-        {
-            tournamentsRequestDone(onDone);
-            return;
-        }
-
         ZalviToServer.inst.GetLiveEventInfo(ret =>
         {
             if (ret.ret == 0)
@@ -260,12 +254,6 @@ public class LiveEventsController : MonoBehaviour
     /// </summary>
     public void PlayLiveEvent(Tournament tournament, bool requestTournament)
     {
-        if (tournament == null || tournament.mission == null)
-        {
-            Debug.LogError("PlayLiveEvent: the tournament has no mission.");
-            return;
-        }
-
         if (requestTournament)
         {
             requestTournaments(() => startTournament(tournament));
@@ -317,8 +305,7 @@ public class LiveEventsController : MonoBehaviour
     public void SendTrophyScore()
     {
         Tournament tournament = GameData.Instance.getSessionTournament();
-        if (tournament == null || ZalviToServer.inst == null ||
-            !leagueTypes.TryGetValue(tournament.gameMode, out ZalviToServer.LiveEventType leagueType))
+        if (!leagueTypes.TryGetValue(tournament.gameMode, out ZalviToServer.LiveEventType leagueType))
         {
             return;
         }
@@ -360,11 +347,6 @@ public class LiveEventsController : MonoBehaviour
     /// </summary>
     public void SendStarsScore()
     {
-        if (ZalviToServer.inst == null)
-        {
-            return;
-        }
-
         ZalviToServer.inst.UploadSyncData(new Dictionary<string, string>
         {
             { "starsCount", GameData.Instance.getStarsCount().ToString() }

@@ -1,4 +1,4 @@
-// Stand-in for the game's Http loader (Http.inst.Load): real HTTP through System.Net.Http (GET, or POST of the given body); answers reach their callbacks on the engine's frame loop.
+// The game's HTTP loader (Http.inst.Load): GET, or POST of the given body, through System.Net.Http; answers reach their callbacks on the frame loop.
 using System;
 using System.Collections.Concurrent;
 using System.Net.Http;
@@ -12,6 +12,7 @@ public class Http : MonoBehaviour
 {
     private static Http instance;
     private static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+    // Requests sent whose answer has not been queued yet.
     private static int inFlight;
 
     private readonly ConcurrentQueue<Action> answers = new ConcurrentQueue<Action>();
@@ -30,15 +31,6 @@ public class Http : MonoBehaviour
             }
             return instance;
         }
-    }
-
-    // Requests sent whose answer has not been queued yet.
-    public static int PendingRequests => Volatile.Read(ref inFlight);
-
-    // Blocks the calling thread until every request sent has its answer queued (or the time runs out); the callbacks still run on the next frame.
-    public static bool WaitForAnswers(int timeoutMilliseconds = 10000)
-    {
-        return SpinWait.SpinUntil(() => PendingRequests == 0, timeoutMilliseconds);
     }
 
     public void Load(string url, Action<string> onSuccess, Action onFail, string data = null, int timeout = 30)
