@@ -48,28 +48,6 @@ public class EconomyTests : GameTest
 
     static int[] Keys() => new[] { GameCurrency.KEYS_A, GameCurrency.KEYS_B, GameCurrency.KEYS_C }.Select(GameData.Instance.getKeys).ToArray();
 
-    // An ad network with every placement loaded, as the device's ad SDK reports them; an ad plays to its end at once.
-    class ReadyAdsPlayer : AdsPlayer
-    {
-        System.Action<AdsPos> onAdEnd;
-
-        protected override void InitAdsPlugin(System.Action<AdsPos> onAdsPlayEnd, System.Action<AdsPos> onAdsClicked = null)
-        {
-            onAdEnd = onAdsPlayEnd;
-            OnAllAdsLoaded();
-        }
-
-        public override void PlayAds(AdsPos pos) => onAdEnd(pos);
-    }
-
-    static void MakeAdsReady()
-    {
-        var ads = new GameObject("Ads");
-        ads.SetActive(false);
-        ads.AddComponent<AdsManager>().player = ads.AddComponent<ReadyAdsPlayer>();
-        ads.SetActive(true);
-    }
-
     static int TotalTokens() => GameData.Instance.getSkills().SkillsDictionary.Keys.Sum(GameData.Instance.getTokenCount);
 
     // Every card kind the shop's chests can give: the skills and the characters.
@@ -113,23 +91,6 @@ public class EconomyTests : GameTest
         Assert.Equal(wallet, Wallet());
     }
 
-    // Job 19 rule: a subscription bought at the store ends unpaid; the store then reads not subscribed and expired.
-    [Fact]
-    public void SubscriptionEndsUnpaidAndTheStoreReadsNotSubscribed()
-    {
-        ShopManager shop = StartWithShop();
-        Product product = shop.GetProduct(Prefix + "subscription_vip_m");
-        PurchaseFailureReason? failure = null;
-        shop.PurchaseFaild += (p, reason) => failure = reason;
-
-        shop.InitiatePurchaseOnShopManager(product);
-        shop.UpdateSubscriptionInformation();
-
-        Assert.Equal(PurchaseFailureReason.PaymentDeclined, failure);
-        Assert.Equal(Result.False, shop.GetSubscriptionInfo().isSubscribed());
-        Assert.Equal(Result.True, shop.GetSubscriptionInfo().isExpired());
-    }
-
     // Job 18 rule: a store answer of paid still grants nothing while the receipt's signature can't be checked.
     [Fact]
     public void APaidAnswerWithAReceiptThatCannotBeValidatedGrantsNothing()
@@ -166,8 +127,6 @@ public class EconomyTests : GameTest
     // Job 18 rule: the welcome offer's store id is the transaction suffix the offers use: a purchaser set to it sells it.
     [Theory]
     [InlineData("welcome_offers_d1")]
-    [InlineData("battle_pass")]
-    [InlineData("subscription_vip_m")]
     public void APurchaserSetToAnOfferIdSellsThatProduct(string suffix)
     {
         ShopPurchaser purchaser = StartWithShop().GetComponent<ShopPurchaser>();

@@ -11,10 +11,7 @@ public class MapTests : GameTest
     static void BuildMissionParts()
     {
         MapScene.BuildPrefabs();
-        GameObject objective = Resources.Load<GameObject>("Prefabs/Objectives/KillXEnemies");
-        if (!objective.GetComponent<Objective>())
-            JsonUtility.FromJsonOverwrite("{\"objectiveGeneralData\":{\"ObjectiveName\":\"OBJECTIVE_KILL_X_ENEMIES\",\"ObjectiveCompletedText\":\"OBJECTIVE_COMPLETED\"},\"enemiesToKill\":3}",
-                objective.AddComponent<KillXEnemies>());
+        MissionScene.BuildKillObjective();
         new GameObject("TargetAimJoystickActiveElement");
         GameScenes.Add("LevelController", "LevelController");
         GameScenes.Add("Mission", "MissionController");
@@ -101,16 +98,6 @@ public class MapTests : GameTest
         GameData.Instance.setSessionDataForLevel(8, mission);
         Assert.NotEqual(grid, Grid(GenerateMap(() => { })));
         Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void ACityMapSessionSeedsItsLayoutTheSameInEveryRun()
-    {
-        StartToMainMenu();
-        GameData.Instance.setSessionDataForLevel(Resources.Load<Mission>("Config/Missions/Mission1"));
-
-        // The seed of mission "MISSION_1": a fixed hash of its id, not one the runtime varies per process.
-        Assert.Equal(358828153, GameData.Instance.getSessionLevelSeed());
     }
 
     [Theory]

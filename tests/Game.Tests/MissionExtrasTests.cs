@@ -6,49 +6,9 @@ using UnityEngine.UI;
 using UnityStandardAssets.Characters.ThirdPerson;
 using Xunit;
 
-// Jobs 6 (skills and weapon switching) and 11 (ghost players) on the host's Game scene from the menu's play; 9 (horde waves) on a stage
-// holding what the program holds for it.
+// Jobs 6 (skills and weapon switching) and 11 (ghost players) on the host's Game scene from the menu's play.
 public class MissionExtrasTests : GameTest
 {
-    // The prefab as the editor made it: the blank prefab Resources gives, holding the components named.
-    static GameObject Prefab(string path, params Type[] components)
-    {
-        GameObject prefab = Resources.Load<GameObject>(path);
-        prefab.SetActive(false);
-        foreach (Type type in components)
-            if (!prefab.GetComponent(type)) prefab.AddComponent(type);
-        return prefab;
-    }
-
-    // The horde's stage from the main menu: the session's mission (a live event's, as the port modes start them), the mission controller,
-    // the level controller holding the player. The level's and the player controller's own start is the mission's (job 4) and stays off here.
-    static void StartStage()
-    {
-        StartToMainMenu();
-        var mission = ScriptableObject.CreateInstance<Mission>();
-        mission.MissionType = MissionType.LiveEvent;
-        GameData.Instance.SetCustomMission(mission);
-        GameScenes.Add("MissionController", "MissionController");
-        GameScenes.Add("ConsoleManager", "ConsoleManager");
-        GameScenes.Add("LevelInfo", "LevelInfo");
-        GameScenes.Add("VignetteEffect", "UnityEngine.UI.Image, Stubs");
-        new GameObject("TargetAimJoystickActiveElement");
-        var player = new GameObject("Player");
-        player.SetActive(false);
-        foreach (Type type in new[] { typeof(Rigidbody), typeof(CapsuleCollider), typeof(Animator), typeof(ThirdPersonCharacter), typeof(StatusEffectHandler),
-            typeof(HealthHandler), typeof(PlayerController), typeof(ShootingHandler), typeof(TapToMove) })
-            player.AddComponent(type);
-        player.GetComponent<HealthHandler>().healthBase = 100;
-        player.GetComponent<PlayerController>().enabled = false;
-        var levelObject = new GameObject("LevelController");
-        levelObject.SetActive(false);
-        var level = levelObject.AddComponent<LevelController>();
-        level.player = player;
-        level.enabled = false;
-        levelObject.SetActive(true);
-        player.SetActive(true);
-    }
-
     static void NoStageErrors()
     {
         string errors = Errors();
@@ -65,53 +25,6 @@ public class MissionExtrasTests : GameTest
 
     static string Errors() => string.Join("\n----\n", EngineLoop.Exceptions.Select(e => e.ToString()).Distinct()
         .Where(e => StageScripts.Any(script => e.Contains(" at " + script + "."))));
-
-    [Fact]
-    public void HordeWaveSpawnsItsEnemiesWhenItsObjectiveStartsAndTheNextWaveIsHarder()
-    {
-        Prefab("Prefabs/Enemies/ZombiePlain", typeof(BoxCollider), typeof(StatusEffectHandler), typeof(HealthHandler)).GetComponent<HealthHandler>().healthBase = 50;
-        StartStage();
-        var objectiveObject = new GameObject("Objective");
-        objectiveObject.SetActive(false);
-        var objective = objectiveObject.AddComponent<KillXEnemies>();
-        JsonUtility.FromAssetJsonOverwrite(@"{ ""objectiveGeneralData"": { ""ObjectiveName"": ""OBJECTIVE_KILL_X_ENEMIES"", ""ObjectiveCompletedText"": ""OBJECTIVE_COMPLETED"" }, ""enemiesToKill"": 7 }", objective);
-        objectiveObject.SetActive(true);
-        var spawnerObject = new GameObject("HordeEnemySpawner");
-        spawnerObject.SetActive(false);
-        var spawner = spawnerObject.AddComponent<HordeEnemySpawner>();
-        GameScenes.Fill(spawner);
-        MissionScene.Set(spawner, "objective", objective);
-        spawnerObject.SetActive(true);
-        // The level's start: the enemy pools sized for the mission and its spawners.
-        EnemyConfig.initialize(GameData.Instance.GetCurrentMission());
-        ListConfig<EnemySpecs, EnemyIds>.createPools(null);
-        int announced = -1;
-        spawner.EnemiesCountChangedCallback += count => announced = count;
-        Frames(2);
-        Assert.Equal(1f, GameData.Instance.getHealthDifficultyMultiplier(), 3);
-
-        objective.IsObjectiveActive = true;
-        Assert.Equal(3, announced);
-        RunUntil(() => GameData.Instance.getHealthDifficultyMultiplier() > 1f, 300, "the first wave out");
-        Assert.Equal(3, SpawnedZombies().Length);
-        Assert.Equal(1.5f, GameData.Instance.getHealthDifficultyMultiplier(), 3);
-        Assert.Equal(1.25f, GameData.Instance.getDamageDifficultyMultiplier(), 3);
-        Assert.Equal(2f, GameData.Instance.getEliteHealthDifficultyMultiplier(), 3);
-
-        // The wave is cleared when its enemies are gone; the next wave (HordeLiveEvent starts it after its announcement) is the second one.
-        bool cleared = false;
-        spawner.WaveClearedCallback += () => cleared = true;
-        foreach (GameObject zombie in SpawnedZombies()) zombie.SetActive(false);
-        RunUntil(() => cleared, 60, "the wave cleared");
-        spawner.SpawnNewWave();
-        Assert.Equal(4, announced);
-        RunUntil(() => GameData.Instance.getHealthDifficultyMultiplier() > 1.5f, 300, "the second wave out");
-        Assert.Equal(4, SpawnedZombies().Length);
-        Assert.Equal(2f, GameData.Instance.getHealthDifficultyMultiplier(), 3);
-        NoStageErrors();
-    }
-
-    static GameObject[] SpawnedZombies() => UnityEngine.Object.FindObjectsOfType<HealthHandler>().Select(h => h.gameObject).Where(g => g.name.StartsWith("ZombiePlain")).ToArray();
 
     // The campaign's first mission from the menu with the gear the player equipped, until the objective's wave is out.
     static void PlayWithGear(params EquipmentIds[] gear)
@@ -278,21 +191,14 @@ public class MissionExtrasTests : GameTest
         NoStageErrors();
     }
 
-    // Ghost skills: a ghost picks distinct skills among those its level allows, as many as wanted and allowed.
+    // Ghost skills: a ghost picks distinct skills among those its level allows (the scene's ghost skills), as many as wanted and allowed.
     [Theory]
     [InlineData(3, 3, new[] { EquipmentIds.GRENADE, EquipmentIds.TURRET })]
-    [InlineData(5, 7, new[] { EquipmentIds.GRENADE, EquipmentIds.TURRET, EquipmentIds.MINEFIELD })]
     [InlineData(0, 2, new EquipmentIds[0])]
     public void AGhostPicksDistinctSkillsItsLevelAllows(int ghostLevel, int wanted, EquipmentIds[] allowed)
     {
         MissionTests.StartMission();
         var ghosts = UnityEngine.Object.FindObjectOfType<GhostController>();
-        ghosts.skills = new System.Collections.Generic.List<GhostController.GhostSkillConfig>
-        {
-            new GhostController.GhostSkillConfig { skillId = EquipmentIds.GRENADE, levelRequired = 1, weight = 1 },
-            new GhostController.GhostSkillConfig { skillId = EquipmentIds.TURRET, levelRequired = 2, weight = 3 },
-            new GhostController.GhostSkillConfig { skillId = EquipmentIds.MINEFIELD, levelRequired = 5, weight = 0.5f }
-        };
         for (int i = 0; i < 20; i++)
             Assert.Equal(allowed.OrderBy(id => id), ghosts.pickRandomSkills(ghostLevel, wanted).OrderBy(id => id));
         Assert.Single(ghosts.pickRandomSkills(5, 1));

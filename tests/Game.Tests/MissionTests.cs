@@ -224,22 +224,12 @@ public class MissionTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The device's ad network with the revive ad loaded (the ad stand-in is never ready on its own).
-    class ReviveAdReady : AdsPlayer
-    {
-        protected override void InitAdsPlugin(Action<AdsPos> onAdsPlayEnd, Action<AdsPos> onAdsClicked = null) =>
-            OnAdsLoaded(AdsPos.Revive, AdsType.RewardedVideo);
-    }
-
     // Job 8: a player bitten to death with a revive ad on offer is offered a revive; a stored revive brings the player back at full health.
     [Fact]
     public void FailingOffersAReviveAndAStoredReviveRestoresThePlayer()
     {
         StartMission();
-        var ads = new GameObject("Ads");
-        ads.SetActive(false);
-        ads.AddComponent<AdsManager>().player = ads.AddComponent<ReviveAdReady>();
-        ads.SetActive(true);
+        MakeAdsReady();
         GameData.Instance.AddUsableRevives(1);
 
         AwaitTheWave();

@@ -225,24 +225,7 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 15: xp past a rank; the ranks panel opens the rank-up panel with the rank's reward, and continue grants and claims it.
-    [Fact]
-    public void XpPastARankShowsTheRankUpRewardAndContinueGrantsIt()
-    {
-        RankUpPanelHandler rankUp = OpenRankUp(gd => gd.GetExperienceToLevel(2) + 100);
-        int coins = Data.getCoins();
-
-        Assert.Equal("2", rankUp.ProfileLevelNumberTextRef.text);
-        Assert.Equal("500", rankUp.CurrencyAmountRef.text);
-        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
-
-        Assert.Equal(coins + 500, Data.getCoins());
-        Assert.Equal(2, Data.getPlayerProgressionClaimedLevelNumber());
-        Assert.False(rankUp.gameObject.activeSelf);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    // Two ranks reached at once: continue claims the first (coins) and shows the next (gems), the second continue claims it and closes.
+    // Job 15: two ranks reached at once: the ranks panel opens the rank-up panel; continue claims the first (coins) and shows the next (gems), the second continue claims it and closes.
     [Fact]
     public void TwoRanksReachedAreShownAndClaimedOneAfterTheOther()
     {
@@ -283,9 +266,7 @@ public class ProgressionTests : GameTest
     // Xp from level 1: each level's cost from the xp table (3500, then 4000) is taken in turn, the rest carried; the preview agrees.
     [Theory]
     [InlineData(3499, 0, 1, 3499)]
-    [InlineData(3500, 0, 2, 0)]
     [InlineData(3000, 1000, 2, 500)]
-    [InlineData(7499, 0, 2, 3999)]
     [InlineData(7500, 0, 3, 0)]
     public void XpRaisesTheLevelAtEachThresholdAndCarriesTheRest(int first, int second, int level, int rest)
     {

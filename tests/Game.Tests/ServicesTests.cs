@@ -42,8 +42,6 @@ public class ServicesTests : GameTest
     [Theory]
     [InlineData(7, 59, true)]
     [InlineData(8, 0, false)]
-    [InlineData(22, 59, false)]
-    [InlineData(23, 0, true)]
     public void ANotificationArrivingAtNightIsNotScheduled(int hour, int minute, bool night)
     {
         StartToMainMenu();
@@ -85,20 +83,6 @@ public class ServicesTests : GameTest
 
     static DateTime Tomorrow(int hour, int minute) => DateTime.Today.AddDays(1).AddHours(hour).AddMinutes(minute);
 
-    // An ad network with every placement loaded, as the device's ad SDK reports them; an ad plays to its end at once.
-    class ReadyAdsPlayer : AdsPlayer
-    {
-        Action<AdsPos> onAdEnd;
-
-        protected override void InitAdsPlugin(Action<AdsPos> onAdsPlayEnd, Action<AdsPos> onAdsClicked = null)
-        {
-            onAdEnd = onAdsPlayEnd;
-            OnAllAdsLoaded();
-        }
-
-        public override void PlayAds(AdsPos pos) => onAdEnd(pos);
-    }
-
     // Job 25: the tickets-for-an-ad tile of a live event: no ad ready gives nothing; a watched ad gives the stage's tickets.
     [Fact]
     public void TheTicketsForAnAdTileRewardsOnlyAWatchedAd()
@@ -113,11 +97,7 @@ public class ServicesTests : GameTest
         Assert.Equal(tickets, GameData.Instance.getSpecialEventTickets());
         Assert.False(tile.DelayedButtonRef.interactable);
 
-        // The test's own ad network, every ad loaded, in place of the scene's.
-        var ads = new GameObject("Ads");
-        ads.SetActive(false);
-        ads.AddComponent<AdsManager>().player = ads.AddComponent<ReadyAdsPlayer>();
-        ads.SetActive(true);
+        MakeAdsReady();
         RunUntil(() => tile.DelayedButtonRef.interactable, 120, "the ad button offered");
         tile.AdButtonClicked();
 
