@@ -284,7 +284,7 @@ public static class GameScenes
                 chapterMap.PlanetLinkTemplate.AddComponent<PlanetLinkUIHandler>();
                 // The hunter points popup: the current goal's rewards, claimed with its button once the points reach the goal.
                 Fill(menu.HunterPointsPopup);
-                var claimButton = (GameObject)typeof(HunterPointsPopup).GetField("rewardClaimButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu.HunterPointsPopup);
+                var claimButton = MissionScene.Get<GameObject>(menu.HunterPointsPopup, "rewardClaimButton");
                 claimButton.AddComponent<Button>().onClick.AddListener(menu.HunterPointsPopup.OnClaimRewards);
                 // The lobby's server bar: its daily button opens the sign-in panel, its gift button the server gift.
                 var giftBar = Add("GiftNaviBar", "GiftNaviBar").GetComponent<GiftNaviBar>();
@@ -392,7 +392,7 @@ public static class GameScenes
     // The editor's persistent listener: the button on the object of the given serialized field calls the handler.
     public static Button Wire(Component owner, string field, UnityAction handler)
     {
-        var target = (Component)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+        var target = MissionScene.Get<Component>(owner, field);
         Button button = target.GetComponent<Button>() ?? target.gameObject.AddComponent<Button>();
         button.onClick.AddListener(handler);
         return button;

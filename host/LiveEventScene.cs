@@ -13,13 +13,13 @@ public static class LiveEventScene
         BuildPrefabs();
         // The controller's screens (plain serialized classes) hold their scene objects: blank ones, under the controller.
         foreach (string screen in new[] { "centerInfo", "liveEventSuccessScreenController", "liveEventFailScreenController" })
-            Blanks(typeof(LiveEventModeController).GetField(screen, Fields).GetValue(controller), controller.gameObject, 0);
+            Blanks(MissionScene.Get<object>(controller, screen), controller.gameObject, 0);
         // The result panel's buttons: back to the lobby, or the same mode again.
         GameScenes.Wire(controller.result, "lobbyBtn", controller.result.OnLobbyBtn);
         GameScenes.Wire(controller.result, "replayBtn", controller.result.OnReplayBtn);
         // The fail screen turns off the campaign's results screen it is built on.
         var failScreen = controller.GetFailureScreenHandler();
-        var resultsBase = (GameObject)typeof(LiveEventFailScreenController).GetField("resultsBase", Fields).GetValue(failScreen);
+        var resultsBase = MissionScene.Get<GameObject>(failScreen, "resultsBase");
         resultsBase.SetActive(false);
         resultsBase.AddComponent<ResultsScreenHandler>();
     }
@@ -78,11 +78,9 @@ public static class LiveEventScene
         {
             var objective = horde.AddComponent<HordeLiveEvent>();
             GameScenes.Fill(objective);
-            typeof(Objective).GetField("objectiveGeneralData", Fields)
-                .SetValue(objective, new ObjectiveGeneralData { ObjectiveName = "HORDE_START_DESCRIPTION", ObjectiveCompletedText = "MESSAGE_HORDE_END" });
+            MissionScene.SetValue(objective, "objectiveGeneralData", new ObjectiveGeneralData { ObjectiveName = "HORDE_START_DESCRIPTION", ObjectiveCompletedText = "MESSAGE_HORDE_END" });
             // Its waves cleared, the horde ends through the live event's end callback.
-            ((UnityEngine.Events.UnityEvent)typeof(Objective).GetField("objectiveCompletedCallback", Fields).GetValue(objective))
-                .AddPersistentListener(objective, "LiveEventEndObjectiveCallback");
+            MissionScene.Get<UnityEngine.Events.UnityEvent>(objective, "objectiveCompletedCallback").AddPersistentListener(objective, "LiveEventEndObjectiveCallback");
             var spawner = horde.AddComponent<HordeEnemySpawner>();
             GameScenes.Fill(spawner);
             MissionScene.Set(spawner, "objective", objective);
@@ -94,11 +92,11 @@ public static class LiveEventScene
         if (rush.GetComponent<Objective>() == null)
         {
             var challengeRush = rush.AddComponent<ChallengeRushLiveEvent>();
-            typeof(Objective).GetField("objectiveGeneralData", Fields).SetValue(challengeRush,
+            MissionScene.SetValue(challengeRush, "objectiveGeneralData",
                 new ObjectiveGeneralData { ObjectiveName = "CHALLENGE_RUSH_START_DESCRIPTION", ObjectiveCompletedText = "OBJECTIVE_COMPLETED" });
             Resources.Load<GameObject>("Prefabs/Pickups/ChallengePickupItem").AddComponent<CollectHandler>();
             GameScenes.Fill(challengeRush);
-            var challenges = (System.Collections.IList)typeof(ChallengeRushLiveEvent).GetField("challenges", Fields).GetValue(challengeRush);
+            var challenges = MissionScene.Get<System.Collections.IList>(challengeRush, "challenges");
             var spawners = new ChallengeEnemySpawner[challenges.Count];
             for (int i = 0; i < spawners.Length; i++)
             {
@@ -106,7 +104,7 @@ public static class LiveEventScene
                 spawner.transform.SetParent(rush.transform, false);
                 GameScenes.Fill(spawners[i] = spawner.AddComponent<ChallengeEnemySpawner>());
             }
-            typeof(ChallengeRushLiveEvent).GetField("challengeEnemySpawners", Fields).SetValue(challengeRush, spawners);
+            MissionScene.SetValue(challengeRush, "challengeEnemySpawners", spawners);
         }
     }
 }

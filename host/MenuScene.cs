@@ -77,7 +77,7 @@ public static class MenuScene
         tile.transform.SetParent(prefabs.transform, false);
         tile.GetComponent<Button>().onClick.AddPersistentListener(tile, nameof(CityTileView.OnSelected));
         MissionScene.Set(cityMap, "tilePrefab", tile);
-        var details = Get<MissionDetailsPopup>(cityMap, "missionDetailsPopup");
+        var details = MissionScene.Get<MissionDetailsPopup>(cityMap, "missionDetailsPopup");
         details.playButton.onClick.AddListener(details.ButtonPlayPressed);
     }
 
@@ -118,6 +118,4 @@ public static class MenuScene
         MissionScene.Set(tutorial, "PlayButton", popup.startMissionButton.gameObject);
     }
 
-    static T Get<T>(object owner, string field) =>
-        (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 }

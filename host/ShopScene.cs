@@ -46,14 +46,14 @@ public static class ShopScene
         ShopPurchaser purchaser = GameScenes.Add("SubscriptionPurchaser", "ShopPurchaser", "UnityEngine.CanvasGroup, Stubs", "UnityEngine.UI.Image, Stubs",
             "UnityEngine.UI.Button, Stubs", "DisableableButton").GetComponent<ShopPurchaser>();
         purchaser.transform.SetParent(subscription.transform, false);
-        Set(subscription, typeof(ShopTileOffer), "activePurchaser", purchaser);
+        MissionScene.SetValue(subscription, "activePurchaser", purchaser);
         purchaser.GetComponent<Button>().onClick.AddListener(subscription.ButtonBuyClicked);
         purchaser.GetComponent<Button>().onClick.AddListener(purchaser.BuyProduct);
-        GameObject claim = Get<Component>(subscription, "claimButton").gameObject;
+        GameObject claim = MissionScene.Get<Component>(subscription, "claimButton").gameObject;
         claim.AddComponent<CanvasGroup>();
         claim.AddComponent<DisableableButton>();
         claim.SetActive(true);
-        Get<GameObject>(subscription, "BuyNowAndGetWrapperRef").AddComponent<CanvasGroup>();
+        MissionScene.Get<GameObject>(subscription, "BuyNowAndGetWrapperRef").AddComponent<CanvasGroup>();
 
         // The shop tab: the three chests bought with gems, each button showing its price, and the four daily cards bought with coins.
         ShopPanel shop = shopPanel.GetComponent<ShopPanel>();
@@ -161,14 +161,14 @@ public static class ShopScene
         if (offerScene.GetComponentInChildren<Camera>(true) == null) offerScene.AddComponent<Camera>();
         foreach (ShopTileOffer offer in new ShopTileOffer[] { Tile<ShopSpecialOfferTileHandler>("SpecialOfferTile", content), Tile<ShopCustomOfferTileHandler>("CustomOfferTile", content) })
         {
-            var offerPurchaser = Get<ShopPurchaser>(offer, "activePurchaser");
+            var offerPurchaser = MissionScene.Get<ShopPurchaser>(offer, "activePurchaser");
             offerPurchaser.gameObject.SetActive(true);
             Button buy = offerPurchaser.gameObject.AddComponent<Button>();
             buy.onClick.AddListener(offer is ShopSpecialOfferTileHandler special ? special.ButtonBuyClicked : (UnityEngine.Events.UnityAction)((ShopCustomOfferTileHandler)offer).ButtonBuyClicked);
             buy.onClick.AddListener(offerPurchaser.BuyProduct);
-            Set(offer, typeof(ShopTileOffer), "ChestOpeningPanel", gemShop.chestOpeningPanel);
+            MissionScene.SetValue(offer, "ChestOpeningPanel", gemShop.chestOpeningPanel);
             MissionScene.Set(offer, "ParentForInactiveState", inactive);
-            Get<RenderedToTextureObjectHandler>(offer, "RenderedToTextureObjectHandler").gameObject.SetActive(true);
+            MissionScene.Get<RenderedToTextureObjectHandler>(offer, "RenderedToTextureObjectHandler").gameObject.SetActive(true);
             // Its three item rows (coins, gems, chest), each a button showing the chest's content.
             var items = new ShopSpecialOfferItemHandler[3];
             for (int i = 0; i < items.Length; i++)
@@ -176,7 +176,7 @@ public static class ShopScene
                 items[i] = GameScenes.Add("OfferItem" + i, "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs", "ShopSpecialOfferItemHandler").GetComponent<ShopSpecialOfferItemHandler>();
                 items[i].transform.SetParent(offer.transform, false);
             }
-            Set(offer, typeof(ShopTileOffer), "ItemHandlers", items);
+            MissionScene.SetValue(offer, "ItemHandlers", items);
         }
     }
 
@@ -188,9 +188,4 @@ public static class ShopScene
         return tile;
     }
 
-    static T Get<T>(object owner, string field) =>
-        (T)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
-
-    static void Set(object owner, System.Type declaring, string field, object value) =>
-        declaring.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(owner, value);
 }

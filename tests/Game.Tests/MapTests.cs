@@ -33,7 +33,7 @@ public class MapTests : GameTest
     }
 
     static int[,] Grid(MapGenerator map) =>
-        (int[,])typeof(MapGenerator).GetField("mapData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map);
+        MissionScene.Get<int[,]>(map, "mapData");
 
     // The map's placed objects by prefab name, each with its world x/z.
     static ILookup<string, Vector2> Placed(Component map) =>

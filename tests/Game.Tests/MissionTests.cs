@@ -84,9 +84,6 @@ public class MissionTests : GameTest
     static void HitThePlayer(float damage) =>
         Player.GetComponent<HealthHandler>().getHit(Vector3.back, damage, DamageType.TYPE_DEFAULT, Enemies().FirstOrDefault()?.gameObject);
 
-    // A screen's button the editor wired (a private serialized field).
-    static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 
     // The skill cards the player holds.
     static int Cards() => GameData.Instance.Player.tokens.Sum(t => (int)t.value);
@@ -167,7 +164,7 @@ public class MissionTests : GameTest
         Assert.False(Shown(LevelController.Instance.revivePopup));
         Assert.Equal(-1, GameData.Instance.getHighestCompletedLevel());
 
-        GameScenes.Tap(Field<Button>(results.failureScreen, "backToMenuButton"));
+        GameScenes.Tap(MissionScene.Get<Button>(results.failureScreen, "backToMenuButton"));
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
     }
 
@@ -236,7 +233,7 @@ public class MissionTests : GameTest
         Walk(Vector3.forward, 45);
         FailureScreenHandler revive = LevelController.Instance.revivePopup;
         RunUntil(() => Shown(revive), 3600, "the revive offer");
-        var storedRevive = Field<Button>(revive, "reviveForUsableRevivesButton");
+        var storedRevive = MissionScene.Get<Button>(revive, "reviveForUsableRevivesButton");
         Assert.True(Shown(storedRevive));
         Assert.False(Shown(LevelController.Instance.resultsScreen));
 
@@ -322,7 +319,7 @@ public class MissionTests : GameTest
         AwaitTheWave();
         GameObject enemy = Enemies()[0].gameObject;
         var condition = new AIDistanceToTargetCondition();
-        typeof(AIDistanceToTargetCondition).GetField("distanceToTarget", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(condition, 5f); // the editor's value
+        MissionScene.SetValue(condition, "distanceToTarget", 5f); // the editor's value
         condition.RootAiAction = enemy.GetComponent<ChaseAIAction>();
         condition.InitCondition();
 

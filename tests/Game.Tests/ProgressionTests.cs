@@ -37,7 +37,6 @@ public class ProgressionTests : GameTest
     // The scene's object of the host's name (also inactive).
     static T Find<T>(string name) where T : Component => Resources.FindObjectsOfTypeAll<T>().Single(c => c.name == name);
 
-    static object Field(object owner, string name) => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
     static void SetCoins(int coins) => Data.addCoins(coins - Data.getCoins(), "TEST");
 
@@ -292,14 +291,14 @@ public class ProgressionTests : GameTest
         MenuStateManager menu = MenuStateManager.Instance;
 
         menu.ShowHunterPopup();
-        var claimButton = (GameObject)Field(menu.HunterPointsPopup, "rewardClaimButton");
+        var claimButton = MissionScene.Get<GameObject>(menu.HunterPointsPopup, "rewardClaimButton");
         Assert.True(claimButton.activeSelf);
         GameScenes.Tap(claimButton.GetComponent<Button>());
 
         Assert.Equal(coins + 300, Data.getCoins());
         Assert.Equal(1, Data.GetCurrentHunterGoalIndex());
         Assert.False(claimButton.activeSelf);
-        Assert.Equal("150/300", ((Text)Field(menu.HunterPointsPopup, "rewardProgressText")).text);
+        Assert.Equal("150/300", MissionScene.Get<Text>(menu.HunterPointsPopup, "rewardProgressText").text);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
