@@ -389,11 +389,6 @@ namespace UnityEngine
             while (PendingSceneLoads.Count > 0) PendingSceneLoads.Dequeue()();
         }
 
-        public static void RunFrames(int count)
-        {
-            for (int i = 0; i < count; i++) RunFrame();
-        }
-
         static void ForEachActive(Action<MonoBehaviour> action)
         {
             foreach (GameObject go in gameObjects.ToArray())

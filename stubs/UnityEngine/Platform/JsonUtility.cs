@@ -60,13 +60,6 @@ namespace UnityEngine
             return JsonConvert.DeserializeObject(json, type, settings);
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json)) return;
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            JsonConvert.PopulateObject(json, objectToOverwrite, settings);
-        }
-
         public static void FromAssetJsonOverwrite(string json, object objectToOverwrite)
         {
             if (string.IsNullOrEmpty(json)) return;
