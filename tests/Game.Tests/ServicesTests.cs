@@ -239,18 +239,24 @@ public class ServicesTests : GameTest
         Assert.NotSame(ObvaTixTutorialManager.inst, AndroidWrapper.KeyMapUtilsWrapper.Instance.guideListener);
     }
 
+    // A player past the missions before it plays the planet's mission: the menu's play button, the galaxy map's planet, the popup's play button.
+    static void PlayPlanet(int number)
+    {
+        StartToMainMenu();
+        GameData.Instance.setCompletedLevels(number - 1);
+        GameScenes.Tap(MenuStateManager.Instance.playButton.GetComponent<Button>());
+        GameScenes.Frame();
+        var galaxyMap = Object.FindObjectOfType<GalaxyMapPanel>();
+        GameScenes.Tap(galaxyMap.ChaptersScrollView.ChapterMapContainers[1].GetComponentInChildren<ChapterMapUIHandler>().GetPlanetHandler(number).PlanetSelectButton);
+        GameScenes.Tap(galaxyMap.PlanetDetailsPopup.startMissionButton);
+    }
+
     // Job 27: the gameplay walk-through of a player's third mission: hurt below 80% health, the mission slows, the bars ask for the
     // medkit and the hand points at its slot; the medkit's tap heals, resumes the mission and marks the walk-through done.
     [Fact]
     public void TheMedkitWalkThroughAsksForTheMedkitWhenHurtAndEndsWhenItIsUsed()
     {
-        StartToMainMenu();
-        GameData.Instance.setCompletedLevels(2);
-        GameScenes.Tap(MenuStateManager.Instance.playButton.GetComponent<Button>());
-        GameScenes.Frame();
-        var galaxyMap = Object.FindObjectOfType<GalaxyMapPanel>();
-        GameScenes.Tap(galaxyMap.ChaptersScrollView.ChapterMapContainers[1].GetComponentInChildren<ChapterMapUIHandler>().GetPlanetHandler(3).PlanetSelectButton);
-        GameScenes.Tap(galaxyMap.PlanetDetailsPopup.startMissionButton);
+        PlayPlanet(3);
         RunUntil(() => LevelController.Instance?.gameRunning == true, what: "the mission running");
         var tutorial = Object.FindObjectOfType<GameplayTutorialManager>();
         HealthHandler health = LevelController.Instance.player.GetComponent<HealthHandler>();
@@ -264,6 +270,34 @@ public class ServicesTests : GameTest
         RunUntil(() => GameData.Instance.tutorialMedkitGameplayCompleted, 120, "the walk-through's end");
         Assert.False(tutorial.HandIndicator.activeSelf);
         RunUntil(() => Time.timeScale == 1f && health.getHealth() > 110f, 300, "the mission resumed and the player healed");
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 27: the gameplay walk-through of a new player's second mission: the overhead text leads into the ammo's circle and keeps the
+    // player there until the ammo is collected, then into the landing zone until the helicopter lifts the player out; the mission is won.
+    [Fact]
+    public void TheSecondMissionWalkThroughLeadsToTheAmmoThenToTheHelicopter()
+    {
+        PlayPlanet(2);
+        RunUntil(() => TargetAimJoystickHandler.Instance?.GetInteractable() == true, what: "the landing over");
+        IngameTextHandler overhead = LevelController.Instance.player.GetComponent<IngameTextHandler>();
+
+        foreach (var (index, enter, stay) in new[] { (0, "TUTORIAL_ENTER_THE_CIRCLE_AMMO", "TUTORIAL_STAY_IN_THE_CIRCLE_AMMO"), (1, "TUTORIAL_ENTER_FOR_RESCUE", "TUTORIAL_WAIT_FOR_RESCUE") })
+        {
+            Objective objective = GameData.Instance.GetCurrentMission().ObjectivesData[index].Objective;
+            RunUntil(() => objective.IsObjectiveActive, what: "objective " + index);
+            MissionTests.Walk(Vector3.back, 120);
+            RunUntil(() => overhead.getText() == Localizer.text(enter), 30, "the text leading into circle " + index);
+            MissionTests.Walk(Vector3.forward, 120);
+            RunUntil(() => overhead.getText() == Localizer.text(stay), 30, "the text keeping the player in circle " + index);
+            RunUntil(() => objective.IsObjectiveCompleted, 600, "objective " + index + " done");
+        }
+        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
+        RunUntil(() => results.gameObject.activeInHierarchy, what: "the results");
+        Assert.True(results.victoryPanel.activeSelf);
+        GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
+        RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
+        Assert.Equal(3, GameData.Instance.LastMissionStarsObtained);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
