@@ -576,9 +576,9 @@ public class LiveEventSuccessScreenController
         // We consider the total score, independent of the progress representation given above
         if (LiveEventModeController.IsScoreBetter(currentGameServerModeId, currentScore, tournamentHighScore))
         {
-            // The new high score is stored only outside Production builds, although it is
+            // The new high score is stored only outside production (release) builds, although it is
             // displayed as a high score in every build.
-            if (ObvaTixGameConfigs.mode != GameMode.Tutorial)
+            if (Debug.isDebugBuild)
             {
                 GameData.Instance.setTournamentHighScore(tournamentId, currentScore);
             }
