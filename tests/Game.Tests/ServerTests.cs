@@ -473,7 +473,10 @@ public class ServerTests : GameTest
         {
             GameScenes.Tap(MenuStateManager.Instance.liveEventsButton.GetComponent<Button>());
             LiveEventsPanel panel = MenuStateManager.Instance.liveEventsPanel.GetComponent<LiveEventsPanel>();
-            RunUntil(() => panel.GetEventTilesList().Count == 3, what: "the event tiles");
+            // It failed once in CI without a cause found here: the message says what the panel and the loader saw.
+            Assert.True(GameScenes.RunUntil(() => panel.GetEventTilesList().Count == 3, 1200), "tiles " + panel.GetEventTilesList().Count
+                + ", panel shown " + panel.gameObject.activeInHierarchy + ", " + Debug.Messages.LastOrDefault(m => m.message.StartsWith("Http")).message?.Split(": ").Last()
+                + ", exceptions: " + string.Join(" | ", EngineLoop.Exceptions));
 
             Assert.False(panel.requestInProgressIndicator.activeSelf);
             Assert.True(panel.panelView.activeSelf);
