@@ -28,7 +28,9 @@ public static class LiveEventScene
     // it the event's leaderboard (daily and global tabs).
     public static void BuildEventPopup(LiveEventsPanel panel, LeaderboardPanel leaderboard)
     {
-        var popup = Child(panel.gameObject, "LiveEventPopup", false).AddComponent<LiveEventPopup>();
+        GameObject popupObject = MissionScene.Child(panel.gameObject, "LiveEventPopup");
+        popupObject.SetActive(false);
+        var popup = popupObject.AddComponent<LiveEventPopup>();
         popup.liveEventPanel = panel;
         panel.eventTilePrefab.liveEventPopup = popup;
         GameScenes.Wire(popup, "playButton", popup.PlayEvent).gameObject.AddComponent<CanvasGroup>();
@@ -49,25 +51,18 @@ public static class LiveEventScene
         foreach (FieldInfo f in panel.GetType().GetFields(Fields))
         {
             if (f.IsDefined(typeof(NonSerializedAttribute)) || f.GetValue(panel) != null) continue;
-            if (f.FieldType == typeof(GameObject)) f.SetValue(panel, Child(owner, f.Name, true));
+            if (f.FieldType == typeof(GameObject)) f.SetValue(panel, MissionScene.Child(owner, f.Name));
             else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
             {
-                bool engine = f.FieldType.Assembly == typeof(GameObject).Assembly;
-                f.SetValue(panel, Child(owner, f.Name, engine).AddComponent(f.FieldType));
+                GameObject blank = MissionScene.Child(owner, f.Name);
+                blank.SetActive(f.FieldType.Assembly == typeof(GameObject).Assembly);
+                f.SetValue(panel, blank.AddComponent(f.FieldType));
             }
         }
         foreach (FieldInfo f in panel.GetType().GetFields(Fields))
             if (depth < 2 && f.FieldType.IsClass && f.FieldType.IsDefined(typeof(SerializableAttribute)) && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)
                 && f.FieldType != typeof(string) && !f.FieldType.IsArray && !f.FieldType.IsGenericType && f.GetValue(panel) != null)
                 Blanks(f.GetValue(panel), owner, depth + 1);
-    }
-
-    static GameObject Child(GameObject owner, string name, bool active)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(owner.transform, false);
-        go.SetActive(active);
-        return go;
     }
 
     // The time and endless modes' horde objective: the horde waves' spawner on the objective, its waves from the scene data.

@@ -1,5 +1,4 @@
 // The main menu's campaign map, chests, redeem code panel and first-run tutorial as the editor wired them.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
