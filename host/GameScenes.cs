@@ -37,10 +37,14 @@ public static class GameScenes
                 var server = UnityEngine.Object.FindObjectOfType<ZalviToServer>();
                 server.transform.SetParent(UnityEngine.Object.FindObjectOfType<GameData>().transform, false);
                 server.GetComponentInParent<GameData>().server = server;
+                // The ads manager (kept across scenes) plays the ad network's ads through the game's plugin.
+                var adsManager = UnityEngine.Object.FindObjectOfType<AdsManager>();
+                adsManager.player = adsManager.gameObject.AddComponent<AdNetworkPlayer>();
+                UnityEngine.Object.DontDestroyOnLoad(adsManager);
                 // The ads manager's cross-promotion banner (kept across scenes), shown in the lobby; a tap opens the ad's link.
                 var linkAds = Add("LinkAds", "LinkAds").GetComponent<LinkAds>();
                 UnityEngine.Object.DontDestroyOnLoad(linkAds);
-                UnityEngine.Object.FindObjectOfType<AdsManager>().linkAds = linkAds;
+                adsManager.linkAds = linkAds;
                 linkAds.linkObj.gameObject.AddComponent<Button>().onClick.AddListener(linkAds.OnLinkClicked);
                 foreach (string service in new[] { "ConsoleManager", "SocialManager", "PushNotificationsManager" })
                     Add(service, service);

@@ -303,12 +303,11 @@ public class EconomyTests : GameTest
         return MenuStateManager.Instance.FreeChestsHandler.FreeChests[0];
     }
 
-    // Job 16: a free chest tapped with an ad ready: its coins and cards granted, the slot replaced by a new chest counting down.
+    // Job 16: a free chest tapped with its ad loaded: the ad played, its coins and cards granted, the slot replaced by a new chest counting down.
     [Fact]
     public void AFreeChestOpensForAWatchedAdWithItsRewardsAndStartsItsSlotAnew()
     {
         StartWithShop();
-        MakeAdsReady();
         FreeChest chest = FirstFreeChestInTheGemShop();
         FreeChestData slot = GameData.Instance.GetFreeChests()[0];
         int coins = GameData.Instance.getCoins(), tokens = TotalTokens();
@@ -316,23 +315,34 @@ public class EconomyTests : GameTest
         GameScenes.Tap(chest.GetComponent<Button>());
         OpenAndClose(chest.ChestOpeningPanel);
 
+        Assert.Contains(Debug.Messages, m => m.message == "PlayAds FreeChest");
         Assert.Equal(coins + 15, GameData.Instance.getCoins());
         Assert.Equal(tokens + 5, TotalTokens());
         Assert.NotSame(slot, GameData.Instance.GetFreeChests()[0]);
         Assert.True(GameData.Instance.GetFreeChests()[0].GetRemainingTime() > 0);
     }
-    // Job 16 rule: without an ad ready the free chest stays shut: nothing granted, its slot kept.
+    // Job 16 rule: offline the ad network loses its ads, so the free chest stays shut: no ad ready, nothing granted, its slot kept.
     [Fact]
-    public void AFreeChestStaysShutWhenNoAdIsReady()
+    public void AFreeChestStaysShutOffline()
     {
         StartWithShop();
         FreeChest chest = FirstFreeChestInTheGemShop();
         FreeChestData slot = GameData.Instance.GetFreeChests()[0];
         int coins = GameData.Instance.getCoins(), tokens = TotalTokens();
 
-        GameScenes.Tap(chest.GetComponent<Button>());
-        for (int i = 0; i < 10; i++) GameScenes.Frame();
+        try
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            GameScenes.Frame();
+            GameScenes.Tap(chest.GetComponent<Button>());
+            for (int i = 0; i < 10; i++) GameScenes.Frame();
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
 
+        Assert.Contains(Debug.Messages, m => m.type == LogType.Error && m.message == "Ads is not ready!");
         Assert.False(chest.ChestOpeningPanel.gameObject.activeSelf);
         Assert.Equal((coins, tokens), (GameData.Instance.getCoins(), TotalTokens()));
         Assert.Same(slot, GameData.Instance.GetFreeChests()[0]);

@@ -54,29 +54,6 @@ public abstract class GameTest : IDisposable
         return UnityEngine.Object.FindObjectOfType<ChallengesPanelHandler>().ContentRef.GetComponentsInChildren<ChallengeContainerHandler>();
     }
 
-    // The test's own ad network in place of the scene's, every placement loaded as the device's ad SDK reports them
-    // (the ad stand-in is never ready on its own); an ad plays to its end at once.
-    protected static void MakeAdsReady()
-    {
-        var ads = new GameObject("Ads");
-        ads.SetActive(false);
-        ads.AddComponent<AdsManager>().player = ads.AddComponent<ReadyAdsPlayer>();
-        ads.SetActive(true);
-    }
-
-    class ReadyAdsPlayer : AdsPlayer
-    {
-        Action<AdsPos> onAdEnd;
-
-        protected override void InitAdsPlugin(Action<AdsPos> onAdsPlayEnd, Action<AdsPos> onAdsClicked = null)
-        {
-            onAdEnd = onAdsPlayEnd;
-            OnAllAdsLoaded();
-        }
-
-        public override void PlayAds(AdsPos pos) => onAdEnd(pos);
-    }
-
     public virtual void Dispose()
     {
         EngineLoop.Reset();

@@ -147,21 +147,23 @@ public class MissionTests : GameTest
         Assert.True(velocity.x > 0f);
     }
 
-    // Job 4: the player walks up to the enemies and lets them bite until the health runs out: the failure screen (ads are never ready,
-    // so no revive offer), nothing saved as completed; back to the menu.
+    // Job 4: the player walks up to the enemies and lets them bite until the health runs out: the revive offer, given up, then the
+    // failure screen, nothing saved as completed; back to the menu.
     [Fact]
     public void APlayerBittenToDeathLosesTheMission()
     {
         StartMission();
         AwaitTheWave();
         Walk(Vector3.forward, 45);
+        FailureScreenHandler revive = LevelController.Instance.revivePopup;
+        RunUntil(() => Shown(revive), 3600, "the revive offer");
+        GameScenes.Tap(MissionScene.Get<Button>(revive, "giveUpButton"));
         ResultsScreenHandler results = LevelController.Instance.resultsScreen;
-        RunUntil(() => Shown(results), 3600, "the results");
+        RunUntil(() => Shown(results), 60, "the results");
 
         Assert.True(Player.GetComponent<HealthHandler>().isDead());
         Assert.False(results.victoryPanel.activeSelf);
         Assert.True(Shown(results.failureScreen));
-        Assert.False(Shown(LevelController.Instance.revivePopup));
         Assert.Equal(-1, GameData.Instance.getHighestCompletedLevel());
 
         GameScenes.Tap(MissionScene.Get<Button>(results.failureScreen, "backToMenuButton"));
@@ -221,23 +223,25 @@ public class MissionTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 8: a player bitten to death with a revive ad on offer is offered a revive; a stored revive brings the player back at full health.
-    [Fact]
-    public void FailingOffersAReviveAndAStoredReviveRestoresThePlayer()
+    // Job 8: a player bitten to death is offered a revive (the revive ad loaded); a stored revive, or without one the revive ad played to
+    // its end, brings the player back at full health.
+    [Theory]
+    [InlineData(1, "reviveForUsableRevivesButton")]
+    [InlineData(0, "reviveForAdButton")]
+    public void FailingOffersAReviveAndAStoredOrAdReviveRestoresThePlayer(int storedRevives, string button)
     {
         StartMission();
-        MakeAdsReady();
-        GameData.Instance.AddUsableRevives(1);
+        GameData.Instance.AddUsableRevives(storedRevives);
 
         AwaitTheWave();
         Walk(Vector3.forward, 45);
         FailureScreenHandler revive = LevelController.Instance.revivePopup;
         RunUntil(() => Shown(revive), 3600, "the revive offer");
-        var storedRevive = MissionScene.Get<Button>(revive, "reviveForUsableRevivesButton");
-        Assert.True(Shown(storedRevive));
+        var reviveButton = MissionScene.Get<Button>(revive, button);
+        Assert.True(Shown(reviveButton));
         Assert.False(Shown(LevelController.Instance.resultsScreen));
 
-        GameScenes.Tap(storedRevive);
+        GameScenes.Tap(reviveButton);
         RunUntil(() => !Shown(revive), 60, "the revive offer closed");
         HealthHandler health = Player.GetComponent<HealthHandler>();
         Assert.False(health.isDead());

@@ -83,21 +83,24 @@ public class ServicesTests : GameTest
 
     static DateTime Tomorrow(int hour, int minute) => DateTime.Today.AddDays(1).AddHours(hour).AddMinutes(minute);
 
-    // Job 25: the tickets-for-an-ad tile of a live event: no ad ready gives nothing; a watched ad gives the stage's tickets.
+    // Job 25: the tickets-for-an-ad tile of a live event: offline the ad network has no ad and the tile gives nothing; online again
+    // the ad is loaded, and the watched ad gives the stage's tickets.
     [Fact]
     public void TheTicketsForAnAdTileRewardsOnlyAWatchedAd()
     {
         StartToMainMenu();
         GameData.Instance.SetSpecialEventCurrentStage(1);
         int tickets = GameData.Instance.getSpecialEventTickets();
+        Application.internetReachability = NetworkReachability.NotReachable;
+        GameScenes.Frame();
         var tile = new GameObject("TicketsForAd").AddComponent<ShopTicketsForAdTileHandler>();
         GameScenes.Frame();
 
         tile.AdButtonClicked();
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Assert.Equal(tickets, GameData.Instance.getSpecialEventTickets());
         Assert.False(tile.DelayedButtonRef.interactable);
 
-        MakeAdsReady();
         RunUntil(() => tile.DelayedButtonRef.interactable, 120, "the ad button offered");
         tile.AdButtonClicked();
 
