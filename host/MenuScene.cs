@@ -77,6 +77,8 @@ public static class MenuScene
         tile.GetComponent<Button>().onClick.AddPersistentListener(tile, nameof(CityTileView.OnSelected));
         MissionScene.Set(cityMap, "tilePrefab", tile);
         var details = MissionScene.Get<MissionDetailsPopup>(cityMap, "missionDetailsPopup");
+        // The popup lists a mission's objectives from its objective prefabs, assets with their components from the start.
+        MissionScene.BuildPrefabs();
         details.playButton.onClick.AddListener(details.ButtonPlayPressed);
     }
 

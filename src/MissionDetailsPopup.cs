@@ -46,7 +46,8 @@ public class MissionDetailsPopup : MonoBehaviour
         foreach (ObjectiveData objectiveData in mission.ObjectivesData)
         {
             GameObject prefab = objectiveData.ObjectiveDataAsset != null ? objectiveData.ObjectiveDataAsset.MainPrefab : null;
-            Objective objective = prefab != null ? prefab.GetComponentInChildren<Objective>() : null;
+            // A prefab is an asset, in no scene, so its objective is looked up as an inactive object's.
+            Objective objective = prefab != null ? prefab.GetComponentInChildren<Objective>(true) : null;
             if (objective == null)
             {
                 continue;

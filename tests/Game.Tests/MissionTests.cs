@@ -90,8 +90,8 @@ public class MissionTests : GameTest
 
     static bool Shown(Component c) => c != null && c.gameObject.activeInHierarchy;
 
-    // Job 4: the player's shots kill the objective's enemies and complete it; the results count the three stars and save the level;
-    // continue leads back to the menu.
+    // Job 4: the player's shots kill the objective's enemies and complete it; the results count the three stars, save the level and
+    // add the mission's hunter points; continue leads back to the menu.
     [Fact]
     public void AMissionWonByThePlayersShotsCountsItsStarsAndReturnsToTheMenu()
     {
@@ -108,6 +108,9 @@ public class MissionTests : GameTest
         Assert.Equal(0, GameData.Instance.getHighestCompletedLevel());
 
         Assert.Equal(3, GameData.Instance.getSessionKillCount());
+        // A new player's hunter points: the won mission's own.
+        Assert.True(GameData.Instance.GetCurrentMission().hunterPoints > 0);
+        Assert.Equal(GameData.Instance.GetCurrentMission().hunterPoints, GameData.Instance.GetHunterPoints());
 
         // Continue opens the mission's chest, whose continue leads back to the menu with the chest's cards and the mission's xp.
         int cards = Cards();

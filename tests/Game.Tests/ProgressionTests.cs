@@ -108,15 +108,29 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 12: two missions chosen on the city map; the details' play button plays the last chosen: the Game scene loads with it.
+    // The objective rows the mission details popup shows.
+    static string[] ObjectiveRows(MissionDetailsPopup popup) =>
+        popup.objectivesContainer.GetComponentsInChildren<MissionDetailsObjective>().Select(row => MissionScene.Get<Text>(row, "objectiveName").text).ToArray();
+
+    // The names of the mission's own objectives, from its data.
+    static string[] ObjectiveNames(Mission mission) =>
+        mission.ObjectivesData.Select(o => o.ObjectiveDataAsset.MainPrefab.GetComponent<Objective>().LocalizedObjectiveName).ToArray();
+
+    // Job 12: two missions chosen on the city map, the details listing each one's objectives; the details' play button plays the last
+    // chosen: the Game scene loads with it.
     [Fact]
     public void PlayingAMissionFromItsCityMapDetailsStartsIt()
     {
         OpenPanel<CityMapPanel>("CityMapPanel");
+        var popup = Resources.FindObjectsOfTypeAll<MissionDetailsPopup>().Single();
+        CityTile[,] tiles = Data.getCampaign().Chapters[0].tileArray;
         TapTile("Tile_1_0");
+        Assert.Equal(ObjectiveNames(tiles[1, 0].mission), ObjectiveRows(popup));
         TapTile("Tile_0_1");
+        Assert.Equal(ObjectiveNames(tiles[0, 1].mission), ObjectiveRows(popup));
+        Assert.Equal(2, ObjectiveRows(popup).Length);
 
-        GameScenes.Tap(Resources.FindObjectsOfTypeAll<MissionDetailsPopup>().Single().playButton);
+        GameScenes.Tap(popup.playButton);
 
         RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game", 600, "the Game scene");
         Assert.Equal("MISSION_2", Data.GetCurrentMission().id);
@@ -182,26 +196,26 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 14: the gear panel's equip button opens the slot popup for the selected gear (a player whose slots hold gear); a slot's
-    // button equips it there.
+    // Job 14: a new player's empty gear slots filled one after the other: the gear panel's equip button opens the slot popup for the
+    // selected gear; a slot's button equips it there.
     [Fact]
     public void EquippingGearPutsItIntoTheChosenSlot()
     {
-        var panel = OpenPanel<EquipmentPanelHandler>("GearPanel", () =>
-        {
-            Data.setActiveSkill(0, EquipmentIds.GRENADE);
-            Data.setActiveSkill(1, EquipmentIds.HEALTH_PACK);
-        });
-        SelectSkill(panel, "DECOY");
-
-        GameScenes.Tap(panel.EquipButton.GetComponent<Button>());
+        var panel = OpenPanel<EquipmentPanelHandler>("GearPanel");
         PopupSelectEquipSlot popup = panel.PopupSelectEquipSlot;
-        Assert.True(popup.gameObject.activeSelf);
-        Assert.Equal(Data.getSkills().Decoy.GetName(), popup.GearTitle.text);
-        GameScenes.Tap(popup.EquipSlotButtons[1].GetComponent<Button>());
+        Assert.Equal(new[] { EquipmentIds.NONE, EquipmentIds.NONE }, Data.getActiveSkills().Take(2));
 
-        Assert.Equal(1, Data.isSkillActive(EquipmentIds.DECOY));
-        Assert.False(popup.gameObject.activeSelf);
+        foreach (var (gear, slot) in new[] { ("DECOY", 0), ("GRENADE", 1) })
+        {
+            SelectSkill(panel, gear);
+            GameScenes.Tap(panel.EquipButton.GetComponent<Button>());
+            Assert.True(popup.gameObject.activeSelf);
+            Assert.Equal(Data.GetSkill(gear).GetName(), popup.GearTitle.text);
+            GameScenes.Tap(popup.EquipSlotButtons[slot].GetComponent<Button>());
+            Assert.False(popup.gameObject.activeSelf);
+        }
+
+        Assert.Equal(new[] { EquipmentIds.DECOY, EquipmentIds.GRENADE }, Data.getActiveSkills().Take(2));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
