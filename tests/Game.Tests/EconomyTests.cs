@@ -175,27 +175,49 @@ public class EconomyTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 18: a gem pack the server's shop lists shows in the gem shop; its buy button ends unpaid, nothing granted.
+    // A pack the server's shop lists: its store product and its one reward.
+    static string Pack(string product, string reward, int count) =>
+        "{\"productid\":\"" + Prefix + product + "\",\"price\":\"6\",\"rewards\":[{\"id\":\"" + reward + "\",\"count\":" + count + "}],\"discountdesc\":\"0\"}";
+
+    // Jobs 17 and 18: on a second visit (the menu entered again, the cards offer saved) the gem shop shows the server's gem pack and its
+    // two gift packs as the offer tiles (the welcome offer, the big welcome offer) with their items; each buy button ends unpaid, nothing
+    // granted.
     [Fact]
-    public void AGemPackOfTheGemShopEndsUnpaid()
+    public void TheGemShopsPackAndOffersShowOnASecondVisitAndEndUnpaid()
     {
-        GameServer.ShopConfigJson = GameServer.ShopConfigJson.Replace("\"shop_gems\":[]", "\"shop_gems\":[{\"gemid\":\"1\",\"price\":\"6\",\"productid\":\"" + Prefix
-            + "small_hc_1\",\"rewards\":[{\"id\":\"gem\",\"count\":100}],\"discountdesc\":\"0\",\"hotdesc\":\"1\"}]");
+        GameServer.ShopConfigJson = GameServer.ShopConfigJson.Replace("\"shop_gems\":[]", "\"shop_gems\":[" + Pack("small_hc_1", "gem", 100) + "]")
+            .Replace("\"shop_giftpacks\":[]", "\"shop_giftpacks\":[" + Pack("welcome_offer_rick_d1", "coin", 3000) + "," + Pack("welcome_offer_big_1_d1", "gem", 800) + "]");
         StartWithShop();
         OpenGemShop();
-        ShopPurchaser purchaser = Object.FindObjectOfType<ShopGemsTileHandler>().GetComponent<ShopPurchaser>();
+        for (int i = 0; i < 120; i++) GameScenes.Frame();
+        MenuStateManager first = MenuStateManager.Instance;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+        RunUntil(() => MenuStateManager.Instance != first && MenuStateManager.Instance != null, 60, "the menu again");
+        GameScenes.Frame();
+        OpenGemShop();
+        ShopTileOffer[] offers = { Object.FindObjectOfType<ShopSpecialOfferTileHandler>(), Object.FindObjectOfType<ShopCustomOfferTileHandler>() };
+        Assert.Equal(new[] { "COIN PACK 3000 ", "BAG OF GEMS 550 ", "CHEST PACK " }, Items(offers[0]));
+        Assert.Equal(new[] { "COIN PACK 3000 ", "CHEST OF GEMS 800 ", "CHEST PACK " }, Items(offers[1]));
         var wallet = Wallet();
-        PurchaseFailureReason? failure = null;
-        purchaser.OnPurchaseFailed.AddListener((p, reason) => failure = reason);
 
-        GameScenes.Tap(purchaser.GetComponent<Button>());
-        RunUntil(() => failure != null, 300, "the purchase's end");
-
-        Assert.Equal(Prefix + "small_hc_1", purchaser.ProductID);
-        Assert.Equal(PurchaseFailureReason.PurchasingUnavailable, failure);
+        foreach (var (purchaser, product) in new[] { (Object.FindObjectOfType<ShopGemsTileHandler>().GetComponent<ShopPurchaser>(), "small_hc_1"),
+            (MissionScene.Get<ShopPurchaser>(offers[0], "activePurchaser"), "welcome_offer_rick_d1"),
+            (MissionScene.Get<ShopPurchaser>(offers[1], "activePurchaser"), "welcome_offer_big_1_d1") })
+        {
+            PurchaseFailureReason? failure = null;
+            purchaser.OnPurchaseFailed.AddListener((p, reason) => failure = reason);
+            GameScenes.Tap(purchaser.GetComponent<Button>());
+            RunUntil(() => failure != null, 300, "the purchase's end");
+            Assert.Equal(Prefix + product, purchaser.ProductID);
+            Assert.Equal(PurchaseFailureReason.PurchasingUnavailable, failure);
+        }
         Assert.Equal(wallet, Wallet());
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    // An offer tile's item rows as shown: name and amount.
+    static string[] Items(ShopTileOffer offer) =>
+        offer.GetComponentsInChildren<ShopSpecialOfferItemHandler>().Select(i => i.HeaderText.text + " " + i.CurrencyAmountText.text).ToArray();
 
     // Job 17: the keys tile: gems spent, five keys of each kind granted.
     [Fact]
