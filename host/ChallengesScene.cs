@@ -16,6 +16,10 @@ public static class ChallengesScene
         panel.ChallengesNotificationHandlerRef.transform.SetParent(button.transform, false);
         panel.ChallengesNotificationHandlerRef.gameObject.SetActive(true);
 
+        // The rows sit in the scroll view's content; its scroll handler brings the current challenge's row into view.
+        panel.ScrollRectRef.content = panel.ContentRef.GetComponent<RectTransform>();
+        MissionScene.Set(panel, "ScrollToObjectHandlerRef", panel.ScrollRectRef.gameObject.AddComponent<ScrollToObjectHandler>());
+
         // The row prefab (held out of the scene): its reward buttons claim the row's free and premium rewards.
         var prefabs = new GameObject("ChallengePrefabs");
         prefabs.SetActive(false);

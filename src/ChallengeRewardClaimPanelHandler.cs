@@ -347,6 +347,7 @@ public class ChallengeRewardClaimPanelHandler : MonoBehaviour
     {
         // Marks the slot claimed in the manager, then closes the panel, which clears the reward.
         BattlePassManager.Instance.ClaimReward(_slotIndex, _isVip);
+        TopNaviBar.inst.Refresh();
         gameObject.SetActive(false);
     }
 

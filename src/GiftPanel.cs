@@ -144,10 +144,12 @@ public class GiftPanel : MonoBehaviour
             if (ret.ret == 0)
             {
                 // Rewards are granted locally only after the server accepts the claim.
+                ChestOpeningPanel.ChestsConfigs = new List<TokenCurrencyChest>();
                 foreach (var item in currentActivity.rewards)
                 {
                     GetReward(item);
                 }
+                TopNaviBar.inst.Refresh();
                 // The chest panel opens only if a reward put a chest config in the list.
                 if (ChestOpeningPanel.ChestsConfigs.Count > 0)
                     ChestOpeningPanel.gameObject.SetActive(true);
@@ -166,7 +168,6 @@ public class GiftPanel : MonoBehaviour
 
     private void GetReward(ZalviToServer.ActivityReward reward)
     {
-        ChestOpeningPanel.ChestsConfigs = new List<TokenCurrencyChest>();
         switch ((DailyRewardType)reward.category)
         {
             case DailyRewardType.Coin:

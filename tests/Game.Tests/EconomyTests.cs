@@ -371,22 +371,25 @@ public class EconomyTests : GameTest
         Assert.False(panel.gameObject.activeSelf);
     }
 
-    // Job 16: the server gift's chest (a small chest) opens in the lobby's chest panel; closing it counts its coins.
+    // Job 16: the server gift of a chest (a small chest) and gems: the gems given, the chest opens in the lobby's chest panel;
+    // closing it counts its coins.
     [Fact]
     public void AServerGiftsChestOpensAndClosesWithItsCoins()
     {
         GameServer.AddImage("gift", 64, 64);
-        GameServer.AddActivity("Gift", System.TimeSpan.FromDays(1), "gift", new GameServer.Reward((int)DailyRewardType.Chest, 1, 1));
+        GameServer.AddActivity("Gift", System.TimeSpan.FromDays(1), "gift", new GameServer.Reward((int)DailyRewardType.Chest, 1, 1),
+            new GameServer.Reward((int)DailyRewardType.Gem, 0, 20));
         StartToMainMenu();
         GiftNaviBar bar = GiftNaviBar.inst;
         RunUntil(() => bar.giftIcon.texture != null, what: "the gift icon");
         GameScenes.Tap(bar.giftBtn);
-        int coins = GameData.Instance.getCoins(), tokens = TotalTokens();
+        int coins = GameData.Instance.getCoins(), gems = GameData.Instance.getGems(), tokens = TotalTokens();
 
         GameScenes.Tap(bar.giftPanel.getBtn);
         OpenAndClose(bar.chestOpeningPanelHandler);
 
         Assert.Equal("SMALL_CHEST", bar.chestOpeningPanelHandler.ChestsConfigs.Single().ChestName);
+        Assert.Equal(gems + 20, GameData.Instance.getGems());
         Assert.Equal(coins + 100, GameData.Instance.getCoins());
         Assert.Equal(tokens + 5, TotalTokens());
         Assert.Empty(EngineLoop.Exceptions);

@@ -112,6 +112,7 @@ public class ServerTests : GameTest
         RunUntil(() => !bar.giftPanel.gameObject.activeSelf, what: "the claimed gift");
 
         Assert.Equal(coins + 100, GameData.Instance.getCoins());
+        Assert.Equal((coins + 100).ToString(), TopNaviBar.inst.coin.text);
         Assert.False(bar.giftBtn.gameObject.activeSelf);
     }
 

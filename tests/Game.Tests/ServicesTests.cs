@@ -377,7 +377,7 @@ public class ServicesTests : GameTest
         new List<BattlePassChallengeParameters> { new BattlePassChallengeParameters { ParamName = "LEVEL_TYPE", ParamValue = type } };
 
     // Job 21: a mission won with three stars and three kills finishes the first challenge and moves the second; the challenges
-    // panel offers the finished one's reward, whose claim pays its coins, and no claim on the unfinished one.
+    // panel offers the finished one's reward, whose claim pays its coins, shown in the top bar, and no claim on the unfinished one.
     [Fact]
     public void AWonMissionMovesTwoChallengesAndTheFinishedOneIsClaimed()
     {
@@ -391,9 +391,10 @@ public class ServicesTests : GameTest
         results.chestOpeningPanel.OnContinue();
         RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
         GameScenes.Frame();
-        int coins = GameData.Instance.getCoins();
+        int coins = GameData.Instance.getCoins(), exceptions = EngineLoop.Exceptions.Count;
 
         ChallengeContainerHandler[] rows = OpenChallenges();
+        Assert.Equal(exceptions, EngineLoop.Exceptions.Count);
         Assert.Equal(new[] { "1/1", "3/10", "0/3" }, rows.Select(r => r.ChallengeProgressTextRef.text));
         Assert.Equal(new[] { true, false, false }, rows.Select(r => r.RewardStandardButton.activeSelf));
         var panel = Object.FindObjectOfType<ChallengesPanelHandler>();
@@ -406,6 +407,7 @@ public class ServicesTests : GameTest
         GameScenes.Tap(claim.ContinueButton.GetComponent<Button>());
 
         Assert.Equal(coins + 100, GameData.Instance.getCoins());
+        Assert.Equal((coins + 100).ToString(), TopNaviBar.inst.coin.text);
         Assert.True(BattlePassManager.Instance.GetChallengeData(0).IsClaimed);
         Assert.False(claim.gameObject.activeSelf);
         Assert.False(rows[0].RewardStandardButton.activeSelf);
