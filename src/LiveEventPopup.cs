@@ -202,6 +202,9 @@ public class LiveEventPopup : SerializedMonoBehaviour {
 		}
 		else
 		{
+			// The event runs in its mode as the lobby's mode buttons set it: the challenge rush as quick mode, the others timed.
+			ObvaTixGameConfigs.mode = _tournament.gameMode == TournamentGameMode.CHALLENGE_RUSH ? GameMode.QuickMode : GameMode.LimitedMode;
+			ObvaTixGameConfigs.tutorial = ObvaTixTutorialType.Close;
 			// Input stays blocked while the event is being started.
 			inputBlocker.SetActive(true);
 			LiveEventsController.Instance.PlayLiveEvent(_tournament, true);

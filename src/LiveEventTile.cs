@@ -21,13 +21,15 @@ public class LiveEventTile : MonoBehaviour
     }
 
     /// <summary>
-    /// A tournament never played shows a best score of zero.
+    /// The best of the event's own mode (timed or quick, the first score slot) whatever mode was played last; a tournament never
+    /// played shows a best score of zero.
     /// </summary>
     public void SetTournament(Tournament newTournament, bool isHighlighted)
     {
         tournament = newTournament;
         titleText.text = Localizer.text(tournament.gameMode.ToString());
-        int bestScore = Mathf.Max(0, GameData.Instance.getTournamentHighScore(tournament.tournamentId));
+        TournamentProgress progress = GameData.Instance.Player.tournamentProgress.Find(p => p.tournamentId == tournament.tournamentId);
+        int bestScore = Mathf.Max(0, progress == null ? 0 : progress.highscore);
         bestScoreText.text = LiveEventModeController.GetProgressRepresentation(tournament.gameMode, bestScore);
         highlight.SetActive(isHighlighted);
     }

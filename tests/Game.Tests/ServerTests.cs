@@ -489,31 +489,62 @@ public class ServerTests : GameTest
         }
     }
 
-    // Job 5: quick mode runs its challenges one after another (keep health up, then pick up the items its enemies drop), each
-    // completed one scoring its points; the last one ends the run in its result, the score its best.
-    [Fact]
-    public void QuickModeScoresTheChallengesItCompletes()
+    // The enemies that come at the player are shot down as they reach it, until the condition holds.
+    static void ShootNearUntil(Func<bool> until, int maxFrames, string what)
     {
-        StartToMainMenu();
-        GameScenes.Tap(UnityEngine.Object.FindObjectOfType<ModePanel>().blocks[2].goBtn);
-        RunUntil(() => UnityEngine.Object.FindObjectOfType<ChallengeRushLiveEvent>()?.IsObjectiveActive == true, what: "the challenge rush");
-        var rush = UnityEngine.Object.FindObjectOfType<ChallengeRushLiveEvent>();
         Transform player = LevelController.Instance.player.transform;
-        // The enemies that come at the player are shot down as they reach it.
-        bool ShootNear(Func<bool> until)
+        RunUntil(() =>
         {
             foreach (HealthHandler enemy in Enemies().Where(e => Vector3.Distance(e.transform.position, player.position) < 2.5f))
                 enemy.getHit(Vector3.forward, 1000f, DamageType.TYPE_DEFAULT, player.gameObject);
             return until();
-        }
+        }, maxFrames, what);
+    }
 
-        RunUntil(() => ShootNear(() => rush.GetScore() > 0), 60 * 30, "the first challenge");
+    // Job 5: quick mode runs its challenges one after another (keep health up, then pick up the items its enemies drop), each
+    // completed one scoring its points; the last one ends the run in its result, the score its best. Job 24: after an endless run,
+    // the live events panel (online) shows the rush tile with that best, and the rush played from its popup runs as quick mode again,
+    // its score set against its own best.
+    [Fact]
+    public void QuickModeScoresTheChallengesItCompletes()
+    {
+        StartToMainMenu();
+        // A player past the first mission: the menu keeps the shop manager from the next entry on.
+        GameData.Instance.tutorialFirstGameplayCompleted = true;
+        GameScenes.Tap(UnityEngine.Object.FindObjectOfType<ModePanel>().blocks[2].goBtn);
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<ChallengeRushLiveEvent>()?.IsObjectiveActive == true, what: "the challenge rush");
+        var rush = UnityEngine.Object.FindObjectOfType<ChallengeRushLiveEvent>();
+
+        ShootNearUntil(() => rush.GetScore() > 0, 60 * 30, "the first challenge");
         Assert.Equal(100, rush.GetScore());
-        RunUntil(() => ShootNear(() => LiveEventModeController.Instance.result.gameObject.activeSelf), 60 * 60, "the last challenge");
+        ShootNearUntil(() => LiveEventModeController.Instance.result.gameObject.activeSelf, 60 * 60, "the last challenge");
         ResultPanel result = Result();
 
         Assert.Equal("300", result.score.text);
         Assert.Equal(300, GameData.Instance.getTournamentHighScore(3));
+
+        GameScenes.Tap(result.lobbyBtn);
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the main menu");
+        GameScenes.Frame();
+        GameScenes.Tap(UnityEngine.Object.FindObjectOfType<ModePanel>().blocks[3].goBtn);
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game" && UnityEngine.Object.FindObjectOfType<HordeLiveEvent>()?.IsObjectiveActive == true,
+            what: "the endless horde");
+        GameScenes.Tap(PlayerFalls().lobbyBtn);
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the main menu");
+        int exceptions = EngineLoop.Exceptions.Count;
+        LiveEventPopup popup = EnterEventTile(3);
+        Assert.Equal("300", MenuStateManager.Instance.liveEventsPanel.GetComponent<LiveEventsPanel>().GetEventTilesList()
+            .Single(t => t.GetTournament().tournamentId == 3).bestScoreText.text);
+        GameScenes.Tap(popup.playButton.GetComponent<Button>());
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<ChallengeRushLiveEvent>()?.IsObjectiveActive == true, what: "the rush from its popup");
+        Assert.Equal(exceptions, EngineLoop.Exceptions.Count);
+        Assert.Equal(GameMode.QuickMode, ObvaTixGameConfigs.mode);
+        rush = UnityEngine.Object.FindObjectOfType<ChallengeRushLiveEvent>();
+        ShootNearUntil(() => rush.GetScore() > 0, 60 * 30, "the first challenge again");
+        result = PlayerFalls();
+
+        Assert.Equal("100", result.score.text);
+        Assert.Equal("300", result.best.text);
     }
 
     static HealthHandler[] Enemies() =>
