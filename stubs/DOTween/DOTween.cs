@@ -146,8 +146,7 @@ namespace DG.Tweening
                 }
                 catch (Exception e)
                 {
-                    Report(e);
-                    t.Kill();
+                    SafeMode(e, t);
                 }
             }
             tweens.RemoveAll(t => !t.active || t.parent != null);
@@ -187,7 +186,7 @@ namespace DG.Tweening
 
         static bool Matches(Tween t, object targetOrId) => ReferenceEquals(t.target, targetOrId) || Equals(t.id, targetOrId);
 
-        internal static void Fire(TweenCallback callback)
+        internal static void Fire(TweenCallback callback, Tween owner)
         {
             if (callback == null) return;
             try
@@ -196,14 +195,16 @@ namespace DG.Tweening
             }
             catch (Exception e)
             {
-                Report(e);
+                SafeMode(e, owner);
             }
         }
 
-        static void Report(Exception e)
+        // Safe mode (DOTween's default): what a tween's setter or callback throws is logged as a warning and kills that tween.
+        internal static void SafeMode(Exception e, Tween t)
         {
-            EngineLoop.Exceptions.Add(e);
-            Debug.LogException(e);
+            Debug.LogWarning("DOTween safe mode: a tween's setter or callback threw " + e.GetType().Name + ": " + e.Message + "; the tween is killed");
+            while (t.parent != null) t = t.parent;
+            t.Kill();
         }
     }
 

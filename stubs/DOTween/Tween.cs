@@ -64,7 +64,7 @@ namespace DG.Tweening
         internal void Begin(bool callbacks)
         {
             started = true;
-            if (callbacks) DOTween.Fire(onStart);
+            if (callbacks) DOTween.Fire(onStart, this);
             Startup();
         }
 
@@ -92,7 +92,7 @@ namespace DG.Tweening
         internal void Finish(bool callbacks)
         {
             complete = true;
-            if (callbacks) DOTween.Fire(onComplete);
+            if (callbacks) DOTween.Fire(onComplete, this);
             if (parent == null && autoKill && active) Kill();
         }
 
@@ -149,7 +149,8 @@ namespace DG.Tweening
         {
             LoopAt(out int loop, out float t);
             bool back = loopType == LoopType.Yoyo && loop % 2 == 1;
-            apply(Eased(back ? 1f - t : t), loopType == LoopType.Incremental ? loop : 0);
+            try { apply(Eased(back ? 1f - t : t), loopType == LoopType.Incremental ? loop : 0); }
+            catch (Exception e) { DOTween.SafeMode(e, this); }
         }
     }
 
@@ -275,7 +276,7 @@ namespace DG.Tweening
                     {
                         if (item.fired) continue;
                         item.fired = true;
-                        if (callbacks) DOTween.Fire(item.callback);
+                        if (callbacks) DOTween.Fire(item.callback, this);
                     }
                     else GotoNested(item.tween, local - item.time, callbacks);
                 }

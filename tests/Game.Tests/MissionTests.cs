@@ -202,12 +202,13 @@ public class MissionTests : GameTest
         Assert.Equal(-1, GameData.Instance.getHighestCompletedLevel());
     }
 
-    // Job 7: in a port mode (the lobby's time mode), the pause panel's exit shows the mode's result, whose lobby button leads back to the menu.
+    // Job 7: in a port mode (the lobby's quick mode, left during its opening banner), the pause panel's exit shows the mode's result, whose
+    // lobby button leads back to the menu; the banner's end in the menu finds nothing to start.
     [Fact]
     public void LeavingAPortModeFromThePausePanelShowsItsResultThenTheLobby()
     {
         StartToMainMenu();
-        GameScenes.Tap(Object.FindObjectOfType<ModePanel>().blocks[1].goBtn);
+        GameScenes.Tap(Object.FindObjectOfType<ModePanel>().blocks[2].goBtn);
         RunUntil(() => SceneManager.GetActiveScene().name == "Game" && LevelController.Instance.gameRunning, what: "the time mode");
         GameScenes.Tap(MissionScene.SettingsButton);
         SettingPanel pause = Object.FindObjectOfType<SettingPanel>();
@@ -218,6 +219,7 @@ public class MissionTests : GameTest
         RunUntil(() => result.lobbyBtn.gameObject.activeInHierarchy, 600, "the result's lobby button");
         GameScenes.Tap(result.lobbyBtn);
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
+        for (int frame = 0; frame < 300; frame++) GameScenes.Frame();
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -293,11 +295,12 @@ public class MissionTests : GameTest
         Assert.Equal(full - 60f, health.getHealth());
     }
 
-    // Star conditions: a star whose condition failed (health kept above half) is not awarded; the others are.
+    // Star conditions: a star whose condition failed (health kept above half) is not awarded; the others are. A player past the
+    // walk-throughs is offered the replay, which plays the mission again even while the results' buttons still fade in.
     [Fact]
-    public void AStarWhoseConditionFailedIsNotAwarded()
+    public void AStarWhoseConditionFailedIsNotAwardedAndTheMissionCanBeReplayed()
     {
-        StartMission();
+        StartMission(ProgressionTests.TutorialDone);
         HitThePlayer(Player.GetComponent<HealthHandler>().getMaxHealth() * 0.6f);
         for (int frame = 0; frame < 150; frame++) GameScenes.Frame();
         KillTheEnemies();
@@ -307,6 +310,12 @@ public class MissionTests : GameTest
 
         Assert.Equal(2, GameData.Instance.LastMissionStarsObtained);
         Assert.Equal(new[] { true, false, true }, new[] { 0, 1, 2 }.Select(star => GameData.Instance.isMissionStarObtained(0, star)));
+
+        RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
+        GameScenes.Tap(results.replayButton.GetComponent<Button>());
+        RunUntil(() => LevelController.Instance != null && Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true, what: "the mission again");
+        for (int frame = 0; frame < 90; frame++) GameScenes.Frame();
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     // AI conditions: the distance condition holds only while the enemy is within its distance of where its agent is headed.

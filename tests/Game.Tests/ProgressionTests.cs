@@ -43,7 +43,7 @@ public class ProgressionTests : GameTest
     static void SetTokens(string skillId, int cards) => Data.addTokens(skillId, cards - Data.getTokenCount(skillId));
 
     // A player past the first-run tutorial (rank-ups show only then).
-    static void TutorialDone()
+    internal static void TutorialDone()
     {
         Data.tutorialFirstGameplayCompleted = Data.tutorialMedkitGameplayCompleted = Data.tutorialAbilityUpgradeCompleted = true;
         Data.tutorialGearUpgradeCompleted = Data.tutorialDailyRewardsCompleted = true;
