@@ -17,6 +17,7 @@ public abstract class GameTest : IDisposable
     {
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+        Environment.SetEnvironmentVariable(Debug.DevelopmentBuildVariable, null);
         Debug.WriteToConsole = false;
         EngineLoop.Reset();
         UnityEngine.Random.InitState(20261214);

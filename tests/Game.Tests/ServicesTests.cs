@@ -318,10 +318,12 @@ public class ServicesTests : GameTest
         Assert.False(fade.activeSelf);
     }
 
-    // Job 33: in a mission the FPS counter measures unseen from the start and shows on request; the pause screen's debug canvas ends the mission.
+    // Job 33: in a development build's mission the FPS counter measures unseen from the start and shows on request; the pause screen's
+    // debug button opens the debug canvas, which ends the mission.
     [Fact]
-    public void InAMissionTheFpsCounterRunsAndTheDebugCanvasEndsTheMission()
+    public void InADevelopmentBuildsMissionTheFpsCounterRunsAndTheDebugCanvasEndsTheMission()
     {
+        Environment.SetEnvironmentVariable(Debug.DevelopmentBuildVariable, "1");
         StartToMainMenu();
         Assert.True(MissionScene.PlayFirstMission());
         RunUntil(() => Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true, what: "the mission's objective");
@@ -332,7 +334,12 @@ public class ServicesTests : GameTest
         Assert.Equal(OperationMode.Normal, AFPSCounter.Instance.OperationMode);
         Assert.True(AFPSCounter.Instance.fpsCounter.Render);
 
-        Object.FindObjectsOfType<DebugCanvasHandler>(true).Single().debugEndGame(true);
+        GameScenes.Tap(MissionScene.PauseButton);
+        GameScenes.Frame();
+        GameObject debugButton = LevelController.Instance.pauseScreen.debugButton;
+        Assert.True(debugButton.activeInHierarchy);
+        GameScenes.Tap(debugButton.GetComponent<Button>());
+        Object.FindObjectOfType<DebugCanvasHandler>().debugEndGame(true);
         RunUntil(() => LevelController.Instance.resultsScreen.gameObject.activeInHierarchy, what: "the results");
         Assert.True(MissionController.Instance.AreAllMandatoryObjectivesCompleted());
     }
