@@ -97,9 +97,13 @@ public static class MenuScene
         hint.transform.SetParent(hintBubble, false);
         MissionScene.Set(hint, "targetText", hint.GetComponent<Text>());
         var galaxyMap = Object.FindObjectOfType<GalaxyMapPanel>(true);
-        var characters = GameScenes.Add("CharactersButton", "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs", "NavigationButton");
-        characters.GetComponent<Button>().onClick.AddListener(() => MenuPanelsManager.inst.ChangeActivePanel(menu.CharactersPanelHandler.GetComponent<MenuPanel>()));
-        tutorial.SkillsSectionButton = characters;
+        GameObject SectionButton(string name, SkillsPanelHandler panel)
+        {
+            var button = GameScenes.Add(name, "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs", "NavigationButton");
+            button.GetComponent<Button>().onClick.AddListener(() => MenuPanelsManager.inst.ChangeActivePanel(panel.GetComponent<MenuPanel>()));
+            return button;
+        }
+        tutorial.SkillsSectionButton = SectionButton("CharactersButton", menu.CharactersPanelHandler);
         MissionScene.Set(tutorial, "SkillsPanelHandler", menu.CharactersPanelHandler);
         tutorial.AbilityUpgradeButton = menu.CharactersPanelHandler.SkillDetailsHandler.UpgradeButton.gameObject;
         var play = menu.playButton.gameObject;
@@ -115,6 +119,29 @@ public static class MenuScene
         close.onClick.AddListener(popup.ButtonClosePopupPressed);
         MissionScene.Set(tutorial, "CloseMissionPopupButton", close.gameObject);
         MissionScene.Set(tutorial, "PlayButton", popup.startMissionButton.gameObject);
+
+        // The gear walk-through (after the second mission) upgrades its gear (the health pack) on the gear panel the same way, then
+        // points at the galaxy map's third planet; the minefield's walk-through (the gear panel's and the rank-up panel's too) equips it.
+        // A gear's tile selects it with a tap.
+        var gearPanel = Object.FindObjectOfType<EquipmentPanelHandler>(true);
+        gearPanel.ButtonTemplate.gameObject.AddComponent<Button>().onClick.AddPersistentListener(gearPanel.ButtonTemplate, nameof(SkillButtonHandler.Select));
+        GameObject gearButton = SectionButton("GearButton", gearPanel);
+        TutorialGearUpgrade gear = menu.TutorialUpgradeGear;
+        GameScenes.Fill(gear);
+        gear.GearSectionButton = gearButton;
+        gear.GearPanelHandler = gearPanel;
+        gear.GearUpgradeButton = gearPanel.SkillDetailsHandler.UpgradeButton.gameObject;
+        gear.PlaySectionButton = play;
+        gear.ChapterMap = tutorial.ChapterMap;
+        gear.CloseMissionPopupButton = tutorial.CloseMissionPopupButton;
+        gear.GalaxyMapScroll = tutorial.GalaxyMapScroll;
+        gear.PlayButton = tutorial.PlayButton;
+        TutorialMinefieldEquip minefield = menu.TutorialEquipMinefield;
+        GameScenes.Fill(minefield);
+        minefield.GearSectionButton = gearButton;
+        minefield.GearPanelHandler = gearPanel;
+        minefield.GearEquipButton = gearPanel.EquipButton.gameObject;
+        gearPanel.TutorialMinefieldEquip = menu.RankUpPanelHandlerRef.TutorialMinefieldEquip = minefield;
     }
 
 }

@@ -136,7 +136,7 @@ public class ProgressionTests : GameTest
 
         Assert.Equal(1, Data.getSkillLevel(rifle));
         Assert.Equal(900, Data.getCoins());
-        Assert.Equal(3, Data.getTokenCount(rifle));
+        Assert.Equal(4, Data.getTokenCount(rifle));
         Assert.Equal("Lv.2", panel.weaponBtns[0].GetComponent<WeaponBtn>().lv.text);
         Assert.Equal("200", panel.upgradePrice.text);
         Assert.Empty(EngineLoop.Exceptions);
@@ -144,7 +144,7 @@ public class ProgressionTests : GameTest
 
     // Job 13: the skills tab refuses an upgrade short of cards or coins: nothing is spent, the level stays, the tip says why.
     [Theory]
-    [InlineData(1, 1000, "碎片不足")]
+    [InlineData(0, 1000, "碎片不足")]
     [InlineData(2, 99, "金币不足")]
     public void AnUpgradeShortOfCardsOrCoinsIsRefused(int cards, int coins, string tip)
     {
@@ -176,7 +176,7 @@ public class ProgressionTests : GameTest
 
         Assert.Equal(1, Data.getSkillLevel("GRENADE"));
         Assert.Equal(50, Data.getCoins());
-        Assert.Equal(1, Data.getTokenCount("GRENADE"));
+        Assert.Equal(2, Data.getTokenCount("GRENADE"));
         Assert.Equal(10, Data.getPlayerXp());
         Assert.False(details.UpgradeButton.gameObject.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);

@@ -105,14 +105,39 @@ public class ServicesTests : GameTest
         Assert.False(tile.DelayedButtonRef.interactable);
     }
 
-    // Job 31: the menu's rate-us popup sends the player to the store page, and is not shown again.
+    // Jobs 27 and 31: a player past the first walk-throughs and five missions (gear in two slots, the welcome offers seen), the minefield
+    // unlocked and not equipped: the menu walks through the gear button, the minefield's tile and the equip button, whose popup equips it in
+    // the chosen slot. The next start's menu asks to rate the game; rating opens the store page and closes the popup for good.
     [Fact]
-    public void RatingTheGameOpensTheStorePageAndClosesThePopupForGood()
+    public void AfterTheMinefieldWalkThroughTheMenuAsksToRateTheGame()
     {
         StartToMainMenu();
-        GameObject popup = MenuStateManager.Instance.RateUsPopup;
-        popup.SetActive(true);
+        GameData data = GameData.Instance;
+        ProgressionTests.TutorialDone();
+        data.setCompletedLevels(5);
+        data.setPlayerProgressionClaimedLevelNumber(data.getSkills().Minefield.GetRequiredRankNumber());
+        data.setActiveSkill(0, EquipmentIds.GRENADE);
+        data.setActiveSkill(1, EquipmentIds.DECOY);
+        foreach (string offer in new[] { "welcome_offer_rick_special", "welcome_offer_big_special" }) data.AddSeenOfferPopup(offer);
+        data.savePlayerData();
+        GameScenes.Frame();
+        StartTests.Restart();
+        TutorialMinefieldEquip tutorial = MenuStateManager.Instance.TutorialEquipMinefield;
+        var gear = (EquipmentPanelHandler)tutorial.GearPanelHandler;
 
+        TapHighlighted(tutorial.GearSectionButton);
+        TapHighlighted(gear.GetSkillButton(tutorial.EquippedSkill));
+        TapHighlighted(tutorial.GearEquipButton);
+        GameScenes.Tap(gear.PopupSelectEquipSlot.EquipSlotButtons[1].GetComponent<Button>());
+        Assert.True(GameData.Instance.tutorialMinefieldEquipCompleted);
+        Assert.Equal(EquipmentIds.MINEFIELD, GameData.Instance.getActiveSkills()[1]);
+        Assert.False(TutorialManager.Instance.BackgroundFade.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+
+        GameScenes.Frame();
+        StartTests.Restart();
+        GameObject popup = MenuStateManager.Instance.RateUsPopup;
+        RunUntil(() => popup.activeSelf, 60, "the rate-us popup");
         popup.GetComponent<RateUsPopupHandler>().RateUsButtonClicked();
 
         Assert.Equal(GameData.GetStoreGameURL(), Application.lastOpenedURL);
@@ -199,26 +224,59 @@ public class ServicesTests : GameTest
         Assert.Equal(ObvaTixTutorialType.Close, ObvaTixGameConfigs.tutorial);
     }
 
-    // Job 27: a new player's first menu walks through the characters button, the rifle's upgrade (the first mission's chest gave a
-    // card, the walk-through the rest), the play button and the galaxy map's second planet to the mission popup's play button.
-    [Fact]
-    public void TheMenuWalkThroughAdvancesStepByStepToTheMissionsPlayButton()
+    // A new player's first mission won by play (the objective's enemies shot down): the results and the chest continued, back in the menu.
+    static void WinTheFirstMission()
     {
-        StartToMainMenu();
-        GameData.Instance.addTokens("CHARACTER_ASSAULT_RIFLE", 1);
+        MissionTests.StartMission();
+        MissionTests.KillTheEnemies();
+        ContinueToTheMenu();
+    }
+
+    // The won mission's results: the rewards shown, continue, the chest's cards, its continue, back in the menu.
+    static void ContinueToTheMenu()
+    {
+        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
+        RunUntil(() => results.isActiveAndEnabled, what: "the results");
+        GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
+        RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
+        GameScenes.Tap(results.continueButton);
+        ChestOpeningPanelHandler chest = results.chestOpeningPanel;
+        RunUntil(() => chest.ContinueButton.activeInHierarchy, what: "the chest's cards");
+        GameScenes.Tap(chest.ContinueButton.GetComponent<Button>());
+        RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
+        GameScenes.Frame();
+    }
+
+    // The player taps the walk-through's control once it is raised over the dimming and shown (a frame later, as a finger comes).
+    static void TapHighlighted(GameObject control)
+    {
+        RunUntil(() => control.GetComponent<Canvas>() != null && control.activeInHierarchy, 60, control.name + " highlighted");
+        GameScenes.Frame();
+        GameScenes.Tap(control.GetComponentInChildren<Button>());
+    }
+
+    // The walk-through's planet of the chapter map, raised over the dimming with its number, tapped.
+    static void TapHighlightedPlanet(ChapterMapUIHandler chapterMap, int number)
+    {
+        PlanetUIHandler planet = chapterMap.GetPlanetHandler(number);
+        RunUntil(() => planet.GetComponent<Canvas>() != null && planet.MissionNumberText.text == number.ToString(), 60, "planet " + number + " highlighted");
+        GameScenes.Tap(planet.PlanetSelectButton);
+    }
+
+    // Job 27: after a new player's first win the menu walks through the characters button, the rifle's first upgrade (its one card is what
+    // the rarity asks), the play button and the galaxy map's second planet to the mission popup's play button.
+    [Fact]
+    public void AfterTheFirstWinTheMenuWalksThroughTheRiflesUpgradeToTheSecondMission()
+    {
+        WinTheFirstMission();
         TutorialAbilityUpgrade tutorial = MenuStateManager.Instance.TutorialAbilityUpgrade;
         Assert.True(tutorial.gameObject.activeSelf);
 
         foreach (GameObject step in new[] { tutorial.SkillsSectionButton, tutorial.AbilityUpgradeButton, tutorial.PlaySectionButton })
-        {
-            RunUntil(() => step.GetComponent<Canvas>() != null && step.activeInHierarchy, 60, step.name + " highlighted");
-            GameScenes.Tap(step.GetComponent<Button>());
-        }
+            TapHighlighted(step);
         Assert.Equal(1, GameData.Instance.getSkillLevel("CHARACTER_ASSAULT_RIFLE"));
-        PlanetUIHandler planet = tutorial.ChapterMap.GetPlanetHandler(2);
-        RunUntil(() => planet.GetComponent<Canvas>() != null && planet.MissionNumberText.text == "2", 60, "the second planet highlighted");
         Assert.False(tutorial.CloseMissionPopupButton.activeSelf);
-        GameScenes.Tap(planet.PlanetSelectButton);
+        TapHighlightedPlanet(tutorial.ChapterMap, 2);
 
         RunUntil(() => tutorial.PlayButton.GetComponent<Canvas>() != null, 60, "the mission's play button highlighted");
         Assert.Empty(EngineLoop.Exceptions);
@@ -275,11 +333,14 @@ public class ServicesTests : GameTest
 
     // Job 27: the gameplay walk-through of a new player's second mission: the overhead text leads into the ammo's circle and keeps the
     // player there until the ammo is collected, then into the landing zone until the helicopter lifts the player out; the mission is won.
+    // Back in the menu the gear walk-through leads through the gear button, the health pack's tile and upgrade, the play button and the
+    // galaxy map's third planet to the mission popup's play button, which starts the third mission.
     [Fact]
-    public void TheSecondMissionWalkThroughLeadsToTheAmmoThenToTheHelicopter()
+    public void TheSecondMissionWalkThroughLeadsToTheAmmoAndTheHelicopterThenTheMenuToTheGearUpgrade()
     {
         PlayPlanet(2);
-        RunUntil(() => TargetAimJoystickHandler.Instance?.GetInteractable() == true, what: "the landing over");
+        RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game" && TargetAimJoystickHandler.Instance?.GetInteractable() == true,
+            what: "the landing over");
         IngameTextHandler overhead = LevelController.Instance.player.GetComponent<IngameTextHandler>();
 
         foreach (var (index, enter, stay) in new[] { (0, "TUTORIAL_ENTER_THE_CIRCLE_AMMO", "TUTORIAL_STAY_IN_THE_CIRCLE_AMMO"), (1, "TUTORIAL_ENTER_FOR_RESCUE", "TUTORIAL_WAIT_FOR_RESCUE") })
@@ -292,12 +353,18 @@ public class ServicesTests : GameTest
             RunUntil(() => overhead.getText() == Localizer.text(stay), 30, "the text keeping the player in circle " + index);
             RunUntil(() => objective.IsObjectiveCompleted, 600, "objective " + index + " done");
         }
-        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
-        RunUntil(() => results.gameObject.activeInHierarchy, what: "the results");
-        Assert.True(results.victoryPanel.activeSelf);
-        GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
-        RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
+        ContinueToTheMenu();
         Assert.Equal(3, GameData.Instance.LastMissionStarsObtained);
+
+        TutorialGearUpgrade gear = MenuStateManager.Instance.TutorialUpgradeGear;
+        TapHighlighted(gear.GearSectionButton);
+        foreach (GameObject step in new[] { gear.GearPanelHandler.GetSkillButton(gear.UpgradedSkill), gear.GearUpgradeButton, gear.PlaySectionButton })
+            TapHighlighted(step);
+        Assert.Equal(1, GameData.Instance.getSkillLevel("HEALTH_PACK"));
+        TapHighlightedPlanet(gear.ChapterMap, 3);
+        TapHighlighted(gear.PlayButton);
+        RunUntil(() => Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true, what: "the third mission");
+        Assert.Equal("MISSION_3", GameData.Instance.GetCurrentMission().id);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -388,16 +455,7 @@ public class ServicesTests : GameTest
     [Fact]
     public void AWonMissionMovesTwoChallengesAndTheFinishedOneIsClaimed()
     {
-        MissionTests.StartMission();
-        MissionTests.KillTheEnemies();
-        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
-        RunUntil(() => results.isActiveAndEnabled, what: "the results");
-        GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
-        RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
-        GameScenes.Tap(results.continueButton);
-        results.chestOpeningPanel.OnContinue();
-        RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
-        GameScenes.Frame();
+        WinTheFirstMission();
         int coins = GameData.Instance.getCoins();
 
         ChallengeContainerHandler[] rows = OpenChallenges();
