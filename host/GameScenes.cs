@@ -330,6 +330,7 @@ public static class GameScenes
                     board.boardRewards.rewardItemPrefab.transform.SetParent(prefabs.transform, false);
                 }
                 LiveEventScene.BuildEventPopup(liveEventsPanel, leaderboard);
+                LiveEventScene.BuildTicketShop(liveEventsPanel);
                 menu.liveEventsButton = Add("LiveEventsButton", "NavigationButton", "UnityEngine.UI.Button, Stubs").GetComponent<NavigationButton>();
                 menu.liveEventsButton.GetComponent<Button>().onClick.AddListener(() => MenuPanelsManager.inst.ChangeActivePanel(menu.liveEventsPanel));
                 ChallengesScene.Build();

@@ -45,6 +45,17 @@ public static class LiveEventScene
             board.boardRewards.rewardItemPrefab.promotionReward = null;
     }
 
+    // The special event's mini ticket shop, opened by the panel's tickets button: its tickets-for-an-ad tile, whose button plays the ad.
+    public static void BuildTicketShop(LiveEventsPanel panel)
+    {
+        panel.ticketsMiniShopButton.AddComponent<TicketsMiniShopButtonHandler>();
+        panel.ticketsMiniShopButton.AddComponent<Button>().onClick.AddListener(panel.ShowSpecialLiveEventMiniTicketShopPopupClicked);
+        var adTile = MissionScene.Child(panel.SpecialLiveEventMiniTicketShopPopupHandlerRef.gameObject, "TicketsForAdTile", "ShopTicketsForAdTileHandler")
+            .GetComponent<ShopTicketsForAdTileHandler>();
+        adTile.DelayedButtonRef.gameObject.SetActive(true);
+        adTile.DelayedButtonRef.onClick.AddListener(adTile.AdButtonClicked);
+    }
+
     // Null scene references of a serialized class get blank objects (a game component's object starts inactive, as a panel does).
     static void Blanks(object panel, GameObject owner, int depth)
     {

@@ -83,29 +83,40 @@ public class ServicesTests : GameTest
 
     static DateTime Tomorrow(int hour, int minute) => DateTime.Today.AddDays(1).AddHours(hour).AddMinutes(minute);
 
-    // Job 25: the tickets-for-an-ad tile of a live event: offline the ad network has no ad and the tile gives nothing; online again
-    // the ad is loaded, and the watched ad gives the stage's tickets.
+    // Job 25: the tickets-for-an-ad tile of the live events panel's ticket shop: offline the ad network has no ad and the tile gives
+    // nothing; online again the ad is loaded, and the watched ad gives the stage's tickets.
     [Fact]
     public void TheTicketsForAnAdTileRewardsOnlyAWatchedAd()
     {
         StartToMainMenu();
         GameData.Instance.SetSpecialEventCurrentStage(1);
         int tickets = GameData.Instance.getSpecialEventTickets();
+        GameScenes.Tap(MenuStateManager.Instance.liveEventsButton.GetComponent<Button>());
         Application.internetReachability = NetworkReachability.NotReachable;
         GameScenes.Frame();
-        var tile = new GameObject("TicketsForAd").AddComponent<ShopTicketsForAdTileHandler>();
+        // The panel's tickets button (shown only while a special event runs, which the remote settings don't start) opens the ticket shop.
+        var panel = Object.FindObjectOfType<LiveEventsPanel>();
+        panel.ShowSpecialLiveEventMiniTicketShopPopupClicked();
+        var tile = panel.SpecialLiveEventMiniTicketShopPopupHandlerRef.GetComponentInChildren<ShopTicketsForAdTileHandler>();
         GameScenes.Frame();
 
-        tile.AdButtonClicked();
+        TapAndWait(tile.DelayedButtonRef);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Assert.Equal(tickets, GameData.Instance.getSpecialEventTickets());
         Assert.False(tile.DelayedButtonRef.interactable);
 
         RunUntil(() => tile.DelayedButtonRef.interactable, 120, "the ad button offered");
-        tile.AdButtonClicked();
+        TapAndWait(tile.DelayedButtonRef);
 
         Assert.Equal(tickets + 1, GameData.Instance.getSpecialEventTickets());
         Assert.False(tile.DelayedButtonRef.interactable);
+    }
+
+    // A tap on a delayed button, and the frames until its press lands.
+    static void TapAndWait(Button button)
+    {
+        GameScenes.Tap(button);
+        for (int frame = 0; frame < 10; frame++) GameScenes.Frame();
     }
 
     // Jobs 27 and 31: a player past the first walk-throughs and five missions (gear in two slots, the welcome offers seen), the minefield
