@@ -404,7 +404,7 @@ public abstract class AttackHandler : MonoBehaviour, IResetable
 
 	public void setClosestTarget()
 	{
-		if (ObvaTixGameConfigs.mode == GameMode.Normal)
+		if (ObvaTixGameConfigs.mode == GameMode.CAMPAIGN)
 		{
 			setTarget(getClosestTarget());
 		}

@@ -65,20 +65,11 @@ public class MissionTests : GameTest
         RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
     }
 
-    // The player shoots the wave down: the gun fires the way the player faces (north, as landed), so the player steps sideways until
-    // the muzzle lines up with the nearest enemy, then fires.
+    // The player shoots the wave down: the fire button aims at the nearest enemy in the gun's range.
     internal static void KillTheEnemies()
     {
         AwaitTheWave();
-        Transform muzzle = Player.GetComponent<PlayerShootingHandler>().getWeaponGameObject().transform;
-        for (int round = 0; round < 60 && Enemies().Length > 0; round++)
-        {
-            HealthHandler enemy = Enemies().OrderBy(e => Vector3.Distance(e.transform.position, Player.transform.position)).First();
-            float offset = enemy.transform.position.x - muzzle.position.x;
-            if (Mathf.Abs(offset) > 0.3f)
-                Walk(offset > 0f ? Vector3.right : -Vector3.right, Mathf.Max(1, (int)(Mathf.Abs(offset) * 12f)));
-            Fire(40);
-        }
+        for (int round = 0; round < 60 && Enemies().Length > 0; round++) Fire(40);
     }
 
     static void HitThePlayer(float damage) =>
