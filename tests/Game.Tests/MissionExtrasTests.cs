@@ -21,7 +21,7 @@ public class MissionExtrasTests : GameTest
     static readonly string[] StageScripts = { "SkillSlot", "SkillSlotAimedButton", "StimpackSkill", "Activatable", "Decoy", "AISoundSource", "ChaseAIAction",
         "Airstrike", "AirstrikeBombExplosion", "VirtualCameraShake", "WeaponSwitcher", "HealthHandler", "StatusEffectHandler", "TapToMove", "ThirdPersonCharacter",
         "EnemySpawner", "HordeEnemySpawner", "SpawnerUtils", "EnemyConfig", "Objective", "KillXEnemies", "GhostController", "GhostMovementHandler", "GhostBeacon",
-        "LevelInfo", "MissionController", "LevelController", "AIController" };
+        "LevelInfo", "MissionController", "LevelController", "AIController", "PlayerShootingHandler", "ShootingHandler", "AttackHandler" };
 
     static string Errors() => string.Join("\n----\n", EngineLoop.Exceptions.Select(e => e.ToString()).Distinct()
         .Where(e => StageScripts.Any(script => e.Contains(" at " + script + "."))));
@@ -81,7 +81,8 @@ public class MissionExtrasTests : GameTest
         NoStageErrors();
     }
 
-    // Job 6: the HUD's switch button equips the next gun in turn (rifle, grenade launcher, shotgun) and rests a second in between.
+    // Job 6: the HUD's switch button equips the next gun in turn (rifle, grenade launcher, shotgun, which the fire button fires) and rests
+    // a second in between.
     [Fact]
     public void TheSwitchButtonEquipsTheNextGunInTurnAndRestsASecond()
     {
@@ -98,6 +99,10 @@ public class MissionExtrasTests : GameTest
         RunUntil(() => button.interactable, 90, "the switch ready again");
         GameScenes.Tap(button);
         Assert.Equal(WeaponIds.SHOTGUN_SHERIFF, shooter.weaponId);
+        // Landed, the player fires the shotgun (with its own sound).
+        RunUntil(() => TargetAimJoystickHandler.Instance.GetInteractable(), what: "the landing over");
+        MissionTests.Fire(40);
+        Assert.Equal(1, shooter.AmmoHandler.GetConsequentShotNumber());
         Frames(70);
         GameScenes.Tap(button);
         Assert.Equal(WeaponIds.ASSAULT_RIFLE, shooter.weaponId);

@@ -55,7 +55,7 @@ public class MissionTests : GameTest
     }
 
     // The player holds the fire button for the frames.
-    static void Fire(int frames) => Touch(TargetAimJoystickHandler.Instance.gameObject, new Vector2(1500f, 200f), new Vector2(1500f, 200f), frames);
+    internal static void Fire(int frames) => Touch(TargetAimJoystickHandler.Instance.gameObject, new Vector2(1500f, 200f), new Vector2(1500f, 200f), frames);
 
     // The player steps off the landing point (where the objective's wave comes out) and waits for the wave.
     internal static void AwaitTheWave()
