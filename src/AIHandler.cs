@@ -250,8 +250,8 @@ public class AIHandler : MonoBehaviour, IResetable
 					}
 			}
 		}
-		// dead state
-		else
+		// dead state: killed once (the kill turns the collider off), not again each frame while a burner burns the body away
+		else if (_collider.enabled)
 		{
 			kill();
 		}

@@ -72,6 +72,27 @@ public class MissionTests : GameTest
         for (int round = 0; round < 60 && Enemies().Length > 0; round++) Fire(40);
     }
 
+    // In a port mode the fire button does not aim: the gun fires the way the player faces (north, as landed). The player walks to a spot
+    // south of the nearest enemy (around it when it is behind), steps sideways until the muzzle lines up with it, and fires.
+    internal static void ShootDown(Func<bool> done)
+    {
+        Transform muzzle = Player.GetComponent<PlayerShootingHandler>().getWeaponGameObject().transform;
+        for (int round = 0; round < 400 && !done(); round++)
+        {
+            HealthHandler enemy = Enemies().OrderBy(e => Vector3.Distance(e.transform.position, Player.transform.position)).FirstOrDefault();
+            Vector3 to = enemy == null ? Vector3.zero : enemy.transform.position - muzzle.position;
+            if (enemy == null) GameScenes.Frame();
+            else if (to.z < 3f || to.z > 10f)
+            {
+                Vector3 way = enemy.transform.position + new Vector3(to.z < 0f ? -Mathf.Sign(to.x) * 6f : 0f, 0f, -6f) - Player.transform.position;
+                Walk(new Vector3(way.x, 0f, way.z).normalized, Mathf.Clamp((int)(way.magnitude * 12f), 1, 60));
+            }
+            else if (Mathf.Abs(to.x) > 0.3f) Walk(to.x > 0f ? Vector3.right : -Vector3.right, Mathf.Max(1, (int)(Mathf.Abs(to.x) * 12f)));
+            else Fire(40);
+        }
+        Assert.True(done(), "the enemies shot down");
+    }
+
     static void HitThePlayer(float damage) =>
         Player.GetComponent<HealthHandler>().getHit(Vector3.back, damage, DamageType.TYPE_DEFAULT, Enemies().FirstOrDefault()?.gameObject);
 

@@ -349,7 +349,7 @@ public class ServerTests : GameTest
         return UnityEngine.Object.FindObjectOfType<HordeLiveEvent>();
     }
 
-    // The horde's two waves (3, then 4 enemies), each shot down a second after it is out; each wave's enemies (health, place) as they came.
+    // The horde's two waves (3, then 4 enemies), each shot down by the player; each wave's enemies (health, place) as they came.
     static (int health, Vector3 at)[][] ClearWaves()
     {
         var waves = new (int, Vector3)[2][];
@@ -359,8 +359,8 @@ public class ServerTests : GameTest
             RunUntil(() => Enemies().Length == count, what: "wave " + (wave + 1));
             waves[wave] = Enemies().Select(e => (e.getMaxHealth(), e.transform.position)).ToArray();
             // Meanwhile the HUD's horde clock counts the seconds played.
-            for (int i = 0; i < 60; i++, GameScenes.Frame()) Assert.StartsWith("0:", ModeInfo.inst.time.text);
-            foreach (HealthHandler enemy in Enemies()) enemy.getHit(Vector3.forward, 1000f, DamageType.TYPE_DEFAULT, LevelController.Instance.player);
+            for (int i = 0; i < 60; i++, GameScenes.Frame()) Assert.Matches("^[0-9]+:[0-9]+:[0-9]+$", ModeInfo.inst.time.text);
+            MissionTests.ShootDown(() => Enemies().Length == 0);
         }
         return waves;
     }
@@ -394,7 +394,8 @@ public class ServerTests : GameTest
         Assert.All(waves[1], e => Assert.Equal(150, e.health));
         Assert.True(waves[1].Max(a => waves[1].Max(b => Vector3.Distance(a.at, b.at))) > 20f);
         int best = GameData.Instance.getTournamentHighScore(1);
-        Assert.InRange(best, 200, 500);
+        // The time played in hundredths of a second: the player takes a minute or more to reach and shoot the waves down.
+        Assert.InRange(best, 6000, 30000);
         Assert.Equal(LiveEventModeController.GetProgressRepresentation(TournamentGameMode.HORDE, best), result.score.text);
         Assert.Equal(result.score.text, result.best.text);
         Assert.Equal("3", result.coin.text);
