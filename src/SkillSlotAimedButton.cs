@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// Skill button that fires on tap or, for aimable skills, on release after aiming; while it aims,
 /// the other skill slots and the target joystick are disabled.
 /// </summary>
-public class SkillSlotAimedButton : MonoBehaviour, IPointerUpHandler, IPointerDownHandler
+public class SkillSlotAimedButton : MonoBehaviour, IPointerUpHandler, IPointerDownHandler, IDragHandler
 {
     public TargetAimJoystickHandler TargetAimJoystickHandlerRef;
     public RectTransform InnerElement;
@@ -276,9 +276,38 @@ public class SkillSlotAimedButton : MonoBehaviour, IPointerUpHandler, IPointerDo
         }
 
         _pointerIsDown = true;
+        _pointerStartPosition = eventData.position;
 
         // Start time for the quick-tap window checked on release.
         _pointerDownTime = Time.time;
+    }
+
+    /// <summary>
+    /// Dragging an aimable slot aims it: the finger's offset from where it went down, at most
+    /// MaxJoyDistance, moves the knob; once past AimTriggerDistance of that the slot aims, the offset
+    /// turned by the mission's joystick angle giving the direction and the share of the placement
+    /// range where the skill lands.
+    /// </summary>
+    public void OnDrag(PointerEventData eventData)
+    {
+        if (!_pointerIsDown || !_skillSlot.GetAimable())
+        {
+            return;
+        }
+        _pointerDirecion = Vector2.ClampMagnitude(eventData.position - _pointerStartPosition, MaxJoyDistance);
+        _currentTriggerDistance = _pointerDirecion / MaxJoyDistance;
+        if (!_isAiming && _currentTriggerDistance.magnitude < AimTriggerDistance)
+        {
+            return;
+        }
+        if (!_isAiming)
+        {
+            ShowBoundaries();
+        }
+        _isAiming = true;
+        InnerElement.anchoredPosition = new Vector2(AimAreaTransform.sizeDelta.x * _currentTriggerDistance.x, AimAreaTransform.sizeDelta.y * _currentTriggerDistance.y) / 2;
+        _rotatedVector = Quaternion.Euler(0, 0, _rotationAngle) * _currentTriggerDistance;
+        _playerController.SetSkillAiming(true, _rotatedVector, _skillSlot.GetPlacementRange(), true);
     }
 
     void SetBoundariesAlpha(float value)

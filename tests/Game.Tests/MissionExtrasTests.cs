@@ -145,28 +145,28 @@ public class MissionExtrasTests : GameTest
         NoStageErrors();
     }
 
-    // Job 6: the airstrike (as the evacuation calls it in on the player, no plane): its bomb hits only the hostiles within its radius.
+    // Job 6: the airstrike's slot pressed and dragged aims it; released, the strike lands where the drag points (its share of the
+    // 10-unit range, turned by the joystick angle) and, a second after the drop, its bomb hits only the hostiles within its radius.
     [Fact]
-    public void AnAirstrikeBombHitsOnlyTheHostilesWithinItsRadius()
+    public void TheAirstrikeDraggedFromItsSlotLandsThereAndHitsOnlyTheHostilesWithinItsRadius()
     {
-        MissionTests.StartMission();
-        MissionTests.AwaitTheWave();
-        // The strike waits inactive (under the objective that calls it in) until it is set up.
-        var objective = new GameObject("Objective");
-        objective.SetActive(false);
-        var strikeObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Skills/Airstrike"), objective.transform);
-        var strike = strikeObject.GetComponent<Airstrike>();
-        strike.SuppressHealthPointsInHealthHandler();
-        strike.SuppressAirplaneAnimation();
-        strike.SetSingleExplosionRadius(5);
-        strike.SetSingleExplosionDamage(40);
-        strike.ActivateScaleIn();
-        objective.SetActive(true);
+        PlayWithGear(EquipmentIds.ORBITAL_STRIKE);
+        var slot = MissionScene.SkillSlots[0].GetComponent<SkillSlotAimedButton>();
         HealthHandler[] enemies = MissionTests.Enemies();
-        bool[] inReach = enemies.Select(e => Vector3.Distance(e.transform.position, Player.transform.position) <= 5f).ToArray();
+        // A spot three units west of the westmost enemy.
+        Vector3 spot = enemies.OrderBy(e => e.transform.position.x).First().transform.position - Vector3.right * 3f;
+        Vector3 share = (spot - Player.transform.position) / 10f;
+        Vector2 drag = Quaternion.Euler(0f, 0f, -GameData.Instance.GetCurrentMission().JoystickMoveAngle) * new Vector2(share.x, share.z) * slot.MaxJoyDistance;
+        MissionTests.Touch(slot.gameObject, new Vector2(1700f, 400f), new Vector2(1700f, 400f) + drag, 10);
 
-        strikeObject.GetComponentInChildren<AirstrikeBombExplosion>(true).gameObject.SetActive(true);
-
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<Airstrike>() != null, 60, "the strike");
+        GameObject strike = UnityEngine.Object.FindObjectOfType<Airstrike>().gameObject;
+        Assert.InRange(Vector3.Distance(new Vector3(spot.x, 0f, spot.z), new Vector3(strike.transform.position.x, 0f, strike.transform.position.z)), 0f, 0.25f);
+        GameObject explosion = strike.GetComponentInChildren<AirstrikeBombExplosion>(true).gameObject;
+        Assert.False(explosion.activeSelf);
+        RunUntil(() => explosion.activeSelf, 70, "the bomb's explosion");
+        bool[] inReach = enemies.Select(e => Vector3.Distance(e.transform.position, explosion.transform.position) <= 5f).ToArray();
+        Assert.Contains(true, inReach);
         Assert.Contains(false, inReach);
         Assert.Equal(inReach.Select(hit => hit ? 60f : 100f), enemies.Select(e => e.getHealth()));
         Assert.Equal(Player.GetComponent<HealthHandler>().getMaxHealth(), Player.GetComponent<HealthHandler>().getHealth());

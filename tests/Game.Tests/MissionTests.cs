@@ -28,7 +28,7 @@ public class MissionTests : GameTest
         Object.FindObjectsOfType<AIController>().Select(e => e.GetComponent<HealthHandler>()).Where(h => !h.isDead()).ToArray();
 
     // A finger on a HUD control: down, held for the frames (moving to the end point), up; the event system sends the control
-    // pointer down and up, the screen reports the touch.
+    // pointer down, drags and up, the screen reports the touch.
     internal static void Touch(GameObject control, Vector2 from, Vector2 to, int frames)
     {
         var data = new PointerEventData(EventSystem.current) { position = from };
@@ -38,12 +38,13 @@ public class MissionTests : GameTest
         for (int frame = 0; frame < frames; frame++)
         {
             Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Moved });
+            data.position = to;
+            ExecuteEvents.Execute(control, data, ExecuteEvents.dragHandler);
             GameScenes.Frame();
         }
         Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended });
         GameScenes.Frame();
         Input.SetTouches();
-        data.position = to;
         ExecuteEvents.Execute(control, data, ExecuteEvents.pointerUpHandler);
     }
 

@@ -358,12 +358,13 @@ namespace UnityEngine
                 if (started.Add(b)) CallMessage(b, "Start", null);
             });
             ForEachActive(b => { if (started.Contains(b)) CallMessage(b, "Update", null); });
-            // Navigation agents walk and animators play after the scripts' Update, as in Unity.
+            // Navigation agents walk and animators and animations play after the scripts' Update, as in Unity.
             foreach (GameObject go in gameObjects.ToArray())
             {
                 if (go.isDestroyed || !go.activeInHierarchy) continue;
                 if (go.GetComponent(typeof(AI.NavMeshAgent)) is AI.NavMeshAgent agent && agent.enabled) agent.Step(Time.deltaTime);
                 if (go.GetComponent(typeof(Animator)) is Animator animator && animator.enabled) animator.Step(Time.deltaTime);
+                if (go.GetComponent(typeof(Animation)) is Animation animation && animation.enabled) animation.Step();
             }
             RunInvokes();
             ResumeCoroutines(c => !(c.Waiting is WaitForEndOfFrame) && !(c.Waiting is WaitForFixedUpdate));

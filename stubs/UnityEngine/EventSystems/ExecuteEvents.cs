@@ -14,9 +14,14 @@ namespace UnityEngine.EventSystems
         static readonly EventFunction<IPointerUpHandler> s_PointerUpHandler =
             (handler, eventData) => handler.OnPointerUp((PointerEventData)eventData);
 
+        static readonly EventFunction<IDragHandler> s_DragHandler =
+            (handler, eventData) => handler.OnDrag((PointerEventData)eventData);
+
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get { return s_PointerDownHandler; } }
 
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get { return s_PointerUpHandler; } }
+
+        public static EventFunction<IDragHandler> dragHandler { get { return s_DragHandler; } }
 
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine Animation, AnimationState, AnimationClip, AnimationEvent: states and clips are kept by name, clips with their events; Play marks the named clip playing for its length; nothing moves.
+// Stand-in for UnityEngine Animation, AnimationState, AnimationClip, AnimationEvent: states and clips are kept by name, clips with their events and curves; Play marks the named clip playing for its length (the default clip plays when enabled); nothing moves, but a playing clip's active-state curves switch the object's children on and off.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -12,9 +12,20 @@ namespace UnityEngine
         }
 
         public float length { get; set; }
+        public bool legacy { get; set; }
         public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
 
-        public void SampleAnimation(GameObject go, float time) { }
+        private readonly List<(string path, System.Type type, string property, AnimationCurve curve)> _curves = new List<(string, System.Type, string, AnimationCurve)>();
+
+        public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve) => _curves.Add((relativePath, type, propertyName, curve));
+
+        // Only the curves of a child object's active state ("m_IsActive") are applied.
+        public void SampleAnimation(GameObject go, float time)
+        {
+            foreach (var (path, type, property, curve) in _curves)
+                if (type == typeof(GameObject) && property == "m_IsActive")
+                    go.transform.Find(path)?.gameObject.SetActive(curve.Evaluate(time) >= 0.5f);
+        }
     }
 
     public sealed class AnimationEvent
@@ -46,12 +57,29 @@ namespace UnityEngine
         {
             public AnimationState playing;
             public float start;
+            public bool sampledToEnd;
         }
 
         private readonly List<AnimationState> _states = new List<AnimationState>();
         private readonly PlayState _play = new PlayState();
 
         public AnimationClip clip { get; set; }
+        public bool playAutomatically { get; set; } = true;
+
+        private void OnEnable()
+        {
+            if (playAutomatically) Play();
+        }
+
+        // One frame of the playing clip: it is sampled at the time played, up to its end.
+        internal void Step()
+        {
+            var state = _play.playing;
+            if (state == null || _play.sampledToEnd) return;
+            float time = Mathf.Min(state.time + (Time.time - _play.start) * Mathf.Abs(state.speed), state.length);
+            _play.sampledToEnd = time >= state.length;
+            state.clip.SampleAnimation(gameObject, time);
+        }
 
         // The state for a name; a missing clip gets a blank zero-length one (no animation assets here).
         public AnimationState this[string name]
@@ -100,6 +128,7 @@ namespace UnityEngine
             _play.playing = this[animation];
             _play.playing.enabled = true;
             _play.start = Time.time;
+            _play.sampledToEnd = false;
             return true;
         }
 
