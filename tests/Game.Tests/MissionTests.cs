@@ -28,7 +28,7 @@ public class MissionTests : GameTest
         Object.FindObjectsOfType<AIController>().Select(e => e.GetComponent<HealthHandler>()).Where(h => !h.isDead()).ToArray();
 
     // A finger on a HUD control: down, held for the frames (moving to the end point), up; the event system sends the control
-    // pointer down and up, the screen reports the touch.
+    // pointer down, drags and up, the screen reports the touch.
     internal static void Touch(GameObject control, Vector2 from, Vector2 to, int frames)
     {
         var data = new PointerEventData(EventSystem.current) { position = from };
@@ -38,12 +38,13 @@ public class MissionTests : GameTest
         for (int frame = 0; frame < frames; frame++)
         {
             Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Moved });
+            data.position = to;
+            ExecuteEvents.Execute(control, data, ExecuteEvents.dragHandler);
             GameScenes.Frame();
         }
         Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended });
         GameScenes.Frame();
         Input.SetTouches();
-        data.position = to;
         ExecuteEvents.Execute(control, data, ExecuteEvents.pointerUpHandler);
     }
 
@@ -55,7 +56,7 @@ public class MissionTests : GameTest
     }
 
     // The player holds the fire button for the frames.
-    static void Fire(int frames) => Touch(TargetAimJoystickHandler.Instance.gameObject, new Vector2(1500f, 200f), new Vector2(1500f, 200f), frames);
+    internal static void Fire(int frames) => Touch(TargetAimJoystickHandler.Instance.gameObject, new Vector2(1500f, 200f), new Vector2(1500f, 200f), frames);
 
     // The player steps off the landing point (where the objective's wave comes out) and waits for the wave.
     internal static void AwaitTheWave()
@@ -65,20 +66,32 @@ public class MissionTests : GameTest
         RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
     }
 
-    // The player shoots the wave down: the gun fires the way the player faces (north, as landed), so the player steps sideways until
-    // the muzzle lines up with the nearest enemy, then fires.
+    // The player shoots the wave down: the fire button aims at the nearest enemy in the gun's range.
     internal static void KillTheEnemies()
     {
         AwaitTheWave();
+        for (int round = 0; round < 60 && Enemies().Length > 0; round++) Fire(40);
+    }
+
+    // In a port mode the fire button does not aim: the gun fires the way the player faces (north, as landed). The player walks to a spot
+    // south of the nearest enemy (around it when it is behind), steps sideways until the muzzle lines up with it, and fires.
+    internal static void ShootDown(Func<bool> done)
+    {
         Transform muzzle = Player.GetComponent<PlayerShootingHandler>().getWeaponGameObject().transform;
-        for (int round = 0; round < 60 && Enemies().Length > 0; round++)
+        for (int round = 0; round < 400 && !done(); round++)
         {
-            HealthHandler enemy = Enemies().OrderBy(e => Vector3.Distance(e.transform.position, Player.transform.position)).First();
-            float offset = enemy.transform.position.x - muzzle.position.x;
-            if (Mathf.Abs(offset) > 0.3f)
-                Walk(offset > 0f ? Vector3.right : -Vector3.right, Mathf.Max(1, (int)(Mathf.Abs(offset) * 12f)));
-            Fire(40);
+            HealthHandler enemy = Enemies().OrderBy(e => Vector3.Distance(e.transform.position, Player.transform.position)).FirstOrDefault();
+            Vector3 to = enemy == null ? Vector3.zero : enemy.transform.position - muzzle.position;
+            if (enemy == null) GameScenes.Frame();
+            else if (to.z < 3f || to.z > 10f)
+            {
+                Vector3 way = enemy.transform.position + new Vector3(to.z < 0f ? -Mathf.Sign(to.x) * 6f : 0f, 0f, -6f) - Player.transform.position;
+                Walk(new Vector3(way.x, 0f, way.z).normalized, Mathf.Clamp((int)(way.magnitude * 12f), 1, 60));
+            }
+            else if (Mathf.Abs(to.x) > 0.3f) Walk(to.x > 0f ? Vector3.right : -Vector3.right, Mathf.Max(1, (int)(Mathf.Abs(to.x) * 12f)));
+            else Fire(40);
         }
+        Assert.True(done(), "the enemies shot down");
     }
 
     static void HitThePlayer(float damage) =>
