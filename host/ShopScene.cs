@@ -1,4 +1,5 @@
-// The main menu's shop as the editor laid it out: the shop tab with its chests and daily cards, the gem shop with its free chests and tiles (coins, tickets, cards, gem packs, offers), the gems-for-keys tile, the coin doubler tile and the premium battle pass popup, each with its buy button.
+// The main menu's shop as the editor laid it out: the shop tab with its chests and daily cards, the gem shop with its free chests and tiles (coins, tickets, cards, gem packs, offers), the gems-for-keys tile, the coin doubler tile, the premium battle pass popup and the offer popups, each with its buy button.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -35,6 +36,8 @@ public static class ShopScene
         }
 
         BuildGemShopTiles(gemShop, scroll.content);
+        // The menu's offer popup, shown on the menu's entry.
+        MissionScene.Set(menu, "ShopOfferPopup", OfferPopup("ShopOfferPopup"));
         // The shop manager's popup prefab (confirm, purchase failed, no connection): its ok and back buttons.
         PopupHandler shopPopup = Object.FindObjectOfType<ShopManager>().popupHandlerRef;
         shopPopup.OkButton.onClick.AddPersistentListener(shopPopup, nameof(PopupHandler.OnOkClick));
@@ -156,9 +159,7 @@ public static class ShopScene
             gems.SetActive(true);
         }
 
-        // The generated special offer's 3D scene (an offer prefab): its camera renders it into the tile.
-        GameObject offerScene = Resources.Load<GameObject>("Prefabs/Offers/3DGeneratedSpecialOffer");
-        if (offerScene.GetComponentInChildren<Camera>(true) == null) offerScene.AddComponent<Camera>();
+        BuildOfferScenes();
         foreach (ShopTileOffer offer in new ShopTileOffer[] { Tile<ShopSpecialOfferTileHandler>("SpecialOfferTile", content), Tile<ShopCustomOfferTileHandler>("CustomOfferTile", content) })
         {
             var offerPurchaser = MissionScene.Get<ShopPurchaser>(offer, "activePurchaser");
@@ -178,6 +179,42 @@ public static class ShopScene
             }
             MissionScene.SetValue(offer, "ItemHandlers", items);
         }
+    }
+
+    // The offers' 3D scenes (the offer prefabs the shop's offers and the generated special offer name): each camera renders its scene
+    // into the tile or popup.
+    static void BuildOfferScenes()
+    {
+        foreach (string name in ShopOffersManager.Instance.ShopOffersList.Select(o => o.Rendered3DPrefabName).Append("3DGeneratedSpecialOffer").Where(n => !string.IsNullOrEmpty(n)))
+        {
+            GameObject offerScene = Resources.Load<GameObject>("Prefabs/Offers/" + name);
+            if (offerScene.GetComponentInChildren<Camera>(true) == null) offerScene.AddComponent<Camera>();
+        }
+    }
+
+    // An offer popup (the menu's, the mission popup's trial character): its own popup, hidden until an offer shows in it, with the offer's
+    // 3D scene and its three item lines; its close button (shown after a while) closes it, its purchaser's button buys the offer.
+    public static ShopOfferPopupHandler OfferPopup(string name)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        var popup = go.AddComponent<ShopOfferPopupHandler>();
+        MissionScene.Set(popup, "MainObject", go);
+        popup.closeBtn.AddComponent<Button>().onClick.AddListener(popup.ClosePopup);
+        popup.ActivePurchaser.gameObject.SetActive(true);
+        Button buy = popup.ActivePurchaser.gameObject.AddComponent<Button>();
+        buy.onClick.AddListener(popup.ButtonBuyClicked);
+        buy.onClick.AddListener(popup.ActivePurchaser.BuyProduct);
+        popup.RenderedToTextureObjectHandler.IsOnPopup = true;
+        popup.RenderedToTextureObjectHandler.gameObject.SetActive(true);
+        popup.Shop3DOfferUIHandler.gameObject.SetActive(true);
+        popup.Shop3DOfferUIHandler.DescriptionTexts = Enumerable.Range(0, 3).Select(i =>
+        {
+            GameObject line = MissionScene.Child(popup.Shop3DOfferUIHandler.gameObject, "Description" + i, "UnityEngine.UI.Text, Stubs", "UnityEngine.UI.ContentSizeFitter, Stubs");
+            MissionScene.Child(line, "CurrencyIcon", "UnityEngine.UI.Image, Stubs");
+            return line.GetComponent<Text>();
+        }).ToArray();
+        return popup;
     }
 
     // A tile of the gem shop with its scene data, under the tiles' scroll content.

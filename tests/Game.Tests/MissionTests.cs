@@ -302,12 +302,12 @@ public class MissionTests : GameTest
         Assert.Equal(full - 60f, health.getHealth());
     }
 
-    // Star conditions: a star whose condition failed (health kept above half) is not awarded; the others are. A player past the
+    // Star conditions: a star whose condition failed (health kept above half) is not awarded; the others are. A returning player past the
     // walk-throughs is offered the replay, which plays the mission again even while the results' buttons still fade in.
     [Fact]
     public void AStarWhoseConditionFailedIsNotAwardedAndTheMissionCanBeReplayed()
     {
-        StartMission(ProgressionTests.TutorialDone);
+        StartMission(ProgressionTests.ReturningPlayer);
         HitThePlayer(Player.GetComponent<HealthHandler>().getMaxHealth() * 0.6f);
         for (int frame = 0; frame < 150; frame++) GameScenes.Frame();
         KillTheEnemies();

@@ -49,6 +49,15 @@ public class ProgressionTests : GameTest
         Data.tutorialGearUpgradeCompleted = Data.tutorialDailyRewardsCompleted = true;
     }
 
+    // A player past the first-run tutorial who starts the game again: the menu keeps the shop manager from then on.
+    internal static void ReturningPlayer()
+    {
+        TutorialDone();
+        Data.savePlayerData();
+        GameScenes.Frame();
+        StartTests.Restart();
+    }
+
     static void SelectSkill(SkillsPanelHandler panel, string skillId) =>
         panel.GetSkillButton(panel.DisplayedSkills.Single(s => s.Id == skillId)).GetComponent<SkillButtonHandler>().Select();
 

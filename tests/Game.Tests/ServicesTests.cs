@@ -5,6 +5,7 @@ using Assets.SimpleAndroidNotifications;
 using CodeStage.AdvancedFPSCounter;
 using CodeStage.AntiCheat.Detectors;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -110,6 +111,33 @@ public class ServicesTests : GameTest
 
         Assert.Equal(tickets + 1, GameData.Instance.getSpecialEventTickets());
         Assert.False(tile.DelayedButtonRef.interactable);
+    }
+
+    // Job 25: a returning player's play in the mission popup offers a trial character on a coin flip (the trial ad loaded): its try plays
+    // the trial ad, whose end starts the mission with the offered character, the player's own back on leaving; its close starts it with
+    // the player's own.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ATrialCharacterOfferedAtPlayIsLentByTheTrialAd(bool tryIt)
+    {
+        StartToMainMenu();
+        ProgressionTests.ReturningPlayer();
+        CharacterIds own = GameData.Instance.Player.selectedCharacterId;
+        UnityEngine.Random.InitState(1); // the coin flip offers the trial
+
+        Assert.True(MissionScene.PlayFirstMission(tryIt));
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game" && LevelController.Instance.gameRunning, what: "the mission");
+        ShopOffer trial = ShopOffersManager.Instance.ShopOffersList.Single(o => o.TransactionIdSuffix.StartsWith("character_")
+            && GameData.Instance.GetSeenOfferPopups().Contains(o.TransactionIdSuffix));
+        Assert.Equal(tryIt ? trial.ShopItems[0].CharacterIds[0] : own, GameData.Instance.Player.selectedCharacterId);
+        Assert.Equal(tryIt, Debug.Messages.Any(m => m.message.Contains("ad of " + AdsManager.inst.player.GetId(AdsPos.Trial) + " played")));
+
+        GameScenes.Tap(MissionScene.PauseButton);
+        GameScenes.Tap(LevelController.Instance.pauseScreen.GetComponentsInChildren<Button>().Single(b => b.name == "ExitButton"));
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
+        Assert.Equal(own, GameData.Instance.Player.selectedCharacterId);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     // A tap on a delayed button, and the frames until its press lands.
