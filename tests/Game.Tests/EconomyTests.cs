@@ -215,6 +215,30 @@ public class EconomyTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Job 18: a returning player past the walk-throughs enters the menu to the welcome offer's popup with its 3D scene; its buy ends unpaid,
+    // nothing granted; its close, shown after a while, closes it.
+    [Fact]
+    public void TheMenusOfferPopupShowsTheWelcomeOfferWhoseBuyEndsUnpaid()
+    {
+        StartToMainMenu();
+        GameData.Instance.tutorialMinefieldEquipCompleted = true;
+        ProgressionTests.ReturningPlayer();
+        ShopOfferPopupHandler popup = MenuStateManager.Instance.ShopOfferPopup;
+        RunUntil(() => popup.MainObject.activeInHierarchy && popup.RenderedToTextureObjectHandler.RenderedObjectsParent.transform.childCount == 1, 60, "the offer");
+        Assert.Equal(Prefix + "welcome_offer_rick_special", popup.ActivePurchaser.ProductID);
+        var wallet = Wallet();
+
+        bool failed = false;
+        popup.ActivePurchaser.OnPurchaseFailed.AddListener((p, reason) => failed = true);
+        GameScenes.Tap(popup.ActivePurchaser.GetComponent<Button>());
+        RunUntil(() => failed, 300, "the purchase's end");
+        Assert.Equal(wallet, Wallet());
+        RunUntil(() => popup.closeBtn.activeInHierarchy, 300, "the close button");
+        GameScenes.Tap(popup.closeBtn.GetComponent<Button>());
+        Assert.False(popup.MainObject.activeInHierarchy);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // An offer tile's item rows as shown: name and amount.
     static string[] Items(ShopTileOffer offer) =>
         offer.GetComponentsInChildren<ShopSpecialOfferItemHandler>().Select(i => i.HeaderText.text + " " + i.CurrencyAmountText.text).ToArray();
