@@ -228,6 +228,9 @@ public class PlanetDetailsPopup : MonoBehaviour {
             GameData.Instance.LastMissionNumberPlayedThisSession = GameData.Instance.getSessionLevel() + 1;
             GameData.Instance.setIsPlayingPreviousCompletedLevel(isMissionCompleted);
 
+            if (!GameData.Instance.tutorialFirstGameplayCompleted) {
+                GameData.Instance.startFirstLevel();
+            }
             TransitionManager.Instance.transitionTo("Game");
             GameData.Instance.setTotalMissionNo();
             GameData.Instance.savePlayerData(true);
