@@ -69,7 +69,7 @@ public class EliteEnemyHandler : MonoBehaviour
         }
         _animator.SetFloat(movementSpeedAnimatorHash, 1);
         
-        GetComponentInChildren<Renderer>().material = _initialMaterial;
+        GetComponentInChildren<Renderer>(true).material = _initialMaterial;
 
         Destroy(eliteEffect);
         // The component removes itself on disable, so the elite boost lasts only one life of the

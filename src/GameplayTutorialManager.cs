@@ -66,8 +66,8 @@ public class GameplayTutorialManager : MonoBehaviour
         playerHealthHandler = player.GetComponent<PlayerHealthHandler>();
         ingameText = player.GetComponent<IngameTextHandler>();
 
-        // Activate first level or second level tutorials.
-        if (!GameData.Instance.IsSessionStartedByCityMap())
+        // Activate first level or second level tutorials in campaign sessions (a port mode's live event session starts at level 0 too).
+        if (!GameData.Instance.IsSessionStartedByCityMap() && !GameData.Instance.isLiveEventSession())
         {
             // getSessionLevel is zero-based. Only levels 1 and 2, plus level 3 with the medkit
             // step unfinished, enable tutorial scripts.

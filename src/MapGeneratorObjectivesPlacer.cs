@@ -50,7 +50,8 @@ public class MapGeneratorObjectivesPlacer
 			{
 				foreach(GameObject objective in objectivesData[i].Objective.GetObjectiveGameObjects())
 				{
-					objective.transform.position = bornPoint.transform.position;
+					// A mission that gives its objectives' places gets them (the key points marked above); the others keep the landing point.
+					objective.transform.position = mission.ObjectivesGridSpawnPoints.Length > 0 ? new Vector3(markedPositions[counter].x, 0, markedPositions[counter].y) * MapGenerator.GridCellSize : bornPoint.transform.position;
 					counter++;
 				}
 			}

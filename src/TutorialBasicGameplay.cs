@@ -22,6 +22,7 @@ public class TutorialBasicGameplay : GameplayTutorial
 	protected override void Start()
 	{
 		base.Start();
+		StartCoroutine(tutorialCoroutine());
 	}
 
 	/// <summary>
