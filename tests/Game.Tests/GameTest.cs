@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -21,13 +22,28 @@ public abstract class GameTest : IDisposable
         Debug.WriteToConsole = false;
         EngineLoop.Reset();
         UnityEngine.Random.InitState(20261214);
-        // A new player process: the game's once-per-process flag and the device's notification list start empty.
+        // A new player process: the game's once-per-process flag and the device's notification list start empty; the asset the spawner
+        // loads once a process (the elite's skull) is loaded again.
         typeof(SocialManager).GetField("created", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        SetReadOnlyStatic(typeof(SpawnerUtils).GetField("skullResource", BindingFlags.NonPublic | BindingFlags.Static),
+            UnityEngine.Resources.Load("Prefabs/LevelPieces/Objectives/EliteSkullSprite"));
         Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.Clear();
         Debug.Messages.Clear();
         if (!GameServer.IsRunning) Environment.SetEnvironmentVariable(GameServer.UrlVariable, GameServer.Start());
         GameServer.Reset();
         GameScenes.Install();
+    }
+
+    // A static field its class sets once as it loads (read-only, so reflection may not set it), set by a method made in that class.
+    static void SetReadOnlyStatic(FieldInfo field, object value)
+    {
+        var setter = new DynamicMethod("Set" + field.Name, null, new[] { typeof(object) }, field.DeclaringType, true);
+        ILGenerator il = setter.GetILGenerator();
+        il.Emit(OpCodes.Ldarg_0);
+        il.Emit(OpCodes.Castclass, field.FieldType);
+        il.Emit(OpCodes.Stsfld, field);
+        il.Emit(OpCodes.Ret);
+        setter.Invoke(null, new[] { value });
     }
 
     // Frames (with the server's answers) until the condition holds; fails the test when it never does.

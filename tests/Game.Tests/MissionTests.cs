@@ -11,14 +11,36 @@ using Object = UnityEngine.Object;
 // pause and leave (also a port mode's), revive after failing.
 public class MissionTests : GameTest
 {
-    // The menu's play button on the campaign's first mission, until the mission's objective is active; `inMenu` arranges the profile first.
+    // A player past the campaign's first two missions (the medkit walk-through done in the second) plays the third, a kill mission, until
+    // its objective is active; `inMenu` arranges the profile first.
     internal static void StartMission(Action inMenu = null)
     {
-        StartToMainMenu();
-        inMenu?.Invoke();
-        Assert.True(MissionScene.PlayFirstMission());
+        PlayPlanet(3, () =>
+        {
+            GameData.Instance.tutorialMedkitGameplayCompleted = true;
+            inMenu?.Invoke();
+        });
         RunUntil(() => SceneManager.GetActiveScene().name == "Game" && Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true,
             what: "the mission's objective");
+    }
+
+    // A player past the missions before it plays the planet's mission: the menu's play button, the galaxy map's planet, the popup's play
+    // button. The missions won mark their walk-throughs done (LevelController.updateTutorialStatus: the first mission's, then the rifle's
+    // upgrade, then the gear's and the medkit's).
+    internal static void PlayPlanet(int number, Action inMenu = null)
+    {
+        StartToMainMenu();
+        GameData data = GameData.Instance;
+        data.setCompletedLevels(number - 1);
+        data.tutorialFirstGameplayCompleted = number > 1;
+        data.tutorialAbilityUpgradeCompleted = number > 2;
+        data.tutorialGearUpgradeCompleted = data.tutorialMedkitGameplayCompleted = number > 3;
+        inMenu?.Invoke();
+        GameScenes.Tap(MenuStateManager.Instance.playButton.GetComponent<Button>());
+        GameScenes.Frame();
+        var galaxyMap = Object.FindObjectOfType<GalaxyMapPanel>();
+        GameScenes.Tap(galaxyMap.ChaptersScrollView.ChapterMapContainers[1].GetComponentInChildren<ChapterMapUIHandler>().GetPlanetHandler(number).PlanetSelectButton);
+        GameScenes.Tap(galaxyMap.PlanetDetailsPopup.startMissionButton);
     }
 
     static GameObject Player => LevelController.Instance.player;
@@ -117,11 +139,11 @@ public class MissionTests : GameTest
         GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
         RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
         Assert.Equal(3, GameData.Instance.LastMissionStarsObtained);
-        Assert.True(new[] { 0, 1, 2 }.All(star => GameData.Instance.isMissionStarObtained(0, star)));
-        Assert.Equal(0, GameData.Instance.getHighestCompletedLevel());
+        Assert.True(new[] { 0, 1, 2 }.All(star => GameData.Instance.isMissionStarObtained(2, star)));
+        Assert.Equal(2, GameData.Instance.getHighestCompletedLevel());
 
         Assert.Equal(3, GameData.Instance.getSessionKillCount());
-        // A new player's hunter points: the won mission's own.
+        // The player's hunter points (none before): the won mission's own.
         Assert.True(GameData.Instance.GetCurrentMission().hunterPoints > 0);
         Assert.Equal(GameData.Instance.GetCurrentMission().hunterPoints, GameData.Instance.GetHunterPoints());
 
@@ -135,7 +157,7 @@ public class MissionTests : GameTest
         Assert.Equal(cards + 2, Cards());
         Assert.True(GameData.Instance.getPlayerXp() > 0);
 
-        // The first win opens the gem shop (its kept shop manager) without a restart.
+        // Back in the menu the gem shop opens (its kept shop manager) without a restart.
         GameScenes.Frame();
         int exceptions = EngineLoop.Exceptions.Count;
         MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
@@ -180,7 +202,7 @@ public class MissionTests : GameTest
         Assert.True(Player.GetComponent<HealthHandler>().isDead());
         Assert.False(results.victoryPanel.activeSelf);
         Assert.True(Shown(results.failureScreen));
-        Assert.Equal(-1, GameData.Instance.getHighestCompletedLevel());
+        Assert.False(GameData.Instance.isLevelCompleted(2));
 
         GameScenes.Tap(MissionScene.Get<Button>(results.failureScreen, "backToMenuButton"));
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
@@ -217,7 +239,7 @@ public class MissionTests : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
         GameScenes.Frame();
         Assert.Equal(1f, Time.timeScale);
-        Assert.Equal(-1, GameData.Instance.getHighestCompletedLevel());
+        Assert.False(GameData.Instance.isLevelCompleted(2));
     }
 
     // Job 7: in a port mode (the lobby's quick mode, left during its opening banner), the pause panel's exit shows the mode's result, whose
@@ -329,7 +351,7 @@ public class MissionTests : GameTest
         GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
 
         Assert.Equal(2, GameData.Instance.LastMissionStarsObtained);
-        Assert.Equal(new[] { true, false, true }, new[] { 0, 1, 2 }.Select(star => GameData.Instance.isMissionStarObtained(0, star)));
+        Assert.Equal(new[] { true, false, true }, new[] { 0, 1, 2 }.Select(star => GameData.Instance.isMissionStarObtained(2, star)));
 
         RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
         GameScenes.Tap(results.replayButton.GetComponent<Button>());

@@ -238,14 +238,6 @@ public class ServicesTests : GameTest
         Assert.Equal(ObvaTixTutorialType.Close, ObvaTixGameConfigs.tutorial);
     }
 
-    // A new player's first mission won by play (the objective's enemies shot down): the results and the chest continued, back in the menu.
-    static void WinTheFirstMission()
-    {
-        MissionTests.StartMission();
-        MissionTests.KillTheEnemies();
-        ContinueToTheMenu();
-    }
-
     // The won mission's results: the rewards shown, continue, the chest's cards, its continue, back in the menu.
     static void ContinueToTheMenu()
     {
@@ -277,12 +269,74 @@ public class ServicesTests : GameTest
         GameScenes.Tap(planet.PlanetSelectButton);
     }
 
-    // Job 27: after a new player's first win the menu walks through the characters button, the rifle's first upgrade (its one card is what
-    // the rarity asks), the play button and the galaxy map's second planet to the mission popup's play button.
-    [Fact]
-    public void AfterTheFirstWinTheMenuWalksThroughTheRiflesUpgradeToTheSecondMission()
+    // The player walks by the move zone's stick toward the point until the walk-through's condition holds.
+    static void WalkUntil(Func<Vector3> to, Func<bool> done, string what)
     {
-        WinTheFirstMission();
+        Transform player = LevelController.Instance.player.transform;
+        for (int walk = 0; walk < 100 && !done(); walk++)
+        {
+            Vector3 way = to() - player.position;
+            MissionTests.Walk(new Vector3(way.x, 0f, way.z).normalized, Mathf.Clamp((int)(way.magnitude * 10f), 1, 30));
+        }
+        Assert.True(done(), what);
+    }
+
+    // The player shoots down the enemies about: the fire button aims at the nearest in the gun's range; farther ones the player walks to.
+    static void ShootTheEnemiesAbout()
+    {
+        Transform player = LevelController.Instance.player.transform;
+        for (int round = 0; round < 60; round++)
+        {
+            HealthHandler enemy = MissionTests.Enemies().OrderBy(e => Vector3.Distance(e.transform.position, player.position)).FirstOrDefault();
+            float distance = enemy == null ? float.MaxValue : Vector3.Distance(enemy.transform.position, player.position);
+            if (distance > 25f) return;
+            if (distance > 10f) MissionTests.Walk((enemy.transform.position - player.position).normalized, 20);
+            else MissionTests.Fire(40);
+        }
+    }
+
+    // Job 27: a new player's first mission, from the menu's play, walks through its lessons by touches: the stick moves the player toward
+    // the meds and the fire button shoots the zombies it sends; near the meds' circle the turret's slot sets the turret, and the player
+    // stays in the circle until the meds are collected; toward the elite the grenade's slot throws a grenade at the zombies it sends, and
+    // the player shoots down the elite with its pack; in the landing zone the helicopter lifts the player out, the mission won. After this
+    // first win the menu walks through the characters button, the rifle's first upgrade (its one card is what the rarity asks), the play
+    // button and the galaxy map's second planet to the mission popup's play button.
+    [Fact]
+    public void ANewPlayersFirstMissionWalksThroughToTheEvacuationThenTheMenuThroughTheRiflesUpgrade()
+    {
+        StartToMainMenu();
+        Assert.True(MissionScene.PlayFirstMission());
+        RunUntil(() => Object.FindObjectOfType<GameplayTutorialManager>()?.TalkingPortraits.BottomFadeText.text == Localizer.text("TUTORIAL_MOVE_STICK"),
+            what: "the stick's lesson");
+        var lessons = Object.FindObjectOfType<GameplayTutorialManager>();
+        Objective[] objectives = GameData.Instance.GetCurrentMission().ObjectivesData.Select(o => o.Objective).ToArray();
+        Assert.Equal(new[] { EquipmentIds.GRENADE, EquipmentIds.TURRET }, MissionScene.SkillSlots.Take(2).Select(slot => slot.id));
+        IngameTextHandler overhead = LevelController.Instance.player.GetComponent<IngameTextHandler>();
+        Func<string> lesson = () => lessons.HandIndicator.activeSelf ? lessons.TalkingPortraits.BottomFadeText.text : "";
+
+        WalkUntil(objectives[0].GetIndicatorDestinationPosition, () => lesson() == Localizer.text("TUTORIAL_TAP_ATTACK_BUTTON"), "the fire lesson");
+        Assert.Equal(3, MissionTests.Enemies().Length);
+        MissionTests.Fire(10);
+        ShootTheEnemiesAbout();
+        WalkUntil(objectives[0].GetIndicatorDestinationPosition, () => lesson() == Localizer.text("TUTORIAL_TAP_TO_DEPLOY_TURRET"), "the turret lesson");
+        MissionTests.Touch(MissionScene.SkillSlots[1].gameObject, Vector2.zero, Vector2.zero, 0);
+        RunUntil(() => Object.FindObjectOfType<TurretAI>() != null, 30, "the turret set");
+        WalkUntil(() => objectives[0].transform.position, () => overhead.getText() == Localizer.text("TUTORIAL_STAY_IN_THE_CIRCLE"), "the meds' circle");
+        RunUntil(() => objectives[0].IsObjectiveCompleted, 600, "the meds collected");
+
+        WalkUntil(objectives[1].GetIndicatorDestinationPosition, () => lesson() == Localizer.text("TUTORIAL_USE_GRENADE"), "the grenade lesson");
+        HealthHandler[] sent = MissionTests.Enemies().Where(e => Vector3.Distance(e.transform.position, objectives[1].transform.position) > 15f).ToArray();
+        MissionTests.Touch(MissionScene.SkillSlots[0].gameObject, Vector2.zero, Vector2.zero, 0);
+        RunUntil(() => sent.Any(e => e.getHealth() < e.getMaxHealth()), 90, "the grenade's blast");
+        ShootTheEnemiesAbout();
+        WalkUntil(objectives[1].GetIndicatorDestinationPosition, () => overhead.getText() == Localizer.text("TUTORIAL_KILL_THE_ELITE"), "the elite");
+        ShootTheEnemiesAbout();
+        Assert.True(objectives[1].IsObjectiveCompleted, "the elite shot down");
+        WalkUntil(() => objectives[2].transform.position, () => overhead.getText() == Localizer.text("TUTORIAL_WAIT_FOR_RESCUE"), "the landing zone");
+        ContinueToTheMenu();
+        Assert.Equal(0, GameData.Instance.getHighestCompletedLevel());
+        Assert.True(GameData.Instance.tutorialFirstGameplayCompleted);
+
         TutorialAbilityUpgrade tutorial = MenuStateManager.Instance.TutorialAbilityUpgrade;
         Assert.True(tutorial.gameObject.activeSelf);
 
@@ -311,24 +365,12 @@ public class ServicesTests : GameTest
         Assert.NotSame(ObvaTixTutorialManager.inst, AndroidWrapper.KeyMapUtilsWrapper.Instance.guideListener);
     }
 
-    // A player past the missions before it plays the planet's mission: the menu's play button, the galaxy map's planet, the popup's play button.
-    static void PlayPlanet(int number)
-    {
-        StartToMainMenu();
-        GameData.Instance.setCompletedLevels(number - 1);
-        GameScenes.Tap(MenuStateManager.Instance.playButton.GetComponent<Button>());
-        GameScenes.Frame();
-        var galaxyMap = Object.FindObjectOfType<GalaxyMapPanel>();
-        GameScenes.Tap(galaxyMap.ChaptersScrollView.ChapterMapContainers[1].GetComponentInChildren<ChapterMapUIHandler>().GetPlanetHandler(number).PlanetSelectButton);
-        GameScenes.Tap(galaxyMap.PlanetDetailsPopup.startMissionButton);
-    }
-
     // Job 27: the gameplay walk-through of a player's third mission: hurt below 80% health, the mission slows, the bars ask for the
     // medkit and the hand points at its slot; the medkit's tap heals, resumes the mission and marks the walk-through done.
     [Fact]
     public void TheMedkitWalkThroughAsksForTheMedkitWhenHurtAndEndsWhenItIsUsed()
     {
-        PlayPlanet(3);
+        MissionTests.PlayPlanet(3);
         RunUntil(() => LevelController.Instance?.gameRunning == true, what: "the mission running");
         var tutorial = Object.FindObjectOfType<GameplayTutorialManager>();
         HealthHandler health = LevelController.Instance.player.GetComponent<HealthHandler>();
@@ -352,7 +394,7 @@ public class ServicesTests : GameTest
     [Fact]
     public void TheSecondMissionWalkThroughLeadsToTheAmmoAndTheHelicopterThenTheMenuToTheGearUpgrade()
     {
-        PlayPlanet(2);
+        MissionTests.PlayPlanet(2);
         RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game" && TargetAimJoystickHandler.Instance?.GetInteractable() == true,
             what: "the landing over");
         IngameTextHandler overhead = LevelController.Instance.player.GetComponent<IngameTextHandler>();
@@ -469,7 +511,9 @@ public class ServicesTests : GameTest
     [Fact]
     public void AWonMissionMovesTwoChallengesAndTheFinishedOneIsClaimed()
     {
-        WinTheFirstMission();
+        MissionTests.StartMission();
+        MissionTests.KillTheEnemies();
+        ContinueToTheMenu();
         int coins = GameData.Instance.getCoins(), exceptions = EngineLoop.Exceptions.Count;
 
         ChallengeContainerHandler[] rows = OpenChallenges();
