@@ -31,7 +31,7 @@ public static class Program
         GameScenes.Tap(splashImage.GetComponent<Button>());
         // --mission: from the main menu, the play button, the galaxy map's first planet and the mission popup's play button start the mission.
         if (target == "Game" && GameScenes.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", frames))
-            MissionScene.PlayFirstMission();
+            MissionScene.PlayMission();
         // Runs the frames asked for, or stops a second after the asked scene is running.
         for (int i = 0, inTarget = 0; i < frames; i++)
         {

@@ -25,7 +25,7 @@ public class MissionTests : GameTest
     }
 
     // A player past the missions before it plays the planet's mission: the menu's play button, the galaxy map's planet, the popup's play
-    // button. The missions won mark their walk-throughs done (LevelController.updateTutorialStatus: the first mission's, then the rifle's
+    // button (a trial character offered is declined). The missions won mark their walk-throughs done (LevelController.updateTutorialStatus: the first mission's, then the rifle's
     // upgrade, then the gear's and the medkit's).
     internal static void PlayPlanet(int number, Action inMenu = null)
     {
@@ -36,11 +36,7 @@ public class MissionTests : GameTest
         data.tutorialAbilityUpgradeCompleted = number > 2;
         data.tutorialGearUpgradeCompleted = data.tutorialMedkitGameplayCompleted = number > 3;
         inMenu?.Invoke();
-        GameScenes.Tap(MenuStateManager.Instance.playButton.GetComponent<Button>());
-        GameScenes.Frame();
-        var galaxyMap = Object.FindObjectOfType<GalaxyMapPanel>();
-        GameScenes.Tap(galaxyMap.ChaptersScrollView.ChapterMapContainers[1].GetComponentInChildren<ChapterMapUIHandler>().GetPlanetHandler(number).PlanetSelectButton);
-        GameScenes.Tap(galaxyMap.PlanetDetailsPopup.startMissionButton);
+        Assert.True(MissionScene.PlayMission(number));
     }
 
     static GameObject Player => LevelController.Instance.player;

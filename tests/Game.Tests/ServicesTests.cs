@@ -126,7 +126,7 @@ public class ServicesTests : GameTest
         CharacterIds own = GameData.Instance.Player.selectedCharacterId;
         UnityEngine.Random.InitState(1); // the coin flip offers the trial
 
-        Assert.True(MissionScene.PlayFirstMission(tryIt));
+        Assert.True(MissionScene.PlayMission(takeTrial: tryIt));
         RunUntil(() => SceneManager.GetActiveScene().name == "Game" && LevelController.Instance.gameRunning, what: "the mission");
         ShopOffer trial = ShopOffersManager.Instance.ShopOffersList.Single(o => o.TransactionIdSuffix.StartsWith("character_")
             && GameData.Instance.GetSeenOfferPopups().Contains(o.TransactionIdSuffix));
@@ -333,7 +333,7 @@ public class ServicesTests : GameTest
     public void ANewPlayersFirstMissionWalksThroughToTheEvacuationThenTheMenuThroughTheRiflesUpgrade()
     {
         StartToMainMenu();
-        Assert.True(MissionScene.PlayFirstMission());
+        Assert.True(MissionScene.PlayMission());
         RunUntil(() => Object.FindObjectOfType<GameplayTutorialManager>()?.TalkingPortraits.BottomFadeText.text == Localizer.text("TUTORIAL_MOVE_STICK"),
             what: "the stick's lesson");
         var lessons = Object.FindObjectOfType<GameplayTutorialManager>();
@@ -385,7 +385,7 @@ public class ServicesTests : GameTest
         ObvaTixGameConfigs.mode = GameMode.Tutorial;
         StartToMainMenu();
 
-        Assert.True(MissionScene.PlayFirstMission());
+        Assert.True(MissionScene.PlayMission());
         RunUntil(() => Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true, what: "the mission's objective");
 
         Assert.Equal(GameMode.CAMPAIGN, ObvaTixGameConfigs.mode);
@@ -476,7 +476,7 @@ public class ServicesTests : GameTest
     {
         Environment.SetEnvironmentVariable(Debug.DevelopmentBuildVariable, "1");
         StartToMainMenu();
-        Assert.True(MissionScene.PlayFirstMission());
+        Assert.True(MissionScene.PlayMission());
         RunUntil(() => Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true, what: "the mission's objective");
 
         Assert.Equal(OperationMode.Background, AFPSCounter.Instance.OperationMode);
