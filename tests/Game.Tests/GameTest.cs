@@ -18,7 +18,7 @@ public abstract class GameTest : IDisposable
     {
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
-        Environment.SetEnvironmentVariable(Debug.DevelopmentBuildVariable, null);
+        Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", null);
         Debug.WriteToConsole = false;
         EngineLoop.Reset();
         UnityEngine.Random.InitState(20261214);

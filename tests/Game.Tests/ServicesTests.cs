@@ -474,7 +474,7 @@ public class ServicesTests : GameTest
     [Fact]
     public void InADevelopmentBuildsMissionTheFpsCounterRunsAndTheDebugCanvasEndsTheMission()
     {
-        Environment.SetEnvironmentVariable(Debug.DevelopmentBuildVariable, "1");
+        Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", "1");
         StartToMainMenu();
         Assert.True(MissionScene.PlayMission());
         RunUntil(() => Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true, what: "the mission's objective");

@@ -19,10 +19,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static ILogger unityLogger { get; } = new ConsoleLogger();
-        public const string DevelopmentBuildVariable = "UNITY_DEVELOPMENT_BUILD";
-
         // A release build unless UNITY_DEVELOPMENT_BUILD is set (not "0"): then a development build, as the debug tools are run.
-        public static bool isDebugBuild => Environment.GetEnvironmentVariable(DevelopmentBuildVariable) is string v && v != "" && v != "0";
+        public static bool isDebugBuild => Environment.GetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD") is string v && v != "" && v != "0";
         public static bool developerConsoleVisible { get; set; }
 
         // Every message logged, with its type, for the host and tests to read; writing to the console can be turned off.

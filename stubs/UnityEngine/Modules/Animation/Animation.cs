@@ -12,7 +12,6 @@ namespace UnityEngine
         }
 
         public float length { get; set; }
-        public bool legacy { get; set; }
         public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
 
         private readonly List<(string path, System.Type type, string property, AnimationCurve curve)> _curves = new List<(string, System.Type, string, AnimationCurve)>();
@@ -64,11 +63,10 @@ namespace UnityEngine
         private readonly PlayState _play = new PlayState();
 
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
-
+        // The default clip plays when the object is enabled.
         private void OnEnable()
         {
-            if (playAutomatically) Play();
+            Play();
         }
 
         // One frame of the playing clip: it is sampled at the time played, up to its end.
