@@ -260,7 +260,7 @@ public class MissionTests : GameTest
     }
 
     // Job 8: a player bitten to death is offered a revive (the revive ad loaded); a stored revive, or without one the revive ad played to
-    // its end, brings the player back at full health.
+    // its end, brings the player back at full health, and the mission goes on to its result.
     [Theory]
     [InlineData(1, "reviveForUsableRevivesButton")]
     [InlineData(0, "reviveForAdButton")]
@@ -284,6 +284,12 @@ public class MissionTests : GameTest
         Assert.Equal(health.getMaxHealth(), health.getHealth());
         Assert.Equal(0, GameData.Instance.getUsableRevives());
         Assert.True(LevelController.Instance.gameRunning);
+
+        // The revived player shoots the wave down: the objective completes and the mission is won.
+        KillTheEnemies();
+        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
+        RunUntil(() => Shown(results), what: "the results");
+        Assert.True(results.victoryPanel.activeSelf);
     }
 
     // Rules of health (HealthHandler): a hit takes its damage off, healing (negative damage) stops at the maximum,

@@ -394,7 +394,8 @@ public class ServicesTests : GameTest
     }
 
     // Job 27: the gameplay walk-through of a player's third mission: hurt below 80% health, the mission slows, the bars ask for the
-    // medkit and the hand points at its slot; the medkit's tap heals, resumes the mission and marks the walk-through done.
+    // medkit and the hand points at its slot; the medkit's tap heals, resumes the mission and marks the walk-through done. The mission
+    // is won then, which ends the gear walk-through.
     [Fact]
     public void TheMedkitWalkThroughAsksForTheMedkitWhenHurtAndEndsWhenItIsUsed()
     {
@@ -412,6 +413,12 @@ public class ServicesTests : GameTest
         RunUntil(() => GameData.Instance.tutorialMedkitGameplayCompleted, 120, "the walk-through's end");
         Assert.False(tutorial.HandIndicator.activeSelf);
         RunUntil(() => Time.timeScale == 1f && health.getHealth() > 110f, 300, "the mission resumed and the player healed");
+
+        // The player shoots the wave down: the mission is won and the gear walk-through ends.
+        Assert.False(GameData.Instance.tutorialGearUpgradeCompleted);
+        MissionTests.KillTheEnemies();
+        RunUntil(() => LevelController.Instance.resultsScreen.victoryPanel.activeInHierarchy, what: "the victory");
+        Assert.True(GameData.Instance.tutorialGearUpgradeCompleted);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
