@@ -84,6 +84,17 @@ public class MissionTests : GameTest
         RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
     }
 
+    // The player walks into the wave and is bitten: the character's health (its data's) leaves it alive; its gun's aim indicator was made.
+    internal static void TakeABite()
+    {
+        HealthHandler health = Player.GetComponent<HealthHandler>();
+        AwaitTheWave();
+        Walk(Vector3.forward, 45);
+        RunUntil(() => health.getHealth() < health.getMaxHealth(), 600, "a bite");
+        Assert.False(health.isDead());
+        Assert.DoesNotContain(Debug.Messages, m => m.message.Contains("AimIndicator for main weapon not Instantiated"));
+    }
+
     // The player shoots the wave down: the fire button aims at the nearest enemy in the gun's range.
     internal static void KillTheEnemies()
     {

@@ -228,11 +228,16 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 14: choosing another character on the characters panel selects and saves it, and shows it as equipped.
+    // Job 14: choosing another character on the characters panel selects and saves it, and shows it as equipped; a player past two
+    // missions and their walk-throughs then plays the third with it.
     [Fact]
     public void ChoosingACharacterSelectsAndSavesIt()
     {
-        var panel = OpenPanel<CharactersPanelHandler>("CharactersPanel");
+        var panel = OpenPanel<CharactersPanelHandler>("CharactersPanel", () =>
+        {
+            Data.setCompletedLevels(2);
+            Data.tutorialFirstGameplayCompleted = Data.tutorialAbilityUpgradeCompleted = Data.tutorialMedkitGameplayCompleted = true;
+        });
         SelectSkill(panel, "CHARACTER_GRENADE_LAUNCHER");
         Assert.True(panel.EquipButton.gameObject.activeSelf);
         string saved = PlayerPrefs.GetString("profile");
@@ -244,6 +249,11 @@ public class ProgressionTests : GameTest
         Assert.True(panel.EqippedIndicator.gameObject.activeSelf);
         Assert.False(panel.EquipButton.gameObject.activeSelf);
         Assert.NotEqual(saved, PlayerPrefs.GetString("profile"));
+
+        Assert.True(MissionScene.PlayMission(3));
+        RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game" && LevelController.Instance.gameRunning, what: "the mission");
+        MissionTests.TakeABite();
+        Assert.Equal(WeaponIds.GRENADE_LAUNCHER, GameData.Instance.getActiveWeapon().id);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

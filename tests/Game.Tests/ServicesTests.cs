@@ -122,16 +122,18 @@ public class ServicesTests : GameTest
     public void ATrialCharacterOfferedAtPlayIsLentByTheTrialAd(bool tryIt)
     {
         StartToMainMenu();
+        GameData.Instance.setCompletedLevels(2);
         ProgressionTests.ReturningPlayer();
         CharacterIds own = GameData.Instance.Player.selectedCharacterId;
         UnityEngine.Random.InitState(1); // the coin flip offers the trial
 
-        Assert.True(MissionScene.PlayMission(takeTrial: tryIt));
+        Assert.True(MissionScene.PlayMission(3, takeTrial: tryIt));
         RunUntil(() => SceneManager.GetActiveScene().name == "Game" && LevelController.Instance.gameRunning, what: "the mission");
         ShopOffer trial = ShopOffersManager.Instance.ShopOffersList.Single(o => o.TransactionIdSuffix.StartsWith("character_")
             && GameData.Instance.GetSeenOfferPopups().Contains(o.TransactionIdSuffix));
         Assert.Equal(tryIt ? trial.ShopItems[0].CharacterIds[0] : own, GameData.Instance.Player.selectedCharacterId);
         Assert.Equal(tryIt, Debug.Messages.Any(m => m.message.Contains("ad of " + AdsManager.inst.player.GetId(AdsPos.Trial) + " played")));
+        MissionTests.TakeABite();
 
         GameScenes.Tap(MissionScene.PauseButton);
         GameScenes.Tap(LevelController.Instance.pauseScreen.GetComponentsInChildren<Button>().Single(b => b.name == "ExitButton"));
