@@ -1,4 +1,5 @@
 // The main menu's campaign map, chests, redeem code panel and first-run tutorial as the editor wired them.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -38,6 +39,28 @@ public static class MenuScene
         GameScenes.Fill(giftBar.giftPanel);
         MissionScene.Set(giftBar.giftPanel, "ChestOpeningPanel", lobbyChests);
         MissionScene.Set(giftBar.dailyPanel.GetComponent<DailySignPanel>(), "ChestOpeningPanel", lobbyChests);
+
+        // The chest contents popup (the chapter chest short of its stars, the free chests, the shop's chest tiles): under its content
+        // wrapper the card rows (common, rare, epic) with their drop rates, the bonus coins and the optional section; its cards label
+        // holds its text's key.
+        ChestContentPopupHandler contents = giftBar.chestContentPopupHandler;
+        contents.XTokensTextRef.text = "XX_TOKENS";
+        contents.SkillCards = new[] { RarityIds.COMMON, RarityIds.RARE, RarityIds.EPIC }.Select(rarity =>
+        {
+            var row = GameScenes.Add("Card" + rarity, "SkillCardDropRateHandler").GetComponent<SkillCardDropRateHandler>();
+            row.transform.SetParent(contents.ContentWrapperRef.transform, false);
+            row.Rarity = rarity;
+            row.FrequencyTextVisible = row.RarityTextVisible = true;
+            return row;
+        }).ToArray();
+        foreach (var part in new[] { contents.BonusWrapper, contents.OptionalSection, contents.XTokensTextRef.gameObject })
+            part.transform.SetParent(contents.ContentWrapperRef.transform, false);
+        contents.BonusAmountTextRef.transform.SetParent(contents.BonusWrapper.transform, false);
+        foreach (FreeChest free in menu.FreeChestsHandler.FreeChests)
+        {
+            Object.Destroy(free.ChestContentPopup.gameObject);
+            free.ChestContentPopup = contents;
+        }
 
         // The galaxy map's chapter chest, claimed with its button once the stars reach it; the last mission's stars fly into it first.
         var chest = new GameObject("ChapterChest");

@@ -430,12 +430,13 @@ public class EconomyTests : GameTest
     }
 
     // Job 16: the galaxy map's chapter chest, claimed with three stars: the first stars chest opens and closes with its coins,
-    // and the next chest asks for nine stars.
+    // and the next chest asks for nine stars; tapped short of them, it shows its contents (card rows, bonus coins).
     [Fact]
     public void TheChapterChestClaimedWithEnoughStarsOpensAndClosesAndTheNextNeedsMore()
     {
         StartToMainMenu();
         GameScenes.Frame();
+        ProgressionTests.TutorialDone();
         for (int star = 0; star < 3; star++) GameData.Instance.setMissionStar(0, star);
         var map = Object.FindObjectOfType<GalaxyMapPanel>(true);
         MenuPanelsManager.inst.ChangeActivePanel(map.GetComponent<MenuPanel>());
@@ -451,6 +452,13 @@ public class EconomyTests : GameTest
         Assert.Equal(1, GameData.Instance.GetClaimedCampaignChestsAmount());
         Assert.Equal("3/9", chest.StarsAmountText.text);
         Assert.False(chest.ClaimNotification.activeSelf);
+
+        GameScenes.Tap(chest.GetComponent<Button>());
+        ChestContentPopupHandler contents = GiftNaviBar.inst.chestContentPopupHandler;
+        Assert.True(contents.ContentWrapperRef.activeInHierarchy);
+        Assert.Equal(new[] { "60%", "30%", "10%" }, contents.SkillCards.Select(c => c.FrequencyTextRef.text));
+        Assert.Equal("300", contents.BonusAmountTextRef.text);
+        Assert.Equal(1, GameData.Instance.GetClaimedCampaignChestsAmount());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
