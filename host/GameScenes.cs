@@ -290,7 +290,7 @@ public static class GameScenes
                 Fill(menu.HunterPointsPopup);
                 var claimButton = MissionScene.Get<GameObject>(menu.HunterPointsPopup, "rewardClaimButton");
                 claimButton.AddComponent<Button>().onClick.AddListener(menu.HunterPointsPopup.OnClaimRewards);
-                // The lobby's server bar: its daily button opens the sign-in panel, its gift button the server gift.
+                // The lobby's server bar: its daily button opens the sign-in panel (sign, double by ad, chest), its gift button the server gift.
                 var giftBar = Add("GiftNaviBar", "GiftNaviBar").GetComponent<GiftNaviBar>();
                 var daily = Add("DailySignPanel", "DailySignPanel").GetComponent<DailySignPanel>();
                 daily.gameObject.SetActive(false);
@@ -301,6 +301,7 @@ public static class GameScenes
                 Wire(giftBar, "dailyBtn", giftBar.OnDailyBtn);
                 Wire(giftBar, "giftBtn", giftBar.OnGiftBtn);
                 Wire(daily, "signBtn", daily.OnGetBtn);
+                Wire(daily, "watchAdBtn", daily.OnWatchAdBtn);
                 Wire(daily, "getChestBtn", daily.OnGetChestBtn);
                 Wire(giftBar.giftPanel, "getBtn", giftBar.giftPanel.OnGetBtn);
                 // The live events menu panel, opened by its navigation button; its best players button shows the league board.

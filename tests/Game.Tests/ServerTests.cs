@@ -89,8 +89,10 @@ public class ServerTests : GameTest
         panel = UnityEngine.Object.FindObjectOfType<DailySignPanel>();
         Assert.True(panel.signBtn.gameObject.activeSelf);
         int gems = GameData.Instance.getGems();
-        GameScenes.Tap(panel.signBtn);
-        Assert.Equal(gems + 5, GameData.Instance.getGems());
+        // Job 25: the next day's reward doubled by the watch-ad button, after its ad.
+        GameScenes.Tap(panel.watchAdBtn);
+        Assert.Contains(Debug.Messages, m => m.message.Contains("ad of " + AdsManager.inst.player.GetId(AdsPos.DoubleReward) + " played"));
+        Assert.Equal(gems + 2 * 5, GameData.Instance.getGems());
         Assert.Equal(2, GameData.Instance.Player.signDay);
     }
 
