@@ -129,6 +129,11 @@ public static class GameScenes
                     button.transform.SetParent(options.transform, false);
                     button.onClick.AddListener(handler);
                 }
+                // The menu's connection check, running, with its no-connection popup (hidden until shown): retry (ok) and back.
+                menu.checkInternetConnection.gameObject.SetActive(true);
+                PopupHandler noConnection = menu.checkInternetConnection.noConnectionPopup;
+                Wire(noConnection, "OkButton", noConnection.OnOkClick);
+                Wire(noConnection, "BackButton", noConnection.OnBackClick);
                 // The language list's entry prefab, held under an inactive object as a prefab is out of the scene; the list itself is open in the options.
                 var prefabs = new GameObject("Prefabs");
                 prefabs.SetActive(false);

@@ -238,7 +238,7 @@ public class PlanetDetailsPopup : MonoBehaviour {
     }
 
     private void retryCheckConnection() {
-        this.StartCoroutine(retryCheckConnectionCoroutine());
+        GameData.Instance.StartCoroutine(retryCheckConnectionCoroutine());
     }
 
     private IEnumerator retryCheckConnectionCoroutine() {

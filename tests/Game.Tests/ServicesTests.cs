@@ -115,18 +115,28 @@ public class ServicesTests : GameTest
 
     // Job 25: a returning player's play in the mission popup offers a trial character on a coin flip (the trial ad loaded): its try plays
     // the trial ad, whose end starts the mission with the offered character, the player's own back on leaving; its close starts it with
-    // the player's own.
+    // the player's own. Jobs 12, 25: with the device back online only since the last connection check, the close shows the menu's
+    // no-connection popup, whose retry (once the check finds the connection) starts the mission.
     [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void ATrialCharacterOfferedAtPlayIsLentByTheTrialAd(bool tryIt)
+    [InlineData(true, false)]
+    [InlineData(false, false)]
+    [InlineData(false, true)]
+    public void ATrialCharacterOfferedAtPlayIsLentByTheTrialAd(bool tryIt, bool backOnline)
     {
         StartToMainMenu();
         ProgressionTests.ReturningPlayer();
+        if (backOnline) OfflineUntilChecked();
         CharacterIds own = GameData.Instance.Player.selectedCharacterId;
         UnityEngine.Random.InitState(1); // the coin flip offers the trial
 
         Assert.True(MissionScene.PlayMission(takeTrial: tryIt));
+        if (backOnline)
+        {
+            PopupHandler popup = MenuStateManager.Instance.checkInternetConnection.noConnectionPopup;
+            Assert.True(popup.gameObject.activeInHierarchy);
+            RunUntil(() => InternetConnectionManager.Instance.isConnected(), what: "the connection check");
+            GameScenes.Tap(popup.OkButton);
+        }
         RunUntil(() => SceneManager.GetActiveScene().name == "Game" && LevelController.Instance.gameRunning, what: "the mission");
         ShopOffer trial = ShopOffersManager.Instance.ShopOffersList.Single(o => o.TransactionIdSuffix.StartsWith("character_")
             && GameData.Instance.GetSeenOfferPopups().Contains(o.TransactionIdSuffix));
@@ -138,6 +148,21 @@ public class ServicesTests : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
         Assert.Equal(own, GameData.Instance.Player.selectedCharacterId);
         Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // The device offline until the connection check finds no connection, then back online.
+    static void OfflineUntilChecked()
+    {
+        RunUntil(() => InternetConnectionManager.Instance.isConnected(), what: "the connection check");
+        try
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            RunUntil(() => !InternetConnectionManager.Instance.isConnected(), what: "the check finding no connection");
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
     }
 
     // A tap on a delayed button, and the frames until its press lands.
