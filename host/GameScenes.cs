@@ -129,6 +129,11 @@ public static class GameScenes
                     button.transform.SetParent(options.transform, false);
                     button.onClick.AddListener(handler);
                 }
+                // The menu's connection check, running, with its no-connection popup (hidden until shown): retry (ok) and back.
+                menu.checkInternetConnection.gameObject.SetActive(true);
+                PopupHandler noConnection = menu.checkInternetConnection.noConnectionPopup;
+                Wire(noConnection, "OkButton", noConnection.OnOkClick);
+                Wire(noConnection, "BackButton", noConnection.OnBackClick);
                 // The language list's entry prefab, held under an inactive object as a prefab is out of the scene; the list itself is open in the options.
                 var prefabs = new GameObject("Prefabs");
                 prefabs.SetActive(false);
@@ -290,7 +295,7 @@ public static class GameScenes
                 Fill(menu.HunterPointsPopup);
                 var claimButton = MissionScene.Get<GameObject>(menu.HunterPointsPopup, "rewardClaimButton");
                 claimButton.AddComponent<Button>().onClick.AddListener(menu.HunterPointsPopup.OnClaimRewards);
-                // The lobby's server bar: its daily button opens the sign-in panel, its gift button the server gift.
+                // The lobby's server bar: its daily button opens the sign-in panel (sign, double by ad, chest), its gift button the server gift.
                 var giftBar = Add("GiftNaviBar", "GiftNaviBar").GetComponent<GiftNaviBar>();
                 var daily = Add("DailySignPanel", "DailySignPanel").GetComponent<DailySignPanel>();
                 daily.gameObject.SetActive(false);
@@ -301,6 +306,7 @@ public static class GameScenes
                 Wire(giftBar, "dailyBtn", giftBar.OnDailyBtn);
                 Wire(giftBar, "giftBtn", giftBar.OnGiftBtn);
                 Wire(daily, "signBtn", daily.OnGetBtn);
+                Wire(daily, "watchAdBtn", daily.OnWatchAdBtn);
                 Wire(daily, "getChestBtn", daily.OnGetChestBtn);
                 Wire(giftBar.giftPanel, "getBtn", giftBar.giftPanel.OnGetBtn);
                 // The live events menu panel, opened by its navigation button; its best players button shows the league board.
