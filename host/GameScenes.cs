@@ -349,6 +349,7 @@ public static class GameScenes
                 MapScene.BuildPrefabs();
                 MissionScene.Build();
                 TutorialScene.Build();
+                LiveEventScene.BuildAimStick(liveEventMode, MissionScene.Player.GetComponent<TapToMove>());
                 ServicesScene.BuildGame(UnityEngine.Object.FindObjectOfType<LevelController>());
                 // The ghost players' controller: ghosts land where a level's ghost beacon drops.
                 Add("GhostController", "GhostController");

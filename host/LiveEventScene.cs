@@ -2,6 +2,7 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class LiveEventScene
@@ -22,6 +23,25 @@ public static class LiveEventScene
         var resultsBase = MissionScene.Get<GameObject>(failScreen, "resultsBase");
         resultsBase.SetActive(false);
         resultsBase.AddComponent<ResultsScreenHandler>();
+    }
+
+    // The port modes' right stick, on their HUD (under the controller, off in a campaign mission): a drag moves its stick within its
+    // circle (the VirtualStick's range of 25), its press, drag and release reach the VirtualStick, and the player's turret turns the stick's way.
+    public static void BuildAimStick(LiveEventModeController controller, TapToMove player)
+    {
+        GameObject aim = MissionScene.Child(controller.gameObject, "AimStick", "UnityEngine.UI.Image, Stubs", "ScrollCircle", "VirtualStick",
+            "UnityEngine.EventSystems.EventTrigger, Stubs");
+        ((RectTransform)aim.transform).sizeDelta = new Vector2(50f, 50f);
+        var stick = aim.GetComponent<VirtualStick>();
+        MissionScene.Set(stick, "stick", aim.GetComponent<ScrollCircle>().content);
+        foreach (var (type, handler) in new (EventTriggerType, Action)[] {
+            (EventTriggerType.PointerDown, stick.OnPress), (EventTriggerType.Drag, stick.OnDrag), (EventTriggerType.PointerUp, stick.OnRelease) })
+        {
+            var entry = new EventTrigger.Entry { eventID = type };
+            entry.callback.AddListener(data => handler());
+            aim.GetComponent<EventTrigger>().triggers.Add(entry);
+        }
+        MissionScene.Set(player, "rotJoy", stick);
     }
 
     // The live events panel's event popup, hidden until a tile's enter button shows it: its play button starts the event; beside

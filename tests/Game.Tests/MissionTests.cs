@@ -46,7 +46,7 @@ public class MissionTests : GameTest
         Object.FindObjectsOfType<AIController>().Select(e => e.GetComponent<HealthHandler>()).Where(h => !h.isDead()).ToArray();
 
     // A finger on a HUD control: down, held for the frames (moving to the end point), up; the event system sends the control
-    // pointer down, drags and up, the screen reports the touch.
+    // pointer down, drags (begun at the press point, ended after the up) and up, the screen reports the touch.
     internal static void Touch(GameObject control, Vector2 from, Vector2 to, int frames)
     {
         var data = new PointerEventData(EventSystem.current) { position = from };
@@ -56,6 +56,7 @@ public class MissionTests : GameTest
         for (int frame = 0; frame < frames; frame++)
         {
             Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Moved });
+            if (frame == 0) ExecuteEvents.Execute(control, data, ExecuteEvents.beginDragHandler);
             data.position = to;
             ExecuteEvents.Execute(control, data, ExecuteEvents.dragHandler);
             GameScenes.Frame();
@@ -64,6 +65,7 @@ public class MissionTests : GameTest
         GameScenes.Frame();
         Input.SetTouches();
         ExecuteEvents.Execute(control, data, ExecuteEvents.pointerUpHandler);
+        if (frames > 0) ExecuteEvents.Execute(control, data, ExecuteEvents.endDragHandler);
     }
 
     // The player drags the move zone's stick so the player runs the given way on the ground (the stick turned by the camera's angle).

@@ -440,6 +440,36 @@ public class ServerTests : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == "Game", what: "the event played again");
     }
 
+    // Job 5: in time mode the right stick aims: the player walks up to an enemy beside or behind them (the body keeps facing north, as
+    // landed), drags the stick its way and holds the fire button: the shots turn to it and kill it.
+    [Fact]
+    public void TimeModesRightStickTurnsTheShotsToAnEnemyThePlayerDoesNotFace()
+    {
+        StartHorde();
+        RunUntil(() => Enemies().Length == 3, what: "the wave");
+        Transform player = LevelController.Instance.player.transform;
+        Func<Vector3, Vector3> way = at => Vector3.Scale(at - player.position, new Vector3(1f, 0f, 1f));
+        HealthHandler enemy = Enemies().OrderByDescending(e => Vector3.Angle(player.forward, way(e.transform.position))).First();
+        float angle = -1f;
+        enemy.addOnDeathCallback(go => angle = Vector3.Angle(player.forward, way(go.transform.position)));
+
+        GameObject stick = player.GetComponent<TapToMove>().rotJoy.gameObject;
+        for (int round = 0; round < 80 && angle < 0f; round++)
+        {
+            Vector3 to = way(enemy.transform.position);
+            if (to.magnitude > 8f) MissionTests.Walk(to.normalized, Mathf.Clamp((int)((to.magnitude - 6f) * 12f), 1, 60));
+            else
+            {
+                // The stick's way turned by the camera's 45°, as the turret turns it back.
+                Vector2 drag = Quaternion.Euler(0f, 0f, 45f) * new Vector2(to.x, to.z).normalized * 100f;
+                MissionTests.Touch(stick, new Vector2(1500f, 400f), new Vector2(1500f, 400f) + drag, 5);
+                MissionTests.Fire(40);
+            }
+        }
+
+        Assert.True(angle > 45f, "the enemy shot down beside or behind the player: " + angle);
+    }
+
     [Fact]
     public void HordeLeftBeforeItsWaveIsClearedScoresNothingAndKeepsNoBest()
     {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.EventTrigger: the editor's per-event listeners on a UI object; pointer down and up call the entries of their type.
+// Stand-in for UnityEngine.EventSystems.EventTrigger: the editor's per-event listeners on a UI object; pointer down, drag and up call the entries of their type.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -8,10 +8,11 @@ namespace UnityEngine.EventSystems
     public enum EventTriggerType
     {
         PointerDown = 2,
-        PointerUp = 3
+        PointerUp = 3,
+        Drag = 5
     }
 
-    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDragHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }
@@ -34,5 +35,7 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
 
         public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+
+        public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
     }
 }
