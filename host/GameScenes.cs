@@ -268,10 +268,9 @@ public static class GameScenes
                 var cityMap = Add("CityMapPanel", "MenuPanel", "CityMapPanel");
                 cityMap.SetActive(false);
                 menu.galaxyMapPanel = cityMap.GetComponent<MenuPanel>();
-                // The galaxy map panel (hidden until opened): its chapters' scroll view with a chapter map (from the template, with its
-                // planet and link templates) in each of the three containers; a chosen planet shows the mission popup.
+                // The galaxy map panel (active as the menu loads, so its planets are made then): its chapters' scroll view with a chapter map
+                // (from the template, with its planet and link templates) in each of the three containers; a chosen planet shows the mission popup.
                 var galaxyMap = Add("GalaxyMapPanel", "MenuPanel", "GalaxyMapPanel").GetComponent<GalaxyMapPanel>();
-                galaxyMap.gameObject.SetActive(false);
                 MissionScene.Set(galaxyMap, "PlanetDetailsPopup", Resources.FindObjectsOfTypeAll<PlanetDetailsPopup>().First(p => p && p != galaxyMap.PlanetDetailsPopup));
                 var chaptersView = galaxyMap.ChaptersScrollView;
                 chaptersView.gameObject.SetActive(true);

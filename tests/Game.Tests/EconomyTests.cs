@@ -429,7 +429,7 @@ public class EconomyTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 16: the galaxy map's chapter chest, claimed with three stars: the first stars chest opens and closes with its coins,
+    // Job 16: the galaxy map's chapter chest, claimed with three stars (at the next start): the first stars chest opens and closes with its coins,
     // and the next chest asks for nine stars.
     [Fact]
     public void TheChapterChestClaimedWithEnoughStarsOpensAndClosesAndTheNextNeedsMore()
@@ -437,6 +437,9 @@ public class EconomyTests : GameTest
         StartToMainMenu();
         GameScenes.Frame();
         for (int star = 0; star < 3; star++) GameData.Instance.setMissionStar(0, star);
+        GameData.Instance.savePlayerData();
+        GameScenes.Frame();
+        StartTests.Restart();
         var map = Object.FindObjectOfType<GalaxyMapPanel>(true);
         MenuPanelsManager.inst.ChangeActivePanel(map.GetComponent<MenuPanel>());
         GameScenes.Frame();

@@ -418,7 +418,8 @@ public class ServicesTests : GameTest
     // Job 27: the gameplay walk-through of a new player's second mission: the overhead text leads into the ammo's circle and keeps the
     // player there until the ammo is collected, then into the landing zone until the helicopter lifts the player out; the mission is won.
     // Back in the menu the gear walk-through leads through the gear button, the health pack's tile and upgrade, the play button and the
-    // galaxy map's third planet to the mission popup's play button, which starts the third mission.
+    // galaxy map's third planet to the mission popup's play button, which starts the third mission. Left by the pause screen's exit, the
+    // menu resumes the walk-through at the third planet.
     [Fact]
     public void TheSecondMissionWalkThroughLeadsToTheAmmoAndTheHelicopterThenTheMenuToTheGearUpgrade()
     {
@@ -449,6 +450,11 @@ public class ServicesTests : GameTest
         TapHighlighted(gear.PlayButton);
         RunUntil(() => Object.FindObjectOfType<Objective>()?.IsObjectiveActive == true, what: "the third mission");
         Assert.Equal("MISSION_3", GameData.Instance.GetCurrentMission().id);
+
+        GameScenes.Tap(MissionScene.PauseButton);
+        GameScenes.Tap(LevelController.Instance.pauseScreen.GetComponentsInChildren<Button>().Single(b => b.name == "ExitButton"));
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
+        TapHighlightedPlanet(MenuStateManager.Instance.TutorialUpgradeGear.ChapterMap, 3);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
