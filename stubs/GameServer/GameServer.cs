@@ -145,7 +145,7 @@ public static partial class GameServer
         }
     }
 
-    // The shop list Shop/getshoplist answers, as JSON; all lists empty at first.
+    // The shop list Shop/getshoplist answers, as JSON; at first only its two free chests.
     public static string ShopConfigJson
     {
         get { lock (gate) { return state.shopConfig.ToString(Newtonsoft.Json.Formatting.None); } }

@@ -65,8 +65,10 @@ public static partial class GameServer
         // League prizes by place at settlement, and what each chest holds; none until a test adds them.
         public readonly List<string> prizes = new List<string>();
         public readonly Dictionary<string, (int coins, string dropRate)> chests = new Dictionary<string, (int, string)>();
+        // The shop's two free chests (a small box each, opened by an ad, then shut for the ad cooldown in seconds); the other lists empty.
         public JObject shopConfig = JObject.Parse(
-            "{\"feedback_characters\":[],\"firstrechargebag\":[],\"shop_giftpacks\":[],\"shop_chests\":[]," +
+            "{\"feedback_characters\":[],\"firstrechargebag\":[],\"shop_giftpacks\":[],\"shop_chests\":[" + string.Join(",", new[] { 1, 2 }.Select(id =>
+            "{\"chestid\":\"" + id + "\",\"description\":\"Free Chest\",\"chesttype\":\"smallbox\",\"drop_rate\":\"70-25-5\",\"cost\":[{\"id\":\"gem\",\"count\":20}],\"adswitch\":\"1\",\"adcdtime\":14400}")) + "]," +
             "\"shop_cards\":{\"flushcost\":[],\"cardcost\":[],\"flushcd\":0},\"shop_coins\":[],\"shop_gems\":[]}");
 
         public long Now => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + clockOffset;

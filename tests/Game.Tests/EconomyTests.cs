@@ -349,7 +349,8 @@ public class EconomyTests : GameTest
         return MenuStateManager.Instance.FreeChestsHandler.FreeChests[0];
     }
 
-    // Job 16: a free chest tapped with its ad loaded: the ad played, its coins and cards granted, the slot replaced by a new chest counting down.
+    // Jobs 16 and 25: a free chest (the server's small box) tapped with its ad loaded: the ad played, its coins and cards granted, the slot
+    // replaced by a new chest counting down. Tapped again it stays shut, with no second ad, until the server's ad cooldown ends.
     [Fact]
     public void AFreeChestOpensForAWatchedAdWithItsRewardsAndStartsItsSlotAnew()
     {
@@ -362,10 +363,20 @@ public class EconomyTests : GameTest
         OpenAndClose(chest.ChestOpeningPanel);
 
         Assert.Contains(Debug.Messages, m => m.message == "PlayAds FreeChest");
-        Assert.Equal(coins + 15, GameData.Instance.getCoins());
+        Assert.Equal(coins + 100, GameData.Instance.getCoins());
         Assert.Equal(tokens + 5, TotalTokens());
         Assert.NotSame(slot, GameData.Instance.GetFreeChests()[0]);
         Assert.True(GameData.Instance.GetFreeChests()[0].GetRemainingTime() > 0);
+
+        GameScenes.Tap(chest.GetComponent<Button>());
+        for (int i = 0; i < 10; i++) GameScenes.Frame();
+        Assert.Single(Debug.Messages, m => m.message == "PlayAds FreeChest");
+        Assert.False(chest.ChestOpeningPanel.gameObject.activeSelf);
+        GameServer.AdvanceClock(System.TimeSpan.FromHours(4));
+        GameScenes.Tap(chest.GetComponent<Button>());
+        OpenAndClose(chest.ChestOpeningPanel);
+        Assert.Equal(2, Debug.Messages.Count(m => m.message == "PlayAds FreeChest"));
+        Assert.Empty(EngineLoop.Exceptions);
     }
     // Job 16 rule: offline the ad network loses its ads, so the free chest stays shut: no ad ready, nothing granted, its slot kept.
     [Fact]
