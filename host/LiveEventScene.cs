@@ -100,7 +100,8 @@ public static class LiveEventScene
             var challengeRush = rush.AddComponent<ChallengeRushLiveEvent>();
             MissionScene.SetValue(challengeRush, "objectiveGeneralData",
                 new ObjectiveGeneralData { ObjectiveName = "CHALLENGE_RUSH_START_DESCRIPTION", ObjectiveCompletedText = "OBJECTIVE_COMPLETED" });
-            Resources.Load<GameObject>("Prefabs/Pickups/ChallengePickupItem").AddComponent<CollectHandler>();
+            GameObject item = Resources.Load<GameObject>("Prefabs/Pickups/ChallengePickupItem");
+            if (item.GetComponent<CollectHandler>() == null) item.AddComponent<CollectHandler>();
             GameScenes.Fill(challengeRush);
             var challenges = MissionScene.Get<System.Collections.IList>(challengeRush, "challenges");
             var spawners = new ChallengeEnemySpawner[challenges.Count];

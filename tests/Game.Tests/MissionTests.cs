@@ -24,8 +24,8 @@ public class MissionTests : GameTest
             what: "the mission's objective");
     }
 
-    // A player past the missions before it plays the planet's mission: the menu's play button, the galaxy map's planet, the popup's play
-    // button (a trial character offered is declined). The missions won mark their walk-throughs done (LevelController.updateTutorialStatus: the first mission's, then the rifle's
+    // A player past the missions before it plays the planet's mission: the menu's play button, the galaxy map's planet (of its chapter's
+    // five), the popup's play button (a trial character offered is declined). The missions won mark their walk-throughs done (LevelController.updateTutorialStatus: the first mission's, then the rifle's
     // upgrade, then the gear's and the medkit's).
     internal static void PlayPlanet(int number, Action inMenu = null)
     {
@@ -36,7 +36,14 @@ public class MissionTests : GameTest
         data.tutorialAbilityUpgradeCompleted = number > 2;
         data.tutorialGearUpgradeCompleted = data.tutorialMedkitGameplayCompleted = number > 3;
         inMenu?.Invoke();
-        Assert.True(MissionScene.PlayMission(number));
+        // The galaxy map shows the chapter of the menu's load: a player past the first chapter comes back to it.
+        if (number > 5)
+        {
+            data.savePlayerData();
+            GameScenes.Frame();
+            StartTests.Restart();
+        }
+        Assert.True(MissionScene.PlayMission((number - 1) % 5 + 1));
     }
 
     static GameObject Player => LevelController.Instance.player;

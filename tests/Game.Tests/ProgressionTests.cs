@@ -75,22 +75,30 @@ public class ProgressionTests : GameTest
         return rankUp;
     }
 
-    // Job 12: the galaxy map shows the player's chapter with its planets; the current mission's planet opens the mission popup.
+    // Job 12: the play button's galaxy map shows the player's chapter with its planets (past the first chapter's five, the generated
+    // second chapter's); the current mission's planet shows it in the mission popup, with its star goals; the popup's play starts it.
     [Theory]
     [InlineData(1)]
     [InlineData(2)]
+    [InlineData(6)]
     public void ChoosingThePlayersPlanetOnTheGalaxyMapShowsItsMission(int number)
     {
-        var map = OpenPanel<GalaxyMapPanel>("GalaxyMapPanel", () => Data.setCompletedLevels(number - 1));
+        MissionTests.PlayPlanet(number);
+        var map = UnityEngine.Object.FindObjectOfType<GalaxyMapPanel>();
         var chapterMap = map.ChaptersScrollView.ChapterMapContainers[1].GetChild(0).GetComponent<ChapterMapUIHandler>();
-        PlanetUIHandler planet = chapterMap.GetPlanetHandler(number);
+        PlanetUIHandler planet = chapterMap.GetPlanetHandler((number - 1) % 5 + 1);
         Assert.True(planet.gameObject.activeSelf);
         Assert.Equal(number.ToString(), planet.MissionNumberText.text);
-
-        planet.PlanetButtonPressed();
-
-        Assert.True(map.PlanetDetailsPopup.gameObject.activeSelf);
         Assert.EndsWith(" " + number, map.PlanetDetailsPopup.HeaderText.text);
+        GalaxyCampaign campaign = Data.getCampaign();
+        Mission mission = campaign.GetChapter(campaign.GetMissionChapterNumber(number)).Missions[(number - 1) % 5];
+        Assert.Equal(mission.StarsConditionsList.Select(c => { c.SetStarConditionValue(); return c.StarConditionScript.getDescription(); }),
+            map.PlanetDetailsPopup.MissionStarContainers.Select(star => star.description.text));
+
+        RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Game" && UnityEngine.Object.FindObjectOfType<Objective>() != null,
+            600, "the mission's objectives");
+        Assert.Equal(number - 1, Data.getSessionLevel());
+        Assert.Equal(ObjectiveNames(mission), UnityEngine.Object.FindObjectsOfType<Objective>().Select(o => o.LocalizedObjectiveName).ToArray());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
