@@ -58,21 +58,22 @@ public class MissionTests : GameTest
     {
         var data = new PointerEventData(EventSystem.current) { position = from };
         ExecuteEvents.Execute(control, data, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.EventFunction<IDragHandler> drag = (handler, eventData) => handler.OnDrag((PointerEventData)eventData);
         Input.SetTouches(new Touch { fingerId = 0, position = from, phase = TouchPhase.Began });
         GameScenes.Frame();
         for (int frame = 0; frame < frames; frame++)
         {
             Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Moved });
-            if (frame == 0) ExecuteEvents.Execute(control, data, ExecuteEvents.beginDragHandler);
+            if (frame == 0) ExecuteEvents.Execute<IBeginDragHandler>(control, data, (handler, eventData) => handler.OnBeginDrag((PointerEventData)eventData));
             data.position = to;
-            ExecuteEvents.Execute(control, data, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(control, data, drag);
             GameScenes.Frame();
         }
         Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended });
         GameScenes.Frame();
         Input.SetTouches();
         ExecuteEvents.Execute(control, data, ExecuteEvents.pointerUpHandler);
-        if (frames > 0) ExecuteEvents.Execute(control, data, ExecuteEvents.endDragHandler);
+        if (frames > 0) ExecuteEvents.Execute<IEndDragHandler>(control, data, (handler, eventData) => handler.OnEndDrag((PointerEventData)eventData));
     }
 
     // The player drags the move zone's stick so the player runs the given way on the ground (the stick turned by the camera's angle).

@@ -14,24 +14,9 @@ namespace UnityEngine.EventSystems
         static readonly EventFunction<IPointerUpHandler> s_PointerUpHandler =
             (handler, eventData) => handler.OnPointerUp((PointerEventData)eventData);
 
-        static readonly EventFunction<IBeginDragHandler> s_BeginDragHandler =
-            (handler, eventData) => handler.OnBeginDrag((PointerEventData)eventData);
-
-        static readonly EventFunction<IDragHandler> s_DragHandler =
-            (handler, eventData) => handler.OnDrag((PointerEventData)eventData);
-
-        static readonly EventFunction<IEndDragHandler> s_EndDragHandler =
-            (handler, eventData) => handler.OnEndDrag((PointerEventData)eventData);
-
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get { return s_PointerDownHandler; } }
 
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get { return s_PointerUpHandler; } }
-
-        public static EventFunction<IBeginDragHandler> beginDragHandler { get { return s_BeginDragHandler; } }
-
-        public static EventFunction<IDragHandler> dragHandler { get { return s_DragHandler; } }
-
-        public static EventFunction<IEndDragHandler> endDragHandler { get { return s_EndDragHandler; } }
 
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
