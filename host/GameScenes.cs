@@ -129,11 +129,32 @@ public static class GameScenes
                     button.transform.SetParent(options.transform, false);
                     button.onClick.AddListener(handler);
                 }
-                // The menu's connection check, running, with its no-connection popup (hidden until shown): retry (ok) and back.
+                // The data privacy button beside the terms, labelled by its text: online it clicks the analytics package's data privacy button.
+                var privacy = Add("DataPrivacyButton", "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs", "DataPrivacyUnityButton").GetComponent<DataPrivacyUnityButton>();
+                privacy.transform.SetParent(options.transform, false);
+                privacy.GetComponent<Button>().onClick.AddListener(privacy.DataPrivacyUnityButtonClicked);
+                var privacyLabel = new GameObject("Label");
+                privacyLabel.transform.SetParent(privacy.transform, false);
+                privacyLabel.AddComponent<Text>();
+                privacyLabel.AddComponent<UnityDataPrivacyText>().textID = "PRIVACY_POLICY";
+                // The credits button shows the credits panel, hidden until then; Android back closes it.
+                options.creditsPanel.SetActive(false);
+                options.creditsPanel.AddComponent<CreditsPanel>();
+                var creditsButton = Add("CreditsButton", "UnityEngine.UI.Image, Stubs", "UnityEngine.UI.Button, Stubs");
+                creditsButton.transform.SetParent(options.transform, false);
+                creditsButton.GetComponent<Button>().onClick.AddListener(options.creditsPressed);
+                // The menu's connection check, running, with its no-connection popup (hidden until shown): retry (ok), back and report issue
+                // (additional), whose issue report makes it the copy-record popup. The options' restore and data privacy buttons show the same popup offline.
                 menu.checkInternetConnection.gameObject.SetActive(true);
                 PopupHandler noConnection = menu.checkInternetConnection.noConnectionPopup;
+                noConnection.gameObject.AddComponent<ErrorReporting>();
                 Wire(noConnection, "OkButton", noConnection.OnOkClick);
                 Wire(noConnection, "BackButton", noConnection.OnBackClick);
+                Wire(noConnection, "AdditionalButton", noConnection.OnAdditionalClick);
+                UnityEngine.Object.Destroy(options.noConnectionPopup.gameObject);
+                UnityEngine.Object.Destroy(privacy.noConnectionPopup.gameObject);
+                options.noConnectionPopup = privacy.noConnectionPopup = noConnection;
+                options.RestoreButton.onClick.AddListener(options.RestorePressed);
                 // The language list's entry prefab, held under an inactive object as a prefab is out of the scene; the list itself is open in the options.
                 var prefabs = new GameObject("Prefabs");
                 prefabs.SetActive(false);

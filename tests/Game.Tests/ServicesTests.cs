@@ -153,7 +153,7 @@ public class ServicesTests : GameTest
     }
 
     // The device offline until the connection check finds no connection, then back online.
-    static void OfflineUntilChecked()
+    internal static void OfflineUntilChecked()
     {
         RunUntil(() => InternetConnectionManager.Instance.isConnected(), what: "the connection check");
         try

@@ -141,6 +141,44 @@ public class SettingsTests : GameTest
         }
     }
 
+    // Job 28: the credits button shows the credits, which the device's back key closes. The data privacy button, online, clicks the analytics
+    // package's button; offline it shows the menu's no-connection popup, whose REPORT ISSUE makes it the copy-record popup: its copy button puts
+    // the Base64 record on the clipboard, its cancel brings the popup back.
+    [Fact]
+    public void TheCreditsShowAndTheDataPrivacyButtonReportsAnIssueOffline()
+    {
+        OpenSettings();
+        GameObject credits = Object.FindObjectOfType<PlayerPanelHandler>().creditsPanel;
+        GameScenes.Tap(SceneButton("CreditsButton"));
+        Assert.True(credits.activeInHierarchy);
+        GameData.Instance.executeAndroidBackButtonAction();
+        Assert.False(credits.activeSelf);
+
+        var privacy = Object.FindObjectOfType<DataPrivacyUnityButton>();
+        Assert.Equal("PRIVACY POLICY: UNITY", privacy.GetComponentInChildren<Text>().text);
+        int clicks = 0;
+        privacy.dataPrivacyButton.onClick.AddListener(() => clicks++);
+        GameScenes.Tap(privacy.GetComponent<Button>());
+        Assert.Equal(1, clicks);
+        ServicesTests.OfflineUntilChecked();
+        GameScenes.Tap(privacy.GetComponent<Button>());
+        PopupHandler popup = MenuStateManager.Instance.checkInternetConnection.noConnectionPopup;
+        Assert.True(popup.IsOpened());
+        Assert.Equal(1, clicks);
+        Assert.Equal("REPORT ISSUE", popup.AdditionalButtonText.text);
+        string message = popup.PopupText.text;
+
+        GameScenes.Tap(popup.AdditionalButton);
+        Assert.Equal(("PLEASE COPY THIS RECORD AND SEND IT TO US.", "CANCEL"), (popup.PopupText.text, popup.OkButtonText.text));
+        GameScenes.Tap(popup.AdditionalButton);
+        Assert.Equal("gv=" + Application.version + "\nec=0.100.0\ndm=" + WWW.EscapeURL(SystemInfo.deviceModel.Trim()) + "\nosn=android\nosv=" + SystemInfo.operatingSystem + "\n",
+            System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(GUIUtility.systemCopyBuffer)));
+        GameScenes.Tap(popup.OkButton);
+        Assert.Equal((message.ToUpper(), "OK"), (popup.PopupText.text, popup.OkButtonText.text));
+        GameScenes.Tap(popup.OkButton);
+        Assert.False(popup.IsOpened());
+    }
+
     // The tab names and the settings panel's frame rate line, as the menu shows them.
     static string[] MenuLabels() => Object.FindObjectOfType<BottomNaviBar>().btns.Select(b => b.GetComponentInChildren<Text>().text)
         .Append(TopNaviBar.inst.setting.GetComponentInChildren<LocalizeMultiple>().GetComponent<Text>().text).ToArray();
