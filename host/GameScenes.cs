@@ -79,6 +79,8 @@ public static class GameScenes
                 var menu = Add("Menu", "MenuStateManager", "MenuPanelsManager").GetComponent<MenuStateManager>();
                 Add("TutorialManager", "TutorialManager");
                 Add("AbsenceNotifications", "AbsenceNotificationsScheduler");
+                // The menu's interstitial, played once a run as the menu loads for a player past the walk-throughs who has not paid.
+                Add("FirstInterstitial", "FirstInterstitial");
                 // The rate-us popup, hidden until the menu shows it; it closes itself.
                 menu.RateUsPopup.AddComponent<RateUsPopupHandler>().PopupContainer = menu.RateUsPopup;
                 menu.RateUsPopup.SetActive(false);

@@ -22,9 +22,10 @@ public abstract class GameTest : IDisposable
         Debug.WriteToConsole = false;
         EngineLoop.Reset();
         UnityEngine.Random.InitState(20261214);
-        // A new player process: the game's once-per-process flag and the device's notification list start empty; the asset the spawner
-        // loads once a process (the elite's skull) is loaded again.
+        // A new player process: the game's once-per-process flags (social, the menu's interstitial) start cleared and the device's notification list
+        // empty; the asset the spawner loads once a process (the elite's skull) is loaded again.
         typeof(SocialManager).GetField("created", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        typeof(FirstInterstitial).GetField("interstitialShown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         SetReadOnlyStatic(typeof(SpawnerUtils).GetField("skullResource", BindingFlags.NonPublic | BindingFlags.Static),
             UnityEngine.Resources.Load("Prefabs/LevelPieces/Objectives/EliteSkullSprite"));
         Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.Clear();

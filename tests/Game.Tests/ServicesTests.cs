@@ -113,7 +113,8 @@ public class ServicesTests : GameTest
         Assert.False(tile.DelayedButtonRef.interactable);
     }
 
-    // Job 25: a returning player's play in the mission popup offers a trial character on a coin flip (the trial ad loaded): its try plays
+    // Job 25: a returning player's menu plays its interstitial as it first loads, and not again when the player is back from the mission.
+    // The player's play in the mission popup offers a trial character on a coin flip (the trial ad loaded): its try plays
     // the trial ad, whose end starts the mission with the offered character, the player's own back on leaving; its close starts it with
     // the player's own. Jobs 12, 25: with the device back online only since the last connection check, the close shows the menu's
     // no-connection popup, whose retry (once the check finds the connection) starts the mission.
@@ -126,6 +127,7 @@ public class ServicesTests : GameTest
         StartToMainMenu();
         GameData.Instance.setCompletedLevels(2);
         ProgressionTests.ReturningPlayer();
+        Assert.Single(Debug.Messages, m => m.message == "PlayAds Pause");
         if (backOnline) OfflineUntilChecked();
         CharacterIds own = GameData.Instance.Player.selectedCharacterId;
         UnityEngine.Random.InitState(1); // the coin flip offers the trial
@@ -142,13 +144,14 @@ public class ServicesTests : GameTest
         ShopOffer trial = ShopOffersManager.Instance.ShopOffersList.Single(o => o.TransactionIdSuffix.StartsWith("character_")
             && GameData.Instance.GetSeenOfferPopups().Contains(o.TransactionIdSuffix));
         Assert.Equal(tryIt ? trial.ShopItems[0].CharacterIds[0] : own, GameData.Instance.Player.selectedCharacterId);
-        Assert.Equal(tryIt, Debug.Messages.Any(m => m.message.Contains("ad of " + AdsManager.inst.player.GetId(AdsPos.Trial) + " played")));
+        Assert.Equal(tryIt, Debug.Messages.Any(m => m.message == "PlayAds Trial"));
         MissionTests.TakeABite();
 
         GameScenes.Tap(MissionScene.PauseButton);
         GameScenes.Tap(LevelController.Instance.pauseScreen.GetComponentsInChildren<Button>().Single(b => b.name == "ExitButton"));
-        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", what: "the menu");
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && Time.timeSinceLevelLoad > 1f, what: "a second of the menu");
         Assert.Equal(own, GameData.Instance.Player.selectedCharacterId);
+        Assert.Single(Debug.Messages, m => m.message == "PlayAds Pause");
         Assert.Empty(EngineLoop.Exceptions);
     }
 
