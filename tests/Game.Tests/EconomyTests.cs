@@ -301,6 +301,39 @@ public class EconomyTests : GameTest
         Assert.InRange(CoinsDoublerController.Instance.SecondsLeft(), 3598, 3600);
     }
 
+    // Jobs 25 and 26: the won mission's results offer the double-coins button (its ad loaded), whose ad adds the mission's coins again,
+    // counted up in the coins label; the gem double, with too few gems, is refused, the gems kept; for its gem it adds the total shown again.
+    [Fact]
+    public void AWonMissionsCoinsAreDoubledForAnAdAndForGems()
+    {
+        MissionTests.StartMission(() => GameData.Instance.tutorialDailyRewardsCompleted = true);
+        MissionTests.KillTheEnemies();
+        int before = GameData.Instance.getCoins();
+        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
+        RunUntil(() => results.isActiveAndEnabled, what: "the results");
+        GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
+        Text label = results.CoinsReward.ValueTextRef;
+        RunUntil(() => results.doubleCoinsButton.gameObject.activeInHierarchy && label.text == "+" + (GameData.Instance.getCoins() - before),
+            what: "the double-coins button");
+        int won = GameData.Instance.getCoins() - before;
+        Assert.True(won > 0);
+        Assert.Equal("DOUBLE COINS", results.DoubleCoinsModifier.TextToUpdate.text);
+
+        GameScenes.Tap(results.doubleCoinsButton);
+        RunUntil(() => label.text == "+" + 2 * won, 120, "the doubled total");
+        Assert.Equal(before + 2 * won, GameData.Instance.getCoins());
+        Assert.Contains(Debug.Messages, m => m.message.Contains("ad of " + AdsManager.inst.player.GetId(AdsPos.DoubleReward) + " played"));
+
+        Button byGems = results.doubleCoinsButtonGems.GetComponent<Button>();
+        HoldGems(0);
+        byGems.onClick.Invoke();
+        Assert.Equal((0, before + 2 * won), (GameData.Instance.getGems(), GameData.Instance.getCoins()));
+        HoldGems(1);
+        byGems.onClick.Invoke();
+        Assert.Equal((0, before + 4 * won), (GameData.Instance.getGems(), GameData.Instance.getCoins()));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // Job 26 rule: time left counts from the doubling's start; a doubling that has run out starts again from now.
     [Theory]
     [InlineData(600, 1200)]
