@@ -11,11 +11,11 @@ using Object = UnityEngine.Object;
 // pause and leave (also a port mode's), revive after failing.
 public class MissionTests : GameTest
 {
-    // A player past the campaign's first two missions (the medkit walk-through done in the second) plays the third, a kill mission, until
-    // its objective is active; `inMenu` arranges the profile first.
-    internal static void StartMission(Action inMenu = null)
+    // A player past the campaign's first two missions (the medkit walk-through done in the second) plays the third, a kill mission (or the
+    // given planet's), until its objective is active; `inMenu` arranges the profile first.
+    internal static void StartMission(Action inMenu = null, int planet = 3)
     {
-        PlayPlanet(3, () =>
+        PlayPlanet(planet, () =>
         {
             GameData.Instance.tutorialMedkitGameplayCompleted = true;
             inMenu?.Invoke();
@@ -180,6 +180,19 @@ public class MissionTests : GameTest
         MenuStateManager.Instance.OpenShop(GameCurrency.GEMS);
         Assert.True(MenuStateManager.Instance.ShopPanelHandler.gameObject.activeInHierarchy);
         Assert.Equal(exceptions, EngineLoop.Exceptions.Count);
+    }
+
+    // Job 4: a player past the first chapter plays the generated chapter's kill mission (planet 8) from the galaxy map: its wave, of the
+    // kinds the campaign generated for it, falls to the fire button, each kill counted under its kind; the mission is won.
+    [Fact]
+    public void AGeneratedKillMissionsEnemiesOfItsKindsFallToTheFireButton()
+    {
+        StartMission(planet: 8);
+        KillTheEnemies();
+        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
+        RunUntil(() => Shown(results), what: "the results");
+        Assert.True(results.victoryPanel.activeSelf);
+        Assert.Equal(3, GameData.Instance.GetCurrentMission().EasyModeWeights.Sum(w => GameData.Instance.getEnemyKillCount(w.EnemyId)));
     }
 
     // Job 4: a drag on the move zone's joystick runs the player in the stick's direction, turned by the mission's joystick angle (-45°).
