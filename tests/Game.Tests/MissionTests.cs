@@ -91,7 +91,20 @@ public class MissionTests : GameTest
     {
         RunUntil(() => TargetAimJoystickHandler.Instance.GetInteractable(), what: "the landing over");
         Walk(Vector3.back, 90);
-        RunUntil(() => Enemies().Length == 3, what: "the objective's enemies");
+        RunUntil(() => Object.FindObjectOfType<ObjectiveEnemySpawner>().GetAnyEnemy() != null, what: "the objective's enemies");
+    }
+
+    // The player walks up to the nearest enemy until it is within the distance (a wandering zombie notices the player within 4 units).
+    internal static void WalkUpToAnEnemy(float distance)
+    {
+        for (int round = 0; round < 40; round++)
+        {
+            HealthHandler enemy = Enemies().OrderBy(e => Vector3.Distance(e.transform.position, Player.transform.position)).FirstOrDefault();
+            Vector3 way = enemy == null ? Vector3.zero : enemy.transform.position - Player.transform.position;
+            way.y = 0f;
+            if (enemy == null || way.magnitude <= distance) return;
+            Walk(way.normalized, 10);
+        }
     }
 
     // The player walks into the wave and is bitten: the character's health (its data's) leaves it alive; its gun's aim indicator was made.
@@ -99,17 +112,23 @@ public class MissionTests : GameTest
     {
         HealthHandler health = Player.GetComponent<HealthHandler>();
         AwaitTheWave();
-        Walk(Vector3.forward, 45);
+        WalkUpToAnEnemy(2f);
         RunUntil(() => health.getHealth() < health.getMaxHealth(), 600, "a bite");
         Assert.False(health.isDead());
         Assert.DoesNotContain(Debug.Messages, m => m.message.Contains("AimIndicator for main weapon not Instantiated"));
     }
 
-    // The player shoots the wave down: the fire button aims at the nearest enemy in the gun's range.
+    // The player shoots the enemies down until the objective is done: it walks within the gun's range of the nearest, and the fire
+    // button aims at the nearest enemy in range.
     internal static void KillTheEnemies()
     {
         AwaitTheWave();
-        for (int round = 0; round < 60 && Enemies().Length > 0; round++) Fire(40);
+        Objective objective = Object.FindObjectOfType<Objective>();
+        for (int round = 0; round < 60 && !objective.IsObjectiveCompleted; round++)
+        {
+            WalkUpToAnEnemy(8f);
+            Fire(40);
+        }
     }
 
     // In a port mode the fire button does not aim: the gun fires the way the player faces (north, as landed). The player walks to a spot
@@ -195,6 +214,29 @@ public class MissionTests : GameTest
         Assert.Equal(3, GameData.Instance.GetCurrentMission().EasyModeWeights.Sum(w => GameData.Instance.getEnemyKillCount(w.EnemyId)));
     }
 
+    // Job 4: a player past the first chapter plays the generated chapter's survive mission (planet 10) from the galaxy map: the player's
+    // own spawner sends zombies of the mission's kinds at the player, who steps away from one within reach of a bite and fires at those in
+    // the gun's range until the two minutes are out; the mission is won, its kills counted under those kinds.
+    [Fact]
+    public void AGeneratedSurviveMissionsEnemiesComeAtThePlayerWhoOutlastsThem()
+    {
+        StartMission(planet: 10);
+        RunUntil(() => TargetAimJoystickHandler.Instance.GetInteractable(), what: "the landing over");
+        ResultsScreenHandler results = LevelController.Instance.resultsScreen;
+        for (int round = 0; round < 2000 && !Shown(results) && !Player.GetComponent<HealthHandler>().isDead(); round++)
+        {
+            HealthHandler enemy = Enemies().OrderBy(e => Vector3.Distance(e.transform.position, Player.transform.position)).FirstOrDefault();
+            Vector3 away = enemy == null ? Vector3.zero : Player.transform.position - enemy.transform.position;
+            away.y = 0f;
+            if (enemy != null && away.magnitude < 3.5f) Walk(away.normalized, 15);
+            else if (enemy != null && away.magnitude < 11f) Fire(30);
+            else for (int frame = 0; frame < 20; frame++) GameScenes.Frame();
+        }
+        RunUntil(() => Shown(results), what: "the results");
+        Assert.True(results.victoryPanel.activeSelf);
+        Assert.True(GameData.Instance.GetCurrentMission().EasyModeWeights.Sum(w => GameData.Instance.getEnemyKillCount(w.EnemyId)) > 0);
+    }
+
     // Job 4: a drag on the move zone's joystick runs the player in the stick's direction, turned by the mission's joystick angle (-45°).
     [Fact]
     public void DraggingTheJoystickRunsThePlayerThatWay()
@@ -222,7 +264,7 @@ public class MissionTests : GameTest
     {
         StartMission();
         AwaitTheWave();
-        Walk(Vector3.forward, 45);
+        WalkUpToAnEnemy(2f);
         FailureScreenHandler revive = LevelController.Instance.revivePopup;
         RunUntil(() => Shown(revive), 3600, "the revive offer");
         GameScenes.Tap(MissionScene.Get<Button>(revive, "giveUpButton"));
@@ -304,7 +346,7 @@ public class MissionTests : GameTest
         GameData.Instance.AddUsableRevives(storedRevives);
 
         AwaitTheWave();
-        Walk(Vector3.forward, 45);
+        WalkUpToAnEnemy(2f);
         FailureScreenHandler revive = LevelController.Instance.revivePopup;
         RunUntil(() => Shown(revive), 3600, "the revive offer");
         var reviveButton = MissionScene.Get<Button>(revive, button);
