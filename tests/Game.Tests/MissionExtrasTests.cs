@@ -76,7 +76,8 @@ public class MissionExtrasTests : GameTest
         Frames(70);
         HealthHandler[] near = MissionTests.Enemies().Where(e => Vector3.Distance(e.transform.position, lure.transform.position) < 15f).ToArray();
         Assert.NotEmpty(near);
-        Assert.All(near, e => Assert.Equal(lure, e.GetComponent<ChaseAIAction>().GetTarget()));
+        // Each chases the lure, or bites at it once there.
+        Assert.All(near, e => Assert.Contains(lure, new[] { e.GetComponent<ChaseAIAction>().GetTarget(), e.GetComponent<AIAttackHandler>().GetTarget() }));
         Assert.True(decoy.isInCooldown());
         NoStageErrors();
     }
@@ -153,8 +154,11 @@ public class MissionExtrasTests : GameTest
         PlayWithGear(EquipmentIds.ORBITAL_STRIKE);
         var slot = MissionScene.SkillSlots[0].GetComponent<SkillSlotAimedButton>();
         HealthHandler[] enemies = MissionTests.Enemies();
-        // A spot three units west of the westmost enemy.
-        Vector3 spot = enemies.OrderBy(e => e.transform.position.x).First().transform.position - Vector3.right * 3f;
+        // A spot three units out from the two enemies farthest apart, beyond the one farther from the player (the other is then out of reach).
+        var (far, other) = enemies.SelectMany(a => enemies.Select(b => (a, b)))
+            .OrderByDescending(pair => Vector3.Distance(pair.a.transform.position, pair.b.transform.position))
+            .First(pair => Vector3.Distance(pair.a.transform.position, Player.transform.position) >= Vector3.Distance(pair.b.transform.position, Player.transform.position));
+        Vector3 spot = far.transform.position + (far.transform.position - other.transform.position).normalized * 3f;
         Vector3 share = (spot - Player.transform.position) / 10f;
         Vector2 drag = Quaternion.Euler(0f, 0f, -GameData.Instance.GetCurrentMission().JoystickMoveAngle) * new Vector2(share.x, share.z) * slot.MaxJoyDistance;
         MissionTests.Touch(slot.gameObject, new Vector2(1700f, 400f), new Vector2(1700f, 400f) + drag, 10);
@@ -164,12 +168,17 @@ public class MissionExtrasTests : GameTest
         Assert.InRange(Vector3.Distance(new Vector3(spot.x, 0f, spot.z), new Vector3(strike.transform.position.x, 0f, strike.transform.position.z)), 0f, 0.25f);
         GameObject explosion = strike.GetComponentInChildren<AirstrikeBombExplosion>(true).gameObject;
         Assert.False(explosion.activeSelf);
-        RunUntil(() => explosion.activeSelf, 70, "the bomb's explosion");
-        bool[] inReach = enemies.Select(e => Vector3.Distance(e.transform.position, explosion.transform.position) <= 5f).ToArray();
+        // The player's health as the bomb goes off (a zombie may bite the player meanwhile).
+        HealthHandler playerHealth = Player.GetComponent<HealthHandler>();
+        float healthBefore = 0f;
+        RunUntil(() => { if (!explosion.activeSelf) healthBefore = playerHealth.getHealth(); return explosion.activeSelf; }, 70, "the bomb's explosion");
+        // Within its radius on the ground, to the body's edge.
+        bool[] inReach = enemies.Select(e => new Vector2(e.transform.position.x - explosion.transform.position.x, e.transform.position.z - explosion.transform.position.z).magnitude
+            < 5f + e.GetComponent<Collider>().bounds.extents.x).ToArray();
         Assert.Contains(true, inReach);
         Assert.Contains(false, inReach);
         Assert.Equal(inReach.Select(hit => hit ? 60f : 100f), enemies.Select(e => e.getHealth()));
-        Assert.Equal(Player.GetComponent<HealthHandler>().getMaxHealth(), Player.GetComponent<HealthHandler>().getHealth());
+        Assert.Equal(healthBefore, playerHealth.getHealth());
         NoStageErrors();
     }
 

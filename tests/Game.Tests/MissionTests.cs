@@ -237,6 +237,63 @@ public class MissionTests : GameTest
         Assert.True(GameData.Instance.GetCurrentMission().EasyModeWeights.Sum(w => GameData.Instance.getEnemyKillCount(w.EnemyId)) > 0);
     }
 
+    // The player walks toward the ground point until within the distance of it.
+    static void WalkTo(Vector2 point, float distance)
+    {
+        for (int round = 0; round < 200; round++)
+        {
+            Vector3 way = new Vector3(point.x, 0f, point.y) - Player.transform.position;
+            way.y = 0f;
+            if (way.magnitude <= distance) return;
+            Walk(way.normalized, 10);
+        }
+    }
+
+    // The city's zombies (a player past the first mission): one comes out as the player walks within 30 units of its spot; left more
+    // than 35 units behind while it wanders, it is put away, and comes back with the health it had when the player returns; shot down,
+    // it never comes back.
+    [Fact]
+    public void ACityZombieLeftBehindComesBackWithItsHealthAndAKilledOneDoesNot()
+    {
+        StartMission(planet: 10);
+        RunUntil(() => TargetAimJoystickHandler.Instance.GetInteractable(), what: "the landing over");
+        var spots = MissionScene.Get<System.Collections.Generic.List<EnemyInfo>>(LevelController.Instance.cityEnemySpawner, "enemiesInfo");
+        Vector2 Position() => new Vector2(Player.transform.position.x, Player.transform.position.z);
+        Vector2 landing = Position();
+        EnemyInfo spot = null;
+        float health = 0f;
+        // The spots nearest first: the player walks up within 30 units, the zombie comes out, the player walks off before it notices.
+        foreach (EnemyInfo candidate in spots.OrderBy(s => Vector2.Distance(s.RootPosition, landing)))
+        {
+            WalkTo(candidate.RootPosition, 29.5f);
+            RunUntil(() => candidate.EnemySpawned, 60, "the city zombie");
+            Assert.Contains(GameData.Instance.GetCurrentMission().EasyModeWeights, w => w.EnemyId == candidate.GameObject.GetComponent<AIController>().enemyId);
+            health = candidate.HealthHandler.getHealth();
+            WalkTo(candidate.RootPosition + (Position() - candidate.RootPosition).normalized * 40f, 2f);
+            GameScenes.RunUntil(() => !candidate.GameObject.activeSelf || candidate.GameObject.GetComponent<ChaseAIAction>().GetTarget() != null, 120);
+            if (!candidate.GameObject.activeSelf) { spot = candidate; break; }
+        }
+        Assert.NotNull(spot);
+        Assert.False(spot.EnemySpawned);
+        Assert.Equal(health, spot.DeSpawnHealth);
+
+        WalkTo(spot.RootPosition, 29.5f);
+        RunUntil(() => spot.EnemySpawned, 60, "the zombie back");
+        Assert.Equal(health, spot.HealthHandler.getHealth());
+
+        // Shot down (the fire button aims at the nearest enemy in range, the player's own spawner's too).
+        for (int round = 0; round < 60 && !spot.HealthHandler.isDead(); round++)
+        {
+            WalkTo(new Vector2(spot.HealthHandler.transform.position.x, spot.HealthHandler.transform.position.z), 8f);
+            Fire(40);
+        }
+        Assert.True(spot.EnemyKilled);
+        WalkTo(spot.RootPosition + (Position() - spot.RootPosition).normalized * 40f, 2f);
+        WalkTo(spot.RootPosition, 5f);
+        for (int frame = 0; frame < 60; frame++) GameScenes.Frame();
+        Assert.DoesNotContain(Enemies(), e => e.GetComponent<SpawnedEnemyHandler>()?.enemyInfo == spot);
+    }
+
     // Job 4: a drag on the move zone's joystick runs the player in the stick's direction, turned by the mission's joystick angle (-45°).
     [Fact]
     public void DraggingTheJoystickRunsThePlayerThatWay()
