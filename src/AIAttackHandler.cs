@@ -472,7 +472,7 @@ public class AIAttackHandler : MonoBehaviour, IResetable
             point.y = (targetCollider) ? targetCollider.bounds.center.y : newBullet.transform.position.y;
 
             // Only a single bullet with no spread is aimed with lead.
-            if (spreadAngle <= 0f && applyPredictionToTargetPoint && _targetRigidBody)
+            if (spreadAngle == 0f && applyPredictionToTargetPoint && _targetRigidBody)
             {
                 // Only the direction of travel is used, so the lead does not grow with the
                 // target's speed.
@@ -499,7 +499,7 @@ public class AIAttackHandler : MonoBehaviour, IResetable
             point = newBullet.transform.position + transform.forward * rangedAttackRange;
         }
 
-        if (spreadAngle > 0)
+        if (spreadAngle != 0f)
         {
             // Rotates the aim point about this enemy's position around the Y axis by the spread
             // angle.
