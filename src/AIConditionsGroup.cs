@@ -11,9 +11,9 @@ public class AIConditionsGroup : AICondition
     private bool mustFulfillAllConditions = true;
     
     /// <summary>
-    /// A group counts as non-runtime, so AIConditionalAction never rechecks it per evaluation.
+    /// A group counts as runtime when any member is, so AIConditionalAction rechecks it per evaluation.
     /// </summary>
-    public override bool IsRuntimeCondition => false;
+    public override bool IsRuntimeCondition => conditions != null && Array.Exists(conditions, c => c != null && c.IsRuntimeCondition);
 
     public override AIAction RootAiAction
     {
