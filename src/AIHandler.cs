@@ -264,7 +264,7 @@ public class AIHandler : MonoBehaviour, IResetable
 			// only, the lock ends next frame since _animation may be null.
 			if((spawn != null && _animation != null) || (isAnimationControllerActive && spawnAnimatorTriggerName.Length > 0))
 			{
-				if(_animation != null && _animation.GetClip(spawn.name) != null)
+				if(spawn != null && _animation != null && _animation.GetClip(spawn.name) != null)
 				{
 					_animation.Play(spawn.name);
 				}
