@@ -26,10 +26,9 @@ public class AddExplosionForce : MonoBehaviour, IResetable
         for (int i = 0; i < BodyParts.Length; i++)
         {
             Transform element = BodyParts[i];
-            // World position and rotation are captured here but reset() writes them back as local
-            // values, so the two only agree while each part's parent sits at the world origin with
-            // no rotation.
-            DefaultPRS.Add(new DefaultTransform(element.position, element.rotation, element.localScale));
+            // Local position and rotation are captured here, matching the local values reset()
+            // writes back.
+            DefaultPRS.Add(new DefaultTransform(element.localPosition, element.localRotation, element.localScale));
         }
     }
 
