@@ -110,7 +110,7 @@ public class AlphaFadeTrigger : MonoBehaviour
                     Vector2 offset = mats[j].GetTextureOffset(MainTex);
                     // Colorizable materials keep their texture offset so the colour still looks
                     // the same when faded.
-                    mats[j] = colorizableMatAlpha;
+                    mats[j] = new Material(colorizableMatAlpha);
                     mats[j].SetTextureOffset(MainTex, offset);
                 }
                 else
