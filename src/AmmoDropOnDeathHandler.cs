@@ -15,11 +15,7 @@ public class AmmoDropOnDeathHandler : MonoBehaviour {
 	void Start()
 	{
 		// find spawner that spawns enemies and get the enemy spawned callback
-		SpawnerUtils.EnemySpawned += (GameObject enemy) => {
-			HealthHandler hh = enemy.GetComponent<HealthHandler>();
-			if (hh)
-				hh.addOnDeathCallback(enemyKilled);
-		}; 
+		SpawnerUtils.EnemySpawned += onEnemySpawned;
 
 		isLiveEventSession = GameData.Instance.isLiveEventSession();
 
@@ -31,6 +27,18 @@ public class AmmoDropOnDeathHandler : MonoBehaviour {
 		{
 			dropChance = CampaignDropChance;
 		}
+	}
+
+	void onEnemySpawned(GameObject enemy)
+	{
+		HealthHandler hh = enemy.GetComponent<HealthHandler>();
+		if (hh)
+			hh.addOnDeathCallback(enemyKilled);
+	}
+
+	void OnDestroy()
+	{
+		SpawnerUtils.EnemySpawned -= onEnemySpawned;
 	}
 
 	void enemyKilled(GameObject gameObject)
