@@ -68,6 +68,8 @@ public class AmmoHandler : SerializedMonoBehaviour
                 return;
             }
         }
+        fillSequence?.Kill();
+        interruptReloading();
         weaponSpecs = specs;
         initialAmmo = specs.initialAmmo;
         totalSegmentsLeft = initialAmmo;
