@@ -10,11 +10,14 @@ public class AttackAIAction : AIAction
 
     private GameObject _targetToAttack;
 
+    private GameObject _attacker;
+
     private int _targetPriority;
 
     private void OnEnable()
     {
         _attackHandler.SetTarget(null);
+        _attacker = null;
         _nextTargetCheckTime = Time.time;
     }
 
@@ -32,6 +35,11 @@ public class AttackAIAction : AIAction
             return 999f;
         }
         _targetToAttack = _attackHandler.GetTarget();
+        // An attacker taken in WasAttacked wins over the handler's target while it can be hit.
+        if (_attacker && _attacker.activeSelf && _attackHandler.IsInAttackRange(_attacker))
+        {
+            _targetToAttack = _attacker;
+        }
         if (_targetToAttack == null && Time.time >= _nextTargetCheckTime)
         {
             // Searching is throttled to twice a second while there is no target.
@@ -74,6 +82,7 @@ public class AttackAIAction : AIAction
             if (_targetToAttack == null || _targetPriority <= num)
             {
                 _targetToAttack = attacker;
+                _attacker = attacker;
                 _targetPriority = num;
             }
         }
