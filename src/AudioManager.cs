@@ -49,10 +49,10 @@ public class AudioManager : MonoBehaviour
         // Spatial blend rises from 2D at the listener to fully 3D at 40 units: 0.8 at 10, 0.9 at
         // 20.
         defaultSpatialCurve.AddKey(0, 0);
-        defaultSpatialCurve.AddKey(40f / 4, 0.8f);
-        defaultSpatialCurve.AddKey(40f / 2, 0.9f);
-        defaultSpatialCurve.AddKey(40f, 1f);
-        defaultSpatialCurve.AddKey(40f * 2, 1f);
+        defaultSpatialCurve.AddKey(1f / 4, 0.8f);
+        defaultSpatialCurve.AddKey(1f / 2, 0.9f);
+        defaultSpatialCurve.AddKey(1f, 1f);
+        defaultSpatialCurve.AddKey(1f * 2, 1f);
 
         defaultVolumeRollOffCurve = new AnimationCurve();
         // Full volume up to 7.5 units, fading linearly to silent at 40; these match
@@ -156,10 +156,10 @@ public class AudioManager : MonoBehaviour
             {
                 AnimationCurve spatialCurve = new AnimationCurve();
                 spatialCurve.AddKey(0, 0);
-                spatialCurve.AddKey(minVolumeDistance / 4, 0.8f);
-                spatialCurve.AddKey(minVolumeDistance / 2, 0.9f);
-                spatialCurve.AddKey(minVolumeDistance, 1f);
-                spatialCurve.AddKey(minVolumeDistance * 2, 1f);
+                spatialCurve.AddKey(1f / 4, 0.8f);
+                spatialCurve.AddKey(1f / 2, 0.9f);
+                spatialCurve.AddKey(1f, 1f);
+                spatialCurve.AddKey(1f * 2, 1f);
 
                 AnimationCurve rollOffCurve = new AnimationCurve();
                 rollOffCurve.AddKey(maxVolumeDistance, 1f);
@@ -202,6 +202,10 @@ public class AudioManager : MonoBehaviour
         if (IsLoop)
         {
             source.loop = true;
+        }
+        else
+        {
+            source.loop = false;
         }
 
         // Volume is overwritten every call, so any volume set on the source beforehand is lost.
