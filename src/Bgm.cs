@@ -36,7 +36,7 @@ public class Bgm : MonoBehaviour
             onPlayComplete = onComplete;
             aus.Stop();
             aus.clip = clip;
-            if (aus.volume > 0)
+            if (maxVol > 0)
                 aus.Play();
             // The fade lasts the length of the clip. onComplete fires when the fade ends.
             aus.DOFade(maxVol, clip.length).OnComplete(()=> {
@@ -65,7 +65,9 @@ public class Bgm : MonoBehaviour
 
     public void Toggle(bool isOpen)
     {
-        SetVolume(isOpen ? maxVol : 0);
+        SetVolume(isOpen ? defaultVol : 0);
+        if (isOpen && aus.clip != null && !aus.isPlaying)
+            aus.Play();
     }
 
     public void SetVolume(float volume)
