@@ -179,7 +179,7 @@ public class BoardRewardsHandler : MonoBehaviour
                 // full tier range.
                 if (firstPosition <= playerPosition-1+rewardNumberOfPositionsAhead && lastPosition >= playerPosition)
                 {
-                    int numberOfRows = Mathf.Min(lastPosition - firstPosition, rewardNumberOfPositionsAhead);
+                    int numberOfRows = Mathf.Min(lastPosition, playerPosition - 1 + rewardNumberOfPositionsAhead) - Mathf.Max(firstPosition, playerPosition) + 1;
                     AddRewards(reward, itemHeight, numberOfRows, (numberOfPositionsAheadFull + 1) + " - " + (numberOfPositionsAheadFull + rewardNumberOfPositionsAhead));
                 }
             }
