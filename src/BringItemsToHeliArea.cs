@@ -500,6 +500,12 @@ public class BringItemsToHeliArea : AreaObjective
     /// </summary>
     private void enemySpawnedCallback(GameObject enemy)
     {
+        if (this == null || IsObjectiveFailed)
+        {
+            SpawnerUtils.EnemySpawned -= enemySpawnedCallback;
+            return;
+        }
+
         ClearIndicatorOnEnemy(enemy);
 
         if (_itemsCollected >= _mainObjectiveItemsToCollect) return;
@@ -542,7 +548,7 @@ public class BringItemsToHeliArea : AreaObjective
 
             // _carriedItemIndex advances only when an icon is actually shown, so icons are handed
             // out in pool order.
-            if (carriedItemIndicator != null && itemsIconSprites[_carriedItemIndex] != null)
+            if (carriedItemIndicator != null && _carriedItemIndex < itemsIconSprites.Length && itemsIconSprites[_carriedItemIndex] != null)
             {
                 carriedItemIndicator.SetCarriedItemImageSprite(itemsIconSprites[_carriedItemIndex]);
                 carriedItemIndicator.Show(pickupItemsFromEnemiesSpecificData.ItemsIconScale);
