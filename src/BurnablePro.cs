@@ -74,7 +74,7 @@ public class BurnablePro : MonoBehaviour
 	{
 		originalMaterials.Clear();
 		foreach (var renderer in renderers)
-			originalMaterials.Add(renderer.material);
+			originalMaterials.Add(renderer != null ? renderer.material : null);
 	}
 
 	void RestoreMaterials () {
