@@ -51,7 +51,7 @@ public static class CPUInfo
 	/// <returns>true if got data, false otherwise</returns>
 	static bool GetCPUCountAndroidSpecific( InfoData info )
 	{
-		string[] allFiles = Directory.GetFiles( "/sys/devices/system/cpu" ).Select( x => Path.GetFileNameWithoutExtension( x ) ).ToArray();
+		string[] allFiles = Directory.GetDirectories( "/sys/devices/system/cpu" ).Select( x => Path.GetFileNameWithoutExtension( x ) ).ToArray();
 		// The listing also holds names like "cpufreq" and "cpuidle", so only names whose tail
 		// after "cpu" parses as an integer are counted, e.g. "cpu0".."cpu7" gives 8.
 		string[] cpuFiles = allFiles.Where( x => x.ToLower().StartsWith( "cpu" ) ).ToArray();
