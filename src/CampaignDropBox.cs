@@ -220,7 +220,7 @@ public class CampaignDropBox : MonoBehaviour, IEntity
 
     /// <summary>
     /// Callbacks are added with +=, so each call of this method adds another payout;
-    /// initializeCard's coin fallback calls it again.
+    /// initializeCard's coin fallback calls it again, and the outer call then returns.
     /// </summary>
     private void initializeRewards()
     {
@@ -263,6 +263,8 @@ public class CampaignDropBox : MonoBehaviour, IEntity
             case DropBoxItemType.RandomCard:
                 lootGameObject = randomCardItem;
                 initializeCard();
+                if (dropBoxItem.DropBoxItemType != DropBoxItemType.RandomCard)
+                    return;
                 rewardSimpleCallback += () =>
                 {
                     GameData.Instance.recordCollectible(GameCurrency.CARDS, dropBoxItem.ItemCount, CoinsSources.BOX);
