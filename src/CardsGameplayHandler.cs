@@ -7,6 +7,8 @@ using UnityEngine;
 public class CardsGameplayHandler : CurrencyGameplayHandler
 {
     private int currentDisplayedCurrencyAmount;
+    private int targetCurrencyAmount;
+    private Tween countTween;
 
     protected virtual void OnEnable()
     {
@@ -44,11 +46,13 @@ public class CardsGameplayHandler : CurrencyGameplayHandler
     {
         // Tweens start from the value shown right now, so a second change while one is running
         // starts from the half-counted number.
+        countTween?.Kill();
         float currentValue = currentDisplayedCurrencyAmount;
-        float endValue = currentValue + amount;
+        targetCurrencyAmount += amount;
+        float endValue = targetCurrencyAmount;
         const float duration = 0.5f;
 
-        DOTween.To(updateCurrencyAnimation, currentValue, endValue, duration)
+        countTween = DOTween.To(updateCurrencyAnimation, currentValue, endValue, duration)
             .SetTarget(transform) // tween will be killed when object will be destroyed
             .SetDelay(delay);
     }
