@@ -87,7 +87,7 @@ public class ChallengeRewardClaimPanelHandler : MonoBehaviour
         if (reward != null)
         {
             ShowReward();
-            GameData.Instance.setAndroidBackButtonAction(Continue);
+            GameData.Instance.setAndroidBackButtonAction(OnAndroidBack);
         }
         else
         {
@@ -271,6 +271,14 @@ public class ChallengeRewardClaimPanelHandler : MonoBehaviour
     {
         ParticleSystem.EmissionModule emission = particles.emission;
         emission.enabled = value;
+    }
+
+    private void OnAndroidBack()
+    {
+        if (reward != null && ContinueButton.activeSelf)
+        {
+            GiveRewardToPlayer();
+        }
     }
 
     public void ContinueAfterChestOpeningClicked()
