@@ -22,6 +22,8 @@ public class ChapterChestRewardUIHandler : MonoBehaviour
 
 	public ChapterChestStarsAnimation ChapterChestStarsAnimation;
 
+	private bool starsAddingHandlerAdded;
+
 	private void OnEnable()
 	{
 		UpdateReward();
@@ -30,8 +32,12 @@ public class ChapterChestRewardUIHandler : MonoBehaviour
 		if (GameData.Instance.LastMissionStarsObtained > 0)
 		{
 			ChapterChestStarsAnimation.gameObject.SetActive(value: true);
-			// The handler is added on every enable and never removed, so handlers pile up across
-			// enables.
+			// The handler is added only once, so it runs once per animation end.
+			if (starsAddingHandlerAdded)
+			{
+				return;
+			}
+			starsAddingHandlerAdded = true;
 			ChapterChestStarsAnimation.StarsAddingAnimEnded += delegate
 			{
 				if (ChestStarsGainedSound != SoundIds.SOUND_NONE && GameData.Instance.isTutorialCompleted())
