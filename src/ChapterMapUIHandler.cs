@@ -115,9 +115,9 @@ public class ChapterMapUIHandler : MonoBehaviour
         var allSprites = campaign.CityMiniatures;
         var spritesToUse = new Sprite[missionsAmount];
 
-        // Loops over all sprites, not over missions, so the CityMiniatures count must not exceed
-        // the chapter's mission count or the index goes out of range.
-        for (int i = 0; i < allSprites.Count; i++)
+        // Loops over sprites but stops at the chapter's mission count, so sprites beyond it are
+        // left unused.
+        for (int i = 0; i < Math.Min(allSprites.Count, missionsAmount); i++)
         {
             spritesToUse[permutation[i]] = allSprites[i];
         }
