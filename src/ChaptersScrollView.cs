@@ -36,6 +36,7 @@ public class ChaptersScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHand
     // Scrolling logic variables
     private int currentChapter;
     private int scrollDirection;
+    private bool isScrollAnimating;
 
     // Set in Awake
     private Vector2 mapElementsOffset;
@@ -149,9 +150,9 @@ public class ChaptersScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHand
     public void ForceSetCurrentChapter(int chapter)
     {
         currentChapter = chapter;
-        chaptersUIControls[0].SetChapter(chapter - 1);
-        chaptersUIControls[1].SetChapter(chapter);
-        chaptersUIControls[2].SetChapter(chapter + 1);
+        ChapterMapContainers[0].GetChild(0).GetComponent<ChapterMapUIHandler>().SetChapter(chapter - 1);
+        ChapterMapContainers[1].GetChild(0).GetComponent<ChapterMapUIHandler>().SetChapter(chapter);
+        ChapterMapContainers[2].GetChild(0).GetComponent<ChapterMapUIHandler>().SetChapter(chapter + 1);
 
         if (ChapterChanged != null)
         {
@@ -199,6 +200,7 @@ public class ChaptersScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHand
             // Disabled during the tween so dragging cannot start mid-animation; scrollAnimEnd
             // turns it back on.
             ScrollRect.enabled = false;
+            isScrollAnimating = true;
 
             DOTween.To(updateScrollAnimPosition, ScrollContent.anchoredPosition.x, position, scrollTime)
             .SetEase(Ease.OutCubic)
@@ -229,6 +231,7 @@ public class ChaptersScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHand
     /// <param name="direction">Scroll direction</param>
     public void ForceStartScroll(int direction)
     {
+        if (isScrollAnimating) return;
         scrollDirection = direction;
         startScrollAnimation();
     }
@@ -273,6 +276,7 @@ public class ChaptersScrollView : MonoBehaviour, IBeginDragHandler, IEndDragHand
         // while the maps are reparented, so the view does not visibly jump.
         currentChapter += scrollDirection;
         ScrollRect.enabled = true;
+        isScrollAnimating = false;
         ScrollContent.anchoredPosition = new Vector2(0, 0);
         reparentAndUpdateChaptersView();
 
