@@ -298,9 +298,8 @@ public class ChargeAIAction : AIAction
         _aiController.DisableAnimationHandling(false);
         _animator.SetBool(PlayerInRange, value: false);
         _state = chargeState.STUN;
-        // Simplifies as in StartCharge, so the stun lasts about ChargeStunTime from the moment it
-        // starts.
-        _targetTime = Time.time - _targetTime + ChargeStunTime + Time.time;
+        // The stun lasts ChargeStunTime from the moment it starts.
+        _targetTime = Time.time + ChargeStunTime;
         _animator.SetBool(Stunned, value: true);
         _animator.SetTrigger(StartStunned);
         // Zeroing the velocity keeps the body from sliding after the impact.
@@ -327,9 +326,10 @@ public class ChargeAIAction : AIAction
         }
         if (!_attackHandler.IsObjectInLineOfSight(_attackTarget, GetChargeAttackRangeWithCollider()))
         {
+            // Returns false after StopAction, so callers don't go on.
             StopAction();
+            return false;
         }
-        // Always returns true, even after StopAction, so callers go on.
         return true;
     }
 
@@ -360,7 +360,11 @@ public class ChargeAIAction : AIAction
                     break;
                 }
             case chargeState.PRE:
-                if (Time.time < _targetTime)
+                if (_attackTarget == null)
+                {
+                    StopAction();
+                }
+                else if (Time.time < _targetTime)
                 {
                     // Forward rises by 2 per second and is capped at 0.5, giving a walk blend
                     // during the wind-up.
@@ -450,6 +454,8 @@ public class ChargeAIAction : AIAction
             StunPartileToEnable.SetActive(false);
         }
         _state = chargeState.NONE;
+        _isCharging = false;
+        _cooldownTime = Time.time + NextChargeDelayTime;
         StopResetCoroutine();
         // Scheduling the reset clears _isCharging and restarts the cooldown.
         _resetCoroutine = LevelController.Instance.StartCoroutine(ResetCoroutine());
