@@ -29,6 +29,10 @@ public class CheckInternetConnection : MonoBehaviour
         {
             zombieGameObject.SetActive(true);
         }
+        else if (zombieGameObject.activeSelf && InternetConnectionManager.Instance.isConnected())
+        {
+            zombieGameObject.SetActive(false);
+        }
         
         // The flag is rearmed once the connection returns.
         if (!_needToSendConnectionOffEvent && InternetConnectionManager.Instance.isConnected())
