@@ -463,10 +463,9 @@ public class ChestOpeningPanelHandler : MonoBehaviour
     {
         if (chestAnimationSequence != null)
         {
-            chestAnimation.Stop();
-
             if (animatedChest != null)
             {
+                chestAnimation.Stop();
                 // Jumps the model to its last frame so the chest shows as opened.
                 chestAnimation.clip.SampleAnimation(animatedChest, chestAnimation.clip.length);
             }
@@ -494,10 +493,13 @@ public class ChestOpeningPanelHandler : MonoBehaviour
             {
                 DoubleChestButtonByGems.gameObject.SetActive(false);
                 DoubleChestButton.SetActive(AdsManager.inst.IsAdsReady(AdsPos.ExtraChest));
-                if (AdsManager.inst.IsAdsReady(AdsPos.ExtraChest) && !_doubleChestPotencialStatusUpdated)
+                if (AdsManager.inst.IsAdsReady(AdsPos.ExtraChest))
                 {
-                    _doubleChestPotencialStatusUpdated = true;
-                    GameData.Instance.RecordPotencialRewardedVideo();
+                    if (!_doubleChestPotencialStatusUpdated)
+                    {
+                        _doubleChestPotencialStatusUpdated = true;
+                        GameData.Instance.RecordPotencialRewardedVideo();
+                    }
                 }
                 else
                 {
@@ -532,14 +534,6 @@ public class ChestOpeningPanelHandler : MonoBehaviour
         DoubleChestButton.SetActive(false);
         DoubleChestButtonByGems.gameObject.SetActive(false);
         LevelController.Instance.hcCounter.HideCounter();
-        if (amountOfRefundedGems > 0)
-        {
-            GameData.Instance.addGems(Mathf.CeilToInt(amountOfRefundedGems), "ChestRefund", true);
-        }
-        if (amountOfRefundedCoins > 0)
-        {
-            GameData.Instance.addCoins(Mathf.CeilToInt(amountOfRefundedCoins), "ChestRefund", true);
-        }
         
         AdsManager.inst.PlayAds(AdsPos.ExtraChest, () =>
         {
@@ -576,14 +570,6 @@ public class ChestOpeningPanelHandler : MonoBehaviour
         DoubleChestButtonByGems.gameObject.SetActive(false);
         ContinueButton.SetActive(false);
         LevelController.Instance.hcCounter.HideCounter();
-        if (amountOfRefundedGems > 0)
-        {
-            GameData.Instance.addGems(Mathf.CeilToInt(amountOfRefundedGems), "ChestRefund", true);
-        }
-        if (amountOfRefundedCoins > 0)
-        {
-            GameData.Instance.addCoins(Mathf.CeilToInt(amountOfRefundedCoins), "ChestRefund", true);
-        }
 
         gameObject.SetActive(false);
         SendPurchaseAnalytics = false;
