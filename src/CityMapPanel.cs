@@ -250,8 +250,9 @@ public class CityMapPanel : MonoBehaviour
 
     private void OnDisable()
     {
-        // Killing skips OnComplete, so currentTween stays set after a disable mid-fade.
+        // Killing skips OnComplete, so the tween state is cleared here after a disable mid-fade.
         currentTween?.Kill();
+        CompleteTween();
     }
 
     private void ClearMap()
