@@ -12,8 +12,8 @@ public class CityMapZoom : MonoBehaviour
 
     public void ZoomMap(int mapSize)
     {
-        // The ratio is multiplied by 100 and Lerp clamps to 0..1, so any aspect below 2.0 gives
-        // minZoom; only 2.0 and wider gives maxZoom. mapSize is not used.
-        zoomTransform.localScale = Vector3.Lerp(maxZoom, minZoom, (maxAsp - mainCamera.aspect) * 100 / (maxAsp - minAsp));
+        // Lerp clamps to 0..1, so an aspect of 1.7 or below gives minZoom, 2.0 and wider gives
+        // maxZoom, and aspects in between scale proportionally. mapSize is not used.
+        zoomTransform.localScale = Vector3.Lerp(maxZoom, minZoom, (maxAsp - mainCamera.aspect) / (maxAsp - minAsp));
     }
 }
