@@ -137,7 +137,7 @@ public class CollectibleSource : MonoBehaviour
     /// <summary>
     /// Makes the coin value match the multiplied total by adding or removing coins, largest first.
     /// E.g. 7 value at x1.5 gives 10.5; floor of the 3.5 difference is 3, added as three small
-    /// coins. With a multiplier below 1 the counts can go negative.
+    /// coins. With a multiplier below 1 the counts are rebuilt from the lower total, largest first.
     /// </summary>
     private void countCoinsWithMultiplier()
     {
@@ -145,6 +145,16 @@ public class CollectibleSource : MonoBehaviour
         var coinsWithMultiplier = GetValueWithMultiplier(coins);
         var sum = Mathf.FloorToInt(Mathf.Abs(coinsWithMultiplier - coins));
         var sign = Math.Sign(coinsWithMultiplier - coins);
+        if (sign < 0 && sum > 0)
+        {
+            var remaining = coins - sum;
+            largeCoins = remaining / largeCoinsValue;
+            remaining -= largeCoins * largeCoinsValue;
+            mediumCoins = remaining / mediumCoinsValue;
+            remaining -= mediumCoins * mediumCoinsValue;
+            smallCoins = remaining / smallCoinsValue;
+            return;
+        }
         // Terminates only while smallCoinsValue is 1 or less, so the last branch can always take
         // something.
         while (sum > 0)
