@@ -100,6 +100,14 @@ public class DailySignPanel : MonoBehaviour
             
         }
         
+        // Once every reward has been claimed, the last card stays as today.
+        if (this.signDay >= rewards.Length && rewards.Length > 0)
+        {
+            today = allCards[rewards.Length - 1];
+            todayReward = rewards[rewards.Length - 1];
+            tomorrow = null;
+        }
+
         // Init also runs after each sign-in, so both panels reflect the incremented counters.
         RefreshChest();
         RefreshSign();
@@ -108,7 +116,7 @@ public class DailySignPanel : MonoBehaviour
 
     private void RefreshSign()
     {
-        if (CanSign())
+        if (CanSign() && this.signDay < rewards.Length)
         {
             signBtn.gameObject.SetActive(true);
             gotTip.gameObject.SetActive(false);
@@ -160,7 +168,7 @@ public class DailySignPanel : MonoBehaviour
 
     private void RefreshChest()
     {
-        dailyChestProgress = GameData.Instance.Player.dailyChestProgress;
+        dailyChestProgress = Mathf.Min(GameData.Instance.Player.dailyChestProgress, 3);
         // Progress runs 0 to 3; for example 2 gives a bar two thirds full.
         this.chestFillBar.fillAmount = dailyChestProgress / 3.0f;
         this.chestDayTip.text = dailyChestProgress + "/3 " + Localizer.Instance.getLocalizedText("DAYS");

@@ -96,6 +96,22 @@ public class ServerTests : GameTest
         Assert.Equal(2, GameData.Instance.Player.signDay);
     }
 
+    // Job 22: the three days' chest left untaken stays on offer after the next sign-in.
+    [Fact]
+    public void AnUntakenDailyChestStaysOnOfferAfterTheNextSignIn()
+    {
+        StartToMainMenu();
+        RunUntil(ServerTimeKnown, what: "the server time");
+        GameData.Instance.Player.dailyChestProgress = 3;
+        GameScenes.Tap(GiftNaviBar.inst.dailyBtn);
+        DailySignPanel panel = UnityEngine.Object.FindObjectOfType<DailySignPanel>();
+        Assert.True(panel.getChestBtn.gameObject.activeSelf);
+
+        GameScenes.Tap(panel.signBtn);
+
+        Assert.True(panel.getChestBtn.gameObject.activeSelf);
+    }
+
     [Fact]
     public void ServerGiftIsShownAndClaimedOnce()
     {
