@@ -71,5 +71,6 @@ public class DelayedButton : Button
     {
         // Disabling stops coroutines, so the handle is cleared to allow the next click.
         _coroutineUnderway = null;
+        base.OnDisable();
     }
 }
