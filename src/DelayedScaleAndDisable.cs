@@ -8,8 +8,16 @@ public class DelayedScaleAndDisable : MonoBehaviour
     public float Delay;
     public List<ParticleSystem> ParticleSystems;
 
+    private Vector3 initialScale;
+
+    private void Awake()
+    {
+        initialScale = transform.localScale;
+    }
+
     private void OnEnable()
     {
+        transform.localScale = initialScale;
         for (int i = 0; i < ParticleSystems.Count; i++)
         {
             var em = ParticleSystems[i].emission;
