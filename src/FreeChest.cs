@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
@@ -146,9 +147,9 @@ public class FreeChest : MonoBehaviour
 			// drop_rate must have at least three '-'-separated numbers (common-rare-epic), or
 			// indexing throws; galactic odds are forced to zero.
 			string[] array = GiftNaviBar.inst.shopConfig.shop_chests[0].drop_rate.Split('-');
-			ChestConfig.CommonTokenFrequency = float.Parse(array[0]);
-			ChestConfig.RareTokenFrequency = float.Parse(array[1]);
-			ChestConfig.EpicTokenFrequency = float.Parse(array[2]);
+			ChestConfig.CommonTokenFrequency = float.Parse(array[0], CultureInfo.InvariantCulture);
+			ChestConfig.RareTokenFrequency = float.Parse(array[1], CultureInfo.InvariantCulture);
+			ChestConfig.EpicTokenFrequency = float.Parse(array[2], CultureInfo.InvariantCulture);
 			ChestConfig.GalacticTokenFrequency = 0f;
 		}
 		gemsAmount = ChestConfig.GemsCost;
