@@ -20,7 +20,7 @@ public class FreezingBulletHandler : BulletHandler
         {
             // A repeat hit restarts the timer: the old coroutine is dropped, the effect object is
             // kept, and the duration display is refreshed.
-            if (freezingCoroutine != null)
+            if (freezingCoroutine != null && freezeEffectGameobject != null && durationElement != null)
             {
                 // Runs on LevelController so the freeze continues after this bullet is deactivated
                 // below.
