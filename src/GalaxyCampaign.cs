@@ -174,12 +174,12 @@ public class GalaxyCampaign : ScriptableObject
             return chaptersFirstMissionsNumbers[chapternumber];
 
         int chaptersCount = chaptersFirstMissionsNumbers.Count;
-        // Count - 1 is the last designed chapter, and generated chapters follow in steps of 5 from
-        // its start. With a sentinel at 3 and chapter 2 starting at 6, chapter 3 gives 6 + 1*5 =
-        // 11.
-        int lastPredefinedPlanetNumber = chaptersFirstMissionsNumbers[chaptersCount - 1];
+        // Count is the sentinel chapter, and generated chapters follow in steps of 5 from its
+        // first planet. With a sentinel at 3 starting at planet 10, chapter 4 gives 10 + 1*5 =
+        // 15.
+        int lastPredefinedPlanetNumber = chaptersFirstMissionsNumbers[chaptersCount];
 
-        return lastPredefinedPlanetNumber + (chapternumber - chaptersCount + 1) * 5;
+        return lastPredefinedPlanetNumber + (chapternumber - chaptersCount) * 5;
     }
 
     /// <summary>
