@@ -3293,7 +3293,8 @@ public class GameData : MonoBehaviour
                   !_sessionData.startedByCityMap &&
                   !isOptionalObjectiveOnMissionCompleted(_sessionData.activeLevel,
                       optionalObjectiveIndex)) ||
-                 (_sessionData.startedByCityMap && isOptionalObjectiveOnMissionCompleted(_sessionData.mission,
+                 (optionalObjectiveIndex >= 0 && _sessionData.startedByCityMap &&
+                  !isOptionalObjectiveOnMissionCompleted(_sessionData.mission,
                      optionalObjectiveIndex)))
         {
             _sessionData.optionalObjectivesXpAmount += exp;
