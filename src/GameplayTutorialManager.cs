@@ -107,7 +107,7 @@ public class GameplayTutorialManager : MonoBehaviour
 
         // Death during slow motion restores normal time. ResumeGameEnablePlayer clears slowmoMode,
         // so it is set back to true to keep the pending resume alive.
-        if (slowmoMode && playerHealthHandler.isDead())
+        if (slowmoMode && resumeSlowmoMode == ResumeSlowmoMode.DONT_RESUME && playerHealthHandler.isDead())
         {
             // If the player died during the cinematic,
             // resume it after on the player's respawn.
