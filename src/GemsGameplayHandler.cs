@@ -12,6 +12,10 @@ public class GemsGameplayHandler : CurrencyGameplayHandler
 
     private int currentDisplayedCurrencyAmount;
 
+    private int targetCurrencyAmount;
+
+    private Tween currencyTween;
+
     /// <summary>
     /// When true, shows gems collected this session from zero; when false, tracks the full profile
     /// total and all changes to it.
@@ -55,6 +59,7 @@ public class GemsGameplayHandler : CurrencyGameplayHandler
             // Counting from zero, the field stays at its default of 0.
             currentDisplayedCurrencyAmount = profileCurrencyAmount;
         }
+        targetCurrencyAmount = currentDisplayedCurrencyAmount;
         countText.text = currentDisplayedCurrencyAmount.ToString();
     }
 
@@ -81,10 +86,12 @@ public class GemsGameplayHandler : CurrencyGameplayHandler
         float currentValue = currentDisplayedCurrencyAmount;
         // Starts from the value shown right now, so changes that overlap stack up instead of
         // jumping.
-        float endValue = currentValue + amount;
+        targetCurrencyAmount += amount;
+        float endValue = targetCurrencyAmount;
         const float duration = 0.5f;
 
-        DOTween.To(updateCurrencyAnimation, currentValue, endValue, duration)
+        currencyTween?.Kill();
+        currencyTween = DOTween.To(updateCurrencyAnimation, currentValue, endValue, duration)
             .SetTarget(transform) // tween will be killed when object will be destroyed
             .SetDelay(delay);
     }
