@@ -62,11 +62,11 @@ public class GenerateHamburgersAreaObjective : CaptureArea
             float PER_BURGERS_RAD               = 360f / NumberOfBurgersToSpawn * Mathf.Deg2Rad;
 
             float radians = PER_BURGERS_RAD * i;
-            // Every try samples the same point, since neither radians nor the radius changes per
-            // try.
+            // Each try samples a point closer to the player along the same direction, since the
+            // radius shrinks per try.
             for(int j = 0; j < SAMPLE_POSITION_TRY_COUNT; j++)
             {
-                Vector2 pointOnCircle = new Vector2(Mathf.Cos(radians), Mathf.Sin(radians)) * EXPLODE_SAMPLE_RADIUS;
+                Vector2 pointOnCircle = new Vector2(Mathf.Cos(radians), Mathf.Sin(radians)) * (EXPLODE_SAMPLE_RADIUS * (1f - (float)j / SAMPLE_POSITION_TRY_COUNT));
                 Vector3 samplePosition = LevelController.Instance.player.transform.position + Vector3.up + new Vector3(pointOnCircle.x, 0, pointOnCircle.y);
                 NavMeshHit hitInfo;
                 if(NavMesh.SamplePosition(samplePosition, out hitInfo, SAMPLE_MAX_DISTANCE, NavMesh.AllAreas))
