@@ -130,6 +130,7 @@ public class GhostController : MonoBehaviour
                     // The picked skill's own weight is the gap to the previous bound. It is
                     // subtracted from later bounds so they stay cumulative.
                     float weightSubstracted = ((i > 0) ? currentSkillWeights[i] - currentSkillWeights[i - 1] : currentSkillWeights[i]);
+                    sum -= weightSubstracted;
                     currentSkills.RemoveAt(i);
                     currentSkillWeights.RemoveAt(i);
 
