@@ -612,9 +612,9 @@ public class GhostMovementHandler : TapToMove
 
         _attackHandler.setTarget(targetObj);
 
-        // When out of attack range the ghost steers to the target and enters attack; when already
-        // in range it scouts toward the target's position instead.
-        if (!_attackHandler.isInAttackRange())
+        // When in attack range the ghost steers to the target and enters attack; when out of
+        // range it scouts toward the target's position instead.
+        if (_attackHandler.isInAttackRange())
         {
             setTarget(targetObj);
             setAttackAction();
