@@ -36,6 +36,7 @@ public class GooglePlayGamesButton : MonoBehaviour
         // The timeout applies only while a login started by ChangeStatus is pending.
         if (shouldCancelFade && Time.time-timeStampLogIn>TimeToLogIn)
         {
+            shouldCancelFade = false;
             EmergencyLogInBreak();
         }
 
