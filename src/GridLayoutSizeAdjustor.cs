@@ -61,10 +61,10 @@ public class GridLayoutSizeAdjustor : MonoBehaviour
 
         if (adjustableX)
         {
-            // Padding is taken out and the rest split over the columns, then columns × (spacing −
-            // 1) is subtracted; e.g. width 500, padding 20, 4 columns, spacing 11 gives 120 − 40 =
-            // 80.
-            x = (width - (cachedPadding.left + cachedPadding.right))/columns - (columns* (cachedSpacing.x - 1));
+            // Padding and the spacing between columns are taken out and the rest split over the
+            // columns; e.g. width 500, padding 20, 4 columns, spacing 11 gives (480 − 33) / 4 =
+            // 111.75.
+            x = (width - (cachedPadding.left + cachedPadding.right) - (columns - 1) * cachedSpacing.x) / columns;
         }
         else
         {
@@ -72,9 +72,9 @@ public class GridLayoutSizeAdjustor : MonoBehaviour
         }
         if (adjustableY)
         {
-            // Row height also subtracts columns rather than rows times spacing; zero rows or
+            // Row height takes out the spacing between rows in the same way; zero rows or
             // columns give infinite sizes.
-            y = (height - (cachedPadding.top + cachedPadding.bottom)) / rows - (columns * (cachedSpacing.y - 1));
+            y = (height - (cachedPadding.top + cachedPadding.bottom) - (rows - 1) * cachedSpacing.y) / rows;
         }
         else
         {
