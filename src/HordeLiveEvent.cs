@@ -74,29 +74,38 @@ public class HordeLiveEvent : LiveEventMode
 
         killedEnemies = 0;
 
-        SpawnerUtils.EnemySpawned += delegate (GameObject enemy)
+        SpawnerUtils.EnemySpawned += onEnemySpawned;
+    }
+
+    private void onEnemySpawned(GameObject enemy)
+    {
+        // A handler left over from a destroyed mode removes itself and does nothing more.
+        if (this == null)
         {
-            HealthHandler healthHandler = enemy.GetComponent<HealthHandler>();
+            SpawnerUtils.EnemySpawned -= onEnemySpawned;
+            return;
+        }
 
-            EliteEnemyHandler eliteHandler = enemy.GetComponent<EliteEnemyHandler>();
+        HealthHandler healthHandler = enemy.GetComponent<HealthHandler>();
 
-            NavMeshAgent navMeshAgent = enemy.GetComponent<NavMeshAgent>();
+        EliteEnemyHandler eliteHandler = enemy.GetComponent<EliteEnemyHandler>();
 
-            // In horde movement mode the nav agent is turned off on every spawned enemy.
-            if (ObvaTixGameConfigs.mode == GameMode.Horde && navMeshAgent != null) {
-                navMeshAgent.enabled = false;
-            }
+        NavMeshAgent navMeshAgent = enemy.GetComponent<NavMeshAgent>();
 
-            healthHandler.addOnDeathCallback(delegate (GameObject go)
+        // In horde movement mode the nav agent is turned off on every spawned enemy.
+        if (ObvaTixGameConfigs.mode == GameMode.Horde && navMeshAgent != null) {
+            navMeshAgent.enabled = false;
+        }
+
+        healthHandler.addOnDeathCallback(delegate (GameObject go)
+        {
+            // Kills made before activation or after completion are not counted.
+            if (IsObjectiveActive)
             {
-                // Kills made before activation or after completion are not counted.
-                if (IsObjectiveActive)
-                {
-                    killedEnemies++;
-                    ModeInfo.inst.SetKill(killedEnemies);
-                }
-            });
-        };
+                killedEnemies++;
+                ModeInfo.inst.SetKill(killedEnemies);
+            }
+        });
     }
 
     /// <summary>
