@@ -29,7 +29,7 @@ public class IngameTextHandler : Typewriter
 	protected override void LateUpdate()
 	{
 		base.LateUpdate();
-		if (textBase.gameObject.activeSelf)
+		if ((bool)textBase && textBase.gameObject.activeSelf)
 		{
 			if (targetText.text.Length > 0)
 			{
