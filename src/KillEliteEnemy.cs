@@ -105,6 +105,9 @@ public class KillEliteEnemy : Objective, IEntity
 
 		// Only pack enemies are counted here; the elite is spawned once above and never retried.
 		var enemiesLeftToSpawn = enemiesCount;
+		var packLeftToSpawn = new int[killEliteEnemySpecificData.packEnemies.Length];
+		for(int i = 0; i < packLeftToSpawn.Length; i++)
+			packLeftToSpawn[i] = killEliteEnemySpecificData.packEnemies[i].Count;
 		while(enemiesLeftToSpawn > 0)
 		{
 			var availableSpawns = SpawnerUtils.GetAvailableSpawns(
@@ -112,8 +115,10 @@ public class KillEliteEnemy : Objective, IEntity
 
 			for(int i = 0; i < killEliteEnemySpecificData.packEnemies.Length; i++)
 			{
-				for(int j = 0; j < killEliteEnemySpecificData.packEnemies[i].Count; j++)
+				for(int j = packLeftToSpawn[i]; j > 0; j--)
 				{
+					if(availableSpawns.Count == 0)
+						break;
 					// Each slot is drawn once and removed, so no two enemies in a pass share a
 					// spawn point.
 					var random = UnityEngine.Random.Range(0, availableSpawns.Count);
@@ -122,6 +127,7 @@ public class KillEliteEnemy : Objective, IEntity
 						killEliteEnemySpecificData.packEnemies[i].EnemyId) != null)
 					{
 						enemiesLeftToSpawn--;
+						packLeftToSpawn[i]--;
 					}
 					availableSpawns.RemoveAt(random);
 					// Spawns are spread 50 ms apart rather than all in one frame.
@@ -132,7 +138,7 @@ public class KillEliteEnemy : Objective, IEntity
 			if(enemiesLeftToSpawn > 0)
 			{
 				// Failed spawns are retried after 5 seconds with a fresh set of spawn points,
-				// rerunning every pack entry in full.
+				// rerunning only the pack enemies not yet spawned.
 				yield return CoroutineUtils.General.WaitFor5000Ms;
 			}
 		}
