@@ -14,7 +14,8 @@ public class KillXEnemiesStarCondition : StarConditionScript
 		enemiesKilled = 0;
 		evacuationStarted = false;
 		// Kills are counted only for enemies spawned after init, through the SpawnerUtils event;
-		// subscriptions are never removed here.
+		// any earlier subscription of this asset is removed before subscribing again.
+		SpawnerUtils.EnemySpawned -= onEnemySpawnedCallback;
 		SpawnerUtils.EnemySpawned += onEnemySpawnedCallback;
 		MissionController.Instance.EvacuationStartedAction += onEvacuationStartedCallback;
 	}
