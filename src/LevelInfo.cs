@@ -394,9 +394,14 @@ public class LevelInfo : MonoBehaviour
                 continue;
             }
 
+            if ((_objs[i].obj.transform.position - origin).sqrMagnitude > range * range)
+            {
+                continue;
+            }
+
             var kickDirection = (_objs[i].obj.transform.position - origin).normalized * Random.Range(3.0f, 6.0f) + Vector3.up * 2.0f;
             
-            // Deals damage equal to current health, so every live hostile in the list dies, with a
+            // Deals damage equal to current health, so every live hostile in range dies, with a
             // random outward kick plus upward lift.
             _objs[i].healthHandler.getHit(kickDirection, _objs[i].healthHandler.getHealth(), DamageType.TYPE_DEFAULT, LevelController.Instance.player, false, "GRENADE", WeaponIds.NOT_SET);
         }
