@@ -116,7 +116,8 @@ public class LinearMovementHandler : MovementHandler
     /// </summary>
     public override bool hasReachedTarget() {
         if (target) {
-            return Vector3.Distance(transform.position, target.transform.position) < 0.1f;
+            Vector3 targetCenter = _targetCollider ? _targetCollider.bounds.center : target.transform.position;
+            return Vector3.Distance(transform.position, targetCenter) < 0.1f;
         }
         return movementVector != null && Vector3.Distance(transform.position, (Vector3)movementVector) < 0.1f;
     }
