@@ -74,7 +74,7 @@ public class LiveEventRenderPanel : MonoBehaviour
 			return;
 		}
 		// Only one load runs at a time; a running load with an older name discards its result and
-		// this name is not loaded.
+		// then loads this name.
 		if (base.gameObject.activeInHierarchy && sceneGameObject != null)
 		{
 			currentlyRenderedObjectPath = sceneName;
@@ -97,6 +97,8 @@ public class LiveEventRenderPanel : MonoBehaviour
 		// A newer request or Destroy3DScene changed the path, so this result is stale.
 		if (currentlyRenderedObjectPath != sceneName)
 		{
+			prepareCoroutine = null;
+			prepareLiveEventScene(currentlyRenderedObjectPath);
 			yield break;
 		}
 		sceneGameObject = UnityEngine.Object.Instantiate((GameObject)resourceRequest.asset, Vector3.zero, Quaternion.identity, sceneContainer.transform);
