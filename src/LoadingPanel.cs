@@ -26,7 +26,7 @@ public class LoadingPanel : MonoBehaviour
     public void LoadScene(int sceneId, bool isShowLogo = true, Action<AsyncOperation> onLoaded = null,
         Action<float> onLoading = null)
     {
-        LoadScene(SceneManager.GetSceneByBuildIndex(sceneId).name, isShowLogo, onLoaded, onLoading);
+        LoadScene(SceneUtility.GetScenePathByBuildIndex(sceneId), isShowLogo, onLoaded, onLoading);
     }
 
     public void LoadScene(string sceneName, bool isShowLogo = true, Action<AsyncOperation> onLoaded = null,

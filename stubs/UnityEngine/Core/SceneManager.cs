@@ -116,4 +116,11 @@ namespace UnityEngine.SceneManagement
             active = default;
         }
     }
+
+    public static class SceneUtility
+    {
+        // No scene files here: a scene's path is its name, which LoadScene takes as Unity takes a path.
+        public static string GetScenePathByBuildIndex(int buildIndex) =>
+            buildIndex >= 0 && buildIndex < EngineLoop.Scenes.Count ? EngineLoop.Scenes[buildIndex] : "";
+    }
 }
