@@ -10,10 +10,11 @@ public class LockedChapterInfoHandler : MonoBehaviour
     {
         GalaxyCampaign campaign = GameData.Instance.getCampaign();
 
-        // This deactivation is overridden by the final SetActive below.
+        // Chapters beyond the campaign's count have nothing to show.
         if (chapterNumber > campaign.GetChaptersAmount())
         {
             this.gameObject.SetActive(false);
+            return;
         }
 
         var chapter = campaign.GetChapter(chapterNumber);
