@@ -40,15 +40,27 @@ public class MainThreadExecManager : MonoBehaviour
     /// </summary>
     public void Exec(System.Action action)
     {
-        ExecuteOnMainThread.Enqueue(action);
+        lock (ExecuteOnMainThread)
+        {
+            ExecuteOnMainThread.Enqueue(action);
+        }
     }
 
     void Update()
     {
-        while (ExecuteOnMainThread.Count > 0)
+        while (true)
         {
+            Action action;
+            lock (ExecuteOnMainThread)
+            {
+                if (ExecuteOnMainThread.Count == 0)
+                {
+                    break;
+                }
+                action = ExecuteOnMainThread.Dequeue();
+            }
             // If an action throws, the drain stops for this frame and the rest run next Update.
-            ExecuteOnMainThread.Dequeue().Invoke();
+            action.Invoke();
         }
     }
 }
