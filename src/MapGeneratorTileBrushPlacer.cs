@@ -123,7 +123,7 @@ public class MapGeneratorTileBrushPlacer
 				{
 					return false;
 				}
-				if (pattern[i, j] == TileRule.DontMatch && mapData[num, num2] != targetTileRule)
+				if (pattern[i, j] == TileRule.DontMatch && mapData[num, num2] == neighbourTileRule)
 				{
 					return false;
 				}
