@@ -56,7 +56,10 @@ public class MeshCombine : MonoBehaviour
 				item.mesh = meshFilter.sharedMesh;
 				item.transform = worldToLocalMatrix * meshFilter.transform.localToWorldMatrix;
 				// Merges by each filter's first material, so later submeshes are left out.
-				dictionary[meshFilter.GetComponent<Renderer>().sharedMaterial].Add(item);
+				if ((bool)meshFilter.GetComponent<Renderer>().sharedMaterial)
+				{
+					dictionary[meshFilter.GetComponent<Renderer>().sharedMaterial].Add(item);
+				}
 				meshFilter.GetComponent<Renderer>().enabled = false;
 			}
 		}
@@ -69,7 +72,7 @@ public class MeshCombine : MonoBehaviour
 			gameObject.transform.SetParent(base.transform.parent);
 			gameObject.transform.localPosition = base.transform.localPosition;
 			gameObject.transform.localRotation = base.transform.localRotation;
-			gameObject.transform.localScale = Vector3.one;
+			gameObject.transform.localScale = base.transform.localScale;
 			list.Add(gameObject.transform);
 			// Each combined mesh uses 16-bit indices by default, so a material group past 65535
 			// vertices will not fit.
