@@ -256,7 +256,7 @@ public class MissionsGenerator : ScriptableObject
 
     private StarCondition GenerateStarCondition(int inPlace, bool bIsBoss = false)
     {
-        if (GeneratedConditions.Length > inPlace && GeneratedConditions[inPlace].conditions.Count > 0)
+        if (GeneratedConditions.Length > inPlace && GeneratedConditions[inPlace] != null && GeneratedConditions[inPlace].conditions.Count > 0)
         {
             int Index = Random.Range(0, GeneratedConditions[inPlace].conditions.Count);
             GeneratedStarConditions conditionItem = GeneratedConditions[inPlace].conditions[Index];
@@ -276,9 +276,9 @@ public class MissionsGenerator : ScriptableObject
                     }
 
                     // For a boss any entry except NOT_FOR_BOSS qualifies; for a regular mission
-                    // both NOT_FOR_BOSS and ONLY_FOR_BOSS are excluded.
+                    // only ONLY_FOR_BOSS is excluded.
                     if ((bIsBoss && GeneratedConditions[inPlace].conditions[newIndex].type != GeneratedStarConditionsType.NOT_FOR_BOSS) ||
-                        (!bIsBoss && GeneratedConditions[inPlace].conditions[newIndex].type != GeneratedStarConditionsType.NOT_FOR_BOSS && GeneratedConditions[inPlace].conditions[newIndex].type != GeneratedStarConditionsType.ONLY_FOR_BOSS))
+                        (!bIsBoss && GeneratedConditions[inPlace].conditions[newIndex].type != GeneratedStarConditionsType.ONLY_FOR_BOSS))
                     {
                         conditionItem = GeneratedConditions[inPlace].conditions[newIndex];
                         break;
@@ -338,7 +338,7 @@ public class MissionsGenerator : ScriptableObject
             if (condition.Length >= 4)
             {
                 int Place = 0;
-                if (int.TryParse(condition[0], out Place))
+                if (int.TryParse(condition[0], out Place) && Place >= 0 && Place < GeneratedConditions.Length)
                 {
                     if (GeneratedConditions[Place] == null)
                     {
