@@ -227,13 +227,7 @@ public abstract class Objective : SerializedMonoBehaviour
         if (!isObjectiveActive || isObjectiveFailed)
             return;
 
-        if (playerHealthHandler.isDead())
-        {
-            pausedTime += Time.deltaTime;
-            
-            return;
-        }
-        if (playerGameObject == null || playerHealthHandler == null || playerController)
+        if (playerGameObject == null || playerHealthHandler == null || playerController == null)
         {
             playerGameObject = LevelController.Instance.player;
             if (playerGameObject)
@@ -241,6 +235,14 @@ public abstract class Objective : SerializedMonoBehaviour
                 playerHealthHandler = playerGameObject.GetComponent<HealthHandler>();
                 playerController = playerGameObject.GetComponent<PlayerController>();   
             }
+        }
+        if (playerHealthHandler == null)
+            return;
+        if (playerHealthHandler.isDead())
+        {
+            pausedTime += Time.deltaTime;
+            
+            return;
         }
 
         objectiveUpdate();
