@@ -41,7 +41,7 @@ public class ObjectivePlayerEnemySpawner : EnemySpawner {
         // Follows the player every active frame before the wave check, so the spawn centre is
         // always the current position.
         transform.position = playerTransform.position;
-        if(currentWave <= waves && Time.time > lastWaveTimestamp + spawnerSettings.WaveInterval) {
+        if(currentWave < waves && Time.time > lastWaveTimestamp + spawnerSettings.WaveInterval) {
             StartCoroutine(spawnNewWave(EnemyMode.Chase, true, false));
         }
 
