@@ -292,7 +292,7 @@ public class ObvaTixTutorialManager : MonoBehaviour, OnListener
             {
                 isPaused = true;
             }
-            else
+            else if (isPaused)
             {
                 isPaused = false;
                 ObvaTixGameConfigs.tutorial = ObvaTixTutorialType.Interrupt;
