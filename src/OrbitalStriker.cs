@@ -140,6 +140,10 @@ public class OrbitalStriker : MonoBehaviour, IResetable
                 }
                 else
                 {
+                    if (explosion)
+                    {
+                        explosion.transform.position += _target.transform.position - transform.position;
+                    }
                     transform.position = _target.transform.position;
                 }
 
