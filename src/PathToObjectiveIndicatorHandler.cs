@@ -57,8 +57,8 @@ public class PathToObjectiveIndicatorHandler : MonoBehaviour
     //NavMeshPath needs to be reused
     private NavMeshPath navMeshPath;
     /// <summary>
-    /// Fixed number of objective rows in the pool; more than three active objectives would index
-    /// past the pool in objectivesStatusChanged and showPath.
+    /// Fixed number of objective rows in the pool; only the first three active objectives get a
+    /// trail in objectivesStatusChanged and showPath.
     /// </summary>
     private int poolContainersCount = 3;
     private GameObject[,] particlesPool;
@@ -129,7 +129,7 @@ public class PathToObjectiveIndicatorHandler : MonoBehaviour
         refreshTimer = 0.0f;
         if (currentObjectives == null) return;
         
-        for (int count = 0; count < currentObjectives.Count; count++)
+        for (int count = 0; count < Mathf.Min(currentObjectives.Count, poolContainersCount); count++)
         {
             if (currentObjectives[count].Objective.ShouldShowIndicator)
             {
@@ -158,7 +158,7 @@ public class PathToObjectiveIndicatorHandler : MonoBehaviour
     {
         updateCurrentActiveObjectives();
 
-        for (int currentObjectiveIndex = 0; currentObjectiveIndex < currentObjectives.Count; ++currentObjectiveIndex)
+        for (int currentObjectiveIndex = 0; currentObjectiveIndex < Mathf.Min(currentObjectives.Count, poolContainersCount); ++currentObjectiveIndex)
         {
             for (int i = 0; i < maxParticlesCount; ++i)
             {
