@@ -98,7 +98,7 @@ public class PathToObjectivesArrowsHandler : MonoBehaviour
                 if (navMeshPathPool[i].corners.Length == 0)
                 {
                     indicateArrowsPool[i].SetShouldIndicate(false);
-                    return;
+                    continue;
                 }
                 
                 // The path's last corner is compared with the unsampled destination to decide
