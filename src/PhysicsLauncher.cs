@@ -62,7 +62,7 @@ public class PhysicsLauncher : MovementHandler
         _arcHeight = minArcHeight + (distance / maxDistance) * (maxArcHeight - minArcHeight);
         float timeToPeak = Mathf.Sqrt((2 * _arcHeight) / (Mathf.Abs(Physics.gravity.y)));
 
-        Vector3 direction = (target - transform.position).normalized;
+        Vector3 direction = Vector3.ProjectOnPlane(target - transform.position, Vector3.up).normalized;
 
         float totalTimeToTarget = getTimeToTarget();
 
