@@ -81,5 +81,6 @@ public class PioneerLevelPreviewButtonHandler : MonoBehaviour
         {
             GameData.Instance.PlayerXpChanged -= this.onPlayerXpChanged;
         }
+        this.MenuPanelsManager.ActivePanelChanged -= this.onActivePanelChanged;
     }
 }
