@@ -282,17 +282,18 @@ public class PlayerMeleeHandler : AttackHandler
 	private IEnumerator KnockbackTarget(GameObject target, Vector3 dir, float force)
 	{
 		Rigidbody rb = target.GetComponent<Rigidbody>();
+		bool addedBody = rb == null;
 		if (rb == null)
 		{
 			// Targets without a body get a temporary one, removed after 1 s; one that had a body
-			// already loses it too.
+			// already keeps it.
 			rb = target.AddComponent<Rigidbody>();
 		}
 
 		rb.AddForce(dir * force, ForceMode.Impulse);
 		yield return new WaitForSeconds(1f);
 
-		if (rb != null)
+		if (addedBody && rb != null)
 		{
 			Destroy(rb);
 		}
