@@ -78,7 +78,7 @@ public class PlayerPanelHandler : MonoBehaviour
         exchangeButton.gameObject.SetActive(ZalviToServer.inst.isExchangeEnable);
         // A rename is offered only while the name is empty or still contains "PLAYER". Contains is
         // case-sensitive, so "player" does not match.
-        changeNameButton.gameObject.SetActive(GameData.Instance.Player.playerName.Contains("PLAYER") || string.IsNullOrEmpty(GameData.Instance.Player.playerName));
+        changeNameButton.gameObject.SetActive(string.IsNullOrEmpty(GameData.Instance.Player.playerName) || GameData.Instance.Player.playerName.Contains("PLAYER"));
         bloodPanel.gameObject.SetActive(ModeSetting.inst.channel != Channel.TapTap);
         contactButton.gameObject.SetActive(ModeSetting.inst.channel != Channel.Game4399);
     }
