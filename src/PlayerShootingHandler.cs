@@ -214,9 +214,9 @@ public class PlayerShootingHandler : ShootingHandler
         }else if(isFiring())
         {
             fireTimeStamp = Time.time;
-            // While firing with ammo left, attackEnded is still called. It does nothing unless an
+            // While firing with an empty magazine, attackEnded is called. It does nothing unless an
             // attack has started.
-            if (!AmmoHandler.IsMagEmpty)
+            if (AmmoHandler.IsMagEmpty)
             {
                 attackEnded();
             }
