@@ -58,9 +58,8 @@ public class PlayerSpawned : Activatable
 				if( shootingHandler != null )
 				{
 					// With maxRadiansDelta of 2π and maxMagnitudeDelta of 0, this returns a unit
-					// vector pointing along manualTargetPosition treated as a direction. It is not
-					// the direction from the player to that point.
-					Vector3 adjustedPos = shootingHandler.bulletSpawn.position + Vector3.RotateTowards( _player.transform.forward, manualTargetPosition, Mathf.PI * 2f, 0f );
+					// vector pointing in the direction from the player to manualTargetPosition.
+					Vector3 adjustedPos = shootingHandler.bulletSpawn.position + Vector3.RotateTowards( _player.transform.forward, manualTargetPosition - _player.transform.position, Mathf.PI * 2f, 0f );
 					return new[] { adjustedPos };
 				}
 			}
@@ -111,13 +110,17 @@ public class PlayerSpawned : Activatable
 					else
 					{
 						// Terrain hits must also lie within 0.5 of the NavMesh so the helper can
-						// move. A point with no hits at all is kept unchecked.
+						// move. A point with no hits at all must lie within 0.5 of the NavMesh too.
 						if( !NavMesh.SamplePosition( spawnPositions[i], out NavMeshHit navMeshHit, 0.5f, NavMesh.AllAreas ) )
 						{
 							spawnPositions.RemoveAt( i );
 							break;
 						}
 					}
+				}
+				if( hits.Length == 0 && !NavMesh.SamplePosition( spawnPositions[i], out NavMeshHit emptyHit, 0.5f, NavMesh.AllAreas ) )
+				{
+					spawnPositions.RemoveAt( i );
 				}
 			}
 
