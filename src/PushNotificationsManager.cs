@@ -373,6 +373,7 @@ public class PushNotificationsManager : MonoBehaviour
     public void CancelAllNotifications()
     {
         AndroidNotifications = new List<AndroidPushNotification>();
+        CancelAndroidNotifications();
     }
 #endregion Instance methods
 }
