@@ -29,6 +29,11 @@ public static class QualityManager
     private static bool isScreenRealResolutionChecked;
 
     /// <summary>
+    /// The planet effects object turned off by a lower quality level, if any.
+    /// </summary>
+    private static GameObject disabledPlanetFx;
+
+    /// <summary>
     /// Default Screen Scaling Factor, for low quality mode we will will half it to increase efficiency
     /// </summary>
     private const int SCREEN_MULTIPLIER = 2;
@@ -59,9 +64,9 @@ public static class QualityManager
     /// <returns>The screen height.</returns>
     public static int GetScreenHeight()
     {
-        // Halved only in low quality on screens wider than 1280. For example, 2560x1440 reports
+        // Halved only in low quality on screens wider than 1440. For example, 2560x1440 reports
         // 1280x720. Both values are 0 until CalculateQualitySettings has run.
-        if( selectedQuality == LOW_QUALITY && realWidthInPixels > 1280 )
+        if( selectedQuality == LOW_QUALITY && realWidthInPixels > 1440 )
         {
             return realHeightInPixels / SCREEN_MULTIPLIER;
         }
@@ -75,7 +80,7 @@ public static class QualityManager
     /// <returns>The screen Width.</returns>
     public static int GetScreenWidth()
     {
-        if( selectedQuality == LOW_QUALITY && realWidthInPixels > 1280 )
+        if( selectedQuality == LOW_QUALITY && realWidthInPixels > 1440 )
         {
             return realWidthInPixels / SCREEN_MULTIPLIER;
         }
@@ -317,9 +322,21 @@ public static class QualityManager
     /// </summary>
     private static void SetHighQuality()
     {
-        // Only the frame rate changes here. Effects and shader keywords turned off by lower levels
-        // stay off.
+        // Restores the frame rate, the recorded resolution, the shader keywords and the planet
+        // effects turned off by lower levels.
         Application.targetFrameRate = 60;
+        if( isScreenRealResolutionChecked &&
+            ( Screen.width != realWidthInPixels || Screen.height != realHeightInPixels ) )
+        {
+            Screen.SetResolution( realWidthInPixels, realHeightInPixels, true );
+        }
+        Shader.DisableKeyword( "FANCY_OFF" );
+        Shader.EnableKeyword( "FANCY_ON" );
+        if( disabledPlanetFx != null )
+        {
+            disabledPlanetFx.SetActive( true );
+            disabledPlanetFx = null;
+        }
     } // End of SetHighQuality() : void
 
     /// <summary>
@@ -341,6 +358,7 @@ public static class QualityManager
         GameObject planetFx = GameObject.FindGameObjectWithTag( "Planet_FX" );
         if( planetFx != null )
         {
+            disabledPlanetFx = planetFx;
             planetFx.SetActive( false );
         }
     } // End of TurnOffSpecialEffectsOnPlanet() : void
