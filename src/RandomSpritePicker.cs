@@ -60,12 +60,12 @@ public class RandomSpritePicker : MonoBehaviour
     private void pickRandomSprite()
     {
         int pickedIndex;
-        // With canPickSameTwice off and only one sprite, this loop never ends.
+        // With only one sprite, that sprite is picked again regardless of canPickSameTwice.
         do
         {
             pickedIndex = Random.Range(0, sprites.Length);
         } 
-        while (!(canPickSameTwice || pickedIndex != currentSpriteIndex));
+        while (!(canPickSameTwice || sprites.Length < 2 || pickedIndex != currentSpriteIndex));
         
         currentSpriteIndex = pickedIndex;
         image.sprite = sprites[currentSpriteIndex];
