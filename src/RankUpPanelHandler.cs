@@ -218,7 +218,7 @@ public class RankUpPanelHandler : MonoBehaviour
             int i = levelInSectorIndex + 1;
             // i is levelInSectorIndex + 1, so it equals the zero-based position; i == 0 maps to
             // index 0. The modulo wraps when the infinite list is shorter than a sector.
-            levelIndex = (i == 0) ? 0 : (i-1) % GameData.Instance.getPioneerLevelsInfinite().Levels.Count;
+            levelIndex = (i == 0) ? 0 : i % GameData.Instance.getPioneerLevelsInfinite().Levels.Count;
             
             reward = GameData.Instance.getPioneerLevelsInfinite().Levels[levelIndex].Reward;
 
@@ -385,6 +385,11 @@ public class RankUpPanelHandler : MonoBehaviour
 
     public void ContinueButtonClicked()
     {
+        if (!ContinueButton.activeSelf)
+        {
+            return;
+        }
+
         // The first click claims the reward. A chest only opens the chest panel here and leaves
         // rewardProcessed false; ContinueAfterChestOpeningClicked sets it and calls back in.
         if (!rewardProcessed)

@@ -285,6 +285,23 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Job 15: the back key while the next rank-up still animates (its continue hidden) claims nothing; its continue, once shown, does.
+    [Fact]
+    public void TheBackKeyWhileTheNextRankUpAnimatesClaimsNothing()
+    {
+        RankUpPanelHandler rankUp = OpenRankUp(gd => gd.GetExperienceOnLevel(3));
+        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
+        int coins = Data.getCoins(), gems = Data.getGems();
+
+        Data.executeAndroidBackButtonAction();
+        Assert.Equal((coins, gems, 2), (Data.getCoins(), Data.getGems(), Data.getPlayerProgressionClaimedLevelNumber()));
+
+        RunUntil(() => rankUp.ContinueButton.activeSelf, 120, "the second rank-up");
+        GameScenes.Tap(rankUp.ContinueButton.GetComponent<Button>());
+        Assert.Equal((gems + 20, 3), (Data.getGems(), Data.getPlayerProgressionClaimedLevelNumber()));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // Job 15: a skill a rank rewards (the shotgun character, rank 4) stays locked below that rank; its rank-up shows it and continue unlocks it.
     [Fact]
     public void ASkillARankRewardsIsLockedUntilThatRankIsClaimed()
