@@ -97,15 +97,15 @@ namespace SafeAreaHelper
 
 				if (fMinY < Screen.height - fMaxY)
 				{
-					vSizeDelta.y += Top;
-					// The position shift is scaled by the pivot, so the edge at the pivot side
+					vSizeDelta.y += Bottom;
+					// The position shift is scaled by the pivot, so the edge away from the inset
 					// stays put while the size changes.
-					MyTransform.anchoredPosition += new Vector2(0, -Top * pivot);
+					MyTransform.anchoredPosition += new Vector2(0, -Bottom * (1f - pivot));
 				}
 				else
 				{
-					vSizeDelta.y -= Bottom;
-					MyTransform.anchoredPosition += new Vector2(0, Bottom * pivot);
+					vSizeDelta.y += Top;
+					MyTransform.anchoredPosition += new Vector2(0, Top * pivot);
 				}
 
 				MyTransform.sizeDelta = vSizeDelta;
@@ -117,7 +117,7 @@ namespace SafeAreaHelper
 				if (fMinY < Screen.height - fMaxY)
 				{
 					vSizeDelta.y -= Bottom;
-					MyTransform.anchoredPosition += new Vector2(0, Top * (1f - pivot));
+					MyTransform.anchoredPosition += new Vector2(0, Bottom * (1f - pivot));
 				}
 				else
 				{
