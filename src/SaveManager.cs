@@ -264,7 +264,7 @@ public class SaveManager : MonoBehaviour
                 return;
             }
 
-            var sr = File.OpenText(path);
+            using (var sr = File.OpenText(path))
             
             // This runs inside the try, so an exception thrown by onLoaded itself also ends in
             // onError.
