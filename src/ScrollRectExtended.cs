@@ -86,7 +86,7 @@ public class ScrollRectExtended : ScrollRect
 		{
 			base.OnEndDrag(eventData);
 		}
-		else if (PreventHorizontalScrolling == true && HorizontalScrollingSrollRectReference != null)
+		else if (DragHorizontal == true && HorizontalScrollingSrollRectReference != null)
 		{
 			HorizontalScrollingSrollRectReference.OnEndDrag(eventData);
 		}
@@ -95,8 +95,10 @@ public class ScrollRectExtended : ScrollRect
 			VerticalScrollingSrollRectReference.OnEndDrag(eventData);
 		}
 
-		// Lets the next drag choose again. The direction flags stay until the next choice is made.
+		// Lets the next drag choose again. The direction flags are cleared with it.
 		DragDetected = false;
+		DragHorizontal = false;
+		DragVertical = false;
     }
 
 	public override void OnDrag(PointerEventData eventData)
@@ -107,7 +109,7 @@ public class ScrollRectExtended : ScrollRect
 			return;
 		}
 
-		if (PreventHorizontalScrolling == true && HorizontalScrollingSrollRectReference != null)
+		if (DragHorizontal == true && HorizontalScrollingSrollRectReference != null)
 		{
 			HorizontalScrollingSrollRectReference.OnDrag(eventData);
 			return;
