@@ -472,6 +472,15 @@ public class SelfExploder : BulletHitReaction, IResetable
 			NextTick = Time.time + NextTickGap;
 			FirstCollisionTookPlace = true;
 		}
+
+		// If this collision exploded the object, leave the collision and tick state clear for a pooled copy.
+		if (_hasExploded)
+		{
+			FirstCollisionTookPlace = false;
+			OnCollisionSoundWasPlayed = false;
+			NextTick = 0;
+			NextTickGap = 0;
+		}
 	}
 
 	private IEnumerator AlertEnemies(Vector3 origin)
