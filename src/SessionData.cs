@@ -154,6 +154,7 @@ public class SessionData
 		collectedGemCount = 0;
 		collectedCoinCount = (ObscuredInt)0;
 		playTutorialCoinsCount = (ObscuredInt)0;
+		collectedHunterPointsCount = 0;
 		earnedStars = 0;
 		enemyKillCount = 0;
 		enemiesKilledByMeleeWeapon = 0;
