@@ -38,6 +38,7 @@ public class Sfx : MonoBehaviour
     public AudioSource Play(AudioClip clip)
     {
         AudioSource aus = PickIdlePlayer();
+        aus.clip = clip;
         aus.PlayOneShot(clip);
         return aus;
     }
@@ -66,8 +67,8 @@ public class Sfx : MonoBehaviour
         // shared volume again.
         AudioSource aus = PickIdlePlayer();
         float lastVolume = aus.volume;
-        aus.volume = volume;
-        aus.PlayOneShot(clip);
+        aus.clip = clip;
+        aus.PlayOneShot(clip, lastVolume > 0 ? volume / lastVolume : 0f);
         aus.volume = lastVolume;
         return aus; 
     }
@@ -85,7 +86,11 @@ public class Sfx : MonoBehaviour
 
         AudioSource src = Play(clip, volume);
         if (loops <= 0)
+        {
+            src.Stop();
             src.loop = true;
+            src.Play();
+        }
         else
         {
             src.loop = false;
