@@ -44,6 +44,7 @@ public class ShockWave : MonoBehaviour
 		this.damage = damage;
 		BulletForce = bulletForce;
 		this._damageType = type;
+		this.type = healthType;
 
 		transform.localScale = startScale;
 		// The wave scales linearly to radius over time and then destroys itself.
@@ -58,7 +59,7 @@ public class ShockWave : MonoBehaviour
 	protected virtual void collidedWith(GameObject obj)
 	{
 		HealthHandler health = obj.GetComponent<HealthHandler>();
-		// type is never assigned in this class, so the comparison uses its default value.
+		// type is assigned in init, so only objects of a different health type take damage.
 		if (health && health.type != type)
 		{
 			var dmgMod = getDmgModifier(obj);
