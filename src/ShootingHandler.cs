@@ -138,6 +138,11 @@ public class ShootingHandler : AttackHandler
 
         _reloadStamp = -1;
         _isReloading = false;
+        if (_playClipInSoundCoroutine != null)
+        {
+            StopCoroutine(_playClipInSoundCoroutine);
+            _playClipInSoundCoroutine = null;
+        }
     }
 
     /// <summary>
@@ -294,6 +299,11 @@ public class ShootingHandler : AttackHandler
         }
 
         _isReloading = false;
+        if (_playClipInSoundCoroutine != null)
+        {
+            StopCoroutine(_playClipInSoundCoroutine);
+            _playClipInSoundCoroutine = null;
+        }
 
         if (reloadIndicatorBase && !isPlayerAmmoSystemAvailable)
         {
@@ -565,7 +575,7 @@ public class ShootingHandler : AttackHandler
             {
                 if (_weaponMuzzleFlashTime > 0)
                 {
-                    var consequentShotNumber = AmmoHandler.GetConsequentShotNumber();
+                    var consequentShotNumber = AmmoHandler ? AmmoHandler.GetConsequentShotNumber() : 0;
                     if (_isWeaponWithMuzzleFlash && _specs.muzzleFlashScaleParicleStartSize)
                     {
                         // Shot number maps to 0..1 across the segments, then 1 - cos(x·π/2) eases
