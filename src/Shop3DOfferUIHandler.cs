@@ -156,9 +156,8 @@ public class Shop3DOfferUIHandler : MonoBehaviour
     {
         int parsedValue = 0;
         float mod = 0.8f;
-        // Parses the item's own unmerged description, not itemValue, so merged lines strike
-        // through a single item's amount.
-        if (int.TryParse(displayedOffer.ShopItems[index].GetLocalizedDescription().Replace("\\N", "\n"), out parsedValue))
+        // Parses itemValue, so merged lines strike through the merged amount shown on that line.
+        if (int.TryParse(itemValue, out parsedValue))
         {
             DescriptionTextsStrikeThrough[index].text = ((int)(parsedValue*mod)).ToString();
             DescriptionTextsStrikeThrough[index].gameObject.SetActive(true);
