@@ -198,6 +198,10 @@ public class ShopAchievementOfferTileHandler : MonoBehaviour
 
             RenderedToTextureObjectHandler.ShowOfferObject(displayedOffer.Rendered3DPrefabName);
         }
+        else if (LoadingIndicator != null)
+        {
+            LoadingIndicator.SetActive(false);
+        }
 
         Shop3DOfferUIHandler.SetDisplayedOffer(displayedOffer);
 
