@@ -32,6 +32,7 @@ public class ShopCardHandler : MonoBehaviour
 
     private int shopAmount;
     private int cardsCost;
+    private int baseCardsCost;
     private Skill skill;
     private int amountOfTokens;
     private GameObject skillCard;
@@ -105,6 +106,7 @@ public class ShopCardHandler : MonoBehaviour
     public void SetCardCost(int cardCost)
     {
         cardsCost = cardCost;
+        baseCardsCost = cardCost;
         PriceText.text = cardCost.ToString();
     }
 
@@ -230,7 +232,8 @@ public class ShopCardHandler : MonoBehaviour
                 // The price is scaled to the capped amount and rounded up. A cost of 100 for 5
                 // cards, capped to 2 cards, gives 40. When the shop config lists card costs, its
                 // first entry replaces this price.
-                SetCardCost(Mathf.CeilToInt((float) cardsCost / shopAmount * amountOfTokens));
+                cardsCost = Mathf.CeilToInt((float) baseCardsCost / shopAmount * amountOfTokens);
+                PriceText.text = cardsCost.ToString();
                 if(GiftNaviBar.inst.shopConfig.shop_cards.cardcost.Count > 0)
                     SetCardCost(GiftNaviBar.inst.shopConfig.shop_cards.cardcost[0].count);
 

@@ -175,6 +175,27 @@ public class EconomyTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Job 17: a card slot whose skill lacks fewer cards than the slot sells is priced for those few, and that price stays as cards of
+    // other skills come in (each refresh scales the slot's own cost, not the last price).
+    [Fact]
+    public void ACardSlotsPriceForTheFewCardsItsSkillLacksStaysAsOtherCardsComeIn()
+    {
+        StartWithShop();
+        OpenGemShop();
+        ShopCardHandler card = Object.FindObjectOfType<ShopCardsTileHandler>().ShopCardHandlers.First(c => c.gameObject.activeSelf);
+        Skill skill = card.GetSkill();
+        int price = int.Parse(card.PriceText.text);
+        GameData.Instance.addTokens(skill.Id, skill.GetAmountOfTokensNeededToMax() - skill.GetAggregatedAmountOfTokens() - 1);
+        int fewPrice = int.Parse(card.PriceText.text);
+        Assert.InRange(fewPrice, 1, price - 1);
+
+        string other = GameData.Instance.getSkills().SkillsDictionary.Keys.First(id => id != skill.Id);
+        GameData.Instance.addTokens(other, 1);
+        GameData.Instance.addTokens(other, 1);
+
+        Assert.Equal(fewPrice, int.Parse(card.PriceText.text));
+    }
+
     // A pack the server's shop lists: its store product and its one reward.
     static string Pack(string product, string reward, int count) =>
         "{\"productid\":\"" + Prefix + product + "\",\"price\":\"6\",\"rewards\":[{\"id\":\"" + reward + "\",\"count\":" + count + "}],\"discountdesc\":\"0\"}";
