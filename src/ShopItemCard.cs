@@ -39,7 +39,7 @@ public class ShopItemCard : MonoBehaviour
         {
             skill = reward.GetSkill();
             this.card.sprite = this.skillCard;
-            this.btn.image.sprite = this.weaponBtn;
+            this.btn.image.sprite = this.skillBtn;
         }
 
         this.num.text = $"x{this.reward.count}";
