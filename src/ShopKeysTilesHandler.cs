@@ -29,8 +29,8 @@ public class ShopKeysTilesHandler : MonoBehaviour
 
     private void OnEnable()
     {
-        // A hidden tile also stops taking input; the visible path below only resets alpha and
-        // leaves interactable and blocksRaycasts as they are.
+        // A hidden tile also stops taking input; the visible path below resets alpha and
+        // restores interactable and blocksRaycasts.
         if (_hidden || _disableByDesigner)
         {
             CanvasGroupRef.alpha = 0.0f;
@@ -40,6 +40,8 @@ public class ShopKeysTilesHandler : MonoBehaviour
         }
 
         CanvasGroupRef.alpha = 1.0f;
+        CanvasGroupRef.interactable = true;
+        CanvasGroupRef.blocksRaycasts = true;
         UpdateKeyValues();
     }
 
