@@ -112,8 +112,7 @@ public class ShopManager : MonoBehaviour, IStoreListener
     private void Start()
     {
         // This decides whether the popups below use the platform's native dialog or an
-        // instantiated PopupHandler. ClosePopup relies on the same flag to know whether
-        // popupHandler must be released.
+        // instantiated PopupHandler. ClosePopup releases popupHandler whenever one exists.
         showNativePopup = SWRVE.GetResourceAttribute<bool>("InternetConnectionPopup", "ShowNativePopup");
     }
 
@@ -773,12 +772,11 @@ public class ShopManager : MonoBehaviour, IStoreListener
 
     }
     /// <summary>
-    /// The native dialog path never creates popupHandler, so it is only released when native popups
-    /// are off.
+    /// The native dialog path never creates popupHandler, so it is only released when one exists.
     /// </summary>
     private void ClosePopup()
     {
-        if (!showNativePopup)
+        if (popupHandler != null)
         {
             popupHandler.ClosePopup();
             popupHandler = null;
