@@ -111,6 +111,7 @@ public class ShopOfferwallTileHandler : MonoBehaviour
     void setStateWaitForMore()
     {
         MoreText.SetActive(false);
+        ClaimText.SetActive(false);
         CurrencyAmountText.gameObject.SetActive(true);
         FreeCoinsTimerFade.SetActive(true);
 
