@@ -111,13 +111,18 @@ public abstract class ShopTileOffer : MonoBehaviour
         SetDuration();
         ShouldShowTimeLeftLabel();
         ChangeDisplayedOffer();
-        // Subscribed once per Start; the shown code never removes this handler.
+        // Subscribed once per Start; removed again in OnDestroy.
         ShopOffersManager.OnDiscardEvent += DiscardOldOffer;
     }
 
     protected virtual void OnEnable()
     {
         OnEnableAction();
+    }
+
+    protected virtual void OnDestroy()
+    {
+        ShopOffersManager.OnDiscardEvent -= DiscardOldOffer;
     }
 
     #endregion
