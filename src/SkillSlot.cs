@@ -463,6 +463,10 @@ public class SkillSlot : MonoBehaviour
 					StartCoroutine(handleDropItem(_skillDelay, newActivatable.dropFromOrbit, position.Value, i));
 					GameData.Instance.recordItemUsed(skillIndex);
 				}
+				else if (newActivatable.isBlockingOtherActivations())
+				{
+					SkillSlot.isAnyItemActive = false;
+				}
 
 
 			}
