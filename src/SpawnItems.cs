@@ -64,9 +64,9 @@ public class SpawnItems : MonoBehaviour, IResetable
             }
         }
 
-        // This check runs on every activated frame, even with onDeath set; onTimer 0 fires on the
-        // first active frame.
-        if (Time.time - _startTimeStamp > onTimer)
+        // This check runs on every activated frame, even with onDeath set; it only applies when
+        // onTimer is above zero.
+        if (onTimer > 0 && Time.time - _startTimeStamp > onTimer)
         {
             spawnItems();
             gameObject.SetActive(false);
