@@ -392,12 +392,14 @@ public class SpecialEventTile : MonoBehaviour
             {
                 // Connect close popup events in LiveEventsController.RequestTournament method
                 LiveEventsController.Instance.onTournamentRequestAction += closeNoInternetConnectionPopup;
+                enterButton.interactable = true;
                 return;
             }
         }
 
         // Tickets are spent and the purchase is reported before the event request is made. Called
         // without EnterClicked, _currentEntryCost is still 0.
+        enterButton.interactable = false;
         GameData.Instance.spendSpecialEventTickets(_currentEntryCost, null);
         SWRVE.SendPurchase("SpecialLiveEventEnter", "SPECIAL_EVENT_TICKETS", _currentEntryCost, 1);
 
