@@ -27,10 +27,12 @@ public class StarConditionHandler : MonoBehaviour
 
 	void OnEnable()
 	{
-		// Subscriptions follow enable state; setStarCondition also subscribes, so enabling after
-		// it adds the handlers a second time.
+		// Subscriptions follow enable state; setStarCondition also subscribes, so handlers are
+		// removed first to keep a single subscription.
 		if (_starConditionScript)
 		{
+			_starConditionScript.onSuccess -= onSuccessAction;
+			_starConditionScript.onFailure -= onFailureAction;
 			_starConditionScript.onSuccess += onSuccessAction;
 			_starConditionScript.onFailure += onFailureAction;
 		}
@@ -55,7 +57,14 @@ public class StarConditionHandler : MonoBehaviour
 
 	public void setStarCondition(StarCondition starCondition, bool starObtained)
 	{
+		if (_starConditionScript)
+		{
+			_starConditionScript.onSuccess -= onSuccessAction;
+			_starConditionScript.onFailure -= onFailureAction;
+		}
 		_starConditionScript = starCondition.StarConditionScript;
+		_starConditionScript.onSuccess -= onSuccessAction;
+		_starConditionScript.onFailure -= onFailureAction;
 		_starConditionScript.onSuccess += onSuccessAction;
 		_starConditionScript.onFailure += onFailureAction;
 		// init must run before the value is set, because some conditions reset their fields in
