@@ -31,12 +31,12 @@ public class StatusEffect
     }
 
     /// <summary>
-    /// Keeps the strongest dps and the latest end time; a new application never shortens the effect
+    /// Keeps the strongest dps and the latest end time; while active, a new application never shortens the effect
     /// or lowers its damage.
     /// </summary>
     public void start(float duration, float dps)
     {
-        if (dps > _dps)
+        if (dps > _dps || !isActive())
         {
             _dps = dps;
         }
