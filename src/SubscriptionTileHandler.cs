@@ -33,6 +33,7 @@ public class SubscriptionTileHandler : ShopTileOffer
     private bool debugSubscribe;
     [SerializeField]
     private Text subscriptionInformation;
+    private float addedSubscriptionInformationHeight = 0f;
 
     [Header("Additional Rendered To Texture Background")]
     [SerializeField]
@@ -367,8 +368,10 @@ public class SubscriptionTileHandler : ShopTileOffer
         yield return new WaitForEndOfFrame();
 
         RectTransform parentTransform = subscriptionInformation.transform.parent.GetComponent<RectTransform>();
+        float informationHeight = subscriptionInformation.GetComponent<RectTransform>().sizeDelta.y;
         parentTransform.sizeDelta = new Vector2(parentTransform.sizeDelta.x, parentTransform.sizeDelta.y 
-            + subscriptionInformation.GetComponent<RectTransform>().sizeDelta.y);
+            - addedSubscriptionInformationHeight + informationHeight);
+        addedSubscriptionInformationHeight = informationHeight;
     }
 
     void SetPurchaser()
