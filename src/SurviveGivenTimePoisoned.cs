@@ -22,9 +22,14 @@ public class SurviveGivenTimePoisoned : SurviveGivenTime
     {
         base.objectiveAwake();
 
-        // Every spawned enemy gets a heal-on-death callback; the subscription is never removed
-        // here.
+        // Every spawned enemy gets a heal-on-death callback; the subscription is removed when
+        // this objective is destroyed.
         SpawnerUtils.EnemySpawned += enemySpawnedCallback;
+    }
+
+    private void OnDestroy()
+    {
+        SpawnerUtils.EnemySpawned -= enemySpawnedCallback;
     }
 
     protected override void objectiveStart()
