@@ -111,17 +111,6 @@ public class TalkingDataAnalyzer : Analyzer
 
     public override void OnEvent(string actionId, Dictionary<string, System.Object> parameters)
     {
-        Dictionary<string, object> dict = new Dictionary<string, object>();
-        dict.Add("level", "50-60");
-        dict.Add("map", "沼泽地阿卡村");
-        dict.Add("mission", "屠龙副本");
-        dict.Add("reason", "PK致死");
-        dict.Add("coin", "10000～20000");
-
-        // Every parameterised event also sends a fixed "dead" event with constant sample values
-        // before the real one.
-        TalkingDataGA.OnEvent("dead", dict);
-
         TalkingDataGA.OnEvent(actionId, parameters);
     }
 
