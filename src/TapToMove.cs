@@ -370,7 +370,6 @@ public class TapToMove : MovementHandler
 		lookAtTheNearestTarget();
 	}
 
-	Vector3 dir = Vector3.forward;
 	/// <summary>
 	/// Tap-to-move wins over the joystick; with neither active the character stops and any drag in
 	/// progress is cleared.
@@ -410,7 +409,7 @@ public class TapToMove : MovementHandler
                 // tilted camera, then maps stick y onto world z.
                 Vector3 stickDir = Quaternion.Euler(0f, 0f, joystickMoveAngle) * _joystickHandler.stickDirection;
 				stickDir = new Vector3(stickDir.x, 0 , stickDir.y);
-                setTarget(dir);
+                setTarget(transform.position + stickDir);
 				Move(stickDir);
 				return;
 			}
@@ -438,7 +437,7 @@ public class TapToMove : MovementHandler
 
 		if ((int)GameData.Instance.getControlsType() != 0
 			&& _attackHandler.isTargetingAllowed()
-			&& _attackHandler.getTarget() == null && !_attackHandler.isFiring())
+			&& _attackHandler.getTarget() != null && !_attackHandler.isFiring())
 		{
 			GameObject target = _attackHandler.getTarget();
 			if (target)
@@ -449,7 +448,7 @@ public class TapToMove : MovementHandler
 					_headObject = Utils.findGameObjectRecursively(transform, "Head");
 				}
 		
-				turret.LookAt(target.transform);
+				if (turret) turret.LookAt(target.transform);
 
 				float c = Vector3.Angle(_facingDirection, transform.forward) * Mathf.Sign(Vector3.Cross(_facingDirection, transform.forward).y);
 				// Beyond 105° the body just keeps its move heading. Inside it, the closer the
