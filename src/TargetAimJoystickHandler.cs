@@ -130,7 +130,7 @@ public class TargetAimJoystickHandler : MonoBehaviour, IPointerDownHandler, IPoi
   {
     // canceling when the game ends so that if the game ends while firing, the gun does not continue firing (enabling and disabling autoaimButton doesn't cancel a firing)
     CancelAiming();
-    // Once this is set, OnPointerUp, FakeClick and OnPointerDown return straight away.
+    // Once this is set, OnPointerUp (letting go of the pointer first), FakeClick and OnPointerDown return straight away.
     _evacuationStarted = true;
   }
 
@@ -139,7 +139,11 @@ public class TargetAimJoystickHandler : MonoBehaviour, IPointerDownHandler, IPoi
   public void OnPointerUp(PointerEventData eventData)
   {
     
-    if (!_interactable || _evacuationStarted) return;
+    if (!_interactable || _evacuationStarted)
+    {
+      _pointerIsDown = false;
+      return;
+    }
 
     if (_playerHealthHandler.isDead())
     {
