@@ -113,6 +113,10 @@ public class TeslaBeamHandler : MonoBehaviour
                     _forkedTargets = 0;
                 }
             }
+            else
+            {
+                _forkedTargets = 0;
+            }
         }
 
         if(_chainBeam != null)
