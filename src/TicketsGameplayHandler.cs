@@ -11,6 +11,7 @@ public class TicketsGameplayHandler : CurrencyGameplayHandler
     public ParticleSystem CurrencySpentParticles;
 
     private int currentDisplayedCurrencyAmount;
+    private int targetCurrencyAmount;
     public bool IsCounteFromZero = false;
     private int profileCurrencyAmount { get { return GameData.Instance.getSpecialEventTickets(); } }
 
@@ -43,7 +44,7 @@ public class TicketsGameplayHandler : CurrencyGameplayHandler
         Init();
         // Counting from zero leaves the displayed amount at its default 0.
         if (!IsCounteFromZero)
-            currentDisplayedCurrencyAmount = profileCurrencyAmount;
+            currentDisplayedCurrencyAmount = targetCurrencyAmount = profileCurrencyAmount;
         countText.text = currentDisplayedCurrencyAmount.ToString();
     }
 
@@ -66,9 +67,10 @@ public class TicketsGameplayHandler : CurrencyGameplayHandler
             CurrencySpentParticles.Emit(5);
         }
 
-        // Animates from the displayed value by the delta, so overlapping changes add up; a
+        // Animates from the displayed value to the accumulated target, so overlapping changes add up; a
         // negative delta also emits spend particles.
-        DOTween.To(updateCurrencyAnimation, currentDisplayedCurrencyAmount, currentDisplayedCurrencyAmount + amount, 0.5f).SetTarget(transform).SetDelay(delay);
+        targetCurrencyAmount += amount;
+        DOTween.To(updateCurrencyAnimation, currentDisplayedCurrencyAmount, targetCurrencyAmount, 0.5f).SetTarget(transform).SetDelay(delay);
     }
 
     protected virtual void updateCurrencyAnimation(float value)
