@@ -33,7 +33,7 @@ public class ToiToi : AreaObjective
 
         prepareBandagesPool();
 
-        // Shake is self-rescheduling: each completed cycle queues the next via Invoke.
+        // Shake is self-rescheduling: each shake queues the next via Invoke.
         this.ObjectiveStartedEvent += shake;
     }
 
@@ -65,7 +65,7 @@ public class ToiToi : AreaObjective
             return;
 
         // Reaching the max starts a new cycle of 3 to 7 shakes and spawns one bandage; otherwise
-        // only the index advances.
+        // the index advances and the next shake is queued.
         if (currentShakeIndex == shakeMaxIndex)
         {
             currentShakeIndex = 0;
@@ -76,6 +76,7 @@ public class ToiToi : AreaObjective
         else
         {
             currentShakeIndex++;
+            Invoke("shake", Random.Range(0.5f, 2.0f));
         }
     }
 
