@@ -164,10 +164,9 @@ public class TokenCurrencyChest : ScriptableObject
 			}
 
 			cachedPlanetNumber = planetNumber;
-			// If the first threshold is above the current value this stores -1, which the amount
-			// getters then use as an index.
-			cachedRewardScallingIndexForPlanetNumber = index - 1;
-			return index - 1;
+			// If the first threshold is above the current value the first step is used.
+			cachedRewardScallingIndexForPlanetNumber = Mathf.Max(0, index - 1);
+			return cachedRewardScallingIndexForPlanetNumber;
 		}
 
 		var playerLevel = GameData.Instance.getPlayerLevel();
@@ -184,7 +183,7 @@ public class TokenCurrencyChest : ScriptableObject
 		}
 
 		cachedPlayerLevel = playerLevel;
-		cachedRewardScallingIndexForPlayerLevel = scallingPosition - 1;
-		return scallingPosition - 1;
+		cachedRewardScallingIndexForPlayerLevel = Mathf.Max(0, scallingPosition - 1);
+		return cachedRewardScallingIndexForPlayerLevel;
 	}
 }
