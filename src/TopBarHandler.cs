@@ -264,7 +264,7 @@ public class TopBarHandler : MonoBehaviour
 
             // LastFillAmount is shared with the preview branch, so turning the preview off always
             // causes one redraw.
-            if (LastFillAmount != GetPlayerLevelProgress())
+            if (!delayedAmount && LastFillAmount != GetPlayerLevelProgress())
             {
                 LastFillAmount = GetPlayerLevelProgress();
                 levelProgressFill.fillAmount = LastFillAmount;
