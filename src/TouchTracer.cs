@@ -131,9 +131,15 @@ public class TouchTracer : MonoBehaviour
         }
         else
         {
-            // touchId is a fingerId but GetTouch takes an index, so it relies on the two being
-            // equal.
-            Trace(Input.GetTouch(touchId).position);
+            // touchId is a fingerId, so the touch is looked up by fingerId rather than by index.
+            foreach (Touch tt in Input.touches)
+            {
+                if (tt.fingerId == touchId)
+                {
+                    Trace(tt.position);
+                    break;
+                }
+            }
         }
     }
 
