@@ -59,8 +59,12 @@ public class ToxicAuraSpawner : MonoBehaviour
 		}
 
 		// active aura
-		if(_aura == null)
+		if(_aura == null || !_aura.activeSelf)
 		{
+			if(_auraHandler)
+			{
+				_healthHandler.removeOnDeathCallback(_auraHandler.OnDeath);
+			}
 			_aura = ListConfig<PoolSpecs, PoolIds>.getFromPool(auraEffectPoolId);
 			// Scale is set to zero before expanding so the aura grows in from nothing.
 			_auraHandler = _aura.GetComponent<ToxicAuraHandler>();
