@@ -37,6 +37,7 @@ public class TutorialHandHandler : MonoBehaviour
         else
             handRoot.SetActive(true);
         
+        _worldPosition = null;
         handRoot.transform.position = getTargetPosition(uiItem) + handOffset;
     }
 
@@ -49,6 +50,7 @@ public class TutorialHandHandler : MonoBehaviour
     public void TweenUIPosition(GameObject uiTargetItem, Vector2 relativeOffset)
     {
         // Only the target is recomputed; the hand moves over 0.3 seconds.
+        _worldPosition = null;
         handRoot.transform.DOMove(getTargetPosition(uiTargetItem, relativeOffset) + handOffset, 0.3f).SetEase(Ease.OutSine);
     }
 
@@ -77,8 +79,7 @@ public class TutorialHandHandler : MonoBehaviour
 
     protected virtual void LateUpdate()
     {
-        // Once a world position is set, it is never cleared here, so later UI placement is
-        // overwritten every frame.
+        // A world position stays in effect until a UI placement clears it.
         if (_worldPosition != null)
             setWorldPosition(_worldPosition.Value);
     }
