@@ -95,7 +95,7 @@ public class TutorialManager : MonoBehaviour
     public void HighlightUIElement(GameObject TargetUIElement, bool interactable = true)
     {
         Canvas canvas = TargetUIElement.AddComponent<Canvas>();
-        if (canvas != null)
+        if (canvas == null)
         {
             canvas = TargetUIElement.GetComponent<Canvas>();
         }
