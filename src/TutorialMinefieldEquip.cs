@@ -82,11 +82,12 @@ public class TutorialMinefieldEquip : MonoBehaviour
             TutorialManager.Instance.RemoveAllUIElementsFromHightlight();
             TutorialManager.Instance.FadeBackgroundOut();
             TutorialManager.Instance.TutorialHandHandler.gameObject.SetActive(false);
-                // When steps 1 and 2 were skipped, the ScrollRect is looked up here. The saved
-                // state is then still false, because it was never set.
+                // When steps 1 and 2 were skipped, the ScrollRect is looked up here. Its current
+                // state is then kept, because it was never locked.
                 if (!gearScrollRect)
                 {
                     gearScrollRect = GearPanelHandler.GetComponentInChildren<ScrollRect>();
+                    gearScrollRectHorizontalState = gearScrollRect.horizontal;
                 }
                 gearScrollRect.horizontal = gearScrollRectHorizontalState;
             GameData.Instance.tutorialMinefieldEquipCompleted=true;
