@@ -66,10 +66,18 @@ public class TutorialRankAchieved : MonoBehaviour
             var scrollRect = RanksProgressionScrollHandler.GetComponent<ScrollRect>();
             scrollRect.enabled = false;
 
-            // With no rank to claim the tutorial stops here, leaving the fade, hint and disabled
-            // scroll rect in place.
+            // With no rank to claim the tutorial stops here and hides its overlays.
             if (!levelProgressHandler)
             {
+                TutorialManager.Instance.RemoveAllUIElementsFromHightlight();
+
+                TutorialManager.Instance.FadeBackgroundOut();
+                TutorialManager.Instance.BackgroundFade.gameObject.SetActive(false);
+                TutorialManager.Instance.TutorialHint.gameObject.SetActive(false);
+                TutorialManager.Instance
+                    .TutorialHandHandler.gameObject.SetActive(false);
+
+                scrollRect.enabled = true;
                 return;
             }
 
