@@ -155,6 +155,7 @@ public class Typewriter : MonoBehaviour
             }
 
             targetText.text = _oldText.Substring(0, dotIndex + 1);
+            _charsNow = targetText.text.Length;
         }
     }
 }
