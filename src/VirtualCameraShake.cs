@@ -25,6 +25,11 @@ public class VirtualCameraShake : MonoBehaviour
         if (CinemachineVirtualCameraRef != null)
         {
             _cinemachineBasicMultiChannelPerlin = CinemachineVirtualCameraRef.GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
+            if (_cinemachineBasicMultiChannelPerlin != null)
+            {
+                _defaultAmplitudeGain = _cinemachineBasicMultiChannelPerlin.m_AmplitudeGain;
+                _defaultFrequencyGain = _cinemachineBasicMultiChannelPerlin.m_FrequencyGain;
+            }
         }
     }
 
@@ -57,8 +62,8 @@ public class VirtualCameraShake : MonoBehaviour
         {
             StopCoroutine(_shakeCoroutine);
 
-            // The default gains are never read from the camera, so they stay at 0 and a stopped
-            // shake leaves the noise at zero.
+            // The default gains are read from the camera in Start, so a stopped shake puts the
+            // noise back to them.
             _cinemachineBasicMultiChannelPerlin.m_AmplitudeGain = _defaultAmplitudeGain;
             _cinemachineBasicMultiChannelPerlin.m_FrequencyGain = _defaultFrequencyGain;
         }
