@@ -120,6 +120,8 @@ public class WeaponSpecs : IListItem<WeaponIds> {
             meleeKnockbackForce = this.meleeKnockbackForce,
             meleeContactDelay = this.meleeContactDelay,
             dispersion = this.dispersion,
+            radius = this.radius,
+            FatalExplosionForce = this.FatalExplosionForce,
             autoAimimingAngle = this.autoAimimingAngle,
             projectileSpeed = this.projectileSpeed,
             reloadTime = this.reloadTime,
