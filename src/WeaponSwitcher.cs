@@ -29,20 +29,26 @@ public class WeaponSwitcher : MonoBehaviour
 
     public void OnGun1Btn()
     {
+        index = weapons.IndexOf(WeaponIds.ASSAULT_RIFLE);
         shooter.equipWeapon(ListConfig<WeaponSpecs, WeaponIds>.getSpecs(WeaponIds.ASSAULT_RIFLE));
         shooter.GetComponent<Animator>().Play("CheckWeapon");
+        UpdateFrames();
     }
 
     public void OnGun2Btn()
     {
+        index = weapons.IndexOf(WeaponIds.GRENADE_LAUNCHER);
         shooter.equipWeapon(ListConfig<WeaponSpecs, WeaponIds>.getSpecs(WeaponIds.GRENADE_LAUNCHER));
         shooter.GetComponent<Animator>().Play("CheckWeapon");
+        UpdateFrames();
     }
 
     public void OnGun3Btn()
     {
+        index = weapons.IndexOf(WeaponIds.SHOTGUN_SHERIFF);
         shooter.equipWeapon(ListConfig<WeaponSpecs, WeaponIds>.getSpecs(WeaponIds.SHOTGUN_SHERIFF));
         shooter.GetComponent<Animator>().Play("CheckWeapon");
+        UpdateFrames();
     }
 
     public void OnSwitchBtn()
@@ -65,7 +71,12 @@ public class WeaponSwitcher : MonoBehaviour
         shooter.equipWeapon(ListConfig<WeaponSpecs, WeaponIds>.getSpecs(weapons[index]));
         shooter.GetComponent<Animator>().Play("CheckWeapon");
 
+        UpdateFrames();
+        StartCoroutine(CD());
+    }
 
+    private void UpdateFrames()
+    {
         for (int i = 0; i < weapons.Count; i++)
         {
             if (index == i)
@@ -94,8 +105,6 @@ public class WeaponSwitcher : MonoBehaviour
                 guns[i].DOFade(0.5f, 0.2f);
             }
         }
-
-        StartCoroutine(CD());
     }
 
     /// <summary>
