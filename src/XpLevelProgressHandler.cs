@@ -94,7 +94,7 @@ public class XpLevelProgressHandler : MonoBehaviour
         _visualXpTarget = 0;
 
         // Starting level used to detect a level-up while the bar animates.
-        _visualLevel = GameData.Instance.getPlayerLevel();
+        _visualLevel = prevLevel;
 
 
         _totalXp = GetTotalXp();
@@ -166,9 +166,9 @@ public class XpLevelProgressHandler : MonoBehaviour
         int level = GameData.Instance.getPlayerLevelAfterAdd(xp, prevLevel, prevXpRest);
 
         // A _visualLevel of 0 is treated as unset and never triggers the level-up effects.
-        if (_visualLevel != GameData.Instance.getPlayerLevel() && _visualLevel != 0)
+        if (_visualLevel != level && _visualLevel != 0)
         {
-            _visualLevel = GameData.Instance.getPlayerLevel();
+            _visualLevel = level;
             setToScaleIn(0f, nextLevelText, Vector3.zero, _scaleInA);
             setToScaleIn(0f, currentLevelText, Vector3.zero, _scaleInB);
 
@@ -283,6 +283,7 @@ public class XpLevelProgressHandler : MonoBehaviour
     public void SetLevelInformationBeforeAddXP(int level, int xpRest)
     {
         prevLevel = level;
+        _visualLevel = level;
         prevXpRest = xpRest;
         _currentExperienceOnStart = GameData.Instance.GetExperience();
         _animated = false;
