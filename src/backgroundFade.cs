@@ -18,6 +18,7 @@ public class BackgroundFade : MonoBehaviour
         while (currentColor.a > invisibleColor.a)
         {
             currentColor.a -= 0.1f;
+            currentMeshRenderer.material.SetColor(TintColor, currentColor);
             yield return WFSR;
         }
     }
