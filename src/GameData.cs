@@ -6,6 +6,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
+using System.Globalization;
 using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
 using peltavik;
@@ -1526,7 +1527,7 @@ public class GameData : MonoBehaviour
                 bool indexOperationSucceed = int.TryParse(indexRatio[0], out index);
 
                 float ratio;
-                bool ratioOperationSucceed = float.TryParse(indexRatio[1], out ratio);
+                bool ratioOperationSucceed = float.TryParse(indexRatio[1], NumberStyles.Float, CultureInfo.InvariantCulture, out ratio);
 
                 if (indexOperationSucceed && ratioOperationSucceed)
                 {
@@ -4588,7 +4589,7 @@ public class GameData : MonoBehaviour
             SWRVE.GetPlatformSpecificResourceAttribute<string>("SpecialEvent", multiplierAttribute,
                 "1.0, 1.0, 1.0, 1.0, 1.0").Split(',');
         float parsedMultiplier;
-        if (float.TryParse(multipliersString[GetSpecialEventCurrentStage() - 1].Trim(), out parsedMultiplier))
+        if (float.TryParse(multipliersString[GetSpecialEventCurrentStage() - 1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out parsedMultiplier))
         {
             multiplierToChange = parsedMultiplier;
         }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Shop tile for a gem-priced chest. Its type, header, drop rates and cost come from the server
@@ -40,13 +41,13 @@ public class ShopSpecialChestTileHandler : MonoBehaviour
             }
             HeaderText.text = GiftNaviBar.inst.shopConfig.shop_chests[SlotIndex].description;
             // drop_rate is expected as three dash-separated numbers (common-rare-epic). Fewer
-            // parts throw IndexOutOfRange, and float.Parse follows the current culture.
+            // parts throw IndexOutOfRange, and float.Parse reads '.' decimals in any culture.
             string[] dropRate = GiftNaviBar.inst.shopConfig.shop_chests[SlotIndex].drop_rate.Split('-');
             // This writes into a chest config shared through GiftNaviBar, so every tile using the
             // same box type sees these values.
-            ChestConfig.CommonTokenFrequency = float.Parse(dropRate[0]);
-            ChestConfig.RareTokenFrequency = float.Parse(dropRate[1]);
-            ChestConfig.EpicTokenFrequency = float.Parse(dropRate[2]);
+            ChestConfig.CommonTokenFrequency = float.Parse(dropRate[0], CultureInfo.InvariantCulture);
+            ChestConfig.RareTokenFrequency = float.Parse(dropRate[1], CultureInfo.InvariantCulture);
+            ChestConfig.EpicTokenFrequency = float.Parse(dropRate[2], CultureInfo.InvariantCulture);
             ChestConfig.GemsCost = GiftNaviBar.inst.shopConfig.shop_chests[SlotIndex].cost[0].count;
 
             if (ChestTexture)

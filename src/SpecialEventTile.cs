@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
@@ -174,7 +175,7 @@ public class SpecialEventTile : MonoBehaviour
         // One time per stage, indexed by stage - 1 since stages start at 1. The list needs an
         // entry for every stage. An entry that fails to parse keeps the 120 s default, and the
         // leading spaces in " 120" are accepted.
-        if (float.TryParse(separatedTimes[GameData.Instance.GetSpecialEventCurrentStage() - 1], out parsedTime))
+        if (float.TryParse(separatedTimes[GameData.Instance.GetSpecialEventCurrentStage() - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out parsedTime))
         {
             stageTime = parsedTime;
         }
