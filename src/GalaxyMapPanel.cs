@@ -138,6 +138,14 @@ public class GalaxyMapPanel : MonoBehaviour
         checkWelcomeOfferButtonState();
     }
 
+    private void OnDisable()
+    {
+        ChaptersScrollView.ChapterChanged -= onChapterChanged;
+        ChaptersScrollView.ChapterGoingToChange -= onChapterGoingToChange;
+        ChaptersScrollView.PlanetSelected -= onPlanetSelected;
+        ChaptersScrollView.UnavailablePlanetSelected -= onUnavailablePlanetSelected;
+    }
+
     void showPlanetDetailsPopup(Mission mission, int missionNumber)
     {
         PlanetDetailsPopup.gameObject.SetActive(true);
