@@ -10,6 +10,7 @@ public class KillXEnemies : Objective
 	int enemiesToKill = 0;
 	
 	int killCount;
+	SpawnerUtils.EnemySpawnedCallback enemySpawnedCallback;
 
 	public override string LocalizedObjectiveName
 	{
@@ -61,13 +62,18 @@ public class KillXEnemies : Objective
 		StartCoroutine(scaleTopDescriptionOnObjectiveActive());
 	}
 	
+	private void OnDestroy()
+	{
+		SpawnerUtils.EnemySpawned -= enemySpawnedCallback;
+	}
+
 	protected override void objectiveAwake()
 	{
 		base.objectiveAwake();
 
 		killCount = 0;
-		// Lambda subscription to a static event is never removed, so it outlives this object.
-		SpawnerUtils.EnemySpawned += (enemy) => {
+		// The subscription to the static event is removed when this objective is destroyed.
+		SpawnerUtils.EnemySpawned += enemySpawnedCallback = (enemy) => {
 			HealthHandler health = enemy.GetComponent<HealthHandler>();
 			if(health){
 				health.addOnDeathCallback(go => {

@@ -14,6 +14,7 @@ public class KillXEnemiesInGivenTime : Objective
 	float givenTime;
 
 	int killCount;
+	SpawnerUtils.EnemySpawnedCallback enemySpawnedCallback;
 	float startTimeStamp;
 
 	public override string LocalizedObjectiveName
@@ -30,13 +31,18 @@ public class KillXEnemiesInGivenTime : Objective
 		}
 	}
 
+	private void OnDestroy()
+	{
+		SpawnerUtils.EnemySpawned -= enemySpawnedCallback;
+	}
+
 	protected override void objectiveAwake()
 	{
 		base.objectiveAwake();
 
 		killCount = 0;
-		// Lambda subscription to a static event is never removed, so it outlives this object.
-		SpawnerUtils.EnemySpawned += (enemy) => {
+		// The subscription to the static event is removed when this objective is destroyed.
+		SpawnerUtils.EnemySpawned += enemySpawnedCallback = (enemy) => {
 			HealthHandler health = enemy.GetComponent<HealthHandler>();
 			if(health){
 				health.addOnDeathCallback(go => {

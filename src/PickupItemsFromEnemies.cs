@@ -144,6 +144,11 @@ public class PickupItemsFromEnemies : Objective
         SpawnerUtils.EnemySpawned += enemySpawnedCallback;
     }
 
+    private void OnDestroy()
+    {
+        SpawnerUtils.EnemySpawned -= enemySpawnedCallback;
+    }
+
     private void enemySpawnedCallback(GameObject enemy)
     {
         // No more enemies are chosen once every pooled item has been assigned to a spawn.

@@ -7,6 +7,7 @@ public class UninterruptedKills : Objective
     [SerializeField]
     private int enemiesToKill;
     private int killCount;
+    private SpawnerUtils.EnemySpawnedCallback enemySpawnedCallback;
 
 
     public override string LocalizedObjectiveName
@@ -30,6 +31,11 @@ public class UninterruptedKills : Objective
     }
 
 
+    private void OnDestroy()
+    {
+        SpawnerUtils.EnemySpawned -= enemySpawnedCallback;
+    }
+
     protected override void objectiveAwake()
     {
         base.objectiveAwake();
@@ -39,8 +45,8 @@ public class UninterruptedKills : Objective
         this.ObjectiveActivatedEvent += () => { StartCoroutine(scaleTopDescriptionOnObjectiveActive()); };
         this.ObjectiveCompletedEvent += scaleTopDescriptionOnObjectiveCompletedOrFail;
         // Only enemies spawned while the objective is active get a kill callback; earlier spawns
-        // never count.
-        SpawnerUtils.EnemySpawned += (GameObject enemy) =>
+        // never count. The subscription is removed when this objective is destroyed.
+        SpawnerUtils.EnemySpawned += enemySpawnedCallback = (GameObject enemy) =>
         {
             HealthHandler healthHandler = enemy.GetComponent<HealthHandler>();
             if (healthHandler && this.IsObjectiveActive)
