@@ -138,12 +138,12 @@ public class ShopOfferwallTileHandler : MonoBehaviour
             else
             {
                 cachedPlayerLevel = playerLevel;
-                cachedRewardScallingIndex = rewardScallingIndex - 1;
+                cachedRewardScallingIndex = Mathf.Max(0, rewardScallingIndex - 1);
                 break;
             }
         }
 
-        return rewardScallingIndex - 1;
+        return Mathf.Max(0, rewardScallingIndex - 1);
     }
 
     void updateVariables()

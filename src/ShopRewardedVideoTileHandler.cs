@@ -115,7 +115,7 @@ public class ShopRewardedVideoTileHandler : MonoBehaviour
                 // The cache is written only when a higher entry stops the loop. If the player
                 // passes every entry, nothing is cached and the loop runs again on each call.
                 cachedPlayerLevel = playerLevel;
-                cachedRewardScallingIndex = index - 1;
+                cachedRewardScallingIndex = Mathf.Max(0, index - 1);
                 break;
             }
         }
