@@ -770,7 +770,7 @@ public class GameData : MonoBehaviour
     /// </summary>
     public void setPlayerName(string newPlayerName)
     {
-        if (_playerData.playerName.Equals(newPlayerName))
+        if (string.Equals(_playerData.playerName, newPlayerName))
             return;
         CrashlyticsHelper.SetUserName(newPlayerName);
         _playerData.playerName = newPlayerName;
