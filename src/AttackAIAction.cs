@@ -47,8 +47,8 @@ public class AttackAIAction : AIAction
             _targetToAttack = LevelInfo.Instance.findClosestPriorityAdjusted(base.transform.position, true, HealthType.TYPE_FRIENDLY, _attackHandler.GetRange());
             if ((bool)_targetToAttack)
             {
-                AttackTarget component = _targetToAttack.GetComponent<AttackTarget>();
-                _targetPriority = ((component == null) ? 0 : component.attackerPriority);
+                AttackTarget attackTarget = _targetToAttack.GetComponent<AttackTarget>();
+                _targetPriority = ((attackTarget == null) ? 0 : attackTarget.attackerPriority);
             }
             else
             {
@@ -76,14 +76,14 @@ public class AttackAIAction : AIAction
     {
         if (!(attacker == null))
         {
-            AttackTarget component = attacker.GetComponent<AttackTarget>();
-            int num = ((component == null) ? 0 : component.attackerPriority);
+            AttackTarget attackTarget = attacker.GetComponent<AttackTarget>();
+            int attackerPriority = ((attackTarget == null) ? 0 : attackTarget.attackerPriority);
             // An equal priority also switches, so the latest attacker of the same rank wins.
-            if (_targetToAttack == null || _targetPriority <= num)
+            if (_targetToAttack == null || _targetPriority <= attackerPriority)
             {
                 _targetToAttack = attacker;
                 _attacker = attacker;
-                _targetPriority = num;
+                _targetPriority = attackerPriority;
             }
         }
     }
