@@ -554,11 +554,11 @@ public class BattlePassManager : MonoBehaviour
         // Expects "value index", for example "5 2" adds 5 to slot 2. Bad input throws a parse
         // exception.
         string[] parsedArgs = args.Split(' '); //val index
-        int num = int.Parse(parsedArgs[0]);
+        int amount = int.Parse(parsedArgs[0]);
         int idx = int.Parse(parsedArgs[1]);
-        if (num > 0 && idx >= 0 && idx < _currentLevelValues.Count)
+        if (amount > 0 && idx >= 0 && idx < _currentLevelValues.Count)
         {
-            AddLevelValueAtIndex(idx, num);
+            AddLevelValueAtIndex(idx, amount);
             SaveToProfile();
         }
     }
@@ -653,10 +653,10 @@ public class BattlePassManager : MonoBehaviour
             // The consecutive three-star count is set, not added, so the value shows the current
             // run length.
             int idx = (int)EBattlePassChallengeTypes.BPC_GET_ALL_STARS_IN_X_MISSIONS_IN_A_ROW;
-            int num = GameData.Instance.GetConsequentThreeStarsMissionsCount();
+            int threeStarsCount = GameData.Instance.GetConsequentThreeStarsMissionsCount();
             List<BattlePassChallengeParameters> challengeParameters = new List<BattlePassChallengeParameters>();
             challengeParameters.Add(new BattlePassChallengeParameters() { ParamName = "LEVEL_TYPE", ParamValue = "MISSION" });
-            AddLevelValue((EBattlePassChallengeTypes)idx, num, challengeParameters, true);
+            AddLevelValue((EBattlePassChallengeTypes)idx, threeStarsCount, challengeParameters, true);
         }
 
         MissionAndEventCommonDataProcessing("MISSION", success);
@@ -685,19 +685,19 @@ public class BattlePassManager : MonoBehaviour
         int idx = (int)EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES;
         // Session counters are read as they stand, so this must run once per mission result, or
         // kills get counted twice.
-        int num = GameData.Instance.getSessionKillCount();
+        int amount = GameData.Instance.getSessionKillCount();
         List<BattlePassChallengeParameters> challengeParameters = new List<BattlePassChallengeParameters>();
         challengeParameters.Add(new BattlePassChallengeParameters() { ParamName = "LEVEL_TYPE", ParamValue = levelType });
-        AddLevelValue((EBattlePassChallengeTypes)idx, num, challengeParameters);
+        AddLevelValue((EBattlePassChallengeTypes)idx, amount, challengeParameters);
 
         //Killed Enemies grouped by skill - challenge
         foreach (var item in GameData.Instance.getSessionEnemyKillCountBySourceStringId())
         {
             idx = (int)EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES_USING_PARTICULAR_SKILL;
-            num = item.Value;
+            amount = item.Value;
             challengeParameters = new List<BattlePassChallengeParameters>();
             challengeParameters.Add(new BattlePassChallengeParameters() { ParamName = "SKILL_ID", ParamValue = item.Key });
-            AddLevelValue((EBattlePassChallengeTypes)idx, num, challengeParameters);
+            AddLevelValue((EBattlePassChallengeTypes)idx, amount, challengeParameters);
         }
 
         if (success)
@@ -706,40 +706,40 @@ public class BattlePassManager : MonoBehaviour
             {
                 //Killed Enemies Using Only Gear In Mission - challenge
                 idx = (int)EBattlePassChallengeTypes.BPC_FINISH_MISSION_WITHOUT_USING_WEAPON;
-                num = 1;
+                amount = 1;
                 challengeParameters = new List<BattlePassChallengeParameters>();
                 challengeParameters.Add(new BattlePassChallengeParameters() { ParamName = "LEVEL_TYPE", ParamValue = levelType });
-                AddLevelValue((EBattlePassChallengeTypes)idx, num, challengeParameters);
+                AddLevelValue((EBattlePassChallengeTypes)idx, amount, challengeParameters);
             }
 
             if (GameData.Instance.getSessionEnemiesKilledByGear() == 0)
             {
                 //Finished Mission Without Using Gear - challenge
                 idx = (int)EBattlePassChallengeTypes.BPC_FINISH_MISSION_WITHOUT_USING_GEAR;
-                num = 1;
+                amount = 1;
                 challengeParameters = new List<BattlePassChallengeParameters>();
                 challengeParameters.Add(new BattlePassChallengeParameters() { ParamName = "LEVEL_TYPE", ParamValue = levelType });
-                AddLevelValue((EBattlePassChallengeTypes)idx, num, challengeParameters);
+                AddLevelValue((EBattlePassChallengeTypes)idx, amount, challengeParameters);
             }
 
             if (GameData.Instance.getSessionWeaponClipEmptiedCount() == 0)
             {
                 //Finished Mission Without Emptying Clip - challenge
                 idx = (int)EBattlePassChallengeTypes.BPC_FINISH_MISSION_WITHOUT_EMPTYING_CLIP;
-                num = 1;
+                amount = 1;
                 challengeParameters = new List<BattlePassChallengeParameters>();
                 challengeParameters.Add(new BattlePassChallengeParameters() { ParamName = "LEVEL_TYPE", ParamValue = levelType });
-                AddLevelValue((EBattlePassChallengeTypes)idx, num, challengeParameters);
+                AddLevelValue((EBattlePassChallengeTypes)idx, amount, challengeParameters);
             }
 
             if (GameData.Instance.getSessionPlayerGotHitCount() == 0)
             {
                 //Finished Mission Without Getting Hit - challenge
                 idx = (int)EBattlePassChallengeTypes.BPC_FINISH_MISSION_WITHOUT_GETTING_HIT;
-                num = 1;
+                amount = 1;
                 challengeParameters = new List<BattlePassChallengeParameters>();
                 challengeParameters.Add(new BattlePassChallengeParameters() { ParamName = "LEVEL_TYPE", ParamValue = levelType });
-                AddLevelValue((EBattlePassChallengeTypes)idx, num, challengeParameters);
+                AddLevelValue((EBattlePassChallengeTypes)idx, amount, challengeParameters);
             }
         }
 
@@ -754,25 +754,25 @@ public class BattlePassManager : MonoBehaviour
                 enemiesKilled += item.Value;
             }
             idx = (int)EBattlePassChallengeTypes.BPC_USE_3_TYPES_OF_GEAR_TO_KILL_X_ENEMIES_DURING_ONE_MISSION;
-            num = enemiesKilled;
+            amount = enemiesKilled;
             challengeParameters = new List<BattlePassChallengeParameters>();
             challengeParameters.Add(new BattlePassChallengeParameters() { ParamName = "LEVEL_TYPE", ParamValue = levelType });
-            AddLevelValue((EBattlePassChallengeTypes)idx, num, challengeParameters);
+            AddLevelValue((EBattlePassChallengeTypes)idx, amount, challengeParameters);
         }
 
         //Killed Enemies Using Any Weapon - challenge
         idx = (int)EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES_USING_WEAPON;
-        num = GameData.Instance.getSessionEnemiesKilledByShootingWeapon();
+        amount = GameData.Instance.getSessionEnemiesKilledByShootingWeapon();
         challengeParameters = new List<BattlePassChallengeParameters>();
         challengeParameters.Add(new BattlePassChallengeParameters() { ParamName = "LEVEL_TYPE", ParamValue = levelType });
-        AddLevelValue((EBattlePassChallengeTypes)idx, num, challengeParameters);
+        AddLevelValue((EBattlePassChallengeTypes)idx, amount, challengeParameters);
 
         //Killed Enemies Using Any Gear - challenge
         idx = (int)EBattlePassChallengeTypes.BPC_KILL_X_ENEMIES_USING_GEAR;
-        num = GameData.Instance.getSessionEnemiesKilledByGear();
+        amount = GameData.Instance.getSessionEnemiesKilledByGear();
         challengeParameters = new List<BattlePassChallengeParameters>();
         challengeParameters.Add(new BattlePassChallengeParameters() { ParamName = "LEVEL_TYPE", ParamValue = levelType });
-        AddLevelValue((EBattlePassChallengeTypes)idx, num, challengeParameters);
+        AddLevelValue((EBattlePassChallengeTypes)idx, amount, challengeParameters);
     }
 
     private void LiveEventDataProcessing()
@@ -791,10 +791,10 @@ public class BattlePassManager : MonoBehaviour
         if (counter == 1 && leagues.Count == 1)
         {
             int idx = (int)EBattlePassChallengeTypes.BPC_REACH_LEAGUE_LEVEL_IN_EVENT;
-            int num = 1;
+            int amount = 1;
             List<BattlePassChallengeParameters> challengeParameters = new List<BattlePassChallengeParameters>();
             challengeParameters.Add(new BattlePassChallengeParameters() { ParamName = "LEAGUE", ParamValue = leagues[0].ToUpper() });
-            if (AddLevelValue((EBattlePassChallengeTypes)idx, num, challengeParameters))
+            if (AddLevelValue((EBattlePassChallengeTypes)idx, amount, challengeParameters))
             {
                 SaveToProfile();
             }
@@ -830,8 +830,8 @@ public class BattlePassManager : MonoBehaviour
         if (currentPlayerRating == 3)
         {
             int idx = (int)EBattlePassChallengeTypes.BPC_BE_FIRST_IN_3_DAILY_EVENTS_DURING_SAME_DAY;
-            int num = 1;
-            if (AddLevelValue((EBattlePassChallengeTypes)idx, num))
+            int amount = 1;
+            if (AddLevelValue((EBattlePassChallengeTypes)idx, amount))
             {
                 challengesTaken++;
             }
