@@ -102,10 +102,10 @@ public static class CPUInfo
 			// The file holds the maximum clock in kHz; the highest value across all cores is kept,
 			// so 1804800 becomes 1804800000 Hz.
 			string cpuInfoClockSpeed = File.ReadAllText( cpuInfoFilePath ).Trim();
-			int num;
-			if( int.TryParse( cpuInfoClockSpeed, out num ) )
+			int coreFreqKHz;
+			if( int.TryParse( cpuInfoClockSpeed, out coreFreqKHz ) )
 			{
-				freq = Mathf.Max( freq, num );
+				freq = Mathf.Max( freq, coreFreqKHz );
 			}
 		}
 		// Multiplying by a long avoids int overflow once kHz becomes Hz.
