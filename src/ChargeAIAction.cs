@@ -181,11 +181,11 @@ public class ChargeAIAction : AIAction
             return false;
         }
         float sqrMagnitude = (base.transform.position - target.transform.position).sqrMagnitude;
-        float num = GetChargeAttackRangeWithCollider();
-        float num2 = GetMinimumChargeAttackRangeWithCollider();
+        float maxRange = GetChargeAttackRangeWithCollider();
+        float minRange = GetMinimumChargeAttackRangeWithCollider();
         // The band is [min, max) squared, so targets too close are excluded. Line of sight is
         // checked on _attackTarget, not the argument.
-        return sqrMagnitude < num * num && sqrMagnitude >= num2 * num2 && _attackHandler.IsObjectInLineOfSight(_attackTarget, GetChargeAttackRangeWithCollider());
+        return sqrMagnitude < maxRange * maxRange && sqrMagnitude >= minRange * minRange && _attackHandler.IsObjectInLineOfSight(_attackTarget, GetChargeAttackRangeWithCollider());
     }
 
     public void SetDifficultyDamageMultiplier(float multiplier)
@@ -239,16 +239,16 @@ public class ChargeAIAction : AIAction
         {
             // Any collision stuns except hostile allies, so walls and other obstacles end the
             // charge too.
-            bool flag = true;
+            bool shouldStun = true;
             if (collision.collider.gameObject.CompareTag("Player"))
             {
-                PlayerHealthHandler component = collision.collider.gameObject.GetComponent<PlayerHealthHandler>();
-                if (component != null)
+                PlayerHealthHandler playerHealth = collision.collider.gameObject.GetComponent<PlayerHealthHandler>();
+                if (playerHealth != null)
                 {
-                    component.PlayBodyHitSound();
+                    playerHealth.PlayBodyHitSound();
                     // Damage is scaled by the difficulty multiplier set in the reset or by
                     // SetDifficultyDamageMultiplier.
-                    component.getHit(Vector3.zero, ChargeDamage * _difficultyDamageMultiplier, DamageType.TYPE_DEFAULT, base.gameObject, false, "", WeaponIds.NOT_SET);
+                    playerHealth.getHit(Vector3.zero, ChargeDamage * _difficultyDamageMultiplier, DamageType.TYPE_DEFAULT, base.gameObject, false, "", WeaponIds.NOT_SET);
                     // The knockback follows the charge direction, not the contact normal.
                     collision.collider.gameObject.GetComponent<Rigidbody>().AddForce(_chargeTargetPointNormalized * ChargeForceAppliedToPlayer, ForceMode.Impulse);
                     LevelController.Instance.SetCameraShake(2f, 10f, 0.35f, true);
@@ -256,13 +256,13 @@ public class ChargeAIAction : AIAction
             }
             else
             {
-                HealthHandler component2 = collision.collider.gameObject.GetComponent<HealthHandler>();
-                if ((bool)component2 && component2.type == HealthType.TYPE_HOSTILE)
+                HealthHandler healthHandler = collision.collider.gameObject.GetComponent<HealthHandler>();
+                if ((bool)healthHandler && healthHandler.type == HealthType.TYPE_HOSTILE)
                 {
-                    flag = false;
+                    shouldStun = false;
                 }
             }
-            if (flag)
+            if (shouldStun)
             {
                 StartStun();
             }
