@@ -18,17 +18,17 @@ public class DebugZombieSpawner : MonoBehaviour
     /// </summary>
     void spawnZombies(string args)
     {
-        int num = int.Parse(args);
+        int requestedCount = int.Parse(args);
         List<Vector3> spawnPositions = new List<Vector3>();
         Vector3 playerPos = LevelController.Instance.player.transform.position;
         // One ring per five enemies, radius 5, 7, 9…; fewer than five requested gives no rings and
         // no spawns.
-        for(int i = 0; i < num/5; i++)
+        for(int i = 0; i < requestedCount/5; i++)
         {
             spawnPositions.AddRange(getSpawns(playerPos, 5 + (float)i * 2, 1));
         }
 
-        int numSpawn = Math.Min(spawnPositions.Count, num);
+        int numSpawn = Math.Min(spawnPositions.Count, requestedCount);
         GameObject container = Resources.Load<GameObject>("DebugZombie");
         for(int i = 0; i < numSpawn; i++)
         {
