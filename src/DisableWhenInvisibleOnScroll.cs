@@ -50,27 +50,27 @@ public class DisableWhenInvisibleOnScroll : MonoBehaviour
 
 	protected virtual void LateUpdate()
 	{
-		float x = ScrollContent.localPosition.x;
+		float contentX = ScrollContent.localPosition.x;
 		foreach (KeyValuePair<RectTransform, CachedElement> element in elements)
 		{
-			float x2 = element.Value.RectTransform.anchoredPosition.x;
-			bool flag = true;
-			if (x + x2 < (0f - element.Value.Padding))
+			float elementX = element.Value.RectTransform.anchoredPosition.x;
+			bool isVisible = true;
+			if (contentX + elementX < (0f - element.Value.Padding))
 			{
-				flag = false;
+				isVisible = false;
 			}
-			else if (x + x2 > viewportWidth + element.Value.Padding)
+			else if (contentX + elementX > viewportWidth + element.Value.Padding)
 			{
-				flag = false;
+				isVisible = false;
 			}
 			// Elements moved under another parent are always hidden.
 			if (element.Key.transform.parent != ElementsParent)
 			{
-				flag = false;
+				isVisible = false;
 			}
-			if (element.Key.gameObject.activeSelf != flag)
+			if (element.Key.gameObject.activeSelf != isVisible)
 			{
-				element.Key.gameObject.SetActive(flag);
+				element.Key.gameObject.SetActive(isVisible);
 			}
 		}
 	}
@@ -91,19 +91,19 @@ public class DisableWhenInvisibleOnScroll : MonoBehaviour
 		refreshElements();
 		// Places tiles left to right with 20-unit gaps and margins. Example: widths 100 and 60
 		// give centres 70 and 170 and a content width of 220.
-		float num = 20f;
+		float cursorX = 20f;
 		for (int i = 0; i < base.transform.childCount; i++)
 		{
-			RectTransform component = base.transform.GetChild(i).GetComponent<RectTransform>();
-			float num2 = component.rect.width / 2f;
-			Vector2 anchoredPosition = component.anchoredPosition;
-			num += num2;
-			anchoredPosition.x = num;
-			component.anchoredPosition = anchoredPosition;
-			num += num2 + 20f;
+			RectTransform tile = base.transform.GetChild(i).GetComponent<RectTransform>();
+			float halfWidth = tile.rect.width / 2f;
+			Vector2 anchoredPosition = tile.anchoredPosition;
+			cursorX += halfWidth;
+			anchoredPosition.x = cursorX;
+			tile.anchoredPosition = anchoredPosition;
+			cursorX += halfWidth + 20f;
 		}
 		Vector2 sizeDelta = ScrollContent.sizeDelta;
-		sizeDelta.x = num;
+		sizeDelta.x = cursorX;
 		ScrollContent.sizeDelta = sizeDelta;
 	}
 }
