@@ -60,12 +60,12 @@ namespace DrasaTix.VGCustomerSupport
 
         private string GetStoreID()
         {
-            int num = 0;
+            int storeId = 0;
             // Store ID is "1" for Google Play and "0" for any other store.
             if (UnityEngine.Purchasing.StandardPurchasingModule.Instance().appStore == UnityEngine.Purchasing.AppStore.GooglePlay)
-                num = 1;
+                storeId = 1;
 
-            return num.ToString();
+            return storeId.ToString();
         }
 
         public void OpenSupportSite()
