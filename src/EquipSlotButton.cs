@@ -10,10 +10,10 @@ public class EquipSlotButton : MonoBehaviour
 	{
 		// Sets a -30 degree tilt, then swings to +30 and back over 0.8 s each way. -1 loops
 		// repeats it forever.
-		float num = 30f;
-		Icon.transform.rotation = Quaternion.Euler(0f, 0f, 0f - num);
+		float tiltAngle = 30f;
+		Icon.transform.rotation = Quaternion.Euler(0f, 0f, 0f - tiltAngle);
 		Vector3 eulerAngles = Icon.transform.localRotation.eulerAngles;
-		eulerAngles.z = num;
+		eulerAngles.z = tiltAngle;
 		Icon.transform.DOLocalRotate(eulerAngles, 0.8f).SetEase(Ease.InOutSine).SetLoops(-1, LoopType.Yoyo);
 	}
 
