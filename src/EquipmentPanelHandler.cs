@@ -41,10 +41,10 @@ public class EquipmentPanelHandler : SkillsPanelHandler
 		{
 			// Shows Equip when the skill is unequipped and the indicator when it is equipped.
 			// Equip is enabled only if the skill is also unlocked.
-			bool flag = isSkillEquipped(selectedSkill);
-			EquipButton.gameObject.SetActive(!flag);
-			EqippedIndicator.gameObject.SetActive(flag);
-			EquipButton.SetState(!flag && !selectedSkill.IsLocked());
+			bool isEquipped = isSkillEquipped(selectedSkill);
+			EquipButton.gameObject.SetActive(!isEquipped);
+			EqippedIndicator.gameObject.SetActive(isEquipped);
+			EquipButton.SetState(!isEquipped && !selectedSkill.IsLocked());
 		}
 	}
 
