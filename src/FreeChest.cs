@@ -146,10 +146,10 @@ public class FreeChest : MonoBehaviour
 		{
 			// drop_rate must have at least three '-'-separated numbers (common-rare-epic), or
 			// indexing throws; galactic odds are forced to zero.
-			string[] array = GiftNaviBar.inst.shopConfig.shop_chests[0].drop_rate.Split('-');
-			ChestConfig.CommonTokenFrequency = float.Parse(array[0], CultureInfo.InvariantCulture);
-			ChestConfig.RareTokenFrequency = float.Parse(array[1], CultureInfo.InvariantCulture);
-			ChestConfig.EpicTokenFrequency = float.Parse(array[2], CultureInfo.InvariantCulture);
+			string[] dropRates = GiftNaviBar.inst.shopConfig.shop_chests[0].drop_rate.Split('-');
+			ChestConfig.CommonTokenFrequency = float.Parse(dropRates[0], CultureInfo.InvariantCulture);
+			ChestConfig.RareTokenFrequency = float.Parse(dropRates[1], CultureInfo.InvariantCulture);
+			ChestConfig.EpicTokenFrequency = float.Parse(dropRates[2], CultureInfo.InvariantCulture);
 			ChestConfig.GalacticTokenFrequency = 0f;
 		}
 		gemsAmount = ChestConfig.GemsCost;
@@ -219,17 +219,17 @@ public class FreeChest : MonoBehaviour
 				ChestTexture.texture = GiftNaviBar.inst.bigChestTexture;
 			}
 		}
-		long num = _restTime;
+		long remainingTime = _restTime;
 		if (cd > 0)
 		{
-			num = cd;
+			remainingTime = cd;
 		}
-		bool num2 = num > 0;
-		TopText.text = (num2 ? _availableS : _readyS);
-		if (num2)
+		bool isCountingDown = remainingTime > 0;
+		TopText.text = (isCountingDown ? _availableS : _readyS);
+		if (isCountingDown)
 		{
 			BottomText.gameObject.SetActive(value: false);
-			LightweightMaskTimer.SetTime(Mathf.Clamp(num, 0f, float.MaxValue));
+			LightweightMaskTimer.SetTime(Mathf.Clamp(remainingTime, 0f, float.MaxValue));
 		}
 		else
 		{
@@ -239,30 +239,30 @@ public class FreeChest : MonoBehaviour
 		}
 		// The chest stays grey while counting down or while IsOpening is set, unless the gems mode
 		// is on.
-		MeshRenderer.material = ((!GemsInsteadOfRewardedVideoResource() && (num2 || IsOpening)) ? FreeChestsHandler.grayedChestMaterial : FreeChestsHandler.readyChestMaterial);
-		if (WatchAd && !num2)
+		MeshRenderer.material = ((!GemsInsteadOfRewardedVideoResource() && (isCountingDown || IsOpening)) ? FreeChestsHandler.grayedChestMaterial : FreeChestsHandler.readyChestMaterial);
+		if (WatchAd && !isCountingDown)
 		{
 			TopText.gameObject.SetActive(value: true);
-			TopText.text = (num2 ? _availableS : _readyS);
+			TopText.text = (isCountingDown ? _availableS : _readyS);
 			// A ready ad chest shows the timer object only when an ad is loaded for this position.
 			LightweightMaskTimer.gameObject.SetActive(AdsManager.inst.IsAdsReady(AdsPos.FreeChest));
 		}
 		else
 		{
 			TopText.gameObject.SetActive(value: true);
-			LightweightMaskTimer.gameObject.SetActive(num2);
+			LightweightMaskTimer.gameObject.SetActive(isCountingDown);
 		}
 		if (ByGems && GemsInsteadOfRewardedVideoResource())
 		{
 			TopText.gameObject.SetActive(value: false);
 			InitBuyForGems(GemsInsteadOfRewardedVideoResource());
 		}
-		ZALRINIXButton component = GetComponent<ZALRINIXButton>();
-		if (component != null)
+		ZALRINIXButton zalrinixButton = GetComponent<ZALRINIXButton>();
+		if (zalrinixButton != null)
 		{
 			// The suffix is cleared while counting down, and set to the "available now" key once
 			// ready.
-			component.buttonSuffix = (num > 0) ? "" : "SHOP_AVAILABLE_NOW";
+			zalrinixButton.buttonSuffix = (remainingTime > 0) ? "" : "SHOP_AVAILABLE_NOW";
 		}
 	}
 
