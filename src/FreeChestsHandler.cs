@@ -31,9 +31,9 @@ public class FreeChestsHandler : MonoBehaviour
 	{
 		// Spawn delays in minutes for the first, second, ... chest ever created; each entry must
 		// parse as an int.
-		string[] array = SWRVE.GetResourceAttribute("FreeChests", "SpawnTimes", "5,15,30,60,240").Split(',');
+		string[] spawnTimeStrings = SWRVE.GetResourceAttribute("FreeChests", "SpawnTimes", "5,15,30,60,240").Split(',');
 		_spawnTimes = new List<int>();
-		_spawnTimes.AddRange(Array.ConvertAll(array, int.Parse));
+		_spawnTimes.AddRange(Array.ConvertAll(spawnTimeStrings, int.Parse));
 		List<FreeChestData> freeChests = GameData.Instance.GetFreeChests();
 		// A save with fewer than two chests is wiped and refilled, so Refresh can index 0 and 1.
 		if (freeChests.Count < 2)
@@ -87,16 +87,16 @@ public class FreeChestsHandler : MonoBehaviour
 	public bool Refresh()
 	{
 		List<FreeChestData> freeChests = GameData.Instance.GetFreeChests();
-		bool flag = false;
+		bool anyChestReplaced = false;
 		for (int i = 0; i < 2; i++)
 		{
 			if (freeChests[i].isOpened)
 			{
 				FreeChests[i].FreeChestData = (freeChests[i] = CreateNewChest());
-				flag = true;
+				anyChestReplaced = true;
 			}
 		}
-		if (!flag)
+		if (!anyChestReplaced)
 		{
 			return false;
 		}
