@@ -14,20 +14,20 @@ public class HealthBarAssigner : MonoBehaviour
 	{
 		_element = LevelController.Instance.requestHealthElement();
 		_element.gameObject.SetActive(value: true);
-		HealthHandler component = GetComponent<HealthHandler>();
+		HealthHandler healthHandler = GetComponent<HealthHandler>();
 		// The health part shows only when a HealthHandler exists and ShowHealth is set; the reload
 		// part and the text are always hidden here.
-		_element.healthBase.SetActive((bool)component && ShowHealth);
-		if ((bool)component && ShowHealth)
+		_element.healthBase.SetActive((bool)healthHandler && ShowHealth);
+		if ((bool)healthHandler && ShowHealth)
 		{
-			component.healthBarRoot = _element.healthBase;
+			healthHandler.healthBarRoot = _element.healthBase;
 		}
 		_element.reloadBase.SetActive(value: false);
-		PlayerSpawned component2 = GetComponent<PlayerSpawned>();
-		if ((bool)component2)
+		PlayerSpawned playerSpawned = GetComponent<PlayerSpawned>();
+		if ((bool)playerSpawned)
 		{
-			component2.durationFillBase = _element.timerBase;
-			component2.durationFill = _element.timerFill;
+			playerSpawned.durationFillBase = _element.timerBase;
+			playerSpawned.durationFill = _element.timerFill;
 		}
 		_element.textBase.gameObject.SetActive(value: false);
 		_element.assignOwner(base.gameObject);
