@@ -55,9 +55,9 @@ public class HunterPointsPopup : MonoBehaviour
 		rewardProgressSlider.gameObject.SetActive(value: false);
 		// Destroy is deferred to the end of the frame, so the old icons are still present while
 		// the new ones are added.
-		foreach (RectTransform item in rewardContainer)
+		foreach (RectTransform child in rewardContainer)
 		{
-			Object.Destroy(item.gameObject);
+			Object.Destroy(child.gameObject);
 		}
 		if (currentState != VisualState.NoMoreRewards)
 		{
@@ -79,12 +79,12 @@ public class HunterPointsPopup : MonoBehaviour
 			return;
 		}
 		rewardProgressSlider.gameObject.SetActive(value: true);
-		int num = GameData.Instance.GetHunterPoints();
+		int hunterPoints = GameData.Instance.GetHunterPoints();
 		int index = GameData.Instance.GetCurrentHunterGoalIndex();
 		// Progress is measured within the current step, e.g. 130 points, previous total 100,
 		// pointsNeeded 50 gives 0.6; the text shows total points against the cumulative goal.
-		rewardProgressSlider.value = (float)(num - hunterPointsSettings.GetPointsForIndex(index - 1)) / (float)currentGoal.pointsNeeded;
-		rewardProgressText.text = num + "/" + currentGoalPoints;
+		rewardProgressSlider.value = (float)(hunterPoints - hunterPointsSettings.GetPointsForIndex(index - 1)) / (float)currentGoal.pointsNeeded;
+		rewardProgressText.text = hunterPoints + "/" + currentGoalPoints;
 	}
 
 	private void UpdateState()
@@ -103,7 +103,7 @@ public class HunterPointsPopup : MonoBehaviour
 		{
 			return;
 		}
-		List<TokenCurrencyChest> list = new List<TokenCurrencyChest>();
+		List<TokenCurrencyChest> chests = new List<TokenCurrencyChest>();
 		foreach (HunterPointsReward reward in currentGoal.rewards)
 		{
 			switch (reward.type)
@@ -115,7 +115,7 @@ public class HunterPointsPopup : MonoBehaviour
 				GameData.Instance.addGems(reward.quantity, "HunterPopup", true, null, true);
 				break;
 			case HunterPointsRewardType.Chest:
-				list.Add(reward.chest);
+				chests.Add(reward.chest);
 				break;
 			case HunterPointsRewardType.Card:
 			{
@@ -123,7 +123,7 @@ public class HunterPointsPopup : MonoBehaviour
 				// This changes the shared card-chest asset so that it shows the reward's card
 				// count.
 				cardChest.RewardsScalling[0].DisplayedCardsAmount = reward.quantity;
-				list.Add(cardChest);
+				chests.Add(cardChest);
 				break;
 			}
 			}
@@ -131,9 +131,9 @@ public class HunterPointsPopup : MonoBehaviour
 		// The goal index advances before the chest panel opens, so closing the panel early cannot
 		// claim the same goal twice.
 		GameData.Instance.SetCurrentHunterGoalIndex(GameData.Instance.GetCurrentHunterGoalIndex() + 1);
-		if (list.Count > 0)
+		if (chests.Count > 0)
 		{
-			chestOpeningPanelHandler.ChestsConfigs = list;
+			chestOpeningPanelHandler.ChestsConfigs = chests;
 			// Unsubscribed in FinishClaimReward so the handler runs only once per claim.
 			chestOpeningPanelHandler.ActionAfterAllChestsOpened += FinishClaimReward;
 			chestOpeningPanelHandler.gameObject.SetActive(value: true);
