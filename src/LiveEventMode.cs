@@ -265,11 +265,11 @@ public abstract class LiveEventMode : Objective {
             angle -= 360 * Mathf.Floor(angle / 360);
             var projection = projectToRectEdgeRad(spawnerRect, angle);
             float enemyRange = (projection - center).magnitude;
-            var multi = (projection - center).normalized;
+            var edgeDirection = (projection - center).normalized;
 
             // Lands between 1/1.5 and 1/1.25 of the way to the map edge, with a further plus or
             // minus one eighth of the range along the same ray.
-            var point = center + multi * enemyRange / Random.Range(1.25f, 1.5f) + multi * enemyRange / 8 * Random.Range(-1f, 1f);
+            var point = center + edgeDirection * enemyRange / Random.Range(1.25f, 1.5f) + edgeDirection * enemyRange / 8 * Random.Range(-1f, 1f);
 
             NavMeshHit hit;
 
