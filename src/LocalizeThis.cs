@@ -12,14 +12,14 @@ public class LocalizeThis : MonoBehaviour {
 	public bool HasBeenLocalized { get; private set; }
 
 	protected virtual void Awake () {
-		Text component = GetComponent <Text> ();
-		if (component) {
+		Text textComponent = GetComponent <Text> ();
+		if (textComponent) {
 			// The original id is kept in StringId, because the Text content is overwritten. A
 			// second pass would look up the translated text as an id.
-			StringId = component.text;
-			component.text = Localizer.Instance.getLocalizedText (component.text);
-			component.text = component.text.Replace ("\\N", "\n");
-			component.text = component.text.Replace ("\\n", "\n");
+			StringId = textComponent.text;
+			textComponent.text = Localizer.Instance.getLocalizedText (textComponent.text);
+			textComponent.text = textComponent.text.Replace ("\\N", "\n");
+			textComponent.text = textComponent.text.Replace ("\\n", "\n");
 			HasBeenLocalized = true;
 		}
 	}
