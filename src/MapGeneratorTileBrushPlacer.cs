@@ -109,9 +109,9 @@ public class MapGeneratorTileBrushPlacer
 				{
 					continue;
 				}
-				int num = i + x - 1;
-				int num2 = j + y - 1;
-				if (MathUtils.IsOutOfBounds(new Vector2Int(num, num2), mapData))
+				int neighbourX = i + x - 1;
+				int neighbourY = j + y - 1;
+				if (MathUtils.IsOutOfBounds(new Vector2Int(neighbourX, neighbourY), mapData))
 				{
 					if (pattern[i, j] == TileRule.Match)
 					{
@@ -119,11 +119,11 @@ public class MapGeneratorTileBrushPlacer
 					}
 					continue;
 				}
-				if (pattern[i, j] == TileRule.Match && mapData[num, num2] != neighbourTileRule)
+				if (pattern[i, j] == TileRule.Match && mapData[neighbourX, neighbourY] != neighbourTileRule)
 				{
 					return false;
 				}
-				if (pattern[i, j] == TileRule.DontMatch && mapData[num, num2] == neighbourTileRule)
+				if (pattern[i, j] == TileRule.DontMatch && mapData[neighbourX, neighbourY] == neighbourTileRule)
 				{
 					return false;
 				}
@@ -137,7 +137,7 @@ public class MapGeneratorTileBrushPlacer
 	/// </summary>
 	public GameObject[,] ApplyBrush(int[,] mapData, bool[,] replacedTiles, Transform parent = null, Transform[,] mergedCellsGrid = null)
 	{
-		GameObject[,] array = new GameObject[mapData.GetLength(0), mapData.GetLength(1)];
+		GameObject[,] placedTiles = new GameObject[mapData.GetLength(0), mapData.GetLength(1)];
 		ObjectList = new List<Object>();
 		for (int i = 0; i < mapData.GetLength(0); i++)
 		{
@@ -147,17 +147,17 @@ public class MapGeneratorTileBrushPlacer
 				// 1]; when a grid is given it overrides the parent argument.
 				if (mergedCellsGrid != null)
 				{
-					int num = i / 5;
-					int num2 = j / 5;
-					parent = mergedCellsGrid[num, num2];
+					int cellColumn = i / 5;
+					int cellRow = j / 5;
+					parent = mergedCellsGrid[cellColumn, cellRow];
 				}
 				if (!replacedTiles[i, j])
 				{
-					array[i, j] = instantiateMatchingTile(mapData, i, j, parent);
+					placedTiles[i, j] = instantiateMatchingTile(mapData, i, j, parent);
 				}
 			}
 		}
-		return array;
+		return placedTiles;
 	}
 
 	private GameObject instantiateMatchingTile(int[,] mapData, int x, int y, Transform parent = null)
