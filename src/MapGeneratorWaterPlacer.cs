@@ -14,30 +14,30 @@ public class MapGeneratorWaterPlacer
 	{
 		// Water is placed per chunk of 6x6 tiles; a chunk gets water if any of its tiles has bit 2
 		// set.
-		int num = 6;
-		bool[,] array = new bool[Mathf.CeilToInt((float)mapData.GetLength(0) / (float)num), Mathf.CeilToInt((float)mapData.GetLength(1) / (float)num)];
+		int chunkSize = 6;
+		bool[,] chunkHasWater = new bool[Mathf.CeilToInt((float)mapData.GetLength(0) / (float)chunkSize), Mathf.CeilToInt((float)mapData.GetLength(1) / (float)chunkSize)];
 		for (int i = 0; i < mapData.GetLength(0); i++)
 		{
 			for (int j = 0; j < mapData.GetLength(1); j++)
 			{
 				if ((mapData[i, j] & 2) != 0)
 				{
-					array[i / num, j / num] = true;
+					chunkHasWater[i / chunkSize, j / chunkSize] = true;
 				}
 			}
 		}
 		// Offset to a chunk's centre, 15 units in, moved back by half a tile and lowered 4 units
 		// below the floor.
-		Vector3 vector = 2.5f * -new Vector3(1f, 0f, 1f) + 5f * (float)num * 0.5f * new Vector3(1f, 0f, 1f) + new Vector3(0f, -4f, 0f);
-		GameObject gameObject = new GameObject("WaterContainer");
-		gameObject.transform.parent = parent;
-		for (int k = 0; k < array.GetLength(0); k++)
+		Vector3 chunkCenterOffset = 2.5f * -new Vector3(1f, 0f, 1f) + 5f * (float)chunkSize * 0.5f * new Vector3(1f, 0f, 1f) + new Vector3(0f, -4f, 0f);
+		GameObject waterContainer = new GameObject("WaterContainer");
+		waterContainer.transform.parent = parent;
+		for (int k = 0; k < chunkHasWater.GetLength(0); k++)
 		{
-			for (int l = 0; l < array.GetLength(1); l++)
+			for (int l = 0; l < chunkHasWater.GetLength(1); l++)
 			{
-				if (array[k, l])
+				if (chunkHasWater[k, l])
 				{
-					Object.Instantiate(prefabs.WaterSurfacePrefab, vector + (float)(num * 5) * new Vector3(k, 0f, l), Quaternion.identity, gameObject.transform);
+					Object.Instantiate(prefabs.WaterSurfacePrefab, chunkCenterOffset + (float)(chunkSize * 5) * new Vector3(k, 0f, l), Quaternion.identity, waterContainer.transform);
 				}
 			}
 		}
