@@ -34,21 +34,21 @@ public class MeshCombine : MonoBehaviour
 		// Meshes are baked relative to this transform, and each combined object copies its local
 		// pose under the same parent.
 		Matrix4x4 worldToLocalMatrix = base.transform.worldToLocalMatrix;
-		Dictionary<Material, List<CombineInstance>> dictionary = new Dictionary<Material, List<CombineInstance>>();
-		MeshRenderer[] componentsInChildren = GetComponentsInChildren<MeshRenderer>();
-		foreach (MeshRenderer meshRenderer in componentsInChildren)
+		Dictionary<Material, List<CombineInstance>> instancesByMaterial = new Dictionary<Material, List<CombineInstance>>();
+		MeshRenderer[] meshRenderers = GetComponentsInChildren<MeshRenderer>();
+		foreach (MeshRenderer meshRenderer in meshRenderers)
 		{
 			Material[] sharedMaterials = meshRenderer.sharedMaterials;
 			foreach (Material material in sharedMaterials)
 			{
-				if ((bool)material && !dictionary.ContainsKey(material))
+				if ((bool)material && !instancesByMaterial.ContainsKey(material))
 				{
-					dictionary.Add(material, new List<CombineInstance>());
+					instancesByMaterial.Add(material, new List<CombineInstance>());
 				}
 			}
 		}
-		MeshFilter[] componentsInChildren2 = GetComponentsInChildren<MeshFilter>();
-		foreach (MeshFilter meshFilter in componentsInChildren2)
+		MeshFilter[] meshFilters = GetComponentsInChildren<MeshFilter>();
+		foreach (MeshFilter meshFilter in meshFilters)
 		{
 			if (!(meshFilter.sharedMesh == null))
 			{
@@ -58,56 +58,56 @@ public class MeshCombine : MonoBehaviour
 				// Merges by each filter's first material, so later submeshes are left out.
 				if ((bool)meshFilter.GetComponent<Renderer>().sharedMaterial)
 				{
-					dictionary[meshFilter.GetComponent<Renderer>().sharedMaterial].Add(item);
+					instancesByMaterial[meshFilter.GetComponent<Renderer>().sharedMaterial].Add(item);
 				}
 				meshFilter.GetComponent<Renderer>().enabled = false;
 			}
 		}
-		List<Transform> list = new List<Transform>();
-		foreach (Material key in dictionary.Keys)
+		List<Transform> combinedTransforms = new List<Transform>();
+		foreach (Material key in instancesByMaterial.Keys)
 		{
-			GameObject gameObject = new GameObject(CombinedMeshContainerName + " [" + key.name + "]");
+			GameObject combinedObject = new GameObject(CombinedMeshContainerName + " [" + key.name + "]");
 			// The combined objects are siblings, as this object and its children are destroyed at
 			// the end.
-			gameObject.transform.SetParent(base.transform.parent);
-			gameObject.transform.localPosition = base.transform.localPosition;
-			gameObject.transform.localRotation = base.transform.localRotation;
-			gameObject.transform.localScale = base.transform.localScale;
-			list.Add(gameObject.transform);
+			combinedObject.transform.SetParent(base.transform.parent);
+			combinedObject.transform.localPosition = base.transform.localPosition;
+			combinedObject.transform.localRotation = base.transform.localRotation;
+			combinedObject.transform.localScale = base.transform.localScale;
+			combinedTransforms.Add(combinedObject.transform);
 			// Each combined mesh uses 16-bit indices by default, so a material group past 65535
 			// vertices will not fit.
-			Mesh mesh = gameObject.AddComponent<MeshFilter>().mesh;
-			mesh.CombineMeshes(dictionary[key].ToArray());
-			MeshRenderer meshRenderer2 = gameObject.AddComponent<MeshRenderer>();
-			meshRenderer2.material = key;
+			Mesh mesh = combinedObject.AddComponent<MeshFilter>().mesh;
+			mesh.CombineMeshes(instancesByMaterial[key].ToArray());
+			MeshRenderer combinedRenderer = combinedObject.AddComponent<MeshRenderer>();
+			combinedRenderer.material = key;
 			if (key.name.Contains("Glass"))
 			{
-				meshRenderer2.receiveShadows = false;
-				meshRenderer2.shadowCastingMode = ShadowCastingMode.Off;
+				combinedRenderer.receiveShadows = false;
+				combinedRenderer.shadowCastingMode = ShadowCastingMode.Off;
 			}
-			gameObject.layer = base.gameObject.layer;
+			combinedObject.layer = base.gameObject.layer;
 		}
-		Collider[] componentsInChildren3 = GetComponentsInChildren<Collider>();
-		Transform transform = null;
-		if (list.Count > 0)
+		Collider[] colliders = GetComponentsInChildren<Collider>();
+		Transform colliderParent = null;
+		if (combinedTransforms.Count > 0)
 		{
-			transform = list[0];
+			colliderParent = combinedTransforms[0];
 		}
-		for (int j = 0; j < componentsInChildren3.Length; j++)
+		for (int j = 0; j < colliders.Length; j++)
 		{
 			// Colliders move under the first combined object, or to the scene root if none exist,
 			// so they survive the destroy below.
-			componentsInChildren3[j].transform.SetParent(transform);
-			componentsInChildren3[j].name = "Collider";
-			MeshRenderer component = componentsInChildren3[j].GetComponent<MeshRenderer>();
-			MeshFilter component2 = componentsInChildren3[j].GetComponent<MeshFilter>();
-			if ((bool)component)
+			colliders[j].transform.SetParent(colliderParent);
+			colliders[j].name = "Collider";
+			MeshRenderer colliderRenderer = colliders[j].GetComponent<MeshRenderer>();
+			MeshFilter colliderFilter = colliders[j].GetComponent<MeshFilter>();
+			if ((bool)colliderRenderer)
 			{
-				Object.Destroy(component);
+				Object.Destroy(colliderRenderer);
 			}
-			if ((bool)component2)
+			if ((bool)colliderFilter)
 			{
-				Object.Destroy(component2);
+				Object.Destroy(colliderFilter);
 			}
 		}
 		Object.Destroy(base.gameObject);
