@@ -18,13 +18,13 @@ public class MeshCombineUtility
 	{
 		Mesh mesh = new Mesh();
 		mesh.name = "Combined Mesh";
-		CombineInstance[] array = new CombineInstance[_combines.Length];
+		CombineInstance[] combineInstances = new CombineInstance[_combines.Length];
 		for (int i = 0; i < _combines.Length; i++)
 		{
-			array[i].mesh = _combines[i].mesh;
-			array[i].transform = _combines[i].transform;
+			combineInstances[i].mesh = _combines[i].mesh;
+			combineInstances[i].transform = _combines[i].transform;
 		}
-		mesh.CombineMeshes(array);
+		mesh.CombineMeshes(combineInstances);
 		return mesh;
 	}
 }
