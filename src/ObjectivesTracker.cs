@@ -51,16 +51,16 @@ public class ObjectivesTracker : MonoBehaviour
 			int sessionLevel = GameData.Instance.getSessionLevel();
 			// Star condition rows go right below their header in list order; only stars not yet
 			// earned get a row, and the header shows only when one exists.
-			int num = StarConditionsHeader.transform.GetSiblingIndex() + 1;
+			int siblingIndex = StarConditionsHeader.transform.GetSiblingIndex() + 1;
 			for (int i = 0; i < _currentMisison.StarsConditionsList.Count; i++)
 			{
-				bool flag = GameData.Instance.isMissionStarObtained(sessionLevel, i);
-				if (!flag)
+				bool starObtained = GameData.Instance.isMissionStarObtained(sessionLevel, i);
+				if (!starObtained)
 				{
-					GameObject gameObject = Object.Instantiate(TemplateDisplay, base.transform);
-					gameObject.GetComponent<StarConditionHandler>().setStarCondition(_currentMisison.StarsConditionsList[i], flag);
-					gameObject.transform.SetSiblingIndex(num);
-					num++;
+					GameObject starRow = Object.Instantiate(TemplateDisplay, base.transform);
+					starRow.GetComponent<StarConditionHandler>().setStarCondition(_currentMisison.StarsConditionsList[i], starObtained);
+					starRow.transform.SetSiblingIndex(siblingIndex);
+					siblingIndex++;
 					StarConditionsHeader.SetActive(value: true);
 				}
 			}
@@ -74,19 +74,19 @@ public class ObjectivesTracker : MonoBehaviour
 		_objectivesDisplays = new List<ObjectiveDisplay>();
 		// Only mandatory objectives get rows, so the optional list stays empty and its header is
 		// destroyed below.
-		int num2 = MandatoryObjectivesHeader.transform.GetSiblingIndex() + 1;
+		int objectiveSiblingIndex = MandatoryObjectivesHeader.transform.GetSiblingIndex() + 1;
 		MandatoryObjectivesHeader.gameObject.SetActive(value: true);
 		for (int j = 0; j < _currentMisison.ObjectivesData.Count; j++)
 		{
 			if (!_currentMisison.ObjectivesData[j].ObjectiveDataAsset.IsOptional)
 			{
-				GameObject gameObject2 = Object.Instantiate(TemplateDisplay, base.transform);
-				ObjectiveDisplay component = gameObject2.GetComponent<ObjectiveDisplay>();
-				_objectivesDisplays.Add(component);
-				component.SetObjective(_currentMisison.ObjectivesData[j]);
+				GameObject objectiveRow = Object.Instantiate(TemplateDisplay, base.transform);
+				ObjectiveDisplay objectiveDisplay = objectiveRow.GetComponent<ObjectiveDisplay>();
+				_objectivesDisplays.Add(objectiveDisplay);
+				objectiveDisplay.SetObjective(_currentMisison.ObjectivesData[j]);
 				_mandatoryObjectives.Add(_currentMisison.ObjectivesData[j]);
-				gameObject2.transform.SetSiblingIndex(num2);
-				num2++;
+				objectiveRow.transform.SetSiblingIndex(objectiveSiblingIndex);
+				objectiveSiblingIndex++;
 			}
 		}
 		if (_optionalObjectives.Count == 0 && OptionalObjectivesHeader != null)
