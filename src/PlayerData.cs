@@ -650,11 +650,11 @@ public class PlayerData
 
     private void migrateWeaponAndPassiveSkillsToCharacterSkill()
     {
-        // Passive skill ids in this list are dropped without replacement. Weapon ids in array2 are
-        // turned into character skills through array3, which must keep the same order and length.
-        string[] array = new string[7] { "LIFE_LEECH", "HEALTH_REGENERATION", "MELEE_DAMAGE_RETURN", "FASTER_OBJECTIVE_COMPLETION", "LOW_HEALTH_DAMAGE_INCREASE", "DECREASE_ITEMS_COOLDOWN", "INCREASED_HEALTH" };
-        string[] array2 = new string[6] { "ASSAULT_RIFLE", "SHOTGUN", "GRENADE_LAUNCHER", "FLAMETHROWER", "MACHINE_GUN", "SHOTGUN_SHERIFF" };
-        CharacterIds[] array3 = new CharacterIds[6]
+        // Passive skill ids in this list are dropped without replacement. Weapon ids in weaponIds are
+        // turned into character skills through weaponCharacterIds, which must keep the same order and length.
+        string[] passiveIds = new string[7] { "LIFE_LEECH", "HEALTH_REGENERATION", "MELEE_DAMAGE_RETURN", "FASTER_OBJECTIVE_COMPLETION", "LOW_HEALTH_DAMAGE_INCREASE", "DECREASE_ITEMS_COOLDOWN", "INCREASED_HEALTH" };
+        string[] weaponIds = new string[6] { "ASSAULT_RIFLE", "SHOTGUN", "GRENADE_LAUNCHER", "FLAMETHROWER", "MACHINE_GUN", "SHOTGUN_SHERIFF" };
+        CharacterIds[] weaponCharacterIds = new CharacterIds[6]
         {
             CharacterIds.CHARACTER_ASSAULT_RIFLE,
             CharacterIds.CHARACTER_SHOTGUN,
@@ -663,63 +663,63 @@ public class PlayerData
             CharacterIds.CHARACTER_MACHINE_GUN,
             CharacterIds.CHARACTER_SHOTGUN_SHERIFF
         };
-        // Walk skills from the end so RemoveAt(num) leaves the indices still to be visited
+        // Walk skills from the end so RemoveAt(skillIndex) leaves the indices still to be visited
         // unchanged.
-        for (int num = skills.Count - 1; num >= 0; num--)
+        for (int skillIndex = skills.Count - 1; skillIndex >= 0; skillIndex--)
         {
-            for (int i = 0; i < array2.Length; i++)
+            for (int i = 0; i < weaponIds.Length; i++)
             {
-                if (skills[num].id == array2[i])
+                if (skills[skillIndex].id == weaponIds[i])
                 {
                     // A stored weapon skill level carries over as the level of the matching
-                    // character skill. array2 and array3 are parallel, so index i pairs a weapon
+                    // character skill. weaponIds and weaponCharacterIds are parallel, so index i pairs a weapon
                     // id with its character.
-                    unlockCharacterSkill(array3[i], skills[num].value);
-                    skills.RemoveAt(num);
+                    unlockCharacterSkill(weaponCharacterIds[i], skills[skillIndex].value);
+                    skills.RemoveAt(skillIndex);
                     break;
                 }
             }
-            // If the weapon loop just removed entry num and it was the last element, num now
-            // equals Count and skills[num] would throw. When an earlier entry shifts into slot
-            // num, this check does not catch it, so that entry is tested against the passive list
+            // If the weapon loop just removed entry skillIndex and it was the last element, skillIndex now
+            // equals Count and skills[skillIndex] would throw. When an earlier entry shifts into slot
+            // skillIndex, this check does not catch it, so that entry is tested against the passive list
             // in this same pass.
-            if (num >= skills.Count)
+            if (skillIndex >= skills.Count)
             {
                 continue;
             }
-            for (int j = 0; j < array.Length; j++)
+            for (int j = 0; j < passiveIds.Length; j++)
             {
-                if (skills[num].id == array[j])
+                if (skills[skillIndex].id == passiveIds[j])
                 {
-                    skills.RemoveAt(num);
+                    skills.RemoveAt(skillIndex);
                     break;
                 }
             }
         }
         // The bought-ids pass follows the same pattern as the skills pass, but it unlocks at level
         // 0 because this list holds no levels.
-        for (int num2 = boughtSkillsIds.Count - 1; num2 >= 0; num2--)
+        for (int boughtIndex = boughtSkillsIds.Count - 1; boughtIndex >= 0; boughtIndex--)
         {
-            for (int k = 0; k < array2.Length; k++)
+            for (int k = 0; k < weaponIds.Length; k++)
             {
-                if (boughtSkillsIds[num2] == array2[k])
+                if (boughtSkillsIds[boughtIndex] == weaponIds[k])
                 {
-                    unlockCharacterSkill(array3[k], 0);
-                    boughtSkillsIds.RemoveAt(num2);
+                    unlockCharacterSkill(weaponCharacterIds[k], 0);
+                    boughtSkillsIds.RemoveAt(boughtIndex);
                     break;
                 }
             }
             // This guard has the same role as in the skills loop: it keeps a removal at the tail
             // from indexing past the end.
-            if (num2 >= boughtSkillsIds.Count)
+            if (boughtIndex >= boughtSkillsIds.Count)
             {
                 continue;
             }
-            for (int l = 0; l < array.Length; l++)
+            for (int l = 0; l < passiveIds.Length; l++)
             {
-                if (boughtSkillsIds[num2] == array[l])
+                if (boughtSkillsIds[boughtIndex] == passiveIds[l])
                 {
-                    boughtSkillsIds.RemoveAt(num2);
+                    boughtSkillsIds.RemoveAt(boughtIndex);
                     break;
                 }
             }
@@ -995,12 +995,12 @@ public class PlayerData
             killCounts = new List<SavedLevel<EnemyIds>>();
             for (int i = 0; i < json_killCounts.Count; i++)
             {
-                SavedLevel<EnemyIds> item = new SavedLevel<EnemyIds>
+                SavedLevel<EnemyIds> savedKillCount = new SavedLevel<EnemyIds>
                 {
                     id = json_killCounts[i].id,
                     value = json_killCounts[i].value
                 };
-                killCounts.Add(item);
+                killCounts.Add(savedKillCount);
             }
             json_killCounts = null;
         }
@@ -1009,12 +1009,12 @@ public class PlayerData
             tokens = new List<SavedLevel<string>>();
             for (int j = 0; j < json_tokens.Count; j++)
             {
-                SavedLevel<string> item2 = new SavedLevel<string>
+                SavedLevel<string> savedToken = new SavedLevel<string>
                 {
                     id = json_tokens[j].id,
                     value = json_tokens[j].value
                 };
-                tokens.Add(item2);
+                tokens.Add(savedToken);
             }
             json_tokens = null;
         }
@@ -1023,12 +1023,12 @@ public class PlayerData
             skills = new List<SavedLevel<string>>();
             for (int k = 0; k < json_skills.Count; k++)
             {
-                SavedLevel<string> item3 = new SavedLevel<string>
+                SavedLevel<string> savedSkill = new SavedLevel<string>
                 {
                     id = json_skills[k].id,
                     value = json_skills[k].value
                 };
-                skills.Add(item3);
+                skills.Add(savedSkill);
             }
             json_skills = null;
         }
