@@ -227,14 +227,14 @@ public class ShopItem : ScriptableObject
 	/// </summary>
 	protected void givePlayerSkillCard(string skillCardString)
 	{
-		string[] array = skillCardString.Split(' ');
-		if (array.Length < 2)
+		string[] parts = skillCardString.Split(' ');
+		if (parts.Length < 2)
 		{
 			Debug.LogError("Error parsing skill cards data in ShopItem");
 			return;
 		}
-		string skillId = array[0];
-		int amountPerAssigment = int.Parse(array[1]);
+		string skillId = parts[0];
+		int amountPerAssigment = int.Parse(parts[1]);
 		PioneerSkills skills = GameData.Instance.getSkills();
 		List<Skill> list = new List<Skill>();
 		if (skillId.Equals("ALL_CARDS"))
@@ -298,20 +298,20 @@ public class ShopItem : ScriptableObject
 		{
 			CharacterSpecs specs = ListConfig<CharacterSpecs, CharacterIds>.getSpecs(CharacterIds[0]);
 			PioneerSkills skills = GameData.Instance.getSkills();
-			float num = specs.CharacterSkill.GetSkillValue(skills.WeaponDamage) * skills.WeaponDamage.DisplayedValueMultiplier;
-			return Localizer.LocalizeBracketsText(specs.CharacterSkill.GetName() + ": <color=#18FF40FF>" + num + "</color> {UPGRADE_DAMAGE}");
+			float weaponDamage = specs.CharacterSkill.GetSkillValue(skills.WeaponDamage) * skills.WeaponDamage.DisplayedValueMultiplier;
+			return Localizer.LocalizeBracketsText(specs.CharacterSkill.GetName() + ": <color=#18FF40FF>" + weaponDamage + "</color> {UPGRADE_DAMAGE}");
 		}
 		if (SkillCards != null && SkillCards.Count > 0)
 		{
 			string text = "";
 			for (int i = 0; i < SkillCards.Count; i++)
 			{
-				string[] array = SkillCards[i].Split(' ');
-				string id = array[0];
+				string[] parts = SkillCards[i].Split(' ');
+				string id = parts[0];
 				// Parsed without the length check used when granting, so a malformed entry throws
 				// here.
-				int num2 = int.Parse(array[1]);
-				text += Localizer.Instance.getLocalizedText(id) + "X" + num2 + " ";
+				int cardAmount = int.Parse(parts[1]);
+				text += Localizer.Instance.getLocalizedText(id) + "X" + cardAmount + " ";
 			}
 			return text;
 		}
@@ -352,8 +352,8 @@ public class ShopItem : ScriptableObject
 		{
 			CharacterSpecs specs = ListConfig<CharacterSpecs, CharacterIds>.getSpecs(CharacterIds[0]);
 			PioneerSkills skills = GameData.Instance.getSkills();
-			float num = specs.CharacterSkill.GetSkillValue(skills.WeaponDamage) * skills.WeaponDamage.DisplayedValueMultiplier;
-			return Localizer.LocalizeBracketsText(specs.CharacterSkill.GetName() + ": <color=#18FF40FF>" + num + "</color> {UPGRADE_DAMAGE}");
+			float weaponDamage = specs.CharacterSkill.GetSkillValue(skills.WeaponDamage) * skills.WeaponDamage.DisplayedValueMultiplier;
+			return Localizer.LocalizeBracketsText(specs.CharacterSkill.GetName() + ": <color=#18FF40FF>" + weaponDamage + "</color> {UPGRADE_DAMAGE}");
 		}
 		return Localizer.LocalizeBracketsText(DescriptionText);
 	}
