@@ -358,7 +358,7 @@ public class ShopOffersManager : MonoBehaviour
 	public ShopOffer GenerateAchievementOffer(string achievementOfferId)
 	{
 		var shopOffer = new ShopOffer();
-		var text = "Config/ShopItems/";
+		var resourcePath = "Config/ShopItems/";
 		shopOffer.TransactionIdSuffix =
 			SWRVE.GetResourceAttribute(achievementOfferId, "OfferId", "spe_off_s_d1");
 		var item = shopOffer;
@@ -366,15 +366,15 @@ public class ShopOffersManager : MonoBehaviour
 		// Each slot falls back to the CoinsL item when its attribute is missing. The as cast
 		// yields null if the loaded asset is not a ShopItem.
 		shopItems.Add(
-			Resources.Load(text + SWRVE.GetResourceAttribute(achievementOfferId, "Item1", "CoinsL")) as
+			Resources.Load(resourcePath + SWRVE.GetResourceAttribute(achievementOfferId, "Item1", "CoinsL")) as
 				ShopItem);
 
 		shopItems.Add(
-			Resources.Load(text + SWRVE.GetResourceAttribute(achievementOfferId, "Item2", "CoinsL")) as
+			Resources.Load(resourcePath + SWRVE.GetResourceAttribute(achievementOfferId, "Item2", "CoinsL")) as
 				ShopItem);
 
 		shopItems.Add(
-			Resources.Load(text + SWRVE.GetResourceAttribute(achievementOfferId, "Item3", "CoinsL")) as
+			Resources.Load(resourcePath + SWRVE.GetResourceAttribute(achievementOfferId, "Item3", "CoinsL")) as
 				ShopItem);
 
 		item.ShopItems = shopItems;
@@ -384,20 +384,20 @@ public class ShopOffersManager : MonoBehaviour
 			SWRVE.GetResourceAttribute(achievementOfferId, "DiscountPercentage", 50);
 		var resourceAttribute =
 			SWRVE.GetResourceAttribute(achievementOfferId, "LockitId", "SPECIAL_OFFER");
-		var text2 = SWRVE.GetResourceAttribute(achievementOfferId, "LockitParam", "");
+		var lockitParam = SWRVE.GetResourceAttribute(achievementOfferId, "LockitParam", "");
 		if (SWRVE.GetResourceAttribute(achievementOfferId, "LocalizeParam", false))
 		{
-			text2 = Localizer.text(text2);
+			lockitParam = Localizer.text(lockitParam);
 		}
 
-		var text3 = Localizer.text(resourceAttribute);
+		var offerName = Localizer.text(resourceAttribute);
 		// The parameter is applied only when the localized text has a {0} placeholder.
-		if (text3.Contains("{0}"))
+		if (offerName.Contains("{0}"))
 		{
-			text3 = string.Format(text3, text2);
+			offerName = string.Format(offerName, lockitParam);
 		}
 
-		shopOffer.Name = text3;
+		shopOffer.Name = offerName;
 		shopOffer.AchievementOfferId = achievementOfferId;
 		return shopOffer;
 	}
@@ -405,7 +405,7 @@ public class ShopOffersManager : MonoBehaviour
 	public ShopOffer LoadLastSpecialOffer()
 	{
 		var shopOffer = new ShopOffer();
-		var text = "Config/ShopItems/";
+		var resourcePath = "Config/ShopItems/";
 		shopOffer.TransactionIdSuffix = GameData.Instance.SpecialOfferIdSuffix;
 		// Enum.Parse throws if the saved suffix is empty, as it is after
 		// RemovePurchasedDisplayedOffer. Only call this while an offer is saved.
@@ -415,9 +415,9 @@ public class ShopOffersManager : MonoBehaviour
 		var item = shopOffer;
 		var shopItems = new List<ShopItem>();
 		// Exactly three saved item names are expected; fewer makes the indexing throw.
-		shopItems.Add(Resources.Load(text + specialOfferItems[0]) as ShopItem);
-		shopItems.Add(Resources.Load(text + specialOfferItems[1]) as ShopItem);
-		shopItems.Add(Resources.Load(text + specialOfferItems[2]) as ShopItem);
+		shopItems.Add(Resources.Load(resourcePath + specialOfferItems[0]) as ShopItem);
+		shopItems.Add(Resources.Load(resourcePath + specialOfferItems[1]) as ShopItem);
+		shopItems.Add(Resources.Load(resourcePath + specialOfferItems[2]) as ShopItem);
 		item.ShopItems = shopItems;
 		shopOffer.Name = GameData.Instance.SpecialOfferName;
 		return shopOffer;
@@ -492,12 +492,12 @@ public class ShopOffersManager : MonoBehaviour
 		// The generator is reseeded from the current timestamp before each pick. Two picks made
 		// within the same timestamp unit therefore return the same index.
 		UnityEngine.Random.InitState((int) Utils.getSystemTimestamp());
-		var num = UnityEngine.Random.Range(0, list.Count);
-		var result = list[num];
+		var offerIndex = UnityEngine.Random.Range(0, list.Count);
+		var result = list[offerIndex];
 		result.Rendered3DPrefabName = "3DGeneratedSpecialOffer";
 		// The average spend and the index picked are both stored. The index only refers to the
 		// same offer while the lists and thresholds that build the candidate list stay the same.
-		GameData.Instance.SaveDisplayedSpecialOffer(averagePurchaseCostCents, num);
+		GameData.Instance.SaveDisplayedSpecialOffer(averagePurchaseCostCents, offerIndex);
 		return result;
 	}
 
@@ -517,7 +517,7 @@ public class ShopOffersManager : MonoBehaviour
 
 	private List<string> getPossibleOfferGroupsIds(int averagePurchaseCostCents)
 	{
-		var array = new
+		var thresholdTiers = new
 			l<int, List<string>>[5]
 			{
 				new l<int, List<string>>(0, new List<string>
@@ -558,15 +558,15 @@ public class ShopOffersManager : MonoBehaviour
 		// average spend. Any spend under the lowest threshold still falls back to the first tier,
 		// threshold 0. With the default thresholds, an average of 1250 cents skips 2999 and 1999
 		// and stops at 999, giving the L and XL groups.
-		var result = array[0];
-		for (var num = array.Length - 1; num >= 0; num--)
+		var result = thresholdTiers[0];
+		for (var tierIndex = thresholdTiers.Length - 1; tierIndex >= 0; tierIndex--)
 		{
-			if (array[num].averagePurchase > averagePurchaseCostCents)
+			if (thresholdTiers[tierIndex].averagePurchase > averagePurchaseCostCents)
 			{
 				continue;
 			}
 
-			result = array[num];
+			result = thresholdTiers[tierIndex];
 			break;
 		}
 
@@ -618,25 +618,25 @@ public class ShopOffersManager : MonoBehaviour
 		var allPossibleSpecialOffers = getAllPossibleSpecialOffers();
 		for (var i = 0; i < allPossibleSpecialOffers.Count; i++)
 		{
-			var num =
+			var offerValueCents =
 				allPossibleSpecialOffers[i].ShopItems.Sum(x => x.GetItemValueInCents());
 			// Each offer goes into exactly one group, the highest whose threshold its summed item
 			// value reaches. With the default thresholds, an offer worth 1800 cents lands in L
 			// (1700), not XL (3200). An offer worth less than 600 cents matches no group and is
 			// dropped.
-			for (var num2 = shopSpecialOfferGroups.Count - 1; num2 >= 0; num2--)
+			for (var groupIndex = shopSpecialOfferGroups.Count - 1; groupIndex >= 0; groupIndex--)
 			{
-				if (shopSpecialOfferGroups[num2].ThresholdValue > num)
+				if (shopSpecialOfferGroups[groupIndex].ThresholdValue > offerValueCents)
 				{
 					continue;
 				}
 
-				shopSpecialOfferGroups[num2].AvailableSpecialOffers.Add(allPossibleSpecialOffers[i]);
+				shopSpecialOfferGroups[groupIndex].AvailableSpecialOffers.Add(allPossibleSpecialOffers[i]);
 				// The ShopItem objects come from the shared Coins, Gems and Chests lists. So
 				// setting PurchaseSource and SendCurrencyGivenEvent changes those items wherever
 				// else they are used.
 				allPossibleSpecialOffers[i].TransactionIdSuffix =
-					shopSpecialOfferGroups[num2].TransactionIdSuffix;
+					shopSpecialOfferGroups[groupIndex].TransactionIdSuffix;
 				allPossibleSpecialOffers[i].Name = "SPECIAL_OFFER";
 				allPossibleSpecialOffers[i].productTransactionIdSuffix =
 					(TransactionIDSuffix) Enum.Parse(typeof(TransactionIDSuffix),
@@ -680,12 +680,12 @@ public class ShopOffersManager : MonoBehaviour
 
 	public string GetOfferPercentageDiscount(ShopOffer shopOffer)
 	{
-		var num = (float) shopOffer.ShopItems.Sum(x => x.GetItemValueInCents()) /
+		var itemsValue = (float) shopOffer.ShopItems.Sum(x => x.GetItemValueInCents()) /
 		          100.0f / ShopManager.Instance.GetLocalCurrencyToDollarConversionRate();
 		var productLocalizedPrice = ShopManager.Instance.GetProductLocalizedPrice(shopOffer.TransactionIdSuffix);
 		// Discount is 1 minus localized price over item value in local currency, floored. Example:
 		// items worth 2000 cents at rate 1 against a price of 4.99 give floor(75.05) = 75%.
-		return Mathf.Floor((1.0f - productLocalizedPrice / num) * 100.0f) + "%";
+		return Mathf.Floor((1.0f - productLocalizedPrice / itemsValue) * 100.0f) + "%";
 	}
 
 	public bool IsOfferNonConsumable(ShopOffer shopOffer)
@@ -777,17 +777,17 @@ public class ShopOffersManager : MonoBehaviour
 
 		if (GiftNaviBar.inst.shopConfig.shop_gems != null && GiftNaviBar.inst.shopConfig.shop_gems.Length != 0)
 		{
-			var num = 0;
+			var gemIndex = 0;
 			realGemsItems.ForEach(delegate(ShopItem shopItem)
 			{
 				// Server gift entries map by position onto realGemsItems. Entries beyond the list
 				// length, or items beyond the server count, are left alone. discountdesc must
 				// parse as an integer or int.Parse throws.
-				if (GiftNaviBar.inst.shopConfig.shop_gems.Length > num)
+				if (GiftNaviBar.inst.shopConfig.shop_gems.Length > gemIndex)
 				{
-					shopItem.GemsAmountEncrypted = GiftNaviBar.inst.shopConfig.shop_gems[num].rewards[0].count;
-					shopItem.BadgeSaleValue = int.Parse(GiftNaviBar.inst.shopConfig.shop_gems[num].discountdesc);
-					num++;
+					shopItem.GemsAmountEncrypted = GiftNaviBar.inst.shopConfig.shop_gems[gemIndex].rewards[0].count;
+					shopItem.BadgeSaleValue = int.Parse(GiftNaviBar.inst.shopConfig.shop_gems[gemIndex].discountdesc);
+					gemIndex++;
 				}
 			});
 			// Needs at least six entries. Server entries 1 to 5 are written to GemsItems in the
@@ -823,9 +823,9 @@ public class ShopOffersManager : MonoBehaviour
 		if (GiftNaviBar.inst.shopConfig.shop_giftpacks != null &&
 		    GiftNaviBar.inst.shopConfig.shop_giftpacks.Length != 0)
 		{
-			var shopGift2 = GiftNaviBar.inst.shopConfig.shop_giftpacks[0];
+			var welcomeGift = GiftNaviBar.inst.shopConfig.shop_giftpacks[0];
 			var welcomeShopOffer = Instance.GetWelcomeShopOffer();
-			FillOffer(shopGift2, welcomeShopOffer);
+			FillOffer(welcomeGift, welcomeShopOffer);
 		}
 
 		if (GiftNaviBar.inst.shopConfig.shop_giftpacks == null ||
@@ -834,11 +834,11 @@ public class ShopOffersManager : MonoBehaviour
 			return;
 		}
 
-		var shopGift3 = GiftNaviBar.inst.shopConfig.shop_giftpacks[1];
+		var customGift = GiftNaviBar.inst.shopConfig.shop_giftpacks[1];
 		// The product-id prefix is stripped so the rest matches a TransactionIDSuffix name.
-		var displayedOffer2 = Instance.GenerateCustomOffer(shopGift3.productid.Replace(
+		var customOffer = Instance.GenerateCustomOffer(customGift.productid.Replace(
 			"com.zalvito.modernpioneer.", ""));
-		FillOffer(shopGift3, displayedOffer2);
+		FillOffer(customGift, customOffer);
 	}
 
 	private void FillOffer(ZalviToServer.ShopGift gift, ShopOffer displayedOffer)
