@@ -287,7 +287,7 @@ public class SpecialEventTile : MonoBehaviour
     /// lists are switched on together. Nothing happens until a dots handler is attached and at
     /// least one inverse-state object has been added.
     /// </summary>
-    private void updateObjectsStateOnScroll(int obj)
+    private void updateObjectsStateOnScroll(int pageIndex)
     {
         if (inverseActiveStateObjects == null || dotsNavigationHandler == null)
         {
