@@ -217,9 +217,9 @@ public class ZalviToServer : MonoBehaviour
             channel = ModeSetting.inst.channel.ToString(),
             packagename = Application.identifier
         };
-        Http.inst.Load(ServerAdd + "adstatistics/index.php/Advertising/getAdTag", (obj) =>
+        Http.inst.Load(ServerAdd + "adstatistics/index.php/Advertising/getAdTag", (json) =>
         {
-            var ret = JsonUtility.FromJson<AdFlag>(obj);
+            var ret = JsonUtility.FromJson<AdFlag>(json);
             onSuccess(ret);
         }, () =>
         {
@@ -243,9 +243,9 @@ public class ZalviToServer : MonoBehaviour
             devicetype = SystemInfo.deviceType.ToString(),
             appversion = Application.version
         };
-        Http.inst.Load(ServerAdd + "adstatistics/index.php/Advertising/openadurl?data=" + WWW.EscapeURL(JsonUtility.ToJson(info)), (obj) =>
+        Http.inst.Load(ServerAdd + "adstatistics/index.php/Advertising/openadurl?data=" + WWW.EscapeURL(JsonUtility.ToJson(info)), (adUrl) =>
         {
-            onSuccess(obj);
+            onSuccess(adUrl);
         }, () =>
         {
             onFail();
