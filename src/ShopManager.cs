@@ -772,7 +772,7 @@ public class ShopManager : MonoBehaviour, IStoreListener
 
     }
     /// <summary>
-    /// The native dialog path never creates popupHandler, so it is only released when one exists.
+    /// Releases popupHandler whenever one was created, whichever kind of dialog showNativePopup asks for.
     /// </summary>
     private void ClosePopup()
     {

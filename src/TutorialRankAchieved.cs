@@ -66,8 +66,8 @@ public class TutorialRankAchieved : MonoBehaviour
             var scrollRect = RanksProgressionScrollHandler.GetComponent<ScrollRect>();
             scrollRect.enabled = false;
 
-            // With no rank to claim the tutorial stops here and hides its overlays.
-            if (!levelProgressHandler)
+            // Hides all tutorial overlays and re-enables scrolling.
+            void hideTutorial()
             {
                 TutorialManager.Instance.RemoveAllUIElementsFromHightlight();
 
@@ -78,6 +78,12 @@ public class TutorialRankAchieved : MonoBehaviour
                     .TutorialHandHandler.gameObject.SetActive(false);
 
                 scrollRect.enabled = true;
+            }
+
+            // With no rank to claim the tutorial stops here and hides its overlays.
+            if (!levelProgressHandler)
+            {
+                hideTutorial();
                 return;
             }
 
@@ -86,15 +92,7 @@ public class TutorialRankAchieved : MonoBehaviour
             step2_ClaimReward.SetEndButton(levelProgressHandler.ClaimRewardButton,
                 () =>
                 {
-                    TutorialManager.Instance.RemoveAllUIElementsFromHightlight();
-
-                    TutorialManager.Instance.FadeBackgroundOut();
-                    TutorialManager.Instance.BackgroundFade.gameObject.SetActive(false);
-                    TutorialManager.Instance.TutorialHint.gameObject.SetActive(false);
-                    TutorialManager.Instance
-                        .TutorialHandHandler.gameObject.SetActive(false);
-
-                    scrollRect.enabled = true;
+                    hideTutorial();
                     StartCoroutine(reactiveRectMask());
                 });
 
