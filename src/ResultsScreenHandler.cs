@@ -463,8 +463,8 @@ public class ResultsScreenHandler : MonoBehaviour
             _totalDisplayedCoins = totalCoins;
             GameData.Instance.addCoins(totalCoins, "Gameplay");
 
-            // Stars and bonuses are granted to GameData here, at the moment they are displayed, so
-            // leaving early could skip them.
+            // Stars and bonuses are granted to GameData here, at the moment they are displayed;
+            // the buttons stay locked until then.
             var xpCoinSubscriptionBoost = (int)(totalCoins * SubscriptionData.XpCoinPercentageBoost);
             int subBoostCoinsGain = 0;
             if (XPCoinSubscriptionBoost)
@@ -561,6 +561,7 @@ public class ResultsScreenHandler : MonoBehaviour
         }
 
         doubleCoinsInfo.SetActive(false);
+        ButtonsParent.GetComponent<CanvasGroup>().interactable = true;
     }
 
     private IEnumerator StartXpProgressBarDelayed(float delay)
@@ -622,9 +623,8 @@ public class ResultsScreenHandler : MonoBehaviour
         }
 
         ResultScreenChestsFoundHandlerRef.HideChests();
-        ButtonsParent.GetComponent<CanvasGroup>().interactable = true;
 
-        // Buttons become interactable while still transparent and fade in over 1 s.
+        // Buttons fade in over 1 s; they become interactable once the rewards are granted.
         DOTween.To(UpdateCanvasAlpha, 0f, 1f, 1f)
             .SetEase(Ease.OutExpo);
 

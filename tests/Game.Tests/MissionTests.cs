@@ -171,6 +171,7 @@ public class MissionTests : GameTest
         ResultsScreenHandler results = LevelController.Instance.resultsScreen;
         RunUntil(() => Shown(results), what: "the results");
         Assert.True(results.victoryPanel.activeSelf);
+        int coins = GameData.Instance.getCoins();
 
         GameScenes.Tap(results.victoryPanel.GetComponent<Button>());
         RunUntil(() => results.ButtonsParent.GetComponent<CanvasGroup>().interactable, what: "the rewards shown");
@@ -183,9 +184,11 @@ public class MissionTests : GameTest
         Assert.True(GameData.Instance.GetCurrentMission().hunterPoints > 0);
         Assert.Equal(GameData.Instance.GetCurrentMission().hunterPoints, GameData.Instance.GetHunterPoints());
 
-        // Continue opens the mission's chest, whose continue leads back to the menu with the chest's cards and the mission's xp.
+        // Continue, tapped as soon as it can be, opens the mission's chest (the mission's coins paid), whose continue leads back to the
+        // menu with the chest's cards and the mission's xp.
         int cards = Cards();
         GameScenes.Tap(results.continueButton);
+        Assert.Equal(coins + GameData.Instance.getSessionMandatoryObjectivesCoins(), GameData.Instance.getCoins());
         ChestOpeningPanelHandler chest = results.chestOpeningPanel;
         RunUntil(() => chest.ContinueButton.activeInHierarchy, what: "the chest's cards");
         GameScenes.Tap(chest.ContinueButton.GetComponent<Button>());
