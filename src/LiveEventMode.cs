@@ -436,7 +436,7 @@ public abstract class LiveEventMode : Objective {
 
     /// <summary>
     /// Maps a direction in degrees to a point on the rect edge, picking the side from the angle
-    /// relative to the rect diagonal. Angle is first normalised to (-PI, PI].
+    /// relative to the rect diagonal. Angle is first normalised to [-PI, PI].
     /// </summary>
     static Vector2 projectToRectEdgeRad(Rect rect, float angle) {
         angle = angle * Mathf.Deg2Rad;
@@ -452,15 +452,15 @@ public abstract class LiveEventMode : Objective {
         float tanTheta = Mathf.Tan(angle);
 
         if ((angle > -rectAtan) && (angle <= rectAtan))
-            return new Vector2(rect.width / 2f + rect.position.x * 2, rect.width / 2f * tanTheta + rect.position.y * 2);
+            return new Vector2(rect.width / 2f + rect.center.x, rect.width / 2f * tanTheta + rect.center.y);
 
         if ((angle > rectAtan) && (angle <= (Mathf.PI - rectAtan)))
-            return new Vector2(rect.height / 2f / tanTheta + rect.position.x * 2, rect.height / 2f + rect.position.y * 2);
+            return new Vector2(rect.height / 2f / tanTheta + rect.center.x, rect.height / 2f + rect.center.y);
 
-        if ((angle > (Mathf.PI - rectAtan)) && (angle <= (Mathf.PI + rectAtan)))
-            return new Vector2(-rect.width / 2f + rect.position.x * 2, -rect.width / 2f * tanTheta + rect.position.y * 2);
+        if ((angle > (Mathf.PI - rectAtan)) || (angle <= -(Mathf.PI - rectAtan)))
+            return new Vector2(-rect.width / 2f + rect.center.x, -rect.width / 2f * tanTheta + rect.center.y);
 
-        return new Vector2(-rect.height / 2f / tanTheta + rect.position.x * 2, -rect.height / 2f + rect.position.y * 2);
+        return new Vector2(-rect.height / 2f / tanTheta + rect.center.x, -rect.height / 2f + rect.center.y);
     }
 
     protected override void updateTrackerStates(List<string> collectionToUpdate) { }

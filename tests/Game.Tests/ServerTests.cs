@@ -408,10 +408,12 @@ public class ServerTests : GameTest
         var waves = ClearWaves();
         ResultPanel result = Result();
 
-        // The second wave's enemies are tougher and come from two spawn points apart.
+        // The second wave's enemies are tougher and come from two spawn points apart, within the map.
         Assert.All(waves[0], e => Assert.Equal(100, e.health));
         Assert.All(waves[1], e => Assert.Equal(150, e.health));
         Assert.True(waves[1].Max(a => waves[1].Max(b => Vector3.Distance(a.at, b.at))) > 20f);
+        Rect map = LiveEventModeController.Instance.MapGenerator.GetMapRect();
+        Assert.All(waves.SelectMany(wave => wave), e => Assert.True(map.Contains(new Vector2(e.at.x, e.at.z)), e.at + " lies off the map"));
         int best = GameData.Instance.getTournamentHighScore(1);
         // The time played in hundredths of a second: the player takes a minute or more to reach and shoot the waves down.
         Assert.InRange(best, 6000, 30000);
