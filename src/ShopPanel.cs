@@ -194,9 +194,10 @@ public class ShopPanel : MonoBehaviour {
 	/// </summary>
 	DailyReward GetRandomReward(DailyReward reward) {
 		if (reward.type == DailyRewardType.Card) {
-			// Reseeds from the rounded game time plus the current millisecond, so rolls in the
-			// same second differ only by the millisecond.
-			UnityEngine.Random.InitState(Mathf.RoundToInt(Time.time) + DateTime.Now.Millisecond);
+			// Reseeds from the rounded game time plus the current millisecond at a purchase's first
+			// card only, so the cards of one chest are rolled from one sequence, not all alike.
+			if (randomIndexList.Count == 0)
+				UnityEngine.Random.InitState(Mathf.RoundToInt(Time.time) + DateTime.Now.Millisecond);
 			// The threshold is 3 / (1 + 4 * 3) = 3/13, about 0.23, so a Skill comes up about 77%
 			// of the time and a Character about 23%.
 			reward.type = UnityEngine.Random.value > 3.0f / (1f + (6f - 2f) * 3f)  ? DailyRewardType.Skill : DailyRewardType.Character;

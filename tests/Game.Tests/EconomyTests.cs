@@ -611,6 +611,25 @@ public class EconomyTests : GameTest
         Assert.True(shop.openChestPanel.gameObject.activeSelf);
     }
 
+    // Job 17 rule: each card of a chest is rolled on its own, so a chest bought at once can hold a skill's and a character's cards.
+    [Fact]
+    public void AChestsCardsAreRolledEachOnItsOwn()
+    {
+        StartWithShop();
+        OpenShop();
+        int Tokens(System.Type kind) => System.Enum.GetNames(kind).Sum(GameData.Instance.getTokenCount);
+        bool mixed = false;
+        for (int chest = 0; chest < 20 && !mixed; chest++)
+        {
+            HoldGems(1000);
+            int skills = Tokens(typeof(SkillType)), characters = Tokens(typeof(CharacterType));
+            GameScenes.Tap(GameObject.Find("ChestButton1").GetComponent<Button>());
+            mixed = Tokens(typeof(SkillType)) > skills && Tokens(typeof(CharacterType)) > characters;
+        }
+
+        Assert.True(mixed);
+    }
+
     // Job 17 rule: a chest costing more gems than held: nothing spent or granted, the shortage tip shown.
     [Fact]
     public void AChestCostingMoreGemsThanHeldIsRefused()
