@@ -22,6 +22,7 @@ public class ShopRewardedVideoTileHandler : MonoBehaviour
     public List<FreeCoinsRewardScalling> RewardsScalling;
 
     private long _restTime = 0;
+    private bool _claimPending;
 
     public static long FreeCurrencyInterval = 60 * 60 * 24;
 
@@ -160,8 +161,8 @@ public class ShopRewardedVideoTileHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Any non-positive remaining time unlocks the tile. It shows the ad prompt when either the
-    /// coin or gem ad slot is ready, and a plain claim otherwise.
+    /// Any non-positive remaining time unlocks the tile. It shows the ad prompt when the tile's own
+    /// ad slot (coins or gems) is ready, and a plain claim otherwise.
     /// </summary>
     void updateState(int timestampAddValue = 0)
     {
@@ -169,7 +170,7 @@ public class ShopRewardedVideoTileHandler : MonoBehaviour
         {
             if (_restTime <= 0L)
             {
-                if (AdsManager.inst.IsAdsReady(AdsPos.FreeCoin) || AdsManager.inst.IsAdsReady(AdsPos.FreeGem))
+                if (AdsManager.inst.IsAdsReady(IsFreeGems ? AdsPos.FreeGem : AdsPos.FreeCoin))
                 {
                     setStateWatchAd();
                     return;
@@ -192,17 +193,20 @@ public class ShopRewardedVideoTileHandler : MonoBehaviour
 
     public virtual void ClaimButtonClicked()
     {
-        // TileFade is active only in the blocked state, so clicks during the wait are ignored.
-        if (!TileFade.gameObject.activeSelf)
+        // TileFade is active only in the blocked state, so clicks during the wait are ignored, as
+        // are clicks while an earlier claim waits for the server.
+        if (!TileFade.gameObject.activeSelf && !_claimPending)
         {
+            _claimPending = true;
             // The wait is re-fetched before granting anything, so the server decides whether a
             // claim is allowed, not the local countdown.
             ZalviToServer.inst.RefreshShopTime(IsFreeGems ? DailyRewardType.Gem : DailyRewardType.Coin, 1, false, (result) =>
             {
+                _claimPending = false;
                 _restTime = long.Parse(result.data);
                 if (_restTime <= 0L)
                 {
-                    if (AdsManager.inst.IsAdsReady(AdsPos.FreeCoin) || AdsManager.inst.IsAdsReady(AdsPos.FreeGem))
+                    if (AdsManager.inst.IsAdsReady(IsFreeGems ? AdsPos.FreeGem : AdsPos.FreeCoin))
                     {
                         AdsManager.inst.PlayAds(IsFreeGems ? AdsPos.FreeGem : AdsPos.FreeCoin, delegate ()
                         {
@@ -247,7 +251,7 @@ public class ShopRewardedVideoTileHandler : MonoBehaviour
                         ClearTime();
                     }
                 }
-            }, null);
+            }, () => _claimPending = false);
         }
     }
 
