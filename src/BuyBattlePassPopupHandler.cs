@@ -73,20 +73,16 @@ public class BuyBattlePassPopupHandler : MonoBehaviour
 
     void initialize()
     {
-        // Only builds the offer while visible; if hidden, OnEnable starts the price update once an
-        // offer exists.
-        if (gameObject.activeInHierarchy)
+        _displayedOffer = new ShopOffer();
+        _displayedOffer.Name = BattlePassShopItem.Name;
+        _displayedOffer.productTransactionIdSuffix = TransactionIDSuffix.battle_pass;
+        _displayedOffer.TransactionIdSuffix = _displayedOffer.productTransactionIdSuffix.ToString();
+        _displayedOffer.ShopItems = new System.Collections.Generic.List<ShopItem>() { BattlePassShopItem };
+        // The price updates only while visible; if hidden, OnEnable starts it. Guards against a
+        // second price coroutine when OnEnable and the init event both run.
+        if (gameObject.activeInHierarchy && updateCoroutine == null)
         {
-            _displayedOffer = new ShopOffer();
-            _displayedOffer.Name = BattlePassShopItem.Name;
-            _displayedOffer.productTransactionIdSuffix = TransactionIDSuffix.battle_pass;
-            _displayedOffer.TransactionIdSuffix = _displayedOffer.productTransactionIdSuffix.ToString();
-            _displayedOffer.ShopItems = new System.Collections.Generic.List<ShopItem>() { BattlePassShopItem };
-            // Guards against a second price coroutine when OnEnable and the init event both run.
-            if (updateCoroutine == null)
-            {
-                updateCoroutine = StartCoroutine(UpdateOfferCost());
-            }
+            updateCoroutine = StartCoroutine(UpdateOfferCost());
         }
 
         // Unsubscribes only when the handler was attached, so the direct-call path doesn't touch
