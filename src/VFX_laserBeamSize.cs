@@ -86,9 +86,9 @@ public class VFX_laserBeamSize : MonoBehaviour
         {
             AudioManager.Instance.playSound(SoundIds.SOUND_ORBITAL_STRIKE_EXPLOSION);
             soundTimeStamp = Time.time;
-
-            _coroutineStarted = false;
         }
+
+        _coroutineStarted = false;
     }
 
 }
