@@ -31,10 +31,10 @@ public class VignetteCameraEffect : MonoBehaviour
 	// Postprocess the image
 	void OnRenderImage(RenderTexture source, RenderTexture destination)
 	{
-		// If intensity is zero or there is no material, this returns without a Blit, so
-		// destination is never written.
+		// If intensity is zero or there is no material, the scene is copied through unchanged.
 		if (intensity == 0 || material == null)
 		{
+			Graphics.Blit(source, destination);
 			return;
 		}
 
