@@ -39,12 +39,10 @@ public class ShopNotificationHandler : MonoBehaviour
             return;
         }
 
-        // The previous count is stored only when above zero, so after dropping to zero the badge
-        // is deactivated again on each frame until a count appears.
+        prevNumberOfNotifications = numberOfAvailableNotifications;
         if (numberOfAvailableNotifications > 0)
         {
             NotificationsAmountText.text = numberOfAvailableNotifications.ToString();
-            prevNumberOfNotifications = numberOfAvailableNotifications;
         }
 
         NotificationObject.SetActive(numberOfAvailableNotifications > 0);
