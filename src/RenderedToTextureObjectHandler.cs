@@ -169,10 +169,10 @@ public class RenderedToTextureObjectHandler : MonoBehaviour
 
     public void OnDisable()
     {
+        // Clearing the current path makes any in-flight load drop its result.
+        currentlyRenderedObjectPath = "";
         if (renderedObject != null)
         {
-            // Clearing the current path makes any in-flight load drop its result.
-            currentlyRenderedObjectPath = "";
             if (DestroyRenderedObjectOnDisable || IsOnPopup)
             {
                 Destroy(renderedObject);
