@@ -581,9 +581,9 @@ public class CampaignDropBox : MonoBehaviour, IEntity
                     bool isMaxDerivedValueANumber = int.TryParse(derivedValueText.Split('-')[1], out int maxDerivedValue);
                     if (isMinDerivedValueANumber && isMaxDerivedValueANumber)
                     {
-                        // Unity's integer Range excludes the max, so "50-100" yields 50 to 99 and
-                        // "1-2" always yields 1.
-                        return UnityEngine.Random.Range(minDerivedValue, maxDerivedValue);
+                        // Unity's integer Range excludes its max, so one is added: "50-100" yields
+                        // 50 to 100 and "1-2" yields 1 or 2.
+                        return UnityEngine.Random.Range(minDerivedValue, maxDerivedValue + 1);
                     }
                 }
                 else
