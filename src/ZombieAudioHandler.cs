@@ -424,21 +424,21 @@ public class ZombieAudioHandler : MonoBehaviour, IResetable
 
     private void RandomizeNextIdleSound()
     {
+        // A zero time means a fresh or reset zombie: it gets a near-immediate first moan at
+        // 0.1 instead of a full random gap.
+        if (nextIdleSoundPlayTime == 0)
+        {
+            nextIdleSoundPlayTime = 0.1f;
+        }
+        else
+        {
+            // Time.time plus a random gap; a range of 3 to 8 with Time.time 10 gives a moan
+            // between 13 and 18.
+            nextIdleSoundPlayTime = Time.time + Random.Range(MinNextIdleSoundTimeGap, MaxNextIdleSoundTimeGap);                
+        }
+
         if (IdleAudioClips.Length > 1)
         {
-            // A zero time means a fresh or reset zombie: it gets a near-immediate first moan at
-            // 0.1 instead of a full random gap.
-            if (nextIdleSoundPlayTime == 0)
-            {
-                nextIdleSoundPlayTime = 0.1f;
-            }
-            else
-            {
-                // Time.time plus a random gap; a range of 3 to 8 with Time.time 10 gives a moan
-                // between 13 and 18.
-                nextIdleSoundPlayTime = Time.time + Random.Range(MinNextIdleSoundTimeGap, MaxNextIdleSoundTimeGap);                
-            }
-            
             // Avoid same sound repeat
             do
             {
@@ -448,9 +448,6 @@ public class ZombieAudioHandler : MonoBehaviour, IResetable
         }
         else
         {
-            // With a single clip nextIdleSoundPlayTime is never moved, so after the first moan
-            // this zombie stays eligible every frame, limited only by the shared 0.5 second
-            // spacing.
             idleSoundIndexToPlay = 0;
         }
 
