@@ -62,14 +62,16 @@ public class AIConditionsGroup : AICondition
 
         for (int i = 0; i < conditions.Length; i++)
         {
-            // Every member must pass its init check, whatever mustFulfillAllConditions is set to.
-            if (!conditions[i].IsInitConditionFulfilled())
+            // With mustFulfillAllConditions one failing member fails the group; without it one
+            // passing member passes it.
+            bool fulfilled = conditions[i].IsInitConditionFulfilled();
+            if (fulfilled != mustFulfillAllConditions)
             {
-                return false;
+                return fulfilled;
             }
         }
         
-        return true;
+        return mustFulfillAllConditions;
     }
 
     public override void InitCondition()
