@@ -172,9 +172,9 @@ namespace UnityStandardAssets.Characters.ThirdPerson
             }
             else
             {
-                // Forward is set to 1 whatever the length of move. The real speed comes from the
-                // velocity in FixedUpdate.
-                z = 1f;
+                // Forward is set to 1 whatever the length of a move, and to 0 standing still. The
+                // real speed comes from the velocity in FixedUpdate.
+                z = move == Vector3.zero ? 0f : 1f;
             }
             
             if (_isAiming)
