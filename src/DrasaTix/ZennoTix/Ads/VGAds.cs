@@ -313,10 +313,9 @@ namespace DrasaTix.ZennoTix.Ads
         /// Method for if you what to know if interstitial is available depending on Ad network.
         /// </summary>
         ///  <typeparam name="T">The Ad network you want to know information from.</typeparam>
-        public static void IsInterstitialLoaded<T>() where T : class, IAdsController
+        public static bool IsInterstitialLoaded<T>() where T : class, IAdsController
         {
-            // The result from the network is discarded, so this overload returns nothing.
-            adsImplementations.FirstOrDefault(x => x.Key == typeof(T)).Value.IsInterstitialLoaded();
+            return adsImplementations.FirstOrDefault(x => x.Key == typeof(T)).Value.IsInterstitialLoaded();
         }
 
         public static bool IsInterstitialLoaded()
