@@ -15,7 +15,6 @@ namespace UnityEngine
 
     public sealed class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
+        public static void Blit(Texture source, RenderTexture dest, Material mat = null, int pass = -1) { }
     }
 }
